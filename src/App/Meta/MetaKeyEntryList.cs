@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+
+namespace App.Meta
+{
+    /// <summary>
+    /// A sorted list with a fixed comparer. The binary search in FindOrInsert relies on that order.
+    /// </summary>
+    class MetaKeyEntryList : fi.ahh<aas.bgq>
+    {
+        public MetaKeyEntryList()
+            : base((IComparer<aas.bgq>)Microsoft.Web.Deployment.MetaKeyList.MetaKeyEntryComparer.Instance)
+        {
+        }
+
+        /// <summary>
+        /// Returns the entry with the given id under keyPath, adding both the key and the entry if
+        /// needed. Repeated calls with the same id reuse the same entry.
+        /// </summary>
+        public DebugDisplay.PropertyDisplay FindOrCreateEntry(string keyPath, uint id, Modes2.ModeKind perms)
+        {
+            // insert is true, so the key always exists afterwards.
+            aas.bgq index = FindOrInsert(keyPath, perms, true);
+
+            // Linear scan by id. Duplicates are prevented because a new entry is added only when
+            // none matches.
+            foreach (DebugDisplay.PropertyDisplay existingEntry in index.muj)
+            {
+                if (existingEntry.State.mib == id)
+                {
+                    return existingEntry;
+                }
+            }
+
+            DebugDisplay.PropertyDisplay entry = new DebugDisplay.PropertyDisplay(id);
+            index.muj.Add(entry);
+            return entry;
+        }
+
+        public aas.bgq FindOrInsert(string keyPath, Modes2.ModeKind perms, bool insert)
+        {
+            // perms is set before the search, so the comparer can take it into account.
+            aas.bgq searchEntry = new aas.bgq(keyPath);
+            searchEntry.mui = perms;
+            // A non-negative index is an exact match. A negative index means the key is absent.
+            int matchIndex = base.BinarySearch(searchEntry);
+            if (matchIndex >= 0)
+            {
+                return this[matchIndex];
+            }
+            else
+            {
+                if (insert)
+                {
+                    // Add is expected to keep the comparer order for later searches.
+                    base.Add(searchEntry);
+                }
+
+                // Without insert, a new detached entry is returned and nothing is stored.
+                return searchEntry;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assemblies {
+    /// <summary>
+    /// Zero is Kind0, so an unset value is Kind0.
+    /// </summary>
+    internal enum AssemblyKind : int {
+        Kind0 = 0,
+        Kind1 = 1,
+        Kind2 = 2,
+        Kind3 = 3,
+    }
+}

@@ -1,0 +1,62 @@
+using Deployment.AutoKeys;
+using Deployment.Resources;
+using Deployment.Session;
+using Permissions;
+using Providers4;
+
+namespace AutoProviders
+{
+    /// <summary>
+    /// Registers the provider named "auto", whose provider instances are AutoKeyProvider objects.
+    /// </summary>
+    [mr.ProviderAttribute]
+    internal class AutoProvider : yb.ProviderBase
+    {
+        public const string AutoKeyword = "auto";
+        public override string Name
+        {
+            get
+            {
+                return AutoKeyword;
+            }
+        }
+
+        protected override acp.ProviderBase Create(ProviderInfo type, DeploymentContext context)
+        {
+            return new AutoKeyProvider(type, context);
+        }
+
+        public override string Summary
+        {
+            get
+            {
+                return StringResources.AutoProviderDescription;
+            }
+        }
+
+        public override string Suffix
+        {
+            get
+            {
+                // This provider has no suffix, so an empty string is returned rather than null.
+                return string.Empty;
+            }
+        }
+
+        public override string Description
+        {
+            get
+            {
+                return StringResources.ProviderFriendlyNameAuto;
+            }
+        }
+
+        public override PermissionFlags Kind
+        {
+            get
+            {
+                return PermissionFlags.General;
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace ChildItems
+{
+    /// @exclude
+    internal class ChildWebConfigProvider : Deploy.DatabaseProviders.DatabaseProviderBase
+    {
+        public ChildWebConfigProvider(Providers4.ProviderInfo info, Deployment.Session.DeploymentContext context) :
+                    base(info, context)
+        {
+        }
+        /// @exclude
+        protected override string KeyPath
+        {
+            get
+            {
+                // The key path is the source path itself, so two items are the same only when
+                // their paths match exactly.
+                return SourcePath;
+            }
+        }
+
+        /// @exclude
+        public override void GetAttributes(aab.AttributeWriter attributes)
+        {
+            // Only checks that the path can be read; no attributes are written, and a failed check
+            // stops enumeration.
+            FileContent.FileContentProvider.ValidateAccess(SourcePath, Severity.Level.Read,
+                            SourcePath, mnu);
+        }
+
+        /// @exclude
+        public override void Add(fy.SyncItem config, bool forceAdd) { }
+
+        /// @exclude
+        public override acp.ProviderBase AddChild(fy.SyncItem config, int depth, bool forceAdd)
+        {
+            // Each child gets a file content provider opened for write on the same source path.
+            return new FileContent.FileContentProvider(mnu,
+                        SourcePath, Severity.Level.Write);
+        }
+    }
+}

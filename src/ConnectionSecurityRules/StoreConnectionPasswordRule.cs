@@ -1,0 +1,13 @@
+using System;
+
+namespace ConnectionSecurityRules
+{
+    [Serializable]
+    internal class StoreConnectionPasswordRule : StringSetting
+    {
+        /// <summary>
+        /// A string setting named storeConnectionStringPassword that applies to dbFullSql.
+        /// </summary>
+        public StoreConnectionPasswordRule() : base("storeConnectionStringPassword", "dbFullSql") { }
+    }
+}

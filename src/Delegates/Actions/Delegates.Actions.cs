@@ -1,0 +1,7 @@
+namespace Delegates.Actions
+{
+    /// <summary>
+    /// Parameterless callback, so listeners get no detail about what changed.
+    /// </summary>
+    delegate void ChangeHandler();
+}

@@ -1,0 +1,62 @@
+using System.IO;
+using Deployment.Resources;
+using dk;
+using fy;
+
+namespace DeployProviders
+{
+    /// <summary>
+    /// Resolves paths and readable attribute names for file-path sync items.
+    /// </summary>
+    internal class DeployProvider : ObjectResolver
+    {
+        public override string GetAbsolutePath(SyncItem providerOptions)
+        {
+            // A path under a dirPath origin is relative and is joined to the origin's path; any
+            // other path is returned as stored.
+            if (providerOptions.Origin != null && providerOptions.Origin.Kind == "dirPath")
+            {
+                return Path.Combine(providerOptions.Origin.Path, providerOptions.Wrapped.GetValue<string>());
+            }
+            return providerOptions.Wrapped.GetValue<string>();
+        }
+
+        public override string GetSummary(SyncItem providerOptions)
+        {
+            return providerOptions.Wrapped.GetValue<string>();
+        }
+
+        public override string GetAttributeFriendlyName(string attributeName, string wellKnownValue)
+        {
+            return GetDescriptiveValue(wellKnownValue);
+        }
+
+        public override string GetAttributeDescription(string attributeName, string wellKnownValue)
+        {
+            return GetDescriptiveValue(wellKnownValue);
+        }
+
+        /// <summary>
+        /// Maps known attribute keys to localized labels; an unknown key comes back unchanged, so a
+        /// label is always returned.
+        /// </summary>
+        private static string GetDescriptiveValue(string wellKnownValue)
+        {
+            switch (wellKnownValue)
+            {
+                case "lastWriteTime":
+                    return StringResources.Common_LastWriteTimeAttributeName;
+                case "attributes":
+                    return StringResources.FilePath_AttribAttributeName;
+                case "path":
+                    return StringResources.Common_PathAttributeName;
+                case "securityDescriptor":
+                    return StringResources.FilePath_SecurityAttributeName;
+                case "size":
+                    return StringResources.Common_SizeAttributeName;
+                default:
+                    return wellKnownValue;
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using Deployment.Resources;
+
+namespace EnumSettings
+{
+    [Serializable]
+    class EnumValuesSetting: ach.DeploymentSetting
+    {
+        private Type _enumType;
+
+        public EnumValuesSetting(string name, string alternateName, Type enumType)
+            : base (name, alternateName)
+        {
+            _enumType = enumType;
+        }
+
+        internal EnumValuesSetting(string name, string alternateName, Type enumType, bool supported)
+            :this(name, alternateName, enumType)
+        {
+            mcv = supported;
+        }
+
+        public override string SettingName
+        {
+            get { return Key; }
+        }
+
+        public override string Description
+        {
+            get
+            {
+                return an.StringFormatter.gzz(StringResources.DeploymentObjectEnumParameter, new object[] { string.Join(", ", Enum.GetNames(_enumType)) });
+            }
+        }
+
+        public override Type ValueType
+        {
+            get { return _enumType; }
+        }
+    }
+}

@@ -1,0 +1,106 @@
+namespace MetaKeys
+{
+    using System;
+    using Deployment.Resources;
+    using SyncEngine;
+
+    [TargetAttributes.EnumTarget]
+    internal class MetaKeyNormalizer : kc.SyncRule
+    {
+        public override bool IsEnabled
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override string ProviderName
+        {
+            get
+            {
+                return "AppRootNormalize";
+            }
+        }
+
+        public override string DisplayName
+        {
+            get { return StringResources.FriendlyNameRuleAppRoot; }
+        }
+
+        public override string Description2
+        {
+            get { return StringResources.DescriptionRuleAppRoot; }
+        }
+
+        public override int CompareAttribute(SyncContext context, fy.SyncItem source, ml.ConfigAttribute attributeData, fy.SyncItem dest, ml.ConfigAttribute destAttributeData, int chainedAttributeCompareResult)
+        {
+            // Equal results pass through; this rule only turns differences into equality.
+            if (chainedAttributeCompareResult == 0)
+            {
+                return 0;
+            }
+
+            if (!IsLMWebSiteProperty(source))
+            {
+                return chainedAttributeCompareResult;
+            }
+
+            // Root-level "LM/W3SVC" values on either side are left to the chained result.
+            if (attributeData.mty == "value" && destAttributeData.hwj<string>() != "LM/W3SVC" && attributeData.hwj<string>() != "LM/W3SVC")
+            {
+                if (source != null && source.iqu != null)
+                {
+                    // The value counts as equal when it matches the parent path of the source
+                    // ignoring case; with no parent to check, any difference is ignored.
+                    if (source.iqu.irc.Equals(attributeData.hwj<string>(), StringComparison.OrdinalIgnoreCase))
+                    {
+                        return 0;
+                    }
+                }
+                else
+                {
+                    return 0;
+                }
+            }
+
+            return chainedAttributeCompareResult;
+        }
+
+        /// <summary>
+        /// This handles the case where we're adding a new object.
+        /// </summary>
+        public override void AddChild(SyncContext context, fy.SyncItem source, ref fy.SyncItem addChildParameters, ref bool passThrough)
+        {
+            if (IsLMWebSiteProperty(addChildParameters) && source != null && source.iqo == "metaKey")
+            {
+                string sourcePath = source.irc.ToUpperInvariant();
+                addChildParameters = context.WithAttribute(addChildParameters, new nb.AttributeData("value", sourcePath));
+            }
+        }
+
+        /// <summary>
+        /// This handles the case where we're just updating an existing object.
+        /// </summary>
+        public override void Update(SyncContext context, fy.SyncItem source, ref fy.SyncItem updateParameters, ref bool passThrough)
+        {
+            if (IsLMWebSiteProperty(updateParameters) && source != null && source.iqu != null && source.iqu.iqo == "metaKey")
+            {
+                string sourcePath = source.iqu.irc.ToUpperInvariant();
+                updateParameters = context.WithAttribute(updateParameters, new nb.AttributeData("value", sourcePath));
+            }
+        }
+
+        private static bool IsLMWebSiteProperty(fy.SyncItem o)
+        {
+            ml.ConfigAttribute data;
+            // Metabase property 2103 is the app root (MD_APP_ROOT).
+            if (o.iqo == "metaProperty" && o.iqs.fhl("propertyId", out data) && data.hwj<string>() == "2103" /* MD_APP_ROOT */)
+            {
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+namespace Options.Flags {
+    /// <summary>
+    /// Each member is a single bit (1L &lt;&lt; n), so values combine with | and are tested with
+    /// HasFlag or &amp;. For example Bit3 | Bit5 = 40.
+    /// </summary>
+    [System.FlagsAttribute]
+    public enum OptionFlags : long {
+        None = 0L,
+        Bit0 = 1L,
+        Bit1 = 2L,
+        Bit2 = 4L,
+        Bit3 = 8L,
+        Bit4 = 16L,
+        Bit5 = 32L,
+        Bit6 = 64L,
+        Bit7 = 128L,
+        Bit8 = 256L,
+        Bit9 = 512L,
+        Bit10 = 1024L,
+        Bit11 = 2048L,
+        Bit12 = 4096L,
+        Bit13 = 8192L,
+        Bit14 = 16384L,
+        Bit15 = 32768L,
+        Bit16 = 65536L,
+        Bit17 = 131072L,
+        Bit18 = 262144L,
+        Bit19 = 524288L,
+        Bit20 = 1048576L,
+        Bit21 = 2097152L,
+        Bit22 = 4194304L,
+        Bit23 = 8388608L,
+        Bit24 = 16777216L,
+        Bit25 = 33554432L,
+        Bit26 = 67108864L,
+        Bit27 = 134217728L,
+        Bit28 = 268435456L,
+        Bit29 = 536870912L,
+        Bit30 = 1073741824L,
+        Bit31 = 2147483648L,
+        Bit32 = 4294967296L,
+        Bit33 = 8589934592L,
+        Bit34 = 17179869184L,
+        Bit35 = 34359738368L,
+        Bit36 = 68719476736L,
+        Bit37 = 137438953472L,
+        Bit38 = 274877906944L,
+        Bit39 = 549755813888L,
+        Bit40 = 1099511627776L,
+        Bit41 = 2199023255552L,
+        Bit42 = 4398046511104L,
+    }
+}

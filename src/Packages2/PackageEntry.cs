@@ -1,0 +1,400 @@
+namespace Packages2
+{
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Xml.XPath;
+
+	using Attributes;
+	using Streams;
+
+	class PackageEntry : SettingsBase.SettingsBaseType
+	{
+		private PackageReaders.PackageStreamReader packageSource;
+		private LinkedList<PackageEntry> children;
+		private nb.AttributeData keyAttribute;
+		private string secondaryName;
+		private Exception storedException;
+		private ResourceFlags flags;
+		private Stream contentStream;
+		private bool skipped;
+		private LinkedList<PackageEntry> ownedEntries;
+		private long contentLength;
+		private string objectName = String.Empty;
+		private int sourceId = -1;
+		private int sourceVersion = -1;
+		private int extraId = -1;
+		private List<nb.AttributeData> attributes = new List<nb.AttributeData>();
+		public PackageEntry(Deployment.Session.DeploymentContext dbOptions, PackageReaders.PackageStreamReader source)
+			: base(dbOptions)
+		{
+			children = new LinkedList<PackageEntry>();
+			ownedEntries = new LinkedList<PackageEntry>();
+			this.packageSource = source;
+			BinaryReader reader = packageSource.Reader;
+			zt.EntryKind entryKind = packageSource.NextEntryType();
+
+			switch (entryKind)
+			{
+				case zt.EntryKind.Error:
+					{
+						string message = ReadString(reader, a.ConnectionLimits.jsd);
+						bool result = false;
+						Exception ex = (Exception)StreamHelper.TryReadValue(message, out result, a.ConnectionLimits.jsw);
+						if (!result)
+						{
+							throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
+						}
+						if (ex is Microsoft.Web.Deployment.DeploymentException)
+						{
+							throw ex;
+						}
+						throw new Microsoft.Web.Deployment.DeploymentException(ex, Deployment.Resources.StringResources.RemoteDeploymentException, DateTime.Now);
+					}
+				case zt.EntryKind.SourceObject:
+					{
+						sourceId = reader.ReadInt32();
+						sourceVersion = reader.ReadInt32();
+						flags = (ResourceFlags)reader.ReadUInt16();
+						if ((flags & ResourceFlags.NoKeyAttribute) == ResourceFlags.NoKeyAttribute)
+						{
+							keyAttribute = null;
+						}
+						objectName = ReadString(reader, a.ConnectionLimits.jsd);
+						if ((flags & ResourceFlags.HasSecondaryName) == ResourceFlags.HasSecondaryName)
+						{
+							secondaryName = ReadString(reader, a.ConnectionLimits.jsd);
+						}
+						if ((flags & ResourceFlags.HasProviderType) == ResourceFlags.HasProviderType)
+						{
+							string providerType = ReadString(reader, a.ConnectionLimits.jsd);
+							this.packageSource.RegisterProvider(objectName, providerType);
+						}
+						if ((flags & ResourceFlags.HasException) == ResourceFlags.HasException)
+						{
+							bool result = false;
+							storedException = (Exception)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.jsd), out result, a.ConnectionLimits.jsw);
+							if (!result)
+							{
+								throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
+							}
+						}
+						if ((flags & ResourceFlags.HasSettings) == ResourceFlags.HasSettings)
+						{
+							bool result = false;
+							Deployment.Settings.ProviderSettings settings = (Deployment.Settings.ProviderSettings)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.jsd), out result, a.ConnectionLimits.jsw);
+							if (!result)
+							{
+								throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
+							}
+							hci(new Providers4.ProviderInfo(settings));
+						}
+						if ((flags & ResourceFlags.HasExtraId) == ResourceFlags.HasExtraId)
+						{
+							extraId = reader.ReadInt32();
+						}
+
+						contentLength = reader.ReadInt64();
+						// Read attributes until an attribute with an empty name is found
+						while (true)
+						{
+							string attrName = ReadString(reader, a.ConnectionLimits.jsd);
+							if (String.IsNullOrEmpty(attrName))
+							{
+								break;
+							}
+							byte[] value = ReadSmallBlob(reader, a.ConnectionLimits.jsd);
+							string tn = ReadString(reader, a.ConnectionLimits.jsd);
+							pe.AttributeKind kind = (pe.AttributeKind)reader.ReadUInt32();
+							nb.AttributeData kad = nb.AttributeData.fus(tn, attrName, value, kind);
+							if ((flags & ResourceFlags.HasKeyAttribute) == ResourceFlags.HasKeyAttribute && this.keyAttribute == null)
+							{
+								this.keyAttribute = kad;
+							}
+							else
+							{
+								this.attributes.Add(kad);
+							}
+						}
+						break;
+					}
+				case zt.EntryKind.DirectoryObject:
+					{
+						sourceId = reader.ReadInt32();
+						sourceVersion = reader.ReadInt32();
+						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd)));
+						objectName = "dirPath";
+						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("parentSecurityDescriptors", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd)), pe.AttributeKind.ChildOwned));
+						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						packageSource.RegisterProvider(objectName, dirPathProviderType);
+						break;
+					}
+				case zt.EntryKind.FileObject:
+					{
+						sourceId = reader.ReadInt32();
+						sourceVersion = reader.ReadInt32();
+						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd)));
+						objectName = "filePath";
+						flags |= ResourceFlags.Read;
+						attributes.Add(new nb.AttributeData("size", new Int64Values.Int64Value(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("lastWriteTime", new ValueTypes.DateTimeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						contentLength = reader.ReadInt64();
+						if (reader.ReadChar() == 1)
+						{
+							flags |= ResourceFlags.StreamConsumed;
+						}
+						packageSource.RegisterProvider(objectName, filePathProviderType);
+						break;
+					}
+				default:
+					throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.UnexpectedEntryType, entryKind);
+			}
+		}
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if (disposing)
+				{
+					if (this.contentStream != null)
+					{
+						this.contentStream.Dispose();
+						this.contentStream = null;
+					}
+					if (this.children != null)
+					{
+						while (children.First != null)
+						{
+							PackageEntry tmp = children.First.Value;
+							children.RemoveFirst();
+							tmp.Dispose();
+						}
+						children = null;
+					}
+					if (this.ownedEntries != null)
+					{
+						while (ownedEntries.First != null)
+						{
+							PackageEntry tmp = ownedEntries.First.Value;
+							ownedEntries.RemoveFirst();
+							tmp.Dispose();
+						}
+						ownedEntries = null;
+					}
+				}
+			}
+			finally
+			{
+				base.Dispose(disposing);
+			}
+		}
+
+		public override Access.AccessFlags AccessFlags
+		{
+			get
+			{
+				Access.AccessFlags change = Access.AccessFlags.None;
+				if ((flags & ResourceFlags.Delete) == ResourceFlags.Delete)
+				{
+					change |= Access.AccessFlags.Delete;
+				}
+				if ((flags & ResourceFlags.Write) == ResourceFlags.Write)
+				{
+					change |= Access.AccessFlags.Write;
+				}
+				if ((flags & ResourceFlags.Read) == ResourceFlags.Read)
+				{
+					change |= Access.AccessFlags.Read;
+				}
+				return change;
+			}
+		}
+		public override string ObjectName
+		{
+			get
+			{
+				return this.objectName;
+			}
+		}
+		public override nb.AttributeData CreateKeyAttributeData()
+		{
+			return keyAttribute;
+		}
+		public override dk.ObjectResolver GetObjectResolver()
+		{
+			return PrivateSource.GetProvider(ObjectName);
+		}
+		public override XPathNavigator Navigator
+		{
+			get
+			{
+				return PrivateSource.ManifestNavigator;
+			}
+		}
+		public override bool IsReadOnly
+		{
+			get
+			{
+				if ((flags & ResourceFlags.StreamConsumed) == ResourceFlags.StreamConsumed)
+				{
+					return false;
+				}
+				return true;
+			}
+		}
+		public override bool IsRequired
+		{
+			get
+			{
+				if ((flags & ResourceFlags.Required) == ResourceFlags.Required)
+				{
+					return true;
+				}
+				return false;
+			}
+		}
+		public override Stream GetStream()
+		{
+			Stream ret = null;
+			if (IsReadOnly)
+			{
+				if (this.contentStream == null)
+				{
+					PrivateSource.ProcessEntries(sourceId, false);
+					if (this.contentStream == null)
+					{
+						throw new Microsoft.Web.Deployment.DeploymentException(new InvalidOperationException(), String.Empty);
+					}
+				}
+				this.flags |= ResourceFlags.StreamConsumed;
+				ret = this.contentStream;
+				this.contentStream = null;
+			}
+			return ret;
+		}
+		public override long ContentLength
+		{
+			get
+			{
+				return contentLength;
+			}
+			set
+			{
+				contentLength = value;
+			}
+		}
+
+		public override void GetAttributes(aab.AttributeWriter writer)
+		{
+			foreach (nb.AttributeData kad in attributes)
+			{
+				writer.gyn(kad);
+			}
+			if (this.storedException != null)
+			{
+				throw new Microsoft.Web.Deployment.DeploymentException(this.storedException.Message, this.storedException);
+			}
+		}
+
+#region add from sync only
+		/// <summary>
+		/// only for childmanifest objectSourceadapter's get enumerator
+		/// </summary>
+		/// <param name="childObject"></param>
+		public void AddChild(PackageEntry childObject)
+		{
+			if (this.children != null)
+			{
+				this.children.AddLast(childObject);
+			}
+			else
+			{
+				childObject.Dispose();
+			}
+		}
+		public void MarkAsSkipped()
+		{
+			this.skipped = true;
+		}
+		public void SetContentStream(Stream stream)
+		{
+			this.contentStream = stream;
+			if (this.contentStream != null)
+			{
+				flags &= ~ResourceFlags.StreamConsumed;
+			}
+		}
+#endregion
+		private static byte[] ReadBlob(BinaryReader reader)
+		{
+			return StreamHelper.ReadByteArray(reader);
+		}
+		private static byte[] ReadSmallBlob(BinaryReader reader, uint extraEncodedLength)
+		{
+			byte[] val;
+			if (!StreamHelper.TryReadBytes(reader, out val, extraEncodedLength))
+			{
+				throw new zg.DeployException(Keys.KeyCode.ArchiveFormatError, Deployment.Resources.StringResources.BufferTooLargeError, Deployment.Resources.StringResources.BufferTooLargeError);
+			}
+			return val;
+		}
+		private static string ReadString(BinaryReader reader)
+		{
+			return StreamHelper.ReadString(reader);
+		}
+		private static string ReadString(BinaryReader reader, uint extraEncodedLength)
+		{
+			string ret;
+			if (!StreamHelper.TryReadString(reader, out ret, extraEncodedLength))
+			{
+				throw new zg.DeployException(Keys.KeyCode.ArchiveFormatError, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
+			}
+			return ret;
+		}
+		public int SourceId
+		{
+			get
+			{
+				return sourceId;
+			}
+		}
+		public int ExtraId
+		{
+			get
+			{
+				return extraId;
+			}
+		}
+		public int SourceVersion
+		{
+			get
+			{
+				return sourceVersion;
+			}
+		}
+		private PackageReaders.PackageStreamReader PrivateSource
+		{
+			get
+			{
+				return this.packageSource;
+			}
+		}
+		public override qk.AccessControlList Definition
+		{
+			get
+			{
+				return PrivateSource.RemoteParameters;
+			}
+		}
+		public override void UpdateDeclaredParameters(qk.AccessControlList declaredParameters)
+		{
+		}
+		public static int FormatVersionMin { get { return a.ConnectionLimits.jsc; } }
+		public static int FormatVersionMax { get { return a.ConnectionLimits.jse; } }
+		private static string dirPathProviderType = AssemblyLoading2.AssemblyLoader.GetAssemblyIdentity(typeof(FilePaths.FilePathProvider));
+		private static string filePathProviderType = AssemblyLoading2.AssemblyLoader.GetAssemblyIdentity(typeof(DeployProviders.DeployProvider));
+	}
+}

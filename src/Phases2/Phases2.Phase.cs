@@ -1,0 +1,11 @@
+namespace Phases2 {
+    /// <summary>
+    /// The values follow lifecycle order Started &lt; Running &lt; Finished, so comparisons rely on
+    /// it.
+    /// </summary>
+    internal enum Phase : int {
+        Started = 0,
+        Running = 1,
+        Finished = 2,
+    }
+}

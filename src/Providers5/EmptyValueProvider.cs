@@ -1,0 +1,18 @@
+namespace Providers5 {
+    using Deploy.DatabaseProviders;
+    using Deployment.Session;
+    using Providers4;
+
+    /// <summary>
+    /// Database provider whose key path is empty.
+    /// </summary>
+    internal class EmptyValueProvider : DatabaseProviderBase {
+        public EmptyValueProvider(ProviderInfo providerInfo, DeploymentContext context)
+            : base(providerInfo, context) {
+        }
+
+        protected override string KeyPath {
+            get { return string.Empty; }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using aab;
+using acp;
+using Deployment.Session;
+using fy;
+using fz;
+using Interop.ConfigManagement;
+using nb;
+using oe;
+
+namespace Sections2
+{
+    /// <summary>
+    /// Manages the overrideMode of one config section, keyed by section name. Every change is
+    /// committed at once.
+    /// </summary>
+    internal class SectionProvider : ProviderBase
+    {
+        private ConfigurationHost _host;
+        private IConfigManager _configManager;
+        private ConfigurationElement2 _section;
+
+        public SectionProvider(DeploymentContext context, ConfigurationHost host, IConfigManager configManager, ConfigurationElement2 section)
+            : base(context)
+        {
+            _host = host;
+            _configManager = configManager;
+            _section = section;
+        }
+
+        public override AttributeData CreateKeyAttributeData()
+        {
+            return new AttributeData("name", _section.Name);
+        }
+
+        public override void GetAttributes(AttributeWriter attrs)
+        {
+            attrs.Add(new AttributeData("overrideMode", (string)_section.GetMetadata("overrideMode")));
+        }
+
+        public override string ProviderName
+        {
+            get { return "section"; }
+        }
+
+        public override void Add(SyncItem sourceObject, bool whatIf)
+        {
+            // The whatIf flag is not checked, so a what-if run still writes and commits.
+            _section.SetMetadata("overrideMode", sourceObject.Attributes["overrideMode"].GetValue<string>());
+            _host.CommitChanges(Context.ConnectionState);
+        }
+
+        public override void Update(SyncItem sourceObject, bool whatIf)
+        {
+            // Update is the same as Add: it sets overrideMode and commits.
+            Add(sourceObject, whatIf);
+        }
+
+        public override void Delete(bool whatIf)
+        {
+            // Deletes by name through the config manager, then commits on the host so the deletion
+            // is persisted.
+            _configManager.DeleteConfigSection(_section.Name);
+            _host.CommitChanges(Context.ConnectionState);
+        }
+    }
+}

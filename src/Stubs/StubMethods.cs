@@ -1,0 +1,9 @@
+namespace Stubs
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class StubMethods
+    {
+    }
+}

@@ -1,0 +1,110 @@
+using System.Diagnostics;
+using Deployment.Resources;
+
+namespace SyncErrors
+{
+    /// <summary>
+    /// Verbose trace event naming which parameters differ between a source item and a destination
+    /// item.
+    /// </summary>
+    [System.Serializable]
+    internal class ProviderDifferenceException : Tracing3.TraceEvent
+    {
+        private fy.SyncItem source;
+        private fy.SyncItem destination;
+        private bool syncPluginsPresent;
+
+        internal ProviderDifferenceException(fy.SyncItem destinationManifest, fy.SyncItem sourceManifest, bool sync) : base(TraceLevel.Verbose)
+        {
+            this.destination = destinationManifest;
+            this.source = sourceManifest;
+            this.syncPluginsPresent = sync;
+        }
+
+        public override string Message
+        {
+            get
+            {
+                string paramNames = BuildDifferenceDetails(this.source, this.destination, true, this.syncPluginsPresent);
+                string srcName = this.source.irc;
+                string destName = this.destination.irc;
+                return an.StringFormatter.gzz(StringResources.ObjectsDiffer_Source_Dest, new object[] { this.destination.iqo, srcName, destName, paramNames });
+            }
+        }
+
+        /// <summary>
+        /// Builds a comma-separated list such as "a['1','2'],b", where each name is followed by its
+        /// source and destination values when both exist.
+        /// </summary>
+        public static string BuildDifferenceDetails(fy.SyncItem sourceManifest, fy.SyncItem destinationManifest, bool includeDestSpecificSyncParams, bool syncPluginsPresent)
+        {
+            System.Text.StringBuilder error = new System.Text.StringBuilder();
+            string srcAppName;
+            // With dest-specific params included, the destination's own parameter name is skipped
+            // in the comparison.
+            if(includeDestSpecificSyncParams && destinationManifest.iqp != null)
+            {
+                srcAppName = destinationManifest.iqp.mty;
+            }
+            else
+            {
+                srcAppName = string.Empty;
+            }
+
+            foreach(ml.ConfigAttribute lp in destinationManifest.iqs)
+            {
+                if(!System.String.Equals(srcAppName, lp.mty, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    ml.ConfigAttribute srcParam;
+                    if(!sourceManifest.iqs.fhl(lp.mty, out srcParam) || !srcParam.Equals(lp))
+                    {
+                        if(error.Length > 0)
+                        {
+                            error.Append(',');
+                        }
+                        error.Append(lp.mty);
+                        // Values are shown only when the source has this parameter; a missing one
+                        // gives just the name.
+                        if(srcParam != null)
+                        {
+                            error.Append(an.StringFormatter.haa("['{0}','{1}']", new object[] { srcParam.mue.jpb, lp.mue.jpb }));
+                        }
+                    }
+                }
+            }
+
+            // Params present on the source and not on the destination.
+            foreach(ml.ConfigAttribute lp in sourceManifest.iqs)
+            {
+                ml.ConfigAttribute destParam;
+                if(destinationManifest.iqs.fhl(lp.mty, out destParam))
+                {
+                    continue;
+                }
+
+                if(error.Length > 0)
+                {
+                    error.Append(',');
+                }
+                error.Append(lp.mty);
+            }
+
+            // If the error string is empty.
+            if(error.Length == 0)
+            {
+                // When no parameter differs, a checksum mismatch is named if sync plugins exist
+                // and the provider is not the fallback; otherwise "parameters" is given.
+                if(syncPluginsPresent && destinationManifest.ira.GetType() != typeof(tg.FallbackProvider) && sourceManifest.ira.mnq != destinationManifest.ira.mnq)
+                {
+                    error.Append("checksum");
+                    error.Append(an.StringFormatter.haa("['{0}','{1}']", new object[] { sourceManifest.ira.mnq, destinationManifest.ira.mnq }));
+                }
+                else
+                {
+                    error.Append("parameters");
+                }
+            }
+            return error.ToString();
+        }
+    }
+}

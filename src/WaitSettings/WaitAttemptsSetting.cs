@@ -1,0 +1,18 @@
+namespace WaitSettings
+{
+    /// <summary>
+    /// Setting for the number of wait attempts.
+    /// </summary>
+    internal class WaitAttemptsSetting : uz.afn
+    {
+        internal const string WaitAttemptsKey = "waitAttempts";
+
+        /// <summary>
+        /// The second argument is passed as true to the base setting.
+        /// </summary>
+        public WaitAttemptsSetting(string errorDescription)
+            : base(WaitAttemptsSetting.WaitAttemptsKey, true, errorDescription)
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using Microsoft.Web.Deployment;
+using Microsoft.Web.Hosting;
+
+namespace Web.Sites
+{
+	internal class SiteAdapter : Descriptors.IDescriptor
+	{
+		private Site site;
+		public SiteAdapter(Site site)
+		{
+			this.site = site;
+		}
+		public Virtuals.IVirtualDirectoryProvider Applications
+		{
+			get
+			{
+				return new App.Hosting.ApplicationCollectionWrapper(this.site.Applications);
+			}
+		}
+		public string SiteName
+		{
+			get
+			{
+				return this.site.SiteName;
+			}
+			set
+			{
+				this.site.SiteName = value;
+			}
+		}
+	}
+}
