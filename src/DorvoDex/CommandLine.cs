@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Deployment.Resources;
+
+namespace DorvoDex
+{
+    /// <summary>
+    /// The arguments of dorvodex.exe: -verb:, -source:, -dest:, -enableRule:, -disableRule:,
+    /// -enableLink:, -disableLink:, -skip:, -help and -serialize.
+    /// </summary>
+    internal class CommandLine
+    {
+        internal static readonly List<string> Verbs = new List<string> { "sync", "dump" };
+
+        internal string Verb { get; private set; }
+
+        internal ProviderArgument Source { get; private set; }
+
+        internal ProviderArgument Dest { get; private set; }
+
+        internal List<string> EnabledRules { get; } = new List<string>();
+
+        internal List<string> DisabledRules { get; } = new List<string>();
+
+        internal List<string> EnabledLinks { get; } = new List<string>();
+
+        internal List<string> DisabledLinks { get; } = new List<string>();
+
+        internal List<ProviderArgument> Skips { get; } = new List<ProviderArgument>();
+
+        internal bool Help { get; private set; }
+
+        internal bool Serialize { get; private set; }
+
+        internal static CommandLine Parse(string[] args)
+        {
+            var commandLine = new CommandLine();
+            foreach (var arg in args)
+            {
+                var colon = arg.IndexOf(':');
+                var name = (colon < 0 ? arg : arg.Substring(0, colon)).TrimStart('-', '/');
+                var value = colon < 0 ? string.Empty : arg.Substring(colon + 1);
+                switch (name.ToLowerInvariant())
+                {
+                    case "verb":
+                        commandLine.Verb = Verbs.Find(v => string.Equals(v, value, StringComparison.OrdinalIgnoreCase)) ?? throw Invalid("verb", value);
+                        break;
+                    case "source":
+                        commandLine.Source = ProviderArgument.Parse(value);
+                        break;
+                    case "dest":
+                        commandLine.Dest = ProviderArgument.Parse(value);
+                        break;
+                    case "enablerule":
+                        commandLine.EnabledRules.AddRange(value.Split(','));
+                        break;
+                    case "disablerule":
+                        commandLine.DisabledRules.AddRange(value.Split(','));
+                        break;
+                    case "enablelink":
+                        commandLine.EnabledLinks.AddRange(value.Split(','));
+                        break;
+                    case "disablelink":
+                        commandLine.DisabledLinks.AddRange(value.Split(','));
+                        break;
+                    case "skip":
+                        commandLine.Skips.Add(ProviderArgument.Parse(value));
+                        break;
+                    case "help":
+                        commandLine.Help = true;
+                        break;
+                    case "serialize":
+                        commandLine.Serialize = true;
+                        break;
+                    default:
+                        throw Invalid(name, arg);
+                }
+            }
+
+            if (commandLine.Verb == null && !commandLine.Help)
+            {
+                throw new ArgumentException(String.Format(CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "verb"), "verb");
+            }
+
+            if (commandLine.Source == null)
+            {
+                throw new ArgumentException(StringResources.NoSourceSpecified, "source");
+            }
+
+            return commandLine;
+        }
+
+        private static ArgumentException Invalid(string name, string value)
+        {
+            return new ArgumentException(String.Format(CultureInfo.CurrentCulture, StringResources.ArgumentIsNotValid, value), name);
+        }
+    }
+}
