@@ -7,5 +7,10 @@ namespace Levels2 {
         One = 1,
         Two = 2,
         Three = 3,
+        Sync = 4,
+        Probe = 5,
+        Session = 6,
+        GetPackage = 7,
+        Background = 8,
     }
 }

@@ -50,5 +50,18 @@ namespace Limits {
         Limit3700 = 3700,
         Limit3800 = 3800,
         Limit3900 = 3900,
+        Unknown = 4000,
+        NotSpecified = 4100,
+        Package = 4200,
+        Manifest = 4300,
+        ArchiveDir = 4400,
+        Auto = 4500,
+        DirPath = 4600,
+        IisApp = 4700,
+        SetAcl = 4800,
+        DbFullSql = 4900,
+        DbMySql = 5000,
+        DatabaseProvider = 5100,
+        SiteName = 5200,
     }
 }

@@ -6,5 +6,8 @@ namespace Modes {
         Default = 0,
         Strict = 1,
         Lenient = 2,
+        InProc = 3,
+        Remote = 4,
+        Local = 5,
     }
 }

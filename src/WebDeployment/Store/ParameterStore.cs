@@ -673,16 +673,16 @@ namespace WebDeployment.Store
                     writer.WriteAttributeString("path", providerPath);
                     if (String.Equals(settings.ProviderKind.Name, "dbFullSql", StringComparison.OrdinalIgnoreCase))
                     {
-                        providerKind = TimeoutLimit.DBFullSql;
+                        providerKind = TimeoutLimit.DbFullSql;
                     }
                     else if (String.Equals(providerName, "dbMySql", StringComparison.OrdinalIgnoreCase))
                     {
-                        providerKind = TimeoutLimit.DBMySql;
+                        providerKind = TimeoutLimit.DbMySql;
                     }
                     foreach (ComponentSetting component in settings.Components)
                     {
                         string defaultValue;
-                        if (providerKind == TimeoutLimit.DBFullSql && ScriptingDefaults.TryGetValue(component.Name, out defaultValue))
+                        if (providerKind == TimeoutLimit.DbFullSql && ScriptingDefaults.TryGetValue(component.Name, out defaultValue))
                         {
                             ComponentSetting engineType;
                             if (String.Equals(component.Name, "CopyAllLogins", StringComparison.OrdinalIgnoreCase) && settings.Components.TryGetComponent("targetDatabaseEngineType", out engineType) && engineType.Value != null && String.Equals(engineType.Value.ToString(), "SQLAzureDatabase", StringComparison.OrdinalIgnoreCase))
@@ -694,7 +694,7 @@ namespace WebDeployment.Store
                                 writer.WriteAttributeString(component.Name, defaultValue);
                             }
                         }
-                        else if (providerKind != TimeoutLimit.DBMySql || !MySqlExcludedOptions.Contains(component.Name))
+                        else if (providerKind != TimeoutLimit.DbMySql || !MySqlExcludedOptions.Contains(component.Name))
                         {
                             if (component.Value != null)
                             {
@@ -719,7 +719,7 @@ namespace WebDeployment.Store
             foreach (DiscoveryEntry database in DeployContext.PopulateEntryPaths(String.Empty, new List<DiscoveryEntry>()))
             {
                 string connectionString = parameters[database.ParamName].Value;
-                if (database.ProviderKind == TimeoutLimit.DBFullSql && HasDataDirectory(connectionString))
+                if (database.ProviderKind == TimeoutLimit.DbFullSql && HasDataDirectory(connectionString))
                 {
                     string sourceName = null;
                     foreach (DatabaseSource source in database.Sources)
