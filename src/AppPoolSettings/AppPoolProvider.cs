@@ -49,7 +49,7 @@ namespace AppPoolSettings
             }
             // The details text carries the pool name and property, while the short message stays
             // generic.
-            string details = an.StringFormatter.gzz(Deployment.Resources.StringResources.SetAppPoolPropertyNotSupportedServer, new object[] { appPoolName, p });
+            string details = an.StringFormatter.Format(Deployment.Resources.StringResources.SetAppPoolPropertyNotSupportedServer, new object[] { appPoolName, p });
             throw new zg.DeployException(
                 Keys.KeyCode.FeatureStoreException,
                 Deployment.Resources.StringResources.SetAppPoolPropertyNotSupported,

@@ -197,13 +197,13 @@ namespace BackupConfig
                 }
                 else
                 {
-                    message = StringFormatter.GetFormattedString(StringResources.BackupSettingIsNotWritable, new object[] { attribute });
+                    message = StringFormatter.Format(StringResources.BackupSettingIsNotWritable, new object[] { attribute });
                     throw new DeployException(KeyCode.BackupSettingIsNotWritable, message, message);
                 }
             }
             else
             {
-                message = StringFormatter.GetFormattedString(StringResources.BackupSettingAttributeNameIsInvalidServer2, new object[] { property.ToString() });
+                message = StringFormatter.Format(StringResources.BackupSettingAttributeNameIsInvalidServer2, new object[] { property.ToString() });
                 throw new DeployException(KeyCode.BackupSettingInvalid, StringResources.BackupSettingAttributeNameIsInvalidClient, message);
             }
         }
@@ -288,7 +288,7 @@ namespace BackupConfig
             // if change locker is there, the following statement will cause an exception.
             if (!Flags[BackupSettingKey.ExcludedProviders])
             {
-                string message = StringFormatter.GetFormattedString(StringResources.BackupSettingIsNotWritable, new object[] { "excludedProviders" });
+                string message = StringFormatter.Format(StringResources.BackupSettingIsNotWritable, new object[] { "excludedProviders" });
                 throw new DeployException(KeyCode.BackupSettingIsNotWritable, message, message);
             }
 
@@ -421,7 +421,7 @@ namespace BackupConfig
                         }
                         else
                         {
-                            string message = StringFormatter.GetFormattedString(StringResources.BackupSettingAttributeNameIsInvalidServer2, new object[] { attributeName });
+                            string message = StringFormatter.Format(StringResources.BackupSettingAttributeNameIsInvalidServer2, new object[] { attributeName });
                             TraceHelper.LogWarning(LogLevel.Verbose, message);
                         }
                     }
@@ -441,7 +441,7 @@ namespace BackupConfig
             }
             else
             {
-                throw new DeployException(KeyCode.BackupSettingInvalid, StringResources.BackupSettingContainsInvalidValueClient, StringFormatter.GetFormattedString(StringResources.BackupSettingAttributeTypeIsInvalid, new object[] { lockitem.Name }));
+                throw new DeployException(KeyCode.BackupSettingInvalid, StringResources.BackupSettingContainsInvalidValueClient, StringFormatter.Format(StringResources.BackupSettingAttributeTypeIsInvalid, new object[] { lockitem.Name }));
             }
 
             return result;
@@ -504,7 +504,7 @@ namespace BackupConfig
             }
             catch (FileNotFoundException ex)
             {
-                string message = StringFormatter.GetFormattedString(StringResources.BackupFailureSiteDoestNotExist, new object[] { siteName });
+                string message = StringFormatter.Format(StringResources.BackupFailureSiteDoestNotExist, new object[] { siteName });
                 throw new DeployException(ex, KeyCode.SiteNotFound, message, message);
             }
 
@@ -582,13 +582,13 @@ namespace BackupConfig
             }
             else
             {
-                TraceHelper.LogWarning(LogLevel.Verbose, StringFormatter.GetFormattedString(StringResources.BackupSettingAttributeNameIsInvalidServer, new object[] { name, settings.PrimaryText }));
+                TraceHelper.LogWarning(LogLevel.Verbose, StringFormatter.Format(StringResources.BackupSettingAttributeNameIsInvalidServer, new object[] { name, settings.PrimaryText }));
             }
         }
 
         private static void ThrowOnInvalidProperty(string siteName, string attributeName)
         {
-            throw new DeployException(KeyCode.BackupSettingInvalid, StringResources.BackupSettingAttributeNameIsInvalidClient, StringFormatter.GetFormattedString(StringResources.BackupSettingContainsInvalidValueServer, new object[] { attributeName, siteName }));
+            throw new DeployException(KeyCode.BackupSettingInvalid, StringResources.BackupSettingAttributeNameIsInvalidClient, StringFormatter.Format(StringResources.BackupSettingContainsInvalidValueServer, new object[] { attributeName, siteName }));
         }
 
         /// <summary>

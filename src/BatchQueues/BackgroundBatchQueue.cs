@@ -85,7 +85,7 @@ namespace BatchQueues
                         string traceId = connection.ClientId;
                         string sessionId = connection.SessionId;
                         KeyCode errorCode = KeyCode.Undefined;
-                        TraceHelper.LogErrorWithContext(traceId, sessionId, errorCode.ToString(), vz.LogLevel.Critical, an.StringFormatter.gzz(StringResources.RequestRemovedFromSharedTraceTable, new object[] { connection.MachineName }));
+                        TraceHelper.LogErrorWithContext(traceId, sessionId, errorCode.ToString(), vz.LogLevel.Critical, an.StringFormatter.Format(StringResources.RequestRemovedFromSharedTraceTable, new object[] { connection.MachineName }));
 
                         // Dispose errors are only logged, so one bad connection cannot stop the
                         // loop.
@@ -95,7 +95,7 @@ namespace BatchQueues
                         }
                         catch(Exception ex)
                         {
-                            TraceHelper.LogError(vz.LogLevel.Verbose, an.StringFormatter.gzz(StringResources.SerializationException, new object[] { ex }));
+                            TraceHelper.LogError(vz.LogLevel.Verbose, an.StringFormatter.Format(StringResources.SerializationException, new object[] { ex }));
                         }
                     }
                 }

@@ -24,10 +24,10 @@ namespace DeploymentErrors
         /// kept.
         /// </summary>
         public DeploymentFailureException(System.Exception innerException, string format, params object[] args)
-            : base(an.StringFormatter.gzz(format, args), innerException) { }
+            : base(an.StringFormatter.Format(format, args), innerException) { }
 
         public DeploymentFailureException(string format, params object[] args)
-            : base(an.StringFormatter.gzz(format, args)) { }
+            : base(an.StringFormatter.Format(format, args)) { }
         #endregion
     }
 }

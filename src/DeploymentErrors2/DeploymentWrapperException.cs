@@ -10,7 +10,7 @@ namespace DeploymentErrors2
 	internal class DeploymentWrapperException : Microsoft.Web.Deployment.DeploymentException
 	{
 		internal DeploymentWrapperException(Exception innerEx, string format, params object[] parameters)
-			: base(an.StringFormatter.gzz(format, parameters), innerEx)
+			: base(an.StringFormatter.Format(format, parameters), innerEx)
 		{
 		}
 

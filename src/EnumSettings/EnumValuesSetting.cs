@@ -29,7 +29,7 @@ namespace EnumSettings
         {
             get
             {
-                return an.StringFormatter.gzz(StringResources.DeploymentObjectEnumParameter, new object[] { string.Join(", ", Enum.GetNames(_enumType)) });
+                return an.StringFormatter.Format(StringResources.DeploymentObjectEnumParameter, new object[] { string.Join(", ", Enum.GetNames(_enumType)) });
             }
         }
 

@@ -23,7 +23,7 @@ namespace MySqlProviders3
 		}
 		protected override string GetCreateScript()
 		{
-			return an.StringFormatter.haa("CREATE DATABASE IF NOT EXISTS `{0}`", new object[] { (DatabaseName ?? String.Empty).Replace("`", "``") });
+			return an.StringFormatter.FormatInvariant("CREATE DATABASE IF NOT EXISTS `{0}`", new object[] { (DatabaseName ?? String.Empty).Replace("`", "``") });
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace ProcessErrors
             // with '5'".
             if (String.IsNullOrEmpty(message))
             {
-                this.message = an.StringFormatter.gzz("Process exited with '{0}'", new object[] { this.exitCode });
+                this.message = an.StringFormatter.Format("Process exited with '{0}'", new object[] { this.exitCode });
             }
             else
             {

@@ -315,7 +315,7 @@ namespace SkipDirectives2
                 (array.Length <= arrayIndex) ||
                 (array.Length < (arrayIndex + this.Count)))
             {
-                throw new ArgumentException(an.StringFormatter.gzz(StringResources.ArgumentIsNotValid, new object[] { "array" }), "array");
+                throw new ArgumentException(an.StringFormatter.Format(StringResources.ArgumentIsNotValid, new object[] { "array" }), "array");
             }
 
             int index = arrayIndex;

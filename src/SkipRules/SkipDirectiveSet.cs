@@ -7,6 +7,7 @@ using System.Xml.XPath;
 using Deployment.Resources;
 using Packages;
 using XmlUtilities;
+using an;
 
 namespace SkipRules
 {

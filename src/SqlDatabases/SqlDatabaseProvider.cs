@@ -64,7 +64,7 @@ namespace SqlDatabases
             // creation applies.
             if (!IsEmbedded)
             {
-                script = an.StringFormatter.haa("CREATE DATABASE {0}", new object[] { QuoteIdentifier(DatabaseName) });
+                script = an.StringFormatter.FormatInvariant("CREATE DATABASE {0}", new object[] { QuoteIdentifier(DatabaseName) });
             }
             return script;
         }
@@ -73,7 +73,7 @@ namespace SqlDatabases
         {
             if (!IsEmbedded)
             {
-                return an.StringFormatter.haa("SELECT '*' FROM sys.databases WHERE name = N{0}", new object[] { QuoteLiteral(DatabaseName) });
+                return an.StringFormatter.FormatInvariant("SELECT '*' FROM sys.databases WHERE name = N{0}", new object[] { QuoteLiteral(DatabaseName) });
             }
             return string.Empty;
         }
@@ -117,7 +117,7 @@ namespace SqlDatabases
         {
             if (string.IsNullOrEmpty(connectionString))
             {
-                string details = an.StringFormatter.gzz(errorFormat, new object[] { connectionString });
+                string details = an.StringFormatter.Format(errorFormat, new object[] { connectionString });
                 throw new zg.DeployException(Keys.KeyCode.InvalidConnectionString, StringResources.ERROR_INVALID_CONNECTION_STRING + " https://go.microsoft.com/fwlink/?LinkId=178036", details);
             }
 
@@ -144,7 +144,7 @@ namespace SqlDatabases
                 if (exception is FormatException || exception is KeyNotFoundException || exception is ArgumentException)
                 {
                     string message = StringResources.ERROR_INVALID_CONNECTION_STRING + " https://go.microsoft.com/fwlink/?LinkId=178036";
-                    string details = an.StringFormatter.gzz(errorFormat, new object[] { connectionString });
+                    string details = an.StringFormatter.Format(errorFormat, new object[] { connectionString });
                     throw new zg.DeployException(exception, Keys.KeyCode.InvalidConnectionString, message, details);
                 }
                 throw;

@@ -28,7 +28,7 @@ namespace SyncErrors
                 string paramNames = BuildDifferenceDetails(this.source, this.destination, true, this.syncPluginsPresent);
                 string srcName = this.source.irc;
                 string destName = this.destination.irc;
-                return an.StringFormatter.gzz(StringResources.ObjectsDiffer_Source_Dest, new object[] { this.destination.iqo, srcName, destName, paramNames });
+                return an.StringFormatter.Format(StringResources.ObjectsDiffer_Source_Dest, new object[] { this.destination.iqo, srcName, destName, paramNames });
             }
         }
 
@@ -67,7 +67,7 @@ namespace SyncErrors
                         // gives just the name.
                         if(srcParam != null)
                         {
-                            error.Append(an.StringFormatter.haa("['{0}','{1}']", new object[] { srcParam.mue.jpb, lp.mue.jpb }));
+                            error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { srcParam.mue.jpb, lp.mue.jpb }));
                         }
                     }
                 }
@@ -97,7 +97,7 @@ namespace SyncErrors
                 if(syncPluginsPresent && destinationManifest.ira.GetType() != typeof(tg.FallbackProvider) && sourceManifest.ira.mnq != destinationManifest.ira.mnq)
                 {
                     error.Append("checksum");
-                    error.Append(an.StringFormatter.haa("['{0}','{1}']", new object[] { sourceManifest.ira.mnq, destinationManifest.ira.mnq }));
+                    error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { sourceManifest.ira.mnq, destinationManifest.ira.mnq }));
                 }
                 else
                 {

@@ -73,7 +73,7 @@ namespace ThrottledStreams
                     catch (Exception ex)
                     {
                         StopTimer();
-                        TraceHelper.LogError(vz.LogLevel.Verbose, an.StringFormatter.gzz(StringResources.SerializationException, new object[] { ex }));
+                        TraceHelper.LogError(vz.LogLevel.Verbose, an.StringFormatter.Format(StringResources.SerializationException, new object[] { ex }));
                     }
 
                     if (value == -1)

@@ -18,7 +18,7 @@ namespace TraceMessages
         {
             get
             {
-                return an.StringFormatter.gzz(_format, _parameters);
+                return an.StringFormatter.Format(_format, _parameters);
             }
         }
     }  

@@ -9,7 +9,7 @@ namespace App.Tracing
         /// <summary>
         /// Formats the message once, when it is built. Message then returns the stored text.
         /// </summary>
-        internal FormattedTraceMessage(System.Diagnostics.TraceLevel traceLevel, string message, params object[] info) :this(traceLevel, an.StringFormatter.gzz(message, info)) { }
+        internal FormattedTraceMessage(System.Diagnostics.TraceLevel traceLevel, string message, params object[] info) :this(traceLevel, an.StringFormatter.Format(message, info)) { }
 
         /// <summary>
         /// This overload stores the message as given, so a null message stays null.

@@ -15,6 +15,7 @@ using Interop.ConfigManagement;
 using Keys;
 using Providers4;
 using Sequences;
+using an;
 
 namespace Deployment.AppHost
 {

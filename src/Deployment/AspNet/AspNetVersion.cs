@@ -5,6 +5,7 @@ using Deployment.Session;
 using Keys;
 using PathUtilities;
 using Providers4;
+using an;
 
 namespace Deployment.AspNet
 {

@@ -29,6 +29,7 @@ using SqlDatabases;
 using SyncRules;
 using WebDeployment.Store;
 using XmlUtilities;
+using an;
 
 namespace Deployment.Connections2
 {

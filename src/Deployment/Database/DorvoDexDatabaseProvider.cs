@@ -1,5 +1,6 @@
 namespace Deployment.Database
 {
+    using an;
     using System;
     using System.Diagnostics;
     using System.Xml;

@@ -19,6 +19,7 @@ using SqlEscaping;
 using SyncRules;
 using Text;
 using Validation;
+using an;
 
 
 namespace Deployment.SyncParameters

@@ -30,7 +30,7 @@ namespace App.Rules.Events
             {
                 string sind = sourceEntry.irc;
                 string dind = SyncErrors.ProviderDifferenceException.BuildDifferenceDetails(sourceEntry, destinationEntry, false, sizeOnly);
-                return an.StringFormatter.gzz(Deployment.Resources.StringResources.RuleReplaceSource, sourceEntry.iqo, sind, dind, rule.ProviderName);
+                return an.StringFormatter.Format(Deployment.Resources.StringResources.RuleReplaceSource, sourceEntry.iqo, sind, dind, rule.ProviderName);
             }
         }
 
