@@ -17,7 +17,7 @@ namespace AppOfflineSettings
 
         public override Type ValueType { get { return typeof(System.String); } }
 
-        public override string Label { get { return Deployment.Resources.StringResources.AppOfflineProviderSettingDescription; } }
+        public override string DisplayName { get { return Deployment.Resources.StringResources.AppOfflineProviderSettingDescription; } }
         public override string Description { get { return Deployment.Resources.StringResources.AppOfflineProviderSettingFriendlyName; } }
     }
 }

@@ -24,11 +24,11 @@ namespace AppPools
         {
             get
             {
-                if (SettingName.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return typeof(bool);
                 }
-                if (SettingName.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return typeof(ManagedPipelineMode);
                 }
@@ -40,20 +40,20 @@ namespace AppPools
         {
             get
             {
-                if (SettingName.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.DescriptionApplicationProviderSettingEnable32BitAppOnWin64;
                 }
-                if (SettingName.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.DescriptionApplicationProviderSettingManagedPipelineMode;
                 }
-                if (SettingName.Equals(ManagedRuntimeVersionKey, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(ManagedRuntimeVersionKey, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.DescriptionApplicationProviderSettingManagedRuntimeVersion;
                 }
 
-                return StringFormatter.Format(StringResources.ApplicationProviderStringSetting, new object[] { SettingName });
+                return StringFormatter.Format(StringResources.ApplicationProviderStringSetting, new object[] { Name });
             }
         }
 
@@ -61,19 +61,19 @@ namespace AppPools
         {
             get
             {
-                if (SettingName.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(Enable32BitAppOnWin64Key, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.FriendlyNameApplicationProviderSettingEnable32BitAppOnWin64;
                 }
-                if (SettingName.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.FriendlyNameApplicationProviderSettingManagedPipelineMode;
                 }
-                if (SettingName.Equals(ManagedRuntimeVersionKey, System.StringComparison.OrdinalIgnoreCase))
+                if (Name.Equals(ManagedRuntimeVersionKey, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return StringResources.FriendlyNameApplicationProviderSettingManagedRuntimeVersion;
                 }
-                return SettingName;
+                return Name;
             }
         }
 

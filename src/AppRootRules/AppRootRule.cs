@@ -1,3 +1,5 @@
+using oo;
+
 namespace AppRootRules
 {
     internal class AppRootRule : ProviderSettingBase

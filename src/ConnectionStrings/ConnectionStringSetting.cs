@@ -19,7 +19,7 @@ namespace ConnectionStrings
         }
 
         /// @exclude 
-        public override string Label
+        public override string DisplayName
         {
             get { return Deployment.Resources.StringResources.CreateDBConnectionStringDescription; }
         }

@@ -20,9 +20,9 @@ namespace EnumSettings
             mcv = supported;
         }
 
-        public override string SettingName
+        public override string Name
         {
-            get { return Key; }
+            get { return base.Name; }
         }
 
         public override string Description

@@ -30,7 +30,7 @@ namespace ExcludedProviders
             get { return StringResources.AddExcludedProvidersSettingInfoDescription; }
         }
 
-        public override string HelpText
+        public override string Description
         {
             get { return StringResources.AddExcludedProvidersSettingInfoFriendlyName; }
         }

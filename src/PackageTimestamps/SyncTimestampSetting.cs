@@ -11,7 +11,7 @@ namespace PackageTimestamps
         {
 
         }
-        public override string Key
+        public override string Name
         {
             get { return SettingName; }
         }

@@ -15,10 +15,10 @@ namespace RecycleMode
         {
         }
 
-        public override Type SettingType { get { return typeof(Shapes.Shape); } }
+        public override Type ValueType { get { return typeof(Shapes.Shape); } }
 
-        public override string Description { get { return Deployment.Resources.StringResources.DescriptionProviderSettingRecycleMode; } }
+        public override string DisplayName { get { return Deployment.Resources.StringResources.DescriptionProviderSettingRecycleMode; } }
 
-        public override string FriendlyName { get { return Deployment.Resources.StringResources.FriendlyNameProviderSettingRecycleMode; } }
+        public override string Description { get { return Deployment.Resources.StringResources.FriendlyNameProviderSettingRecycleMode; } }
     }
 }

@@ -16,11 +16,11 @@ namespace Recycling {
             get { return typeof(int); }
         }
 
-        public override string Label {
+        public override string DisplayName {
             get { return StringResources.DescriptionProviderSettingRecycleAppTimeout; }
         }
 
-        public override string Tooltip {
+        public override string Description {
             get { return StringResources.FriendlyNameProviderSettingRecycleAppTimeout; }
         }
     }

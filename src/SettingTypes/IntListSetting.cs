@@ -20,7 +20,7 @@ namespace SettingTypes
         {
         }
 
-        public override Type SettingType
+        public override Type ValueType
         {
             get { return typeof(String); }
         }

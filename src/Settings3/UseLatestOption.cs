@@ -16,11 +16,11 @@ namespace Settings3 {
             get { return typeof(bool); }
         }
 
-        public override string Label {
+        public override string DisplayName {
             get { return StringResources.UseLatestProviderSettingDescription; }
         }
 
-        public override string Tooltip {
+        public override string Description {
             get { return StringResources.UseLatestProviderSettingFriendlyName; }
         }
     }

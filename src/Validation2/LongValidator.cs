@@ -28,7 +28,7 @@ namespace Validation2
 
         public override string Name
         {
-           get { return AttributeName; }
+           get { return base.Name; }
         }
 
         public override string Description
@@ -78,7 +78,7 @@ namespace Validation2
                  min = Int64.MinValue;
             }
             // The error reports the allowed range: 0 or Int64.MinValue up to Int64.MaxValue.
-            throw new Microsoft.Web.Deployment.DeploymentException(StringResources.InvalidValueForSetting, value, AttributeName, min, Int64.MaxValue);
+            throw new Microsoft.Web.Deployment.DeploymentException(StringResources.InvalidValueForSetting, value, Name, min, Int64.MaxValue);
         }
     }
 }

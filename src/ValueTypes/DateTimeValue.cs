@@ -38,14 +38,14 @@ namespace ValueTypes
 
 		protected override int CompareTo(TypedValue<DateTime> other)
 		{
-			return this.mxh.CompareTo(other.mxh);
+			return this.Value.CompareTo(other.Value);
 		}
 
 		public override string ValueText
 		{
 			get
 			{
-				return this.mxh.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				return this.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 	}

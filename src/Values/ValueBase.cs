@@ -21,7 +21,7 @@ namespace Values
 				value = default(T);
 				return false;
 			}
-			value = concreteParameter.mxh;
+			value = concreteParameter.Value;
 			return true;
 		}
 

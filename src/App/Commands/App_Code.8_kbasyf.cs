@@ -324,12 +324,12 @@ namespace App.Backup
         {
         }
 
-        public override string Title
+        public override string DisplayName
         {
             get { return StringResources.ContinueSyncOnBackupFailureProviderSettingInfoDescription; }
         }
 
-        public override string Hint
+        public override string Description
         {
             get { return StringResources.ContinueSyncOnBackupFailureProviderSettingInfoFriendlyName; }
         }
@@ -738,17 +738,17 @@ namespace App.Acl
         {
         }
 
-        public override Type SettingType
+        public override Type ValueType
         {
             get { return typeof(System.Security.AccessControl.FileSystemRights); }
         }
 
-        public override string Title
+        public override string DisplayName
         {
             get { return StringResources.SetAclAccessSettingDescription; }
         }
 
-        public override string Hint
+        public override string Description
         {
             get { return StringResources.FriendlyNameSetAclAccessSetting; }
         }
@@ -773,12 +773,12 @@ namespace App.ReturnCodes
         {
         }
 
-        public override string Title
+        public override string DisplayName
         {
             get { return StringResources.DescriptionSuccessReturnValuesSetting; }
         }
 
-        public override string Hint
+        public override string Description
         {
             get { return StringResources.FriendlyNameSuccessReturnValuesSetting; }
         }
@@ -970,12 +970,12 @@ namespace App.Errors
         {
         }
 
-        public override string Title
+        public override string DisplayName
         {
             get { return StringResources.DescriptionIgnoreErrorsSetting; }
         }
 
-        public override string Hint
+        public override string Description
         {
             get { return StringResources.FriendlyNameIgnoreErrorsSetting; }
         }

@@ -21,13 +21,13 @@ namespace App.Security
             get { return typeof(string); }
         }
 
-        public override string KeyName
+        public override string DisplayName
         {
             // KeyName returns the description resource and SectionName the friendly-name resource.
             get { return StringResources.EncryptionProviderSettingDescription; }
         }
 
-        public override string SectionName
+        public override string Description
         {
             get { return StringResources.EncryptionProviderSettingFriendlyName; }
         }

@@ -32,7 +32,7 @@ namespace App.SetAcl
         /// </summary>
         public SetAclProvider() : base(SetAclResourceTypeSettingName, "setAcl") { }
 
-        public override Type ResourceTypeEnum
+        public override Type ValueType
         {
             get { return typeof(ResourceType); }
         }

@@ -54,8 +54,8 @@ namespace App.Sql
             return delimValue;
         }
 
-        public override string CategoryText { get { return Deployment.Resources.StringResources.DatabaseCommandSeparatorSettingDescription; } }
+        public override string DisplayName { get { return Deployment.Resources.StringResources.DatabaseCommandSeparatorSettingDescription; } }
 
-        public override string HelpText { get { return Deployment.Resources.StringResources.FriendlyNameDatabaseCommandSeparatorSetting; } }
+        public override string Description { get { return Deployment.Resources.StringResources.FriendlyNameDatabaseCommandSeparatorSetting; } }
     }
 }

@@ -33,12 +33,12 @@ namespace Deployment.Providers.NetFxVersion
             get { return typeof(string); }
         }
 
-        public override string Description
+        public override string DisplayName
         {
             get { return StringResources.DescriptionApplicationProviderSettingManagedRuntimeVersion; }
         }
 
-        public override string Caption
+        public override string Description
         {
             get { return StringResources.FriendlyNameApplicationProviderSettingManagedRuntimeVersion; }
         }
