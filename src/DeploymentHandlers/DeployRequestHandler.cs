@@ -33,6 +33,7 @@ using ThrottledStreams;
 using Tracing3;
 using VersionInfo2;
 using VisualStudioInfo;
+using vz;
 
 namespace DeploymentHandlers
 {

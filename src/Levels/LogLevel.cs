@@ -38,5 +38,23 @@ namespace Levels
         Error = 4,
         
         Fatal = 5,
+
+        NotSpecified = 6,
+
+        Created = 7,
+
+        DataChanged = 8,
+
+        RenamedFrom = 9,
+
+        RenamedTo = 10,
+
+        Deleted = 11,
+
+        Add = 12,
+
+        Update = 13,
+
+        Delete = 14,
     }
 }
