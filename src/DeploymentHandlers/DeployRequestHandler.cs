@@ -34,6 +34,7 @@ using Tracing3;
 using VersionInfo2;
 using VisualStudioInfo;
 using an;
+using vz;
 
 namespace DeploymentHandlers
 {
