@@ -22,6 +22,22 @@ namespace Tests
             Assert.Throws<FormatException>(() => new Recycling.RecycleTimeoutSetting().Validate("soon"));
             Assert.Throws<ArgumentException>(() => new RecycleMode.RecycleModeProvider().Validate("Triangle"));
         }
+
+        [Fact]
+        public void CountSettingsTakeOnlyNonNegativeIntegers()
+        {
+            var waitAttempts = new WaitSettings.WaitAttemptsSetting("runCommand");
+            Assert.Equal(5, waitAttempts.Validate("5"));
+            Assert.Throws<DeploymentException>(() => waitAttempts.Validate("-1"));
+            Assert.Throws<DeploymentException>(() => waitAttempts.Validate("many"));
+        }
+
+        [Fact]
+        public void PathsCompareWithoutCaseAndTextsWithCase()
+        {
+            Assert.Equal(0, new vv.PathValue(@"C:\Site\a.txt").CompareTo(new vv.PathValue(@"c:\site\A.TXT")));
+            Assert.NotEqual(0, new StringBlobs.StringBlob("a").CompareTo(new StringBlobs.StringBlob("A")));
+        }
     }
 
     public class RegistryValueTests

@@ -310,7 +310,7 @@ namespace DeploymentSettings {
         void ReadRegistryValues() {
             // OpenSubKey returns null when the key is absent, and the null key is passed on to
             // each value's Load; using on a null key is allowed.
-            using (RegistryKey rKey = Registry.LocalMachine.OpenSubKey(DorvoDex3RegKeyPath)) {
+            using (RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DorvoDex3RegKeyPath)) {
                 foreach (var i in Values) {
                     i.Load(rKey);
                 }
@@ -326,7 +326,7 @@ namespace DeploymentSettings {
         void ReadPolicyRegistryValues() {
             // The policy key is often absent; a null key is handled the same way as in
             // ReadRegistryValues.
-            using (RegistryKey rKey = Registry.LocalMachine.OpenSubKey(DorvoDex3PolicyRegKeyPath)) {
+            using (RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(DorvoDex3PolicyRegKeyPath)) {
                 foreach (var i in PolicyRegValues) {
                     i.Load(rKey);
                 }

@@ -17,7 +17,7 @@ namespace EnumSettings
         internal EnumValuesSetting(string name, string alternateName, Type enumType, bool supported)
             :this(name, alternateName, enumType)
         {
-            mcv = supported;
+            DoAllDependsOnCheck = supported;
         }
 
         public override string Name

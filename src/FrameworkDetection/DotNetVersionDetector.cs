@@ -44,7 +44,7 @@ namespace FrameworkDetection {
 
         private static Collection<Version> GetInstalledVersions() {
             Collection<Version> versions = new Collection<Version>();
-            using (RegistryKey ndpKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP")) {
+            using (RegistryKey ndpKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP")) {
                 if (ndpKey != null) {
                     foreach (string subKeyName in ndpKey.GetSubKeyNames()) {
                         AddVersion(ndpKey, subKeyName, versions, false);

@@ -68,11 +68,11 @@ namespace Installers
             RegistryKey key;
             if (uninstall)
             {
-                key = Registry.LocalMachine.OpenSubKey(keyPath, true);
+                key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath, true);
             }
             else
             {
-                key = Registry.LocalMachine.CreateSubKey(keyPath);
+                key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyPath);
             }
 
             using (key)

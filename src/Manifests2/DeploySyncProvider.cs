@@ -587,7 +587,7 @@ namespace Archiving2
 			_contentTypeMap.TryGetValue(text, out value);
 			if (value == null)
 			{
-				using (RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey(text))
+				using (RegistryKey registryKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(text))
 				{
 					if (registryKey != null)
 					{

@@ -32,7 +32,7 @@ namespace MySqlProviders2
                 if (savedInvariantNames == null)
                 {
                     var subKeys = RegistryReader.GetSubKeyNames(
-                        Registry.LocalMachine,
+                        Microsoft.Win32.Registry.LocalMachine,
                         "Software\\Microsoft\\IIS Extensions\\DorvoDex\\3\\MySqlConnector");
 
                     if (subKeys.Length > 0)

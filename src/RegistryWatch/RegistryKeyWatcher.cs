@@ -38,7 +38,7 @@ namespace RegistryWatch
         /// <summary>
         /// Initializes a new instance of the <see cref="RegistryKeyWatcher"/> class.
         /// </summary>
-        /// <param name="rootRegistryKey">Specifies the registry hive, such as: Registry.CurrentUser</param>
+        /// <param name="rootRegistryKey">Specifies the registry hive, such as: Microsoft.Win32.Registry.CurrentUser</param>
         /// <param name="keyToWatch">Key should not start with the '\' char.</param>
         public RegistryKeyWatcher(RegistryHive rootRegistryKey, string keyToWatch)
             : this(rootRegistryKey, keyToWatch, false)
@@ -48,7 +48,7 @@ namespace RegistryWatch
         /// <summary>
         /// Initializes a new instance of the <see cref="RegistryKeyWatcher"/> class.
         /// </summary>
-        /// <param name="rootRegistryKey">The registry hive, such as: Registry.CurrentUser</param>
+        /// <param name="rootRegistryKey">The registry hive, such as: Microsoft.Win32.Registry.CurrentUser</param>
         /// <param name="keyToWatch">Key should not start with the '\' char.</param>
         /// <param name="watchSubTree">
         /// Pass true to watch the current registry subkeys for changes.
@@ -61,7 +61,7 @@ namespace RegistryWatch
         /// <summary>
         /// Initializes a new instance of the <see cref="RegistryKeyWatcher"/> class.
         /// </summary>
-        /// <param name="rootRegistryKey">Registry hive, such as: Registry.CurrentUser</param>
+        /// <param name="rootRegistryKey">Registry hive, such as: Microsoft.Win32.Registry.CurrentUser</param>
         /// <param name="keyToWatch">Key should not start with the '\' char.</param>
         /// <param name="watchSubTree">
         /// Pass true to watch the current registry subkeys for changes.
@@ -253,7 +253,7 @@ namespace RegistryWatch
         #region Properties
 
         /// <summary>
-        /// The registry hive, such as: Registry.CurrentUser
+        /// The registry hive, such as: Microsoft.Win32.Registry.CurrentUser
         /// </summary>
         public RegistryHive Hive
         {

@@ -184,7 +184,7 @@ namespace SkipDirectives2
                 #region Add skip directive based on registry
                 // Each subkey becomes one directive named after the subkey. A missing root key
                 // adds nothing.
-                using (RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\IIS Extensions\DorvoDex\3\SkipDirectives", false))
+                using (RegistryKey rootKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\IIS Extensions\DorvoDex\3\SkipDirectives", false))
                 {
                     if (rootKey != null)
                     {

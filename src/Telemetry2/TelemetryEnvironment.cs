@@ -171,7 +171,7 @@ namespace Telemetry2
                     // get Visual Studio version from registry
                     try
                     {
-                        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(VsCommonRegKeyKey))
+                        using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(VsCommonRegKeyKey))
                         {
                             string[] subKeys = key.GetSubKeyNames();
                             for (int i = 0; i < subKeys.Length; i++)

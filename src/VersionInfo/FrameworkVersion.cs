@@ -48,7 +48,7 @@ namespace VersionInfo
       {
         if (netFXRegistryRoot == null)
         {
-          netFXRegistryRoot = RegistryReader.GetValue(Registry.LocalMachine, @"Software\Microsoft\.NETFramework", "InstallRoot");
+          netFXRegistryRoot = RegistryReader.GetValue(Microsoft.Win32.Registry.LocalMachine, @"Software\Microsoft\.NETFramework", "InstallRoot");
         }
         return netFXRegistryRoot;
       }

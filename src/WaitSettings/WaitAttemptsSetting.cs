@@ -3,7 +3,7 @@ namespace WaitSettings
     /// <summary>
     /// Setting for the number of wait attempts.
     /// </summary>
-    internal class WaitAttemptsSetting : uz.afn
+    internal class WaitAttemptsSetting : uz.ConfigurationSection
     {
         internal const string WaitAttemptsKey = "waitAttempts";
 

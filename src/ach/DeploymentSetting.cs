@@ -31,6 +31,11 @@ namespace ach
 
         public abstract Type ValueType { get; }
 
+        /// <summary>
+        /// Set on the settings of a read-only source when they are listed for it.
+        /// </summary>
+        public bool DoAllDependsOnCheck { get; set; }
+
         public virtual string DisplayName
         {
             get { return Name; }

@@ -13,6 +13,12 @@ namespace si
         {
         }
 
+        internal StringSetting(string name, string providerName, bool readOnly)
+            : this(name, providerName)
+        {
+            DoAllDependsOnCheck = readOnly;
+        }
+
         public override Type ValueType
         {
             get { return typeof(string); }

@@ -153,7 +153,7 @@ namespace App.IisVersions
             {
                 if (!s_iisMajorVersion.HasValue)
                 {
-                    s_iisMajorVersion = sv.RegistryReader.ReadInt(Registry.LocalMachine, "SOFTWARE\\Microsoft\\InetStp", "MajorVersion");
+                    s_iisMajorVersion = sv.RegistryReader.ReadInt(Microsoft.Win32.Registry.LocalMachine, "SOFTWARE\\Microsoft\\InetStp", "MajorVersion");
                 }
                 return s_iisMajorVersion.Value;
             }

@@ -1,5 +1,8 @@
 namespace Deployment.DorvoDex
 {
+    using EnumSettings;
+    using ach;
+    using si;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -260,7 +263,7 @@ namespace Deployment.DorvoDex
                     {
                         // Settings whose key is already in the set are skipped, but this method
                         // does not add the keys to the set.
-                        if (!addedProviders.Contains(op.KeyAttributeValue))
+                        if (!addedProviders.Contains(op.Name))
                         {
                             providers.Add(op);
                             op.DoAllDependsOnCheck = readOnly;
