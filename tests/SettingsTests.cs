@@ -40,55 +40,45 @@ namespace Tests
         }
     }
 
-    public class RegistryValueTests
+    public class RegistrySettingsTests
     {
+        private const string KeyPath = @"Software\Microsoft\IIS Extensions\DorvoDex\3";
+
         [Fact]
-        public void AbsentKeyOrValueKeepsTheDefault()
+        public void ValuesAreReadByTypeAndAbsentOnesKeepTheirDefaults()
         {
-            var timeout = new DeploymentRegistryValuesHelper.RegValueUInt("DBCommandTimeout", 30);
-            timeout.Load(null);
-            Assert.Equal(30u, timeout.Value);
-
-            string path = @"Software\DorvoDexTests\" + Guid.NewGuid().ToString("N");
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
+            using (var settings = new DeploymentSettings.RegistrySettings())
             {
-                var telemetry = new DeploymentRegistryValuesHelper.RegValueInt("EnableTelemetry", 1);
-                telemetry.Load(key);
-                Assert.Equal(1, telemetry.Value);
-
-                key.SetValue("EnableTelemetry", 0, RegistryValueKind.DWord);
-                telemetry.Load(key);
-                Assert.Equal(0, telemetry.Value);
-
-                key.DeleteValue("EnableTelemetry");
-                telemetry.Load(key);
-                Assert.Equal(1, telemetry.Value);
+                Assert.Equal(@"%WINDIR%\system32\sd.exe", settings.SourceControlHandler);
+                Assert.Equal(30u, settings.DbCommandTimeout);
+                Assert.True(settings.SerializeFrns);
+                Assert.Null(settings.Version);
             }
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
-        }
 
-        [Fact]
-        public void RegistryDataIsReadByType()
-        {
-            string path = @"Software\DorvoDexTests\" + Guid.NewGuid().ToString("N");
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(KeyPath))
             {
+                key.SetValue("SourceControlHandler", "git");
                 key.SetValue("SerializeFRNs", 0, RegistryValueKind.DWord);
                 key.SetValue("MaxDeflatedObjectSizeInBytes", -1, RegistryValueKind.DWord);
                 key.SetValue("Version", "3.6.0.0");
-
-                var frns = new DeploymentRegistryValuesHelper.RegValueBool("SerializeFRNs", true);
-                var size = new DeploymentRegistryValuesHelper.RegValueUInt("MaxDeflatedObjectSizeInBytes", 1024 * 1024u);
-                var version = new DeploymentRegistryValuesHelper.RegValueVersion("Version", null);
-                frns.Load(key);
-                size.Load(key);
-                version.Load(key);
-
-                Assert.False(frns.Value);
-                Assert.Equal(uint.MaxValue, size.Value);
-                Assert.Equal(new Version(3, 6, 0, 0), version.Value);
             }
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
+
+            try
+            {
+                using (var settings = new DeploymentSettings.RegistrySettings())
+                {
+                    Assert.Equal("git", settings.SourceControlHandler);
+                    Assert.False(settings.SerializeFrns);
+                    Assert.Equal(uint.MaxValue, settings.MaxDeflatedObjectSize);
+                    Assert.Equal(new Version(3, 6, 0, 0), settings.Version);
+                    Assert.Equal(30u, settings.DbCommandTimeout);
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
+            }
         }
     }
 }

@@ -73,7 +73,7 @@ namespace DeploymentSettings {
         /// Invoked after either key is reloaded, so a listener may be called twice when both keys
         /// change.
         /// </summary>
-        tz.ChangeHandler loadedCallback;
+        Delegates.Actions.ChangeHandler loadedCallback;
         RegistryKeyWatcher registryWatcher;
         RegistryKeyWatcher policyRegistryWatcher;
         #endregion
@@ -301,7 +301,7 @@ namespace DeploymentSettings {
             registryWatcher.StartWatching();
         }
 
-        public tz.ChangeHandler LoadedCallback {
+        public Delegates.Actions.ChangeHandler LoadedCallback {
             get { return loadedCallback; }
             set { loadedCallback = value; }
         }

@@ -5,12 +5,13 @@ using System.Text;
 using System.Threading;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
-using Microsoft.Web.Deployment.RegistryWatcher;
 using Execution;
-using tz;
+using Delegates.Actions;
 
 namespace RegistryWatch
 {
+    using NativeMethods = Microsoft.Web.Deployment.RegistryWatcher.NativeMethods;
+
     /// <summary>
     /// A class that watches a registry key for changes
     /// </summary>
