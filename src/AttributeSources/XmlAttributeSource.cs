@@ -87,7 +87,7 @@ namespace AttributeSources
                         flag = int.Parse(name.Substring(flagIndex, name.Length - flagIndex - 2), CultureInfo.InvariantCulture);
                         name = name.Substring(0, name.IndexOf("__flag_", StringComparison.OrdinalIgnoreCase));
                     }
-                    export.gyn(new AttributeData(name, a.Value, (AttributeKind)flag));
+                    export.Add(new AttributeData(name, a.Value, (AttributeKind)flag));
                 }
             }
         }

@@ -71,11 +71,11 @@ namespace CertStores
                 // parsing throws.
                 Microsoft.Win32.RegistryValueKind regValueKind = (Microsoft.Win32.RegistryValueKind)
                             Enum.Parse(typeof(Microsoft.Win32.RegistryValueKind),
-                                    features.iqs[propertyName + typeStr].hwj<string>(),
+                                    features.iqs[propertyName + typeStr].GetValue<string>(),
                                     false);
 
                 // Values are encrypted, then Base64-encoded, which ReadSecretValues reverses.
-                string encryptedString = Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt(val.hwj<string>()));
+                string encryptedString = Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt(val.GetValue<string>()));
 
                 regKey.SetValue(propertyName, encryptedString, regValueKind);
             }
@@ -97,7 +97,7 @@ namespace CertStores
 
             if (features.iqo == "regValue")
             {
-                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, mnu, (jw.RegistryHelper)null, features.iqs["name"].hwj<string>());
+                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, mnu, (jw.RegistryHelper)null, features.iqs["name"].GetValue<string>());
             }
             return null;
         }
@@ -173,7 +173,7 @@ namespace CertStores
         {
             foreach (nb.AttributeData attribute in ReadSecretValues(key, propertyName))
             {
-                attributes.gyn(attribute);
+                attributes.Add(attribute);
             }
         }
         internal static IList<nb.AttributeData> ReadSecretValues(

@@ -34,36 +34,36 @@ namespace FileSyncProviders
 			// attributes are reported.
 			if (_reportNotFound)
 			{
-				adder.gyo(new Microsoft.Web.Deployment.DeploymentException(StringResources.FileNotFound_FileName, new object[] { jmq }));
+				adder.AddError(new Microsoft.Web.Deployment.DeploymentException(StringResources.FileNotFound_FileName, new object[] { jmq }));
 				return;
 			}
 
 			try
 			{
-				adder.gyn(new nb.AttributeData("size", jmo.FileSize));
-				adder.gyn(new nb.AttributeData("attributes", (Values.ValueBase)new ps.AttributeValue(jmo.Attributes)));
+				adder.Add(new nb.AttributeData("size", jmo.FileSize));
+				adder.Add(new nb.AttributeData("attributes", (Values.ValueBase)new ps.AttributeValue(jmo.Attributes)));
 
 				if (jms)
 				{
 					// For this branch a fixed 1980-01-01 timestamp with the default attribute kind
 					// is written, so the real write time plays no part in comparison.
-					adder.gyn(new nb.AttributeData("lastWriteTime", new DateTime(1980, 1, 1, 0, 0, 0), pe.AttributeKind.Default));
+					adder.Add(new nb.AttributeData("lastWriteTime", new DateTime(1980, 1, 1, 0, 0, 0), pe.AttributeKind.Default));
 				}
 				else
 				{
-					adder.gyn(new nb.AttributeData("lastWriteTime", jmo.LastWriteTime));
+					adder.Add(new nb.AttributeData("lastWriteTime", jmo.LastWriteTime));
 				}
 
 				// Outside a dry run only an empty DACL string "D:" is reported; the binary
 				// descriptor is read and Base64-encoded only in a dry run.
 				if (!mnu.IsDryRun)
 				{
-					adder.gyn(new nb.AttributeData("securityDescriptor", "D:"));
+					adder.Add(new nb.AttributeData("securityDescriptor", "D:"));
 				}
 				else
 				{
 					byte[] binarySD = d.FileOperations.dig(jmr, mnu.CopyBuffer);
-					adder.gyn(new nb.AttributeData("securityDescriptor", Convert.ToBase64String(binarySD)));
+					adder.Add(new nb.AttributeData("securityDescriptor", Convert.ToBase64String(binarySD)));
 				}
 			}
 			catch (Microsoft.Web.Deployment.DeploymentException)

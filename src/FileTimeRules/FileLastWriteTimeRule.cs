@@ -23,7 +23,7 @@ namespace FileTimeRules
             }
             else if (context.IsForced && 
                 oldElement.iqo.Equals("filePath", StringComparison.Ordinal) && 
-                oldAttribute.mty.Equals("lastWriteTime", StringComparison.Ordinal))
+                oldAttribute.Name.Equals("lastWriteTime", StringComparison.Ordinal))
             {
                 return 0;
             }

@@ -40,7 +40,7 @@ namespace FilteredAttributes
             {
                 // Attributes are matched to the key by name, so every attribute named like the key
                 // is skipped.
-                if (_newKey == null || sourceKey.mty != _newKey.mty)
+                if (_newKey == null || sourceKey.Name != _newKey.Name)
                 {
                     nb.AttributeData newAttribute = GetFilteredAttributeData(source, sourceKey);
                     if (newAttribute != null)
@@ -58,7 +58,7 @@ namespace FilteredAttributes
         {
             foreach (nb.AttributeData attributeData in _attributes)
             {
-                adder.gyn(attributeData);
+                adder.Add(attributeData);
             }
         }
 

@@ -41,8 +41,8 @@ namespace InstalledComponents
 
         public override void GetAttributes(aab.AttributeWriter attributes)
         {
-            attributes.gyn(new nb.AttributeData(NameAttribute, component));
-            attributes.gyn(
+            attributes.Add(new nb.AttributeData(NameAttribute, component));
+            attributes.Add(
                     new nb.AttributeData(InstalledAttribute,
                         installed.ToString(CultureInfo.InvariantCulture)
                         )

@@ -47,13 +47,13 @@ namespace MetaKeys
             }
 
             // Root-level "LM/W3SVC" values on either side are left to the chained result.
-            if (attributeData.mty == "value" && destAttributeData.hwj<string>() != "LM/W3SVC" && attributeData.hwj<string>() != "LM/W3SVC")
+            if (attributeData.Name == "value" && destAttributeData.GetValue<string>() != "LM/W3SVC" && attributeData.GetValue<string>() != "LM/W3SVC")
             {
                 if (source != null && source.iqu != null)
                 {
                     // The value counts as equal when it matches the parent path of the source
                     // ignoring case; with no parent to check, any difference is ignored.
-                    if (source.iqu.irc.Equals(attributeData.hwj<string>(), StringComparison.OrdinalIgnoreCase))
+                    if (source.iqu.irc.Equals(attributeData.GetValue<string>(), StringComparison.OrdinalIgnoreCase))
                     {
                         return 0;
                     }
@@ -95,7 +95,7 @@ namespace MetaKeys
         {
             ml.ConfigAttribute data;
             // Metabase property 2103 is the app root (MD_APP_ROOT).
-            if (o.iqo == "metaProperty" && o.iqs.fhl("propertyId", out data) && data.hwj<string>() == "2103" /* MD_APP_ROOT */)
+            if (o.iqo == "metaProperty" && o.iqs.fhl("propertyId", out data) && data.GetValue<string>() == "2103" /* MD_APP_ROOT */)
             {
                 return true;
             }

@@ -291,7 +291,7 @@ namespace Packages2
 		{
 			foreach (nb.AttributeData kad in attributes)
 			{
-				writer.gyn(kad);
+				writer.Add(kad);
 			}
 			if (this.storedException != null)
 			{

@@ -50,8 +50,8 @@ namespace RecycleProviders
         {
             // When there is a package, only isDest and recycleMode are written; the pool is still
             // resolved, so lookup failures surface here.
-            elements.gyn(new nb.AttributeData("isDest", this.mnu.HasPackage));
-            elements.gyn(new nb.AttributeData(RecycleAppProvider.RecycleModeAttributeName, this.RecycleMode.ToString(), pe.AttributeKind.DoNotDelete));
+            elements.Add(new nb.AttributeData("isDest", this.mnu.HasPackage));
+            elements.Add(new nb.AttributeData(RecycleAppProvider.RecycleModeAttributeName, this.RecycleMode.ToString(), pe.AttributeKind.DoNotDelete));
             if (this.mnu.HasPackage)
             {
                 // Recycling needs the toggle checked here; without it a package target fails with
@@ -67,7 +67,7 @@ namespace RecycleProviders
             if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.mwr)
             {
                 string str = this.AppPool;
-                elements.gyn(new nb.AttributeData(RecycleAppProvider.AppPoolAttributeName, str, pe.AttributeKind.DoNotDelete));
+                elements.Add(new nb.AttributeData(RecycleAppProvider.AppPoolAttributeName, str, pe.AttributeKind.DoNotDelete));
                 this.PoolManager.GetAppPoolInfo(elements);
             }
         }

@@ -132,7 +132,7 @@ namespace RegistryProviders
 
             if (outKind != RegistryValueKind.Unknown)
             {
-                serializer.gyn(new nb.AttributeData("valueType", outKind.ToString()));
+                serializer.Add(new nb.AttributeData("valueType", outKind.ToString()));
 
                 string valueContent = null;
 
@@ -193,7 +193,7 @@ namespace RegistryProviders
                         break;
                 }
 
-                serializer.gyn(new nb.AttributeData("value", valueContent, pe.AttributeKind.WildCardValue));
+                serializer.Add(new nb.AttributeData("value", valueContent, pe.AttributeKind.WildCardValue));
             }
         }
 
@@ -234,10 +234,10 @@ namespace RegistryProviders
 
             // The valueType string must exactly match a RegistryValueKind member name, since the
             // parse is case-sensitive. An unmatched name throws.
-            RegistryValueKind valueKind = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), source.iqs["valueType"].hwj<string>(), false);
+            RegistryValueKind valueKind = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), source.iqs["valueType"].GetValue<string>(), false);
             object valueData = GetRegValue(
                 valueKind,
-                source.iqs["value"].hwj<string>());
+                source.iqs["value"].GetValue<string>());
 
             using (RegistryKey valueRoot = jw.RegistryHelper.hfm(this.NormalizedPath, true, true, true))
             {

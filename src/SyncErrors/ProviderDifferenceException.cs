@@ -44,7 +44,7 @@ namespace SyncErrors
             // in the comparison.
             if(includeDestSpecificSyncParams && destinationManifest.iqp != null)
             {
-                srcAppName = destinationManifest.iqp.mty;
+                srcAppName = destinationManifest.iqp.Name;
             }
             else
             {
@@ -53,16 +53,16 @@ namespace SyncErrors
 
             foreach(ml.ConfigAttribute lp in destinationManifest.iqs)
             {
-                if(!System.String.Equals(srcAppName, lp.mty, System.StringComparison.OrdinalIgnoreCase))
+                if(!System.String.Equals(srcAppName, lp.Name, System.StringComparison.OrdinalIgnoreCase))
                 {
                     ml.ConfigAttribute srcParam;
-                    if(!sourceManifest.iqs.fhl(lp.mty, out srcParam) || !srcParam.Equals(lp))
+                    if(!sourceManifest.iqs.fhl(lp.Name, out srcParam) || !srcParam.Equals(lp))
                     {
                         if(error.Length > 0)
                         {
                             error.Append(',');
                         }
-                        error.Append(lp.mty);
+                        error.Append(lp.Name);
                         // Values are shown only when the source has this parameter; a missing one
                         // gives just the name.
                         if(srcParam != null)
@@ -77,7 +77,7 @@ namespace SyncErrors
             foreach(ml.ConfigAttribute lp in sourceManifest.iqs)
             {
                 ml.ConfigAttribute destParam;
-                if(destinationManifest.iqs.fhl(lp.mty, out destParam))
+                if(destinationManifest.iqs.fhl(lp.Name, out destParam))
                 {
                     continue;
                 }
@@ -86,7 +86,7 @@ namespace SyncErrors
                 {
                     error.Append(',');
                 }
-                error.Append(lp.mty);
+                error.Append(lp.Name);
             }
 
             // If the error string is empty.

@@ -37,11 +37,11 @@ namespace SystemInfoComparison
         {
             if (retval != 0)
             {
-                if ((destKey.muc & AttributeKind.Path) == AttributeKind.Path || (srcKey.muc & AttributeKind.Path) == AttributeKind.Path)
+                if ((destKey.Kind & AttributeKind.Path) == AttributeKind.Path || (srcKey.Kind & AttributeKind.Path) == AttributeKind.Path)
                 {
                     PathReplacer xmlSystemInfo = (PathReplacer)context.GetState(this.GetType().ToString());
-                    AttributeData srcKeyNormalized = new AttributeData(srcKey.mty, xmlSystemInfo.TokenizePaths(srcKey.hwj<string>(), false), srcKey.muc);
-                    AttributeData destinationKeyNormalized = new AttributeData(destKey.mty, xmlSystemInfo.TokenizePaths(destKey.hwj<string>(), true), destKey.muc);
+                    AttributeData srcKeyNormalized = new AttributeData(srcKey.Name, xmlSystemInfo.TokenizePaths(srcKey.GetValue<string>(), false), srcKey.Kind);
+                    AttributeData destinationKeyNormalized = new AttributeData(destKey.Name, xmlSystemInfo.TokenizePaths(destKey.GetValue<string>(), true), destKey.Kind);
                     return srcKeyNormalized.CompareTo(destinationKeyNormalized);
                 }
 
@@ -54,12 +54,12 @@ namespace SystemInfoComparison
         {
             foreach (ConfigAttribute key in collection.iqs)
             {
-                if ((key.muc & AttributeKind.Path) == AttributeKind.Path)
+                if ((key.Kind & AttributeKind.Path) == AttributeKind.Path)
                 { 
                     PathReplacer xmlSystemInfo = (PathReplacer)context.GetState(this.GetType().ToString());
-                    string normalizedValue = xmlSystemInfo.CollapseTokens(key.hwj<string>(), true);
+                    string normalizedValue = xmlSystemInfo.CollapseTokens(key.GetValue<string>(), true);
                     string valueWithSystemRoot = xmlSystemInfo.ExpandTokens(normalizedValue, false);
-                    collection = context.WithAttribute(collection, new AttributeData(key.mty, valueWithSystemRoot, key.muc));
+                    collection = context.WithAttribute(collection, new AttributeData(key.Name, valueWithSystemRoot, key.Kind));
                 }
             }
         }

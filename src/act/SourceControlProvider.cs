@@ -47,7 +47,7 @@ namespace act
 
     public override void GetAttributes(AttributeWriter deploymentObject)
     {
-      deploymentObject.Write(new AttributeData("isDest", this.Context.HasPackage));
+      deploymentObject.Add(new AttributeData("isDest", this.Context.HasPackage));
       if (this.Context.HasPackage)
       {
         bool outIsDestAppHost;

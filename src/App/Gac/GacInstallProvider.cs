@@ -69,7 +69,7 @@ namespace App.Gac
                 this.path = fullFilePath[0];
             }
 
-            attributes.gyn(new nb.AttributeData(GacInstallProvider.IsAbsolutePathAttributeName, isAbsolutePath));
+            attributes.Add(new nb.AttributeData(GacInstallProvider.IsAbsolutePathAttributeName, isAbsolutePath));
         }
 
         public override nb.AttributeData CreateKeyAttributeData()
@@ -132,7 +132,7 @@ namespace App.Gac
             // When the attribute is missing, the source is treated as not absolute.
             if (sourceExtendedAttributes.iqs.fhl(GacInstallProvider.IsAbsolutePathAttributeName, out attributeData))
             {
-                isSourcePathAbsolute = attributeData.hwj<bool>();
+                isSourcePathAbsolute = attributeData.GetValue<bool>();
             }
 
             GacInstallProvider sourceEntryPoint = sourceExtendedAttributes.ira as GacInstallProvider;

@@ -48,7 +48,7 @@ namespace App.VersionedConfig
                     _handler = new ManifestDocument(Context, _currentFxVersionPath);
                     Context.SetValue(_currentFxVersion, _handler);
                 }
-                context.AttributeReceived(new AttributeData(VersionKey, currentFxVersion, AttributeKind.String));
+                context.Add(new AttributeData(VersionKey, currentFxVersion, AttributeKind.String));
             }
             catch (Exception ex)
             {

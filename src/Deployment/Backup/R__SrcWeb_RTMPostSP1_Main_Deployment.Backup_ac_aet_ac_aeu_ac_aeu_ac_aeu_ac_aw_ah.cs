@@ -22,7 +22,7 @@ namespace Deployment.Backup
 
         public override void GetAttributes(aab.AttributeWriter writer)
         {
-            writer.Write(new nb.AttributeData("ReadWrite", readWrite));
+            writer.Add(new nb.AttributeData("ReadWrite", readWrite));
         }
 
         public override string SettingName

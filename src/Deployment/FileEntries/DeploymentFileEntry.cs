@@ -52,13 +52,13 @@ namespace Deployment.FileEntries
                     _entryData = FtpHelper.GetListedItem(Context, RelativeFilePath);
                 }
                 
-                writer.AddAttribute(new AttributeData("size", EntryData.Size2));
+                writer.Add(new AttributeData("size", EntryData.Size2));
                 // The attributes and security descriptor are fixed values, not read from the
                 // server; only size and last write time come from the listing.
-                writer.AddAttribute(new AttributeData("attributes", (ValueBase)new AttributeValue(FileAttributes.Archive)));
+                writer.Add(new AttributeData("attributes", (ValueBase)new AttributeValue(FileAttributes.Archive)));
 
-                writer.AddAttribute(new AttributeData("lastWriteTime", EntryData.LastWriteTime2));
-                writer.AddAttribute(new AttributeData("securityDescriptor", "D:"));
+                writer.Add(new AttributeData("lastWriteTime", EntryData.LastWriteTime2));
+                writer.Add(new AttributeData("securityDescriptor", "D:"));
             }
             catch (Microsoft.Web.Deployment.DeploymentException)
             {

@@ -57,7 +57,7 @@ namespace Deployment.Providers.Acl
         {
             // With a package present only isDest is written; the user and access settings are
             // reported only when reading a live path.
-            writer.Write(new nb.AttributeData("isDest", Context.HasPackage));
+            writer.Add(new nb.AttributeData("isDest", Context.HasPackage));
             if (Context.HasPackage)
             {
                 bool exists;
@@ -69,8 +69,8 @@ namespace Deployment.Providers.Acl
             {
                 bool exists;
                 CheckNodeExists( out exists );
-                writer.Write(new nb.AttributeData("setAclUser", UserName, pe.AttributeKind.Setting));
-                writer.Write(new nb.AttributeData("setAclAccess", AccessRights.ToString(), pe.AttributeKind.Setting));
+                writer.Add(new nb.AttributeData("setAclUser", UserName, pe.AttributeKind.Setting));
+                writer.Add(new nb.AttributeData("setAclAccess", AccessRights.ToString(), pe.AttributeKind.Setting));
             }
         }
 

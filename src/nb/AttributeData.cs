@@ -1,0 +1,44 @@
+using System;
+using pe;
+using Values;
+
+namespace nb
+{
+    /// <summary>
+    /// An attribute a provider reports: a name and a value of a plain type (text, flag, number,
+    /// time) or a typed value, with its kind flags.
+    /// </summary>
+    public class AttributeData : ml.ConfigAttribute
+    {
+        public AttributeData(string name, object value)
+            : this(name, value, AttributeKind.Normal)
+        {
+        }
+
+        public AttributeData(string name, object value, AttributeKind kind)
+            : base(name, ToValue(value), kind)
+        {
+        }
+
+        private static ValueBase ToValue(object value)
+        {
+            if (value == null || value is ValueBase)
+            {
+                return (ValueBase)value;
+            }
+            if (value is bool)
+            {
+                return new BooleanSettings.BooleanSetting((bool)value);
+            }
+            if (value is DateTime)
+            {
+                return new ValueTypes.DateTimeValue((DateTime)value);
+            }
+            if (value is long || value is int || value is uint)
+            {
+                return new Int64Values.Int64Value(Convert.ToInt64(value));
+            }
+            return new StringBlobs.StringBlob(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+    }
+}
