@@ -10,7 +10,7 @@ namespace Collections {
             get;
         }
         [System.Runtime.CompilerServices.IndexerName("Item")]
-        xn.IConfigSection this[object index] {
+        Interop.ComProperties.IConfigSection this[object index] {
             get;
         }
 

@@ -11,7 +11,7 @@ namespace Elements2 {
             get;
         }
         [System.Runtime.CompilerServices.IndexerName("Item")]
-        oe.ConfigurationElement2 this[object index] {
+        Interop.MetadataAccess.ConfigurationElement2 this[object index] {
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
@@ -19,7 +19,7 @@ namespace Elements2 {
         /// The position argument is Optional, so callers may omit it and leave placement to the
         /// native side.
         /// </summary>
-        void AddElement([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] oe.ConfigurationElement2 element, [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.Optional] int position);
+        void AddElement([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] Interop.MetadataAccess.ConfigurationElement2 element, [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.Optional] int position);
         /// <summary>
         /// The index is marshalled as a VARIANT and can be a position or a key.
         /// </summary>
@@ -30,7 +30,7 @@ namespace Elements2 {
         /// AddElement is called with it.
         /// </summary>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
-        oe.ConfigurationElement2 CreateNewElement([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.Optional] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string elementName);
+        Interop.MetadataAccess.ConfigurationElement2 CreateNewElement([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.Optional] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string elementName);
         /// <summary>
         /// Returns the schema that describes this collection's elements.
         /// </summary>

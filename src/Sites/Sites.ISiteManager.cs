@@ -14,11 +14,11 @@ namespace Sites {
         /// </summary>
         uint GetSiteIdFromSiteName([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string siteName);
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
-        oe.ConfigurationElement2 GetSiteElementFromSiteId([System.Runtime.InteropServices.In] uint siteId);
+        Interop.MetadataAccess.ConfigurationElement2 GetSiteElementFromSiteId([System.Runtime.InteropServices.In] uint siteId);
         /// <summary>
         /// One call returns the physical path together with the site and virtual directory elements
         /// that resolved it.
         /// </summary>
-        void MapPath([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string siteName, [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string virtualPath, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] out string physicalPath, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] out oe.ConfigurationElement2 siteElement, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] out oe.ConfigurationElement2 virtualDirectoryElement);
+        void MapPath([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string siteName, [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string virtualPath, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] out string physicalPath, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] out Interop.MetadataAccess.ConfigurationElement2 siteElement, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] out Interop.MetadataAccess.ConfigurationElement2 virtualDirectoryElement);
     }
 }

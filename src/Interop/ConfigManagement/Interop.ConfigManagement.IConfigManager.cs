@@ -19,7 +19,7 @@ namespace Interop.ConfigManagement {
         /// native side accepts.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("Item")]
-        oe.ConfigurationElement2 this[object index] {
+        Interop.MetadataAccess.ConfigurationElement2 this[object index] {
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
@@ -28,7 +28,7 @@ namespace Interop.ConfigManagement {
         /// COMException because PreserveSig is not set.
         /// </summary>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
-        oe.ConfigurationElement2 AddConfigSection([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string sectionName);
+        Interop.MetadataAccess.ConfigurationElement2 AddConfigSection([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string sectionName);
         /// <summary>
         /// UnmanagedType.Struct marshals the object index as a VARIANT.
         /// </summary>

@@ -11,7 +11,7 @@ namespace Interop.Metabase {
             get;
         }
         [System.Runtime.CompilerServices.IndexerName("Item")]
-        oe.ConfigurationElement2 this[object index] {
+        Interop.MetadataAccess.ConfigurationElement2 this[object index] {
             [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
             get;
         }
