@@ -104,7 +104,7 @@ namespace AppHostAuthorization
             }
         }
 
-        public override string ExampleArguments
+        public override string SiteName
         {
             get
             {
@@ -128,7 +128,7 @@ namespace AppHostAuthorization
             get { return ProviderName; }
         }
 
-        public override string HelpText
+        public override string Description
         {
             get
             {
@@ -136,12 +136,12 @@ namespace AppHostAuthorization
             }
         }
 
-        public override string Summary
+        public override string DisplayName
         {
             get { return StringResources.ApphostAuthOverrideDescription; }
         }
 
-        public override PermissionFlags Category
+        public override PermissionFlags ProviderKind
         {
             get
             {

@@ -15,7 +15,7 @@ namespace Archive
     {
         public const string ArchiveDirKey = "archiveDir";
 
-        public override string ProviderName
+        public override string Name
         {
             get
             {
@@ -32,7 +32,7 @@ namespace Archive
             return new wf.ArchiveObject(providerSettings, options, providerSettings.Name.Trim());
         }
 
-        public override string SecondaryKey
+        public override string DisplayName
         {
             get
             {
@@ -40,7 +40,7 @@ namespace Archive
             }
         }
 
-        public override string DefaultPath
+        public override string SiteName
         {
             get
             {
@@ -48,7 +48,7 @@ namespace Archive
             }
         }
 
-        public override string RootKey
+        public override string Description
         {
             get
             {
@@ -59,7 +59,7 @@ namespace Archive
         /// <summary>
         /// Asks for a directory that already exists, not one the provider creates.
         /// </summary>
-        public override PermissionFlags StorageMode
+        public override PermissionFlags ProviderKind
         {
             get 
             { 

@@ -26,7 +26,7 @@ namespace AutoProviders
             return new AutoKeyProvider(type, context);
         }
 
-        public override string Summary
+        public override string DisplayName
         {
             get
             {
@@ -34,7 +34,7 @@ namespace AutoProviders
             }
         }
 
-        public override string Suffix
+        public override string SiteName
         {
             get
             {
@@ -51,7 +51,7 @@ namespace AutoProviders
             }
         }
 
-        public override PermissionFlags Kind
+        public override PermissionFlags ProviderKind
         {
             get
             {

@@ -32,7 +32,7 @@ namespace BackupProviders
       };
     }
 
-    public override string Title
+    public override string DisplayName
     {
       get { return StringResources.BackupSettingsProviderDescription; }
     }
@@ -42,13 +42,13 @@ namespace BackupProviders
       get { return PermissionFlags.LocalProvider; }
     }
 
-    public override string SiteNameAttribute
+    public override string SiteName
     {
       // The site name is read from the "siteName" attribute.
       get { return "siteName"; }
     }
 
-    public override string ProviderKey
+    public override string Name
     {
       get { return BackupSettingsName; }
     }

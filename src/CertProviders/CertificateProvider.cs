@@ -12,7 +12,7 @@ namespace CertProviders
         /// <summary>
         /// ProviderKey and ProviderName share the value "cert".
         /// </summary>
-        public override string ProviderKey { get { return "cert"; } }
+        public override string Name { get { return "cert"; } }
         public const string ProviderName = "cert";
 
 
@@ -26,18 +26,18 @@ namespace CertProviders
             get { return StringResources.CertProviderDescription; }
         }
 
-        public override string DefaultStorePath
+        public override string SiteName
         {
             // The default path points at the MY store; the rest of the path is used as written.
             get { return @"MY\5F9D38B39E526C0D3375BE3492A27CF800697EAF"; }
         }
 
-        public override string HelpText
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameCert; }
         }
 
-        public override Permissions.PermissionFlags ProviderCategory
+        public override Permissions.PermissionFlags ProviderKind
         {
             // Using this provider requires the Administrator permission category.
             get { return Permissions.PermissionFlags.Administrator; }

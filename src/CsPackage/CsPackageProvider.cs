@@ -23,12 +23,12 @@ namespace CsPackage
             get { return ProviderName; }
         }
 
-        public override string HelpText
+        public override string Description
         {
             get { return "csPack"; }
         }
 
-        public override string Summary
+        public override string DisplayName
         {
             get
             {
@@ -36,12 +36,12 @@ namespace CsPackage
             }
         }
 
-        public override string ExampleArguments
+        public override string SiteName
         {
             get { return "c:\\temp\\mycspack.cspkg"; }
         }
 
-        public override PermissionFlags Category
+        public override PermissionFlags ProviderKind
         {
             get
             {

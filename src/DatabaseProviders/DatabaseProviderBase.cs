@@ -12,14 +12,14 @@ namespace DatabaseProviders
         {
             return new ach.DeploymentSetting[]
             {
-                new ConnectionStrings.ConnectionStringSetting(true, this.ProviderName),
-                new si.StringSetting("includeData", this.ProviderName),
-                new si.StringSetting("transacted", this.ProviderName),
-                new App.Sql.CommandDelimiterSetting(this.ProviderName),
-                new CommandExceptions.RemoveCommandDelimiterException(this.ProviderName),
-                new WaitSettings.WaitAttemptsSetting(this.ProviderName),
-                new uu.CommandSetting(this.ProviderName),
-                new CommandTimeoutSettings.CommandTimeoutSetting(this.ProviderName)
+                new ConnectionStrings.ConnectionStringSetting(true, this.Name),
+                new si.StringSetting("includeData", this.Name),
+                new si.StringSetting("transacted", this.Name),
+                new App.Sql.CommandDelimiterSetting(this.Name),
+                new CommandExceptions.RemoveCommandDelimiterException(this.Name),
+                new WaitSettings.WaitAttemptsSetting(this.Name),
+                new uu.CommandSetting(this.Name),
+                new CommandTimeoutSettings.CommandTimeoutSetting(this.Name)
             };
         }
 

@@ -70,7 +70,7 @@ namespace DeployUtilities
         /// </summary>
         internal static bool AreSameTarget(ProviderSettings locationEntry, ProviderSettings testEntry)
         {
-            if ((locationEntry != null) && (testEntry != null) && string.Equals(locationEntry.ProviderKind.ProviderName, testEntry.ProviderKind.ProviderName, StringComparison.OrdinalIgnoreCase))
+            if ((locationEntry != null) && (testEntry != null) && string.Equals(locationEntry.ProviderKind.Name, testEntry.ProviderKind.Name, StringComparison.OrdinalIgnoreCase))
             {
                 if (string.Equals(locationEntry.Path, testEntry.Path, StringComparison.OrdinalIgnoreCase))
                 {
@@ -78,7 +78,7 @@ namespace DeployUtilities
                 }
                 // Both entries already share a provider name, so both sides of this test always
                 // agree; it is written out in full for symmetry.
-                if (DeploymentProviderRegistry.IsDatabaseProvider(locationEntry.ProviderKind.ProviderName) && DeploymentProviderRegistry.IsDatabaseProvider(testEntry.ProviderKind.ProviderName) && ParseHelpers.ConnectionStringsEqual(locationEntry.Path, testEntry.Path))
+                if (DeploymentProviderRegistry.IsDatabaseProvider(locationEntry.ProviderKind.Name) && DeploymentProviderRegistry.IsDatabaseProvider(testEntry.ProviderKind.Name) && ParseHelpers.ConnectionStringsEqual(locationEntry.Path, testEntry.Path))
                 {
                     return true;
                 }

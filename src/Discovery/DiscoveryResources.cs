@@ -275,7 +275,7 @@ namespace Discovery
                 {
                     // Matches on provider path alone when no key is given; otherwise the utility
                     // matches on path and key.
-                    if ((string.Equals(store.ProviderKind.mrq, resName, StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(key)) || DeployUtilities.ProviderUtilities.IsMatchingSource(store.ProviderKind.mrq, store.Path, resName, key))
+                    if ((string.Equals(store.ProviderKind.Name, resName, StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(key)) || DeployUtilities.ProviderUtilities.IsMatchingSource(store.ProviderKind.Name, store.Path, resName, key))
                     {
                         extractIndex = storeGet.ParamName;
                         return true;

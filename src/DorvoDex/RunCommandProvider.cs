@@ -23,22 +23,22 @@ namespace DorvoDex
             return new App.Commands.RunCommandProvider(providerInfo, context);
         }
 
-        public override string StartCommand
+        public override string SiteName
         {
             get { return "net start MyService"; }
         }
 
-        public override string CommandName
+        public override string Name
         {
             get { return RunCommandSettingName; }
         }
 
-        public override string DefaultValue
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameRunCommand; }
         }
 
-        public override string FallbackValue
+        public override string DisplayName
         {
             get { return StringResources.ProviderDescriptionRunCommand; }
         }
@@ -53,12 +53,12 @@ namespace DorvoDex
             {
                 System.Text.StringBuilder builder = new System.Text.StringBuilder();
                 builder.Append("dorvodex.exe -verb:sync -source:");
-                builder.Append(CommandName);
+                builder.Append(Name);
                 builder.Append("=");
                 // The command is wrapped in double quotes so its spaces stay inside one source
                 // argument.
                 builder.Append('"');
-                builder.Append(StartCommand);
+                builder.Append(SiteName);
                 builder.Append('"');
                 builder.Append(" -dest:auto");
 
@@ -84,7 +84,7 @@ namespace DorvoDex
         /// <summary>
         /// This provider asks for execute permission, not plain read or write access.
         /// </summary>
-        public override PermissionFlags Kind
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Execute; }
         }

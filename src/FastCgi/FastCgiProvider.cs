@@ -7,7 +7,7 @@ namespace FastCgi
 	{
 		public const string DefaultName = "fcgiExtConfig";
 
-		public override string ExtensionName { get { return "fcgiExtConfig"; } }
+		public override string Name { get { return "fcgiExtConfig"; } }
 
 		protected override acp.ProviderBase Create(Providers4.ProviderInfo destBaseOptions, Deployment.Session.DeploymentContext syncOptions)
 		{
@@ -16,11 +16,11 @@ namespace FastCgi
 
 #region DeploymentObject defined properties and methods
 
-		public override string HelpText { get { return Deployment.Resources.StringResources.FcgiExtProviderDescription; } }
+		public override string DisplayName { get { return Deployment.Resources.StringResources.FcgiExtProviderDescription; } }
 
-		public override string SourceKinds { get { return "INI or APPHOST"; } }
+		public override string SiteName { get { return "INI or APPHOST"; } }
 
-		public override string DumpCommandExample
+		public override string CommandLine
 		{
 			get
 			{
@@ -28,20 +28,20 @@ namespace FastCgi
 				//dorvodex.exe -verb:dump -source:fcgiExtConfig="apphost"
 				StringBuilder sb = new StringBuilder();
 				sb.Append("dorvodex.exe -verb:dump -source:");
-				sb.Append(ExtensionName);
+				sb.Append(Name);
 				sb.Append("=\"ini\"");
 				sb.AppendLine();
 				sb.Append(' ', 12);
 				sb.Append("dorvodex.exe -verb:dump -source:");
-				sb.Append(ExtensionName);
+				sb.Append(Name);
 				sb.Append("=\"apphost\"");
 				return sb.ToString();
 			}
 		}
 
-		public override string UsageHint { get { return Deployment.Resources.StringResources.ProviderFriendlyNameFcgiExt; } }
+		public override string Description { get { return Deployment.Resources.StringResources.ProviderFriendlyNameFcgiExt; } }
 
-		public override Permissions.PermissionFlags Category { get { return Permissions.PermissionFlags.FcgiExtensions; } }
+		public override Permissions.PermissionFlags ProviderKind { get { return Permissions.PermissionFlags.FcgiExtensions; } }
 
 #endregion
 

@@ -22,7 +22,7 @@ namespace HttpCertificates
             get { return ProviderName; }
         }
 
-        public override PermissionFlags Category
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Certificates; }
         }
@@ -33,7 +33,7 @@ namespace HttpCertificates
             return new HttpCertObject(options, syncContext, options.Name);
         }
 
-        public override string Summary
+        public override string DisplayName
         {
             get
             {
@@ -41,7 +41,7 @@ namespace HttpCertificates
             }
         }
 
-        public override string ExampleArguments
+        public override string SiteName
         {
             get
             {
@@ -50,7 +50,7 @@ namespace HttpCertificates
             }
         }
 
-        public override string HelpText
+        public override string Description
         {
             get
             {

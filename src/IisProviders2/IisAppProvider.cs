@@ -20,7 +20,7 @@ namespace IisProviders2
     {
         public const string IisAppName = "iisApp";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return IisAppName; }
         }
@@ -86,12 +86,12 @@ namespace IisProviders2
             get { return StringResources.WebApplicationProviderDescription; }
         }
 
-        public override string DefaultPath 
+        public override string SiteName 
         {
             get { return "Default Web Site/My Application"; }
         }
 
-        public override string Summary
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameApplication; }
         }

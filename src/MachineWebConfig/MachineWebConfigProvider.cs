@@ -67,7 +67,7 @@ namespace MachineWebConfig
             }
         }
 
-        public override Permissions.PermissionFlags TargetKind
+        public override Permissions.PermissionFlags ProviderKind
         {
             get
             {

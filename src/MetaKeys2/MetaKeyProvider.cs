@@ -59,7 +59,7 @@ namespace MetaKeys2
             }
         }
 
-        public override Permissions.PermissionFlags TargetKind
+        public override Permissions.PermissionFlags ProviderKind
         {
             get
             {

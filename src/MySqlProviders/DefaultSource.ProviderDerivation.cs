@@ -16,7 +16,7 @@ namespace MySqlProviders
     {
         public const string MySqlTypeName = "dbMySql";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return MySqlTypeName; }
         }
@@ -34,22 +34,22 @@ namespace MySqlProviders
         public override DeploymentSetting[] GetSupportedSettings()
         {
             List<DeploymentSetting> providerSettings = new List<DeploymentSetting>(base.GetSupportedSettings());
-            providerSettings.Add(new StringSetting("includeSchema", ProviderName));
+            providerSettings.Add(new StringSetting("includeSchema", Name));
 
             return providerSettings.ToArray();
         }
 
-        public override string Description
+        public override string DisplayName
         {
             get { return StringResources.MySqlDatabaseProviderDescription; }
         }
 
-        public override string SampleConnectionString
+        public override string SiteName
         {
             get { return "Server=localhost;Database=Test;Uid=userName;Pwd=password;"; }
         }
 
-        public override string DisplayName
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameMySqlProvider; }
         }

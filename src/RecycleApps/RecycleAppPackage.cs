@@ -15,7 +15,7 @@ namespace RecycleApps
     {
         public const string RecycleAppName = "recycleApp";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return RecycleAppName; }
         }
@@ -37,7 +37,7 @@ namespace RecycleApps
             return new ach.DeploymentSetting[] { new RecycleMode.RecycleModeProvider(), new Recycling.RecycleTimeoutSetting() };
         }
 
-        public override string Category
+        public override string DisplayName
         {
             get
             {
@@ -45,19 +45,19 @@ namespace RecycleApps
             }
         }
 
-        public override string DefaultSitePath
+        public override string SiteName
         {
             get { return "Default Web Site/myapp"; }
         }
 
-        public override string SyncCommandText
+        public override string CommandLine
         {
             get
             {
                 StringBuilder sb = new StringBuilder();
-                sb.Append("dorvodex.exe -verb:sync -source:"); sb.Append(ProviderName);
-                sb.Append(" -dest:"); sb.Append(ProviderName); sb.Append("=");
-                sb.Append('"'); sb.Append(DefaultSitePath); sb.Append('"');
+                sb.Append("dorvodex.exe -verb:sync -source:"); sb.Append(Name);
+                sb.Append(" -dest:"); sb.Append(Name); sb.Append("=");
+                sb.Append('"'); sb.Append(SiteName); sb.Append('"');
                 sb.Append(",");
                 sb.Append("recycleMode"); sb.Append("=");
                 Shape mode = Shape.AppPool;
@@ -65,8 +65,8 @@ namespace RecycleApps
                 sb.AppendLine("");
                 sb.AppendLine("");
                 sb.Append(' ', 12);
-                sb.Append("dorvodex.exe -verb:sync -source:"); sb.Append(ProviderName); sb.Append("=");
-                sb.Append('"'); sb.Append(DefaultSitePath); sb.Append('"');
+                sb.Append("dorvodex.exe -verb:sync -source:"); sb.Append(Name); sb.Append("=");
+                sb.Append('"'); sb.Append(SiteName); sb.Append('"');
                 sb.Append(" -dest:auto");
 
                 return sb.ToString();
@@ -74,12 +74,12 @@ namespace RecycleApps
             }
         }
 
-        public override string Title
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameRecycleApp; }
         }
 
-        public override PermissionFlags PackageKind
+        public override PermissionFlags ProviderKind
         {
             get
             {

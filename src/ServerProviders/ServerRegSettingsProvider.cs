@@ -15,7 +15,7 @@ namespace ServerProviders
     {
         public const string ServerRegSettingsName = "serverRegSettings";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return ServerRegSettingsName; }
         }
@@ -39,13 +39,13 @@ namespace ServerProviders
             get { return StringResources.ServerRegSettingsDescription; }
         }
 
-        public override string DefaultPath
+        public override string SiteName
         {
             // Empty because the provider does not use a path.
             get { return String.Empty; }
         }
 
-        public override string Summary
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameServerRegSettings; }
         }

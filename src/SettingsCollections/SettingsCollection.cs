@@ -75,7 +75,7 @@ namespace SettingsCollections
                     return setting;
                 }
 
-                throw new KeyNotFoundException(StringFormatter.Format(StringResources.UnrecognizedProviderSetting, m_provider.ProviderName, name));
+                throw new KeyNotFoundException(StringFormatter.Format(StringResources.UnrecognizedProviderSetting, m_provider.Name, name));
             }
         }
 

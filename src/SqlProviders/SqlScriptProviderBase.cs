@@ -19,7 +19,7 @@ namespace SqlProviders
 
         public dd.IManifestObject CreateManifestObject(ProviderInfo info, ProviderContext context)
         {
-            dd.IManifestObject manifest = new dd.IManifestObject(info, this.ProviderName);
+            dd.IManifestObject manifest = new dd.IManifestObject(info, this.Name);
 
             manifest.iwe = new nb.AttributeData(this.PathAttributeName, info.Name);
             FileEntry fileAttributes = context.GetFileSystem(info.Name);

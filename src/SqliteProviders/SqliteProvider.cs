@@ -21,7 +21,7 @@ namespace SqliteProviders
         /// <summary>
         /// Name of the provider used in the provider manifest
         /// </summary>
-        public override string ProviderName
+        public override string Name
         {
             get { return SqliteProviderKey; }
         }
@@ -40,7 +40,7 @@ namespace SqliteProviders
         /// <summary>
         /// Display name of the provider used in UI or CLI listings
         /// </summary>
-        public override string DisplayName
+        public override string Description
         {
             get
             {
@@ -51,7 +51,7 @@ namespace SqliteProviders
         /// <summary>
         /// Display text that decribes the scenario that the provider is used for.
         /// </summary>
-        public override string Description
+        public override string DisplayName
         {
             get
             {
@@ -62,7 +62,7 @@ namespace SqliteProviders
         /// <summary>
         /// Typical connection string associated with this provider in the form key = value;.pairs
         /// </summary>
-        public override string ConnectionStringTemplate
+        public override string SiteName
         {
             get
             {

@@ -15,7 +15,7 @@ namespace UrlScan2
     {
         public const string UrlScanSectionName = "urlScanConfig";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return UrlScanSectionName; }
         }
@@ -25,12 +25,12 @@ namespace UrlScan2
             return new fd.UrlScanConfigApp(providerInfo, context, providerInfo.Name);
         }
 
-        public override string Title
+        public override string DisplayName
         {
             get { return StringResources.UrlScanProviderDescription; }
         }
 
-        public override string SupportedSources
+        public override string SiteName
         {
             get
             {
@@ -38,19 +38,19 @@ namespace UrlScan2
             }
         }
 
-        public override string UsageExample
+        public override string CommandLine
         {
             get
             {
                 StringBuilder _singleProviderModePath = new StringBuilder();
                 _singleProviderModePath.Append("dorvodex.exe -verb:dump -source:");
-                _singleProviderModePath.Append(ProviderName);
+                _singleProviderModePath.Append(Name);
                 _singleProviderModePath.Append("=\"ini\"");
                 _singleProviderModePath.AppendLine();
                 // Twelve spaces line the second example up under the first.
                 _singleProviderModePath.Append(' ', 12); // pad to align with text after verb declaration above
                 _singleProviderModePath.Append("dorvodex.exe -verb:dump -source:");
-                _singleProviderModePath.Append(ProviderName);
+                _singleProviderModePath.Append(Name);
                 _singleProviderModePath.Append("=\"apphost\"");
                 return _singleProviderModePath.ToString();
             }
@@ -61,7 +61,7 @@ namespace UrlScan2
             get { return StringResources.ProviderFriendlyNameUrlScan; }
         }
 
-        public override PermissionFlags Kind
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Support; }
         }

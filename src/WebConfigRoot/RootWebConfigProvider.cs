@@ -67,7 +67,7 @@ namespace WebConfigRoot
             }
         }
 
-        public override Permissions.PermissionFlags TargetKind
+        public override Permissions.PermissionFlags ProviderKind
         {
             get
             {

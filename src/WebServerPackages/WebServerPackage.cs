@@ -10,7 +10,7 @@ namespace WebServerPackages
     {
         public const string WebServerName = "webServer";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return WebServerName; }
         }
@@ -54,12 +54,12 @@ namespace WebServerPackages
             }
         }
 
-        public override string DefaultPath
+        public override string SiteName
         {
             get { return String.Empty; }
         }
 
-        public override PermissionFlags PackageKind
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Server; }
         }

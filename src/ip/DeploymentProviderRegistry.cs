@@ -353,7 +353,7 @@ namespace ip
             }
             else
             {
-                string providerName = providerInfo.Application.ProviderName;
+                string providerName = providerInfo.Application.Name;
                 // Except for these four providers, which are created directly, a local provider is
                 // wrapped in an XmlConfigProvider named "DorvoDex.<name>" that holds the real
                 // provider as its single entry, "Child1".
@@ -384,7 +384,7 @@ namespace ip
                     string sourceDescription = DescribeSource(providerInfo.Native);
                     if (error != null)
                     {
-                        Microsoft.Web.Deployment.DeploymentException inner = new Microsoft.Web.Deployment.DeploymentException(error.InnerException, StringResources.CannotCreateObject, providerInfo.Application.ProviderName, sourceDescription);
+                        Microsoft.Web.Deployment.DeploymentException inner = new Microsoft.Web.Deployment.DeploymentException(error.InnerException, StringResources.CannotCreateObject, providerInfo.Application.Name, sourceDescription);
                         zg.DeployException deployError = error as zg.DeployException;
                         if (deployError != null)
                         {
@@ -392,7 +392,7 @@ namespace ip
                         }
                         throw new DeploymentErrorException(error.ErrorCode, inner, error.Message);
                     }
-                    throw new DeploymentErrorException(KeyCode.CannotCreateObject, aObj.Error, StringResources.CannotCreateObject, new object[] { providerInfo.Application.ProviderName, sourceDescription });
+                    throw new DeploymentErrorException(KeyCode.CannotCreateObject, aObj.Error, StringResources.CannotCreateObject, new object[] { providerInfo.Application.Name, sourceDescription });
                 }
             }
 
@@ -409,11 +409,11 @@ namespace ip
             {
                 ret = string.Empty;
             }
-            else if (IsDatabaseProvider(providerOptions.ProviderKind.ProviderName) && !PathHelper.IsFullyQualified(providerOptions.Path))
+            else if (IsDatabaseProvider(providerOptions.ProviderKind.Name) && !PathHelper.IsFullyQualified(providerOptions.Path))
             {
                 ret = ConnectionStringHelper.StripPassword(providerOptions.Path);
             }
-            else if (string.Equals(providerOptions.ProviderKind.ProviderName, "manifest", StringComparison.OrdinalIgnoreCase))
+            else if (string.Equals(providerOptions.ProviderKind.Name, "manifest", StringComparison.OrdinalIgnoreCase))
             {
                 ret = "manifest xml hidden";
             }

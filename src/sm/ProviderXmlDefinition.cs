@@ -13,14 +13,14 @@ namespace sm
         private string description;
         private string name;
 
-        public override string ProviderName
+        public override string Name
         {
             get { return name; }
         }
 
         protected override acp.ProviderBase Create(ProviderInfo info, DeploymentContext context)
         {
-            return new ks.XmlConfigProvider(info, context, navigator, ProviderName);
+            return new ks.XmlConfigProvider(info, context, navigator, Name);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace sm
             }
         }
 
-        public override string RootPath
+        public override string SiteName
         {
             get { return string.Empty; }
         }
@@ -66,7 +66,7 @@ namespace sm
             get { return StringResources.ProviderFriendlyNameDeclaredManifest; }
         }
 
-        public override PermissionFlags SupportedKind
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Declared; }
         }

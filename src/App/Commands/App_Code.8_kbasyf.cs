@@ -1273,7 +1273,7 @@ namespace App.ApplicationSync
     {
         public const string CreateAppName = "createApp";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return CreateAppName; }
         }
@@ -1292,39 +1292,39 @@ namespace App.ApplicationSync
             return settings.ToArray();
         }
 
-        public override string Description2
+        public override string DisplayName
         {
             get { return StringResources.CreateAppProviderDescription; }
         }
 
-        public override string ExamplePath
+        public override string SiteName
         {
             get { return "Default Web Site/My Application"; }
         }
 
-        public override string SyncCommandText
+        public override string CommandLine
         {
             get
             {
                 StringBuilder builder = new StringBuilder();
                 builder.Append("dorvodex.exe -verb:sync -source:");
-                builder.Append(ProviderName);
+                builder.Append(Name);
                 builder.Append(" -dest:");
-                builder.Append(ProviderName);
+                builder.Append(Name);
                 builder.Append("=");
                 builder.Append('"');
-                builder.Append(ExamplePath);
+                builder.Append(SiteName);
                 builder.Append('"');
                 return builder.ToString();
             }
         }
 
-        public override string DisplayName
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameCreateApp; }
         }
 
-        public override Permissions.PermissionFlags RequiredPermissions
+        public override Permissions.PermissionFlags ProviderKind
         {
             get { return Permissions.PermissionFlags.Administrator | Permissions.PermissionFlags.Create; }
         }
@@ -1339,7 +1339,7 @@ namespace App.SystemInfoApps
         public const string SystemInfoName = "systemInfo";
         public const string ShowConnectionDataName = "showConnectionData";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return SystemInfoName; }
         }
@@ -1349,17 +1349,17 @@ namespace App.SystemInfoApps
             return new Reporting.SystemInfoProvider(info, context);
         }
 
-        public override string Description2
+        public override string DisplayName
         {
             get { return StringResources.SystemInfoProviderDescription; }
         }
 
-        public override string ExamplePath
+        public override string SiteName
         {
             get { return string.Empty; }
         }
 
-        public override string DisplayName
+        public override string Description
         {
             get { return StringResources.ProviderFriendlyNameSystemInfo; }
         }
@@ -1370,7 +1370,7 @@ namespace App.SystemInfoApps
             return new DeploymentSetting[] { setting };
         }
 
-        public override Permissions.PermissionFlags RequiredPermissions
+        public override Permissions.PermissionFlags ProviderKind
         {
             get { return Permissions.PermissionFlags.Administrator | Permissions.PermissionFlags.HarmfulDelete | Permissions.PermissionFlags.ReadOnly; }
         }
@@ -1494,7 +1494,7 @@ namespace App.DeleteGuard
         {
             // All providers whose required permissions include HarmfulDelete are treated as
             // blocked.
-            return (provider.RequiredPermissions & Permissions.PermissionFlags.HarmfulDelete) == Permissions.PermissionFlags.HarmfulDelete;
+            return (provider.ProviderKind & Permissions.PermissionFlags.HarmfulDelete) == Permissions.PermissionFlags.HarmfulDelete;
         }
     }
 }

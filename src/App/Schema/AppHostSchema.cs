@@ -12,7 +12,7 @@ namespace App.Schema
         /// </summary>
         public const string SchemaNameText = "appHostSchema";
 
-        public override string SchemaName
+        public override string Name
         {
             get { return AppHostSchema.SchemaNameText; }
         }
@@ -25,7 +25,7 @@ namespace App.Schema
             return new ConfigSchema.AppHostSchemaProvider(extensionStoreEntry, cachedConnectionState);
         }
 
-        public override string DescriptionResource
+        public override string DisplayName
         {
             get { return Deployment.Resources.StringResources.AppHostSchemaProviderDescription; }
         }
@@ -33,12 +33,12 @@ namespace App.Schema
         /// <summary>
         /// An empty default argument means the provider needs no path to run.
         /// </summary>
-        public override string DefaultArgument
+        public override string SiteName
         {
             get { return string.Empty; }
         }
 
-        public override string TitleResource
+        public override string Description
         {
             get { return Deployment.Resources.StringResources.ProviderFriendlyNameAppHostSchema; }
         }

@@ -41,7 +41,7 @@ namespace App.XmlProviders
                     // Moves to the document's first child, normally the root element, which
                     // becomes the provider's root node.
                     nav.MoveToFirstChild();
-                    baseObject = new ks.XmlConfigProvider(instance, syncContext, nav, this.ProviderName);
+                    baseObject = new ks.XmlConfigProvider(instance, syncContext, nav, this.Name);
                 }
             }
             return baseObject;

@@ -39,12 +39,12 @@ namespace Deployment.Logging
                             string displayedPath = path;
                             // Database provider paths are connection strings, which may hold
                             // credentials, so they are replaced with a fixed text.
-                            if (ip.DeploymentProviderRegistry.IsDatabaseProvider(entry.Provider.Factory.ProviderName))
+                            if (ip.DeploymentProviderRegistry.IsDatabaseProvider(entry.Provider.ProviderKind.Name))
                             {
                                 displayedPath = "hidden connection string";
                             }
 
-                            message.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, Deployment.Resources.StringResources.ManifestProviderDetail, entry.Provider.Factory.ProviderName, displayedPath);
+                            message.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, Deployment.Resources.StringResources.ManifestProviderDetail, entry.Provider.ProviderKind.Name, displayedPath);
                             message.AppendLine();
                         }
                         catch (System.ArgumentException)

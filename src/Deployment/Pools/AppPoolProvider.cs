@@ -16,16 +16,16 @@ namespace Deployment.Pools
         /// </summary>
         public const string AppPoolConfigKey = "appPoolConfig";
         public override string Name { get { return AppPoolConfigKey; }}
-        protected override acp.ProviderBase Create(yc.ProviderInfo providerContext, DeploymentContext agentContext) { return new kw.AppPoolConfigObject(providerContext, agentContext); }   
-        public override string Description { get { return StringResources.AppPoolConfigProviderDescription; }}
+        protected override acp.ProviderBase Create(Providers4.ProviderInfo providerContext, DeploymentContext agentContext) { return new kw.AppPoolConfigObject(providerContext, agentContext); }   
+        public override string DisplayName { get { return StringResources.AppPoolConfigProviderDescription; }}
         /// <summary>
         /// A target left unnamed falls back to this pool name.
         /// </summary>
-        public override string DefaultName { get { return "DefaultAppPool"; } }
-        public override string Category { get { return StringResources.ProviderFriendlyNameAppPoolConfig; }}
+        public override string SiteName { get { return "DefaultAppPool"; } }
+        public override string Description { get { return StringResources.ProviderFriendlyNameAppPoolConfig; }}
         /// <summary>
         /// Tells the permission checks to treat targets of this provider as application pools.
         /// </summary>
-        public override PermissionFlags Kind { get { return PermissionFlags.AppPool; }}
+        public override PermissionFlags ProviderKind { get { return PermissionFlags.AppPool; }}
     }
 }

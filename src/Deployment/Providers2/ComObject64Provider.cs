@@ -21,21 +21,21 @@ namespace Deployment.Providers2
 			}
 			return new ObjectProviders.NamedProvider(ownerObject, "comObject64");
 		}
-		public override string Description
+		public override string DisplayName
 		{
 			get
 			{
 				return Deployment.Resources.StringResources.ComObject64ProviderDescription;
 			}
 		}
-		public override string ProgId
+		public override string SiteName
 		{
 			get
 			{
 				return "Example.ProgId";
 			}
 		}
-		public override string HelpText
+		public override string Description
 		{
 			get
 			{

@@ -12,10 +12,10 @@ namespace Deployment.Sites
         /// Site-level providers built on this class fall back to this site name when no target is
         /// given.
         /// </summary>
-        public override string DefaultName { get { return "Default Web Site"; } }
+        public override string SiteName { get { return "Default Web Site"; } }
         /// <summary>
         /// Permission checks accept the site itself or anything beneath it.
         /// </summary>
-        public override PermissionFlags Kind { get { return PermissionFlags.WebSiteOrChild; } }
+        public override PermissionFlags ProviderKind { get { return PermissionFlags.WebSiteOrChild; } }
     }
 }

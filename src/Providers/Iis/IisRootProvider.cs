@@ -13,12 +13,12 @@ namespace Providers.Iis
     {
         public const string ReadOnlyMetaKey = "readOnlyMetaKey";
 
-        public override string ProviderName
+        public override string Name
         {
             get { return ReadOnlyMetaKey; }
         }
 
-        public override PermissionFlags SupportedKind
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.ReadOnly; }
         }
@@ -33,7 +33,7 @@ namespace Providers.Iis
             get { return StringResources.MetaKeyProviderDescription; }
         }
 
-        public override string RootPath
+        public override string SiteName
         {
             get { return "LM/W3SVC/1/ROOT"; }
         }
