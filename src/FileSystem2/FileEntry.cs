@@ -6,6 +6,7 @@ using Microsoft.Web.Deployment;
 using PathUtilities;
 
 namespace FileSystem2 {
+    using NativeMethods = Microsoft.Web.Deployment.NativeMethods;
     /// <summary>
     /// File metadata read through native calls with long-path support outside the runtime context,
     /// or through System.IO inside it.

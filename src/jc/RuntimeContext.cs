@@ -35,6 +35,15 @@ namespace jc
         }
 
         /// <summary>
+        /// Off Windows file metadata comes from the runtime's System.IO, not the native calls that
+        /// take extended-length paths.
+        /// </summary>
+        internal static bool IsRuntime
+        {
+            get { return IsNonWindowsPlatform; }
+        }
+
+        /// <summary>
         /// When set, the registry skip directives and the forwarding of events to the tracing
         /// library are left out.
         /// </summary>
