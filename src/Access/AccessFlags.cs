@@ -33,5 +33,18 @@ namespace Access
         Write = 2,
         
         Execute = 4,
+        Administrator = 8,
+        AllowSameKind = 16,
+        Continue = 32,
+        Delete = 64,
+        File = 128,
+        FullSql = 256,
+        HasStream = 512,
+        Hidden = 1024,
+        IsExplicit = 2048,
+        Mergeable = 4096,
+        ReadOnly = 8192,
+        SkipChildMatching = 16384,
+        Stream = 32768,
     }
 }

@@ -12,12 +12,12 @@ namespace EnumeratorWrappers
 
         public static ResultEnumerator CreateEnumerator(SyncItem syncSet, SyncContext context)
         {
-            return new ResultEnumerator(kh.ber.hez(syncSet, context));
+            return new ResultEnumerator(kh.ChildItemSource.GetChildren(syncSet, context));
         }
 
         public static ResultEnumerator CreateAlternateEnumerator(SyncItem parentSyncSet, SyncContext context)
         {
-            return new ResultEnumerator(kh.ber.hfa(parentSyncSet, context));
+            return new ResultEnumerator(kh.ChildItemSource.GetChildren(parentSyncSet, context));
         }
 
         bool _moveNextSucceeded = true;

@@ -311,7 +311,7 @@ namespace SyncEngine
         /// refer to the list without the removed items.
         /// </summary>
         private void SyncOrderedChildren(fy.SyncItem destination, fy.SyncItem source) {
-            using (ik.SyncItemList destinationItems = ik.SyncItemList.CreateAlternate(destination, this)) {
+            using (ik.SyncItemList destinationItems = ik.SyncItemList.Create(destination, this)) {
                 using (ik.SyncItemList sourceItems = ik.SyncItemList.Create(source, this)) {
                     List<gq.SyncChange> list = new App.Sync.Diff.SequenceDiffer(this, destinationItems, sourceItems).BuildChanges();
                     foreach (gq.SyncChange current in list) {
@@ -348,7 +348,7 @@ namespace SyncEngine
         /// inside the loop. Unflagged destination items are deleted at the end.
         /// </summary>
         private void SyncUnorderedChildren(fy.SyncItem destination, fy.SyncItem source) {
-            using (ik.SyncItemList destinationItems = ik.SyncItemList.CreateAlternate(destination, this)) {
+            using (ik.SyncItemList destinationItems = ik.SyncItemList.Create(destination, this)) {
                 using (ik.SyncItemList sourceItems = ik.SyncItemList.Create(source, this)) {
                     bool[] array = new bool[destinationItems.Count];
                     foreach (fy.SyncItem sourceItem in sourceItems) {

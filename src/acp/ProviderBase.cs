@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Access;
+using Deployment.Resources;
 using Deployment.Session;
 using Providers4;
 
@@ -5,9 +10,10 @@ namespace acp
 {
     /// <summary>
     /// The object provider behind a SyncItem: it reads one object (its key, attributes, content
-    /// and children) from its store and writes changes to it.
+    /// and children) from its store and writes changes to it. Every member has a plain default,
+    /// so a provider overrides only what its store supports.
     /// </summary>
-    public abstract class ProviderBase
+    public abstract class ProviderBase : IDisposable
     {
         private readonly ProviderInfo _info;
         private readonly DeploymentContext _context;
@@ -31,6 +37,136 @@ namespace acp
         public DeploymentContext Context
         {
             get { return _context; }
+        }
+
+        /// <summary>
+        /// The name of the object kind, such as dirPath or filePath.
+        /// </summary>
+        public abstract string ProviderName { get; }
+
+        /// <summary>
+        /// The object's path relative to the root of its sync, or null where the object is
+        /// matched by its key alone.
+        /// </summary>
+        public virtual string Path
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// A virtual object (a manifest, auto) stands for whatever it is synced with.
+        /// </summary>
+        public virtual bool IsVirtual
+        {
+            get { return false; }
+        }
+
+        public virtual bool SupportsOrderedChildren
+        {
+            get { return false; }
+        }
+
+        public virtual bool IsParameterizable
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// A digest of the object's content, compared when checksums are used; null when the
+        /// object has no content.
+        /// </summary>
+        public virtual string ContentHash
+        {
+            get { return null; }
+        }
+
+        public virtual AccessFlags EntryFlags
+        {
+            get { return AccessFlags.None; }
+        }
+
+        public virtual nb.AttributeData CreateKeyAttributeData()
+        {
+            return null;
+        }
+
+        public virtual void GetAttributes(aab.AttributeWriter writer)
+        {
+        }
+
+        public virtual IEnumerable<ProviderBase> GetChildProviders()
+        {
+            return new ProviderBase[0];
+        }
+
+        public virtual dk.ObjectResolver GetObjectResolver()
+        {
+            return null;
+        }
+
+        public virtual Stream GetStream()
+        {
+            throw new Microsoft.Web.Deployment.DeploymentException(StringResources.CannotGetStreamNoStream, ProviderName);
+        }
+
+        /// <summary>
+        /// Called on the destination before its object and its children are synced from the
+        /// source.
+        /// </summary>
+        public virtual void PreSync(fy.SyncItem source, bool whatIf)
+        {
+        }
+
+        /// <summary>
+        /// Creates this provider's object from the source item.
+        /// </summary>
+        public virtual void Add(fy.SyncItem source, bool whatIf)
+        {
+        }
+
+        /// <summary>
+        /// Makes this provider's existing object match the source item.
+        /// </summary>
+        public virtual void Update(fy.SyncItem source, bool whatIf)
+        {
+            Add(source, whatIf);
+        }
+
+        public virtual void Delete(bool whatIf)
+        {
+        }
+
+        /// <summary>
+        /// Creates a child object from the source item at the given position (-1: anywhere) and
+        /// returns the provider of the new child.
+        /// </summary>
+        public virtual ProviderBase AddChild(fy.SyncItem source, int position, bool whatIf)
+        {
+            throw new Microsoft.Web.Deployment.DeploymentException(StringResources.AddChildNotSupported, ProviderName, source.Name);
+        }
+
+        public virtual string GetAddMessage(string path)
+        {
+            return an.StringFormatter.Format(StringResources.AddChildObjectMessage, ProviderName, path);
+        }
+
+        public virtual string GetAddChildMessage(string parentName, string name)
+        {
+            return an.StringFormatter.Format(StringResources.AddChildObjectMessage, parentName, name);
+        }
+
+        public virtual string GetUpdateMessage(string path)
+        {
+            return an.StringFormatter.Format(StringResources.UpdateObjectMessage, ProviderName, path);
+        }
+
+        public virtual string GetDeleteMessage(string path)
+        {
+            return an.StringFormatter.Format(StringResources.DeleteObjectMessage, ProviderName, path);
+        }
+
+        public virtual void Dispose()
+        {
         }
     }
 }

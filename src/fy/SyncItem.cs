@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Access;
+using Deployment.Session;
+using ml;
+using Sequences;
+using SyncEngine;
+
+namespace fy
+{
+    /// <summary>
+    /// One object of a sync (a folder, a file, a registry key ...) as its provider reports it: its
+    /// kind, key, attributes, content and children. Reading the provider happens once, when the
+    /// item is made; an error met then is kept in Error and the item counts as not existing.
+    /// </summary>
+    public class SyncItem : IDisposable
+    {
+        private readonly acp.ProviderBase _provider;
+        private readonly SyncItem _parent;
+        private ConfigAttribute _keyAttribute;
+        private AttributeCollection _attributes;
+        private Exception _error;
+        private bool _succeeded = true;
+        private Dictionary<string, object> _cache;
+
+        private SyncItem(acp.ProviderBase provider, SyncItem parent)
+        {
+            _provider = provider;
+            _parent = parent;
+        }
+
+        /// <summary>
+        /// Makes the item of a provider and reads it. A provider that cannot even name its key
+        /// leaves the item not succeeded; any other error leaves it not existing.
+        /// </summary>
+        public static SyncItem Create(acp.ProviderBase provider, SyncItem parent)
+        {
+            SyncItem item = new SyncItem(provider, parent);
+            item.Read();
+            return item;
+        }
+
+        /// <summary>
+        /// Makes the item of a provider with no parent; isRoot is true for the object a sync
+        /// starts from.
+        /// </summary>
+        public static SyncItem Create(acp.ProviderBase provider, bool isRoot)
+        {
+            return Create(provider, (SyncItem)null);
+        }
+
+        public static SyncItem FromProvider(acp.ProviderBase provider)
+        {
+            return Create(provider, (SyncItem)null);
+        }
+
+        private void Read()
+        {
+            _error = null;
+            _succeeded = true;
+            try
+            {
+                nb.AttributeData key = _provider.CreateKeyAttributeData();
+                _keyAttribute = key;
+            }
+            catch (Exception e)
+            {
+                _succeeded = false;
+                _error = e;
+                _attributes = new AttributeCollection(new ConfigAttribute[0]);
+                return;
+            }
+
+            aab.AttributeWriter writer = new aab.AttributeWriter();
+            try
+            {
+                if (_keyAttribute != null)
+                {
+                    writer.Add((nb.AttributeData)_keyAttribute);
+                }
+                _provider.GetAttributes(writer);
+                _error = writer.Error;
+            }
+            catch (Exception e)
+            {
+                _error = e;
+            }
+            _attributes = new AttributeCollection(writer.Attributes);
+        }
+
+        public acp.ProviderBase Provider
+        {
+            get { return _provider; }
+        }
+
+        public SyncItem Parent
+        {
+            get { return _parent; }
+        }
+
+        /// <summary>
+        /// The kind of the object, such as dirPath or filePath.
+        /// </summary>
+        public string Name
+        {
+            get { return _provider.ProviderName; }
+        }
+
+        public DeploymentContext Context
+        {
+            get { return _provider.Context; }
+        }
+
+        public ConfigAttribute KeyAttribute
+        {
+            get { return _keyAttribute; }
+        }
+
+        public AttributeCollection Attributes
+        {
+            get { return _attributes; }
+        }
+
+        /// <summary>
+        /// The path of the object below the root of its sync (empty for the root), or null where
+        /// the object is matched by its key alone.
+        /// </summary>
+        public string Path
+        {
+            get { return _provider.Path; }
+        }
+
+        /// <summary>
+        /// The full path of the object in its store, as its object type resolves it, or its key.
+        /// </summary>
+        public string ProviderPath
+        {
+            get
+            {
+                dk.ObjectResolver resolver = _provider.GetObjectResolver();
+                if (resolver != null)
+                {
+                    return resolver.GetAbsolutePath(this);
+                }
+                return _keyAttribute == null ? null : _keyAttribute.GetValue<string>();
+            }
+        }
+
+        public string ParentProviderPath
+        {
+            get { return _parent == null ? null : _parent.ProviderPath; }
+        }
+
+        /// <summary>
+        /// False when the provider could not be made to describe its object at all.
+        /// </summary>
+        public bool Succeeded
+        {
+            get { return _succeeded; }
+        }
+
+        public bool Exists
+        {
+            get { return _error == null; }
+        }
+
+        public Exception Error
+        {
+            get { return _error; }
+        }
+
+        public bool IsVirtual
+        {
+            get { return _provider.IsVirtual; }
+        }
+
+        /// <summary>
+        /// The package this object belongs to, or null outside a package.
+        /// </summary>
+        public SettingsBase.SettingsBaseType Package
+        {
+            get
+            {
+                SettingsBase.SettingsBaseType package = _provider as SettingsBase.SettingsBaseType;
+                if (package == null && _parent != null)
+                {
+                    return _parent.Package;
+                }
+                return package;
+            }
+        }
+
+        public AccessFlags Flags
+        {
+            get { return _provider.EntryFlags; }
+        }
+
+        public bool HasStream
+        {
+            get { return (Flags & AccessFlags.HasStream) == AccessFlags.HasStream; }
+        }
+
+        public bool IsEmptyContentRoot
+        {
+            get { return false; }
+        }
+
+        public bool SkipChildren
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The place of the object among its siblings, for providers whose children are ordered.
+        /// </summary>
+        public int Position
+        {
+            get
+            {
+                if (_parent == null)
+                {
+                    return -1;
+                }
+                int position = 0;
+                foreach (acp.ProviderBase sibling in _parent.Provider.GetChildProviders())
+                {
+                    if (ReferenceEquals(sibling, _provider))
+                    {
+                        return position;
+                    }
+                    position++;
+                }
+                return -1;
+            }
+        }
+
+        public bool UsesChecksum
+        {
+            get { return false; }
+        }
+
+        public Stream GetStream()
+        {
+            return _provider.GetStream();
+        }
+
+        public IEnumerable<SyncItem> GetChildren()
+        {
+            foreach (acp.ProviderBase child in _provider.GetChildProviders())
+            {
+                yield return Create(child, this);
+            }
+        }
+
+        public object GetCachedValue(string key)
+        {
+            object value = null;
+            if (_cache != null)
+            {
+                _cache.TryGetValue(key, out value);
+            }
+            return value;
+        }
+
+        public void SetCachedValue(string key, object value)
+        {
+            if (_cache == null)
+            {
+                _cache = new Dictionary<string, object>();
+            }
+            _cache[key] = value;
+        }
+
+        /// <summary>
+        /// A copy of this item whose attribute of the same name has the given value; the rules
+        /// use it to change what is written to the destination.
+        /// </summary>
+        public SyncItem WithAttribute(nb.AttributeData attribute)
+        {
+            SyncItem copy = new SyncItem(_provider, _parent);
+            copy._keyAttribute = _keyAttribute != null && _keyAttribute.Name == attribute.Name ? attribute : _keyAttribute;
+            copy._attributes = new AttributeCollection(_attributes);
+            copy._attributes.Set(attribute);
+            copy._error = _error;
+            copy._succeeded = _succeeded;
+            copy._cache = _cache;
+            return copy;
+        }
+
+        /// <summary>
+        /// Creates this (destination) object from the source item.
+        /// </summary>
+        internal void AddFrom(SyncItem source, SyncContext context)
+        {
+            Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.AddFile, source, this));
+            _provider.Add(source, context.IsPreview);
+            Context.Summary.IncrementObjectsAdded();
+            if (!context.IsPreview)
+            {
+                Read();
+            }
+        }
+
+        /// <summary>
+        /// Makes this (destination) object match the source item.
+        /// </summary>
+        internal void UpdateFrom(SyncItem source, SyncContext context)
+        {
+            Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.UpdateFile, source, this));
+            _provider.Update(source, context.IsPreview);
+            Context.Summary.IncrementObjectsUpdated();
+        }
+
+        /// <summary>
+        /// Creates a child of this (destination) object from the source item and returns it, or
+        /// null when the provider takes no such child.
+        /// </summary>
+        internal SyncItem AddChild(SyncItem source, int position, SyncContext context)
+        {
+            acp.ProviderBase childProvider = _provider.AddChild(source, position, context.IsPreview);
+            if (childProvider == null)
+            {
+                return null;
+            }
+            SyncItem child = new SyncItem(childProvider, this);
+            Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.AddDir, source, child));
+            childProvider.Add(source, context.IsPreview);
+            Context.Summary.IncrementObjectsAdded();
+            child.Read();
+            if (context.IsPreview)
+            {
+                child._error = null;
+            }
+            return child;
+        }
+
+        internal void DeleteItem(SyncContext context)
+        {
+            Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.DeleteFile, this, this));
+            _provider.Delete(context.IsPreview);
+            Context.Summary.IncrementObjectsDeleted();
+        }
+
+        /// <summary>
+        /// Deletes this object once its children are gone.
+        /// </summary>
+        internal void DeleteTree(SyncContext context)
+        {
+            DeleteItem(context);
+        }
+
+        /// <summary>
+        /// Syncs the destination item from this one under the given rules and returns the changes
+        /// made.
+        /// </summary>
+        public SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet)
+        {
+            SyncContext context = new SyncContext(ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex());
+            return context.SyncObject(destination, this);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using fy;
+using SyncEngine;
+
+namespace ik
+{
+    /// <summary>
+    /// The children of a sync object, in the order their provider gives them, held for one
+    /// comparison and released with it.
+    /// </summary>
+    internal class SyncItemList : List<SyncItem>, IDisposable
+    {
+        private SyncItemList(IEnumerable<SyncItem> items)
+            : base(items)
+        {
+        }
+
+        internal static SyncItemList Create(SyncItem item, SyncContext context)
+        {
+            return new SyncItemList(item.GetChildren());
+        }
+
+        public void Dispose()
+        {
+            foreach (SyncItem item in this)
+            {
+                item.Dispose();
+            }
+        }
+    }
+}
