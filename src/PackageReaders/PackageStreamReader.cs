@@ -105,7 +105,7 @@ namespace PackageReaders
             // The first registration of a name wins, and later type names for it are ignored.
             if (!_providers.ContainsKey(name))
             {
-                dk.ObjectResolver resolver = ob.InstanceFactory.hvu<dk.ObjectResolver>(typeName, new object[0]);
+                dk.ObjectResolver resolver = ob.InstanceFactory.CreateFromTypeName<dk.ObjectResolver>(typeName, new object[0]);
                 _providers.Add(name, resolver);
             }
         }

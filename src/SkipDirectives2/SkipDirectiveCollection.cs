@@ -172,7 +172,7 @@ namespace SkipDirectives2
             {
                 while (types.MoveNext())
                 {
-                    SkipDirectiveSet skipObject = ob.InstanceFactory.hvv<SkipDirectiveSet>(types.Current);
+                    SkipDirectiveSet skipObject = ob.InstanceFactory.CreateFromType<SkipDirectiveSet>(types.Current);
 
                     Add(skipObject);
                 }
