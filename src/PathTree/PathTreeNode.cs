@@ -70,5 +70,23 @@ namespace PathTree
         }
       }
     }
+
+    /// <summary>
+    /// Every message held in the tree, a parent's before its children's.
+    /// </summary>
+    public IEnumerable<ContentRootEmptyMessage> GetEntries()
+    {
+      if (this.childMapping != null)
+      {
+        yield return this.childMapping;
+      }
+      foreach (PathTreeNode child in this.children.Values)
+      {
+        foreach (ContentRootEmptyMessage entry in child.GetEntries())
+        {
+          yield return entry;
+        }
+      }
+    }
   }
 }

@@ -30,7 +30,7 @@ namespace SerializedIndex
         {
             // Adding an id that is already present throws, because SortedList does not allow
             // duplicate keys.
-            this.Chunks.Add(chunk.jmw, chunk);
+            this.Chunks.Add(chunk.Id, chunk);
         }
 
         public bool ContainsId(int chunkIndex)

@@ -171,7 +171,7 @@ namespace ip
 
             // With a remote agent, both versions come from the agent. Otherwise they are this
             // install's product and minimum versions.
-            if (baseOptions.ProviderSettings.RemoteAgentHandle != null)
+            if (baseOptions.ProviderSettings.AgentServiceUrl != null)
             {
                 DeploymentContext srcContext = new DeploymentContext(baseOptions, null);
 
@@ -230,7 +230,7 @@ namespace ip
 
             // With a remote agent, the agent decides applicability; the local factory list is not
             // consulted.
-            if (baseOptions.ProviderSettings.RemoteAgentHandle != null)
+            if (baseOptions.ProviderSettings.AgentServiceUrl != null)
             {
                 DeploymentContext srcContext = new DeploymentContext(baseOptions, null);
 
@@ -347,7 +347,7 @@ namespace ip
 
             // When the destination has a remote agent, every provider is proxied through the
             // agent, whatever its name.
-            if (providerContext.Destination.RemoteAgentHandle != null)
+            if (providerContext.Destination.AgentServiceUrl != null)
             {
                 providerObject = new ja.NestedProviderInfo(providerInfo, providerContext, path);
             }

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using Services.CommitOps;
+
+namespace abn
+{
+    /// <summary>
+    /// The changes of a sync that are written in one go at its end, such as a package's files:
+    /// each is committed once, in the order added.
+    /// </summary>
+    public class ArchiveOptions
+    {
+        private readonly List<ArchiveSessionBase> _sessions = new List<ArchiveSessionBase>();
+
+        public void Add(ArchiveSessionBase session)
+        {
+            if (!_sessions.Contains(session))
+            {
+                _sessions.Add(session);
+            }
+        }
+
+        internal void Commit()
+        {
+            foreach (ArchiveSessionBase session in _sessions)
+            {
+                session.CommitChanges(this);
+            }
+            _sessions.Clear();
+        }
+    }
+}
