@@ -35,6 +35,7 @@ using VersionInfo2;
 using VisualStudioInfo;
 using an;
 using vz;
+using kl;
 
 namespace DeploymentHandlers
 {
@@ -428,7 +429,7 @@ namespace DeploymentHandlers
                 bool providerExists = true;
                 bool allDataAccess = true;
                 ProviderBase provider = null;
-                if (!DeploymentProviderRegistry.ProviderFactories.TryGetValue(providerName, out provider))
+                if (!DeploymentProviderRegistry.ProviderFactories.TryGetProvider(providerName, out provider))
                 {
                     providerExists = false;
                 }

@@ -25,7 +25,7 @@ namespace IisDependencies {
     internal class IisDependencyCollector : ExtensionMethodBase {
         #region Operation members
 
-        public override string OperationName {
+        public override string Name {
             get { return "getDependencies"; }
         }
 
@@ -77,7 +77,7 @@ namespace IisDependencies {
             return dependencyDocumentCreator;
         }
 
-        public override string DisplayName {
+        public override string Description {
             get { return StringResources.GetDependenciesMethodDescription; }
         }
 

@@ -5,7 +5,7 @@ namespace SetCollections
     /// <summary>
     /// Simple class to create a set from a list
     /// </summary>
-    internal class SetCollection<T>
+    internal class SetCollection<T> : IEnumerable<T>
     {
         /// <summary>
         /// Only the keys matter; every stored value is 1.
@@ -59,7 +59,7 @@ namespace SetCollections
         /// Add t to the set
         /// We use a dummy dictionary entry value here
         /// </summary>
-        public void AddItem(T t)
+        public void Add(T t)
         {
             // Throws if t is already present; use SetItem to add without checking.
             _dictionary.Add(t, 1);
@@ -90,6 +90,16 @@ namespace SetCollections
         public int Count
         {
             get { return _dictionary.Count; }
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return _dictionary.Keys.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 

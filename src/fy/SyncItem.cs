@@ -323,7 +323,7 @@ namespace fy
             {
                 return null;
             }
-            SyncItem child = new SyncItem(childProvider, this);
+            SyncItem child = Create(childProvider, this);
             Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.AddDir, source, child));
             childProvider.Add(source, context.IsPreview);
             Context.Summary.IncrementObjectsAdded();

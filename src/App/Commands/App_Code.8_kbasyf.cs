@@ -668,7 +668,7 @@ namespace App.Parameters
     [Operation]
     internal class GetParametersFunction : ExtensionMethodBase
     {
-        public override string MethodName
+        public override string Name
         {
             get { return "getParameters"; }
         }
@@ -682,12 +682,12 @@ namespace App.Parameters
             return item.Parameters.Document.CreateNavigator();
         }
 
-        public override string Summary
+        public override string Description
         {
             get { return StringResources.GetParametersMethodDescription; }
         }
 
-        public override string Category
+        public override string HelpText
         {
             get { return StringResources.MethodFriendlyNameGetParameters; }
         }
@@ -752,14 +752,6 @@ namespace App.Acl
         {
             get { return StringResources.FriendlyNameSetAclAccessSetting; }
         }
-    }
-}
-
-namespace App.Markers
-{
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-    public sealed class DeploymentMarkerAttribute : Attribute
-    {
     }
 }
 

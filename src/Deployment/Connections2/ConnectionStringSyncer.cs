@@ -30,6 +30,7 @@ using SyncRules;
 using WebDeployment.Store;
 using XmlUtilities;
 using an;
+using kl;
 
 namespace Deployment.Connections2
 {

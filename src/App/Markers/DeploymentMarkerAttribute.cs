@@ -1,0 +1,9 @@
+using System;
+
+namespace App.Markers
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class DeploymentMarkerAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using System.Xml.XPath;
+using Deployment.Session;
+using Deployment.Settings;
+using DeploymentProviders;
+using Providers4;
+using XmlUtilities;
+
+namespace ks
+{
+    /// <summary>
+    /// A manifest: a virtual object whose children are the objects its entries name, each a
+    /// provider with its path and settings. The registry wraps every provider given on the
+    /// command line in one of these, so that both sides of a sync are manifests of one entry.
+    /// The manifest exists when all its entries do.
+    /// </summary>
+    internal class XmlConfigProvider : acp.ProviderBase
+    {
+        private readonly string _name;
+        private readonly List<ProviderEntry> _entries;
+        private List<acp.ProviderBase> _children;
+
+        internal XmlConfigProvider(ProviderInfo info, DeploymentContext context, string name, List<ProviderEntry> entries)
+            : base(info, context)
+        {
+            _name = name;
+            _entries = entries;
+        }
+
+        /// <summary>
+        /// Reads the entries of a manifest element: each child element names a provider, its path
+        /// attribute the path, and its other attributes the provider's settings.
+        /// </summary>
+        internal XmlConfigProvider(ProviderInfo info, DeploymentContext context, XPathNavigator manifest, string name)
+            : this(info, context, name, new List<ProviderEntry>())
+        {
+            XPathNavigator entry = manifest.Clone();
+            for (bool more = entry.MoveToFirstChild(); more; more = entry.MoveToNext())
+            {
+                if (entry.NodeType != XPathNodeType.Element)
+                {
+                    continue;
+                }
+                ProviderSettings settings = new ProviderSettings(entry.LocalName);
+                settings.Path = entry.GetAttribute("path", string.Empty);
+                XPathNavigator attribute = entry.Clone();
+                for (bool moreAttributes = attribute.MoveToFirstAttribute(); moreAttributes; moreAttributes = attribute.MoveToNextAttribute())
+                {
+                    if (attribute.LocalName != "path")
+                    {
+                        settings.Components[attribute.LocalName].Value = attribute.Value;
+                    }
+                }
+                _entries.Add(new ProviderEntry(settings, "Child" + (_entries.Count + 1)));
+            }
+        }
+
+        public override string ProviderName
+        {
+            get { return _name; }
+        }
+
+        public override bool SupportsOrderedChildren
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// In delete mode the destination's entries are deleted rather than synced.
+        /// </summary>
+        internal bool DeleteMode { get; set; }
+
+        public override IEnumerable<acp.ProviderBase> GetChildProviders()
+        {
+            if (_children == null)
+            {
+                _children = new List<acp.ProviderBase>();
+                foreach (ProviderEntry entry in _entries)
+                {
+                    ProviderInfo info = new ProviderInfo(entry.Provider);
+                    _children.Add(info.Application.CreateProvider(info, Context));
+                }
+            }
+            return _children;
+        }
+
+        /// <summary>
+        /// Reports the first entry that cannot be read, which makes the manifest not exist.
+        /// </summary>
+        public override void GetAttributes(aab.AttributeWriter writer)
+        {
+            foreach (acp.ProviderBase child in GetChildProviders())
+            {
+                fy.SyncItem item = fy.SyncItem.Create(child, (fy.SyncItem)null);
+                if (!item.Exists)
+                {
+                    writer.AddError(item.Error);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates each entry that does not exist yet from the source manifest's entry in the same
+        /// place.
+        /// </summary>
+        public override void Add(fy.SyncItem source, bool whatIf)
+        {
+            List<fy.SyncItem> sourceEntries = new List<fy.SyncItem>(source.GetChildren());
+            int index = 0;
+            foreach (acp.ProviderBase child in GetChildProviders())
+            {
+                if (index < sourceEntries.Count && !fy.SyncItem.Create(child, (fy.SyncItem)null).Exists)
+                {
+                    child.Add(sourceEntries[index], whatIf);
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Loads the manifest file at the path and returns its root element.
+        /// </summary>
+        internal static XPathNavigator CreateNavigator(string path)
+        {
+            using (StreamReader streamReader = new StreamReader(path))
+            using (XmlReader reader = XmlReader.Create(streamReader, XmlHelper.CreateSafeReaderSettings()))
+            {
+                XPathNavigator navigator = new XPathDocument(reader).CreateNavigator();
+                navigator.MoveToFirstChild();
+                return navigator;
+            }
+        }
+    }
+}
