@@ -45,5 +45,25 @@ namespace Tests
             Assert.Equal(20657, dos.DateValue);
             Assert.Equal(28079, dos.TimeValue);
         }
+
+        [Fact]
+        public void AFileStreamOpenedWithBackslashesWritesUnderTheFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (FileStream stream = FileStreams.FileStreamFactory.OpenFileStream(folder + "\\c.txt", FileMode.Create, FileAccess.Write))
+                {
+                    stream.WriteByte(65);
+                }
+
+                Assert.Equal("A", File.ReadAllText(Path.Combine(folder, "c.txt")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

@@ -14,16 +14,16 @@ namespace DeployProviders
         {
             // A path under a dirPath origin is relative and is joined to the origin's path; any
             // other path is returned as stored.
-            if (providerOptions.Origin != null && providerOptions.Origin.Kind == "dirPath")
+            if (providerOptions.Parent != null && providerOptions.Parent.Name == "dirPath")
             {
-                return Path.Combine(providerOptions.Origin.Path, providerOptions.Wrapped.GetValue<string>());
+                return Path.Combine(providerOptions.Parent.ProviderPath, providerOptions.KeyAttribute.GetValue<string>());
             }
-            return providerOptions.Wrapped.GetValue<string>();
+            return providerOptions.KeyAttribute.GetValue<string>();
         }
 
         public override string GetSummary(SyncItem providerOptions)
         {
-            return providerOptions.Wrapped.GetValue<string>();
+            return providerOptions.KeyAttribute.GetValue<string>();
         }
 
         public override string GetAttributeFriendlyName(string attributeName, string wellKnownValue)

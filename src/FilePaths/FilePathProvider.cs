@@ -19,11 +19,11 @@ namespace FilePaths
         {
             // Only a parent of provider "dirPath" makes the key relative; for any other parent, or
             // none, the key is taken as the full path.
-            if (node.ParentElement != null && node.ParentElement.ProviderName == "dirPath")
+            if (node.Parent != null && node.Parent.Name == "dirPath")
             {
                 // For example, a parent full path "C:\site" and key "a.txt" give "C:\site\a.txt";
                 // a rooted key replaces the parent path.
-                return Path.Combine(node.ParentElement.FullPath, node.KeyAttribute.GetValue<string>());
+                return Path.Combine(node.Parent.ProviderPath, node.KeyAttribute.GetValue<string>());
             }
             else
             {

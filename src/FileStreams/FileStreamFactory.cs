@@ -103,7 +103,7 @@ namespace FileStreams
 
                 if (hFile.IsInvalid)
                 {
-                    lk.NativeFileApi.ThrowWin32Error(errorCode, filename);
+                    lk.NativeFileApi.gak(errorCode, filename);
                 }
                 else
                 {

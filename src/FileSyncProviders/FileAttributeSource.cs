@@ -34,16 +34,16 @@ namespace FileSyncProviders
 			// attributes are reported.
 			if (_reportNotFound)
 			{
-				adder.AddError(new Microsoft.Web.Deployment.DeploymentException(StringResources.FileNotFound_FileName, new object[] { jmq }));
+				adder.AddError(new Microsoft.Web.Deployment.DeploymentException(StringResources.FileNotFound_FileName, new object[] { RelativeFilePath }));
 				return;
 			}
 
 			try
 			{
-				adder.Add(new nb.AttributeData("size", jmo.FileSize));
-				adder.Add(new nb.AttributeData("attributes", (Values.ValueBase)new ps.AttributeValue(jmo.Attributes)));
+				adder.Add(new nb.AttributeData("size", FileEntry.FileSize));
+				adder.Add(new nb.AttributeData("attributes", (Values.ValueBase)new ps.AttributeValue(FileEntry.Attributes)));
 
-				if (jms)
+				if (IsAppFileType)
 				{
 					// For this branch a fixed 1980-01-01 timestamp with the default attribute kind
 					// is written, so the real write time plays no part in comparison.
@@ -51,18 +51,18 @@ namespace FileSyncProviders
 				}
 				else
 				{
-					adder.Add(new nb.AttributeData("lastWriteTime", jmo.LastWriteTime));
+					adder.Add(new nb.AttributeData("lastWriteTime", FileEntry.LastWriteTime));
 				}
 
 				// Outside a dry run only an empty DACL string "D:" is reported; the binary
 				// descriptor is read and Base64-encoded only in a dry run.
-				if (!mnu.IsDryRun)
+				if (!Context.IsDryRun)
 				{
 					adder.Add(new nb.AttributeData("securityDescriptor", "D:"));
 				}
 				else
 				{
-					byte[] binarySD = d.FileOperations.dig(jmr, mnu.CopyBuffer);
+					byte[] binarySD = d.FileOperations.GetSecurityDescriptor(FullPath, Context.CopyBuffer);
 					adder.Add(new nb.AttributeData("securityDescriptor", Convert.ToBase64String(binarySD)));
 				}
 			}
@@ -77,7 +77,7 @@ namespace FileSyncProviders
 				throw new Microsoft.Web.Deployment.DeploymentException(exception, StringResources.FileNotFound_FileName,
 						new object[] 
 						{
-							jmr
+							FullPath
 						});
 			}
 		}

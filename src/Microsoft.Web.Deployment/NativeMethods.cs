@@ -17,6 +17,17 @@ namespace Microsoft.Web.Deployment
             ERROR_FILE_NOT_FOUND = 2,
             PathNotFound = 3,
             AccessDenied = 5,
+            SharingViolation = 32,
+        }
+
+        /// <summary>
+        /// The generic access rights CreateFile takes.
+        /// </summary>
+        [System.Flags]
+        internal enum GenericAccessRight : uint
+        {
+            GENERIC_WRITE = 0x40000000,
+            GENERIC_READ = 0x80000000,
         }
 
         /// <summary>
@@ -35,6 +46,13 @@ namespace Microsoft.Web.Deployment
         {
             public uint dwLowDateTime;
             public uint dwHighDateTime;
+
+            public FILETIME(System.DateTime time)
+            {
+                long fileTime = time.ToFileTimeUtc();
+                dwLowDateTime = (uint)fileTime;
+                dwHighDateTime = (uint)(fileTime >> 32);
+            }
         }
 
         /// <summary>

@@ -43,13 +43,13 @@ namespace Tracing2
         {
             m_type = type;
 
-            m_path = destSettings.LeafProviderPath;
-            m_providerName = destSettings.LeafProviderSettings.ProviderName;
+            m_path = destSettings.ProviderPath;
+            m_providerName = destSettings.Provider.ProviderName;
 
             SkipProviderSpecialPath(destSettings);
 
             SyncItem settingsForMessage = destSettings;
-            if ((destSettings.LeafProviderSettings is SettingsBaseType))
+            if ((destSettings.Provider is SettingsBaseType))
             {
                 settingsForMessage = sourceSettings;
             }
@@ -57,26 +57,26 @@ namespace Tracing2
             switch (type)
             {
                 case SequenceKind.AddFile:
-                    m_message = settingsForMessage.LeafProviderSettings.GetAddMessage(settingsForMessage.LeafProviderPath);
+                    m_message = settingsForMessage.Provider.GetAddMessage(settingsForMessage.ProviderPath);
                     break;
                 case SequenceKind.AddDir:
-                    m_message = settingsForMessage.LeafProviderSettings.GetAddChildMessage(
+                    m_message = settingsForMessage.Provider.GetAddChildMessage(
                         sourceSettings.ParentProviderPath,
-                        sourceSettings.LeafProviderPath);
+                        sourceSettings.ProviderPath);
 
                     // Some providers can be referenced by either filePath or filePathLib, so base the event data
                     // on the actual provider name, not on the action query parameter
                     m_providerName = GetProviderName(sourceSettings, destSettings);
-                    m_path = sourceSettings.LeafProviderPath;
+                    m_path = sourceSettings.ProviderPath;
 
                     break;
                 case SequenceKind.DeleteFile:
-                    m_message = settingsForMessage.LeafProviderSettings.GetDeleteMessage(
-                        settingsForMessage.LeafProviderPath);
+                    m_message = settingsForMessage.Provider.GetDeleteMessage(
+                        settingsForMessage.ProviderPath);
                     break;
                 case SequenceKind.UpdateFile:
-                    m_message = settingsForMessage.LeafProviderSettings.GetUpdateMessage(
-                        settingsForMessage.LeafProviderPath);
+                    m_message = settingsForMessage.Provider.GetUpdateMessage(
+                        settingsForMessage.ProviderPath);
                     break;
                 default:
                     m_message = string.Empty;
@@ -90,8 +90,8 @@ namespace Tracing2
             // operation that is set externally. In those special cases, the parameter passed
             // may not be the logging parameter hence skip manufacturing the logging parameter
 
-            var filepathSettings = destSettings.LeafProviderSettings as ProviderEntry;
-            var dirpathSettings = destSettings.LeafProviderSettings as ProviderFilter;
+            var filepathSettings = destSettings.Provider as ProviderEntry;
+            var dirpathSettings = destSettings.Provider as ProviderFilter;
             if (filepathSettings != null && filepathSettings.FilePathWriterSpecialPath)
             {
                 m_providerName = "filePathLib";
@@ -104,10 +104,10 @@ namespace Tracing2
         private string GetProviderName(SyncItem sourceSettings, SyncItem destSettings)
         {
 
-            var destFilePathSettings = destSettings.LeafProviderSettings as ProviderEntry;
-            var destDirPathSettings = destSettings.LeafProviderSettings as ProviderFilter;
+            var destFilePathSettings = destSettings.Provider as ProviderEntry;
+            var destDirPathSettings = destSettings.Provider as ProviderFilter;
 
-            string providerName = sourceSettings.LeafProviderSettings.ProviderName;
+            string providerName = sourceSettings.Provider.ProviderName;
             if ((destFilePathSettings != null &&
                 destFilePathSettings.FilePathWriterSpecialPath) || 
                 (destDirPathSettings != null &&

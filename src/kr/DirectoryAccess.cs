@@ -1,0 +1,35 @@
+using System.IO;
+
+namespace kr
+{
+    /// <summary>
+    /// Static folder helpers over System.IO: existence, creation, listing and deletion.
+    /// </summary>
+    internal static class DirectoryAccess
+    {
+        public static bool Exists(string path)
+        {
+            return Directory.Exists(path);
+        }
+
+        public static void Create(string path)
+        {
+            Directory.CreateDirectory(path);
+        }
+
+        public static void Delete(string path, bool recursive)
+        {
+            Directory.Delete(path, recursive);
+        }
+
+        public static string[] GetDirectories(string path)
+        {
+            return Directory.GetDirectories(path);
+        }
+
+        public static string[] GetFiles(string path)
+        {
+            return Directory.GetFiles(path);
+        }
+    }
+}
