@@ -74,6 +74,7 @@ namespace Tests
             string source = MakeFolder("source");
             string destination = MakeFolder("destination");
             File.WriteAllText(Path.Combine(source, "a.txt"), "some content");
+            // Mono sets file times to the microsecond, so the source time is a whole second.
             File.SetLastWriteTimeUtc(Path.Combine(source, "a.txt"), new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc));
 
             var results = Folder(source).SyncTo(Folder(destination), new SyncRuleSet());
