@@ -7,5 +7,12 @@ namespace Assemblies {
         Kind1 = 1,
         Kind2 = 2,
         Kind3 = 3,
+        Same = 4,
+        Before = 5,
+        After = 6,
+        Incomparable = 7,
+        Ignore = 8,
+        Different = 9,
+        Conflicting = 10,
     }
 }

@@ -65,13 +65,13 @@ namespace CertStores
         {
             ml.ConfigAttribute val;
 
-            if (features.iqs.fhl(propertyName, out val))
+            if (features.Attributes.TryGetValue(propertyName, out val))
             {
                 // The matching Type attribute must exist and name a valid registry value kind, or
                 // parsing throws.
                 Microsoft.Win32.RegistryValueKind regValueKind = (Microsoft.Win32.RegistryValueKind)
                             Enum.Parse(typeof(Microsoft.Win32.RegistryValueKind),
-                                    features.iqs[propertyName + typeStr].GetValue<string>(),
+                                    features.Attributes[propertyName + typeStr].GetValue<string>(),
                                     false);
 
                 // Values are encrypted, then Base64-encoded, which ReadSecretValues reverses.
@@ -95,9 +95,9 @@ namespace CertStores
             // item's name attribute.
             if (fForceAdd) return null;
 
-            if (features.iqo == "regValue")
+            if (features.Name == "regValue")
             {
-                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, mnu, (jw.RegistryHelper)null, features.iqs["name"].GetValue<string>());
+                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, mnu, (jw.RegistryHelper)null, features.Attributes["name"].GetValue<string>());
             }
             return null;
         }
@@ -237,7 +237,7 @@ namespace CertStores
         {
             ml.ConfigAttribute configAttr;
 
-            if (features.iqs.fhl(propertyName, out configAttr))
+            if (features.Attributes.TryGetValue(propertyName, out configAttr))
             {
                 AddEncryptedPropertyToStore(features, regKey, propertyName);
             }

@@ -22,10 +22,10 @@ namespace FilteredAttributes
         /// The key attribute comes from the source item and is left out of the filtered list so it
         /// is not reported twice.
         /// </summary>
-        protected FilteredAttributeSource(fy.SyncItem source) : base(source.iqx)
+        protected FilteredAttributeSource(fy.SyncItem source) : base(source.Context)
         {
             _source = source;
-            _newKey = source.iqp;
+            _newKey = source.KeyAttribute;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace FilteredAttributes
         {
             fy.SyncItem source = InternalSource;
 
-            foreach (ml.ConfigAttribute sourceKey in source.iqs)
+            foreach (ml.ConfigAttribute sourceKey in source.Attributes)
             {
                 // Attributes are matched to the key by name, so every attribute named like the key
                 // is skipped.
@@ -67,9 +67,9 @@ namespace FilteredAttributes
             return (_newKey == null ? null : _newKey.mud);
         }
 
-        public override String ObjectName { get { return InternalSource.iqo; } }
-        public override dk.ObjectResolver GetObjectResolver() { return InternalSource.ira.GetObjectResolver(); }
-        public override Access.AccessFlags AccessFlags { get { return InternalSource.iqt; } }
+        public override String ObjectName { get { return InternalSource.Name; } }
+        public override dk.ObjectResolver GetObjectResolver() { return InternalSource.Provider.GetObjectResolver(); }
+        public override Access.AccessFlags AccessFlags { get { return InternalSource.Flags; } }
 
         public override Stream GetStream()
         {
@@ -85,7 +85,7 @@ namespace FilteredAttributes
         public override qk.AccessControlList Definition { get { return InnerSource.Definition; } }
         public override void UpdateDeclaredParameters(qk.AccessControlList value) { InnerSource.UpdateDeclaredParameters(value); }
 
-        public SettingsBaseType InnerSource { get { return InternalSource.irm; } }
+        public SettingsBaseType InnerSource { get { return InternalSource.Package; } }
 
         private fy.SyncItem InternalSource { get { return _source; } }
     }

@@ -49,11 +49,11 @@ namespace MetaKeys
             // Root-level "LM/W3SVC" values on either side are left to the chained result.
             if (attributeData.Name == "value" && destAttributeData.GetValue<string>() != "LM/W3SVC" && attributeData.GetValue<string>() != "LM/W3SVC")
             {
-                if (source != null && source.iqu != null)
+                if (source != null && source.Parent != null)
                 {
                     // The value counts as equal when it matches the parent path of the source
                     // ignoring case; with no parent to check, any difference is ignored.
-                    if (source.iqu.irc.Equals(attributeData.GetValue<string>(), StringComparison.OrdinalIgnoreCase))
+                    if (source.Parent.ProviderPath.Equals(attributeData.GetValue<string>(), StringComparison.OrdinalIgnoreCase))
                     {
                         return 0;
                     }
@@ -72,9 +72,9 @@ namespace MetaKeys
         /// </summary>
         public override void AddChild(SyncContext context, fy.SyncItem source, ref fy.SyncItem addChildParameters, ref bool passThrough)
         {
-            if (IsLMWebSiteProperty(addChildParameters) && source != null && source.iqo == "metaKey")
+            if (IsLMWebSiteProperty(addChildParameters) && source != null && source.Name == "metaKey")
             {
-                string sourcePath = source.irc.ToUpperInvariant();
+                string sourcePath = source.ProviderPath.ToUpperInvariant();
                 addChildParameters = context.WithAttribute(addChildParameters, new nb.AttributeData("value", sourcePath));
             }
         }
@@ -84,9 +84,9 @@ namespace MetaKeys
         /// </summary>
         public override void Update(SyncContext context, fy.SyncItem source, ref fy.SyncItem updateParameters, ref bool passThrough)
         {
-            if (IsLMWebSiteProperty(updateParameters) && source != null && source.iqu != null && source.iqu.iqo == "metaKey")
+            if (IsLMWebSiteProperty(updateParameters) && source != null && source.Parent != null && source.Parent.Name == "metaKey")
             {
-                string sourcePath = source.iqu.irc.ToUpperInvariant();
+                string sourcePath = source.Parent.ProviderPath.ToUpperInvariant();
                 updateParameters = context.WithAttribute(updateParameters, new nb.AttributeData("value", sourcePath));
             }
         }
@@ -95,7 +95,7 @@ namespace MetaKeys
         {
             ml.ConfigAttribute data;
             // Metabase property 2103 is the app root (MD_APP_ROOT).
-            if (o.iqo == "metaProperty" && o.iqs.fhl("propertyId", out data) && data.GetValue<string>() == "2103" /* MD_APP_ROOT */)
+            if (o.Name == "metaProperty" && o.Attributes.TryGetValue("propertyId", out data) && data.GetValue<string>() == "2103" /* MD_APP_ROOT */)
             {
                 return true;
             }

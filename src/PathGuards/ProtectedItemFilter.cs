@@ -45,25 +45,25 @@ namespace PathGuards
         {
             // The same check runs at pre-sync and on both source and destination items, so a
             // protected item is caught whichever side the delete reaches.
-            if (syncContext.IsDeleting && Contains(syncContext.DestinationObject.iqo))
+            if (syncContext.IsDeleting && Contains(syncContext.DestinationObject.Name))
             {
-                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncContext.DestinationObject.iqo, ProviderName });
+                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncContext.DestinationObject.Name, ProviderName });
             }
         }
 
         public override void SyncSource(SyncContext context, fy.SyncItem syncObject, ref bool cancel)
         {
-            if (context.IsDeleting && Contains(syncObject.iqo))
+            if (context.IsDeleting && Contains(syncObject.Name))
             {
-                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncObject.iqo, ProviderName });
+                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncObject.Name, ProviderName });
             }
         }
 
         public override void SyncDestination(SyncContext context, fy.SyncItem syncObject, ref bool cancel)
         {
-            if (context.IsDeleting && Contains(syncObject.iqo))
+            if (context.IsDeleting && Contains(syncObject.Name))
             {
-                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncObject.iqo, ProviderName });
+                throw new Microsoft.Web.Deployment.DeploymentException(_errorMessageResourceKey, new object[] { syncObject.Name, ProviderName });
             }
         }
 

@@ -40,13 +40,13 @@ namespace PathRules
 
         internal PathRule(SyncItem item, string pathRoot, string configPathRoot)
         {
-            _name = item.ira.ProviderName;
+            _name = item.Provider.ProviderName;
             _attributes = new SettingsCollection(_name);
-            _path = item.irc;
+            _path = item.ProviderPath;
 
-            if (item.iqy != null)
+            if (item.ProviderInfo != null)
             {
-                _attributes = item.iqy.Target;
+                _attributes = item.ProviderInfo.Target;
             }
 
             if (string.Equals(_name, "setAcl", StringComparison.OrdinalIgnoreCase))

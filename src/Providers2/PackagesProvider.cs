@@ -52,7 +52,7 @@ namespace Providers2
         {
             // Flags a source item whose value is "packages", compared without case, so cof can
             // treat that folder differently.
-            var isPackagesFolder = String.Equals(source.iqp.GetValue<string>(), PackagesFolderName, StringComparison.OrdinalIgnoreCase);
+            var isPackagesFolder = String.Equals(source.KeyAttribute.GetValue<string>(), PackagesFolderName, StringComparison.OrdinalIgnoreCase);
             return cof(source, pathDepth, simulate, isPackagesFolder);
         }
     }

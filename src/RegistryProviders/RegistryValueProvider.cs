@@ -234,10 +234,10 @@ namespace RegistryProviders
 
             // The valueType string must exactly match a RegistryValueKind member name, since the
             // parse is case-sensitive. An unmatched name throws.
-            RegistryValueKind valueKind = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), source.iqs["valueType"].GetValue<string>(), false);
+            RegistryValueKind valueKind = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), source.Attributes["valueType"].GetValue<string>(), false);
             object valueData = GetRegValue(
                 valueKind,
-                source.iqs["value"].GetValue<string>());
+                source.Attributes["value"].GetValue<string>());
 
             using (RegistryKey valueRoot = jw.RegistryHelper.hfm(this.NormalizedPath, true, true, true))
             {

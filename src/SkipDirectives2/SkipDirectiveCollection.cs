@@ -367,10 +367,10 @@ namespace SkipDirectives2
                 if (directive.Enabled &&
                     directive.MatchesProvider(skipObject))
                 {
-                    skipObject.iqx.Trace(
+                    skipObject.Context.Trace(
                         new aai.ProgressEvent(directive.Name,
-                            skipObject.iqo,
-                            skipObject.irc));
+                            skipObject.Name,
+                            skipObject.ProviderPath));
                     return true;
                 }
             }
@@ -405,10 +405,10 @@ namespace SkipDirectives2
                     directive.MatchesAllProviders(skipObject, hasStrictObjectTypeMatch))
                 {
                     matchedDirective = directive;
-                    skipObject.iqx.Trace(
+                    skipObject.Context.Trace(
                         new aai.ProgressEvent(directive.Name,
-                            skipObject.iqo,
-                            skipObject.irc));
+                            skipObject.Name,
+                            skipObject.ProviderPath));
                     return true;
                 }
             }

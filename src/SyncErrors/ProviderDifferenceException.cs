@@ -26,9 +26,9 @@ namespace SyncErrors
             get
             {
                 string paramNames = BuildDifferenceDetails(this.source, this.destination, true, this.syncPluginsPresent);
-                string srcName = this.source.irc;
-                string destName = this.destination.irc;
-                return an.StringFormatter.Format(StringResources.ObjectsDiffer_Source_Dest, new object[] { this.destination.iqo, srcName, destName, paramNames });
+                string srcName = this.source.ProviderPath;
+                string destName = this.destination.ProviderPath;
+                return an.StringFormatter.Format(StringResources.ObjectsDiffer_Source_Dest, new object[] { this.destination.Name, srcName, destName, paramNames });
             }
         }
 
@@ -42,21 +42,21 @@ namespace SyncErrors
             string srcAppName;
             // With dest-specific params included, the destination's own parameter name is skipped
             // in the comparison.
-            if(includeDestSpecificSyncParams && destinationManifest.iqp != null)
+            if(includeDestSpecificSyncParams && destinationManifest.KeyAttribute != null)
             {
-                srcAppName = destinationManifest.iqp.Name;
+                srcAppName = destinationManifest.KeyAttribute.Name;
             }
             else
             {
                 srcAppName = string.Empty;
             }
 
-            foreach(ml.ConfigAttribute lp in destinationManifest.iqs)
+            foreach(ml.ConfigAttribute lp in destinationManifest.Attributes)
             {
                 if(!System.String.Equals(srcAppName, lp.Name, System.StringComparison.OrdinalIgnoreCase))
                 {
                     ml.ConfigAttribute srcParam;
-                    if(!sourceManifest.iqs.fhl(lp.Name, out srcParam) || !srcParam.Equals(lp))
+                    if(!sourceManifest.Attributes.TryGetValue(lp.Name, out srcParam) || !srcParam.Equals(lp))
                     {
                         if(error.Length > 0)
                         {
@@ -74,10 +74,10 @@ namespace SyncErrors
             }
 
             // Params present on the source and not on the destination.
-            foreach(ml.ConfigAttribute lp in sourceManifest.iqs)
+            foreach(ml.ConfigAttribute lp in sourceManifest.Attributes)
             {
                 ml.ConfigAttribute destParam;
-                if(destinationManifest.iqs.fhl(lp.Name, out destParam))
+                if(destinationManifest.Attributes.TryGetValue(lp.Name, out destParam))
                 {
                     continue;
                 }
@@ -94,10 +94,10 @@ namespace SyncErrors
             {
                 // When no parameter differs, a checksum mismatch is named if sync plugins exist
                 // and the provider is not the fallback; otherwise "parameters" is given.
-                if(syncPluginsPresent && destinationManifest.ira.GetType() != typeof(tg.FallbackProvider) && sourceManifest.ira.mnq != destinationManifest.ira.mnq)
+                if(syncPluginsPresent && destinationManifest.Provider.GetType() != typeof(tg.FallbackProvider) && sourceManifest.Provider.mnq != destinationManifest.Provider.mnq)
                 {
                     error.Append("checksum");
-                    error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { sourceManifest.ira.mnq, destinationManifest.ira.mnq }));
+                    error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { sourceManifest.Provider.mnq, destinationManifest.Provider.mnq }));
                 }
                 else
                 {

@@ -28,8 +28,8 @@ namespace SystemInfoComparison
         {
             SyncItem source = context.SourceObject;
             SyncItem destination = context.DestinationObject;
-            XPathNavigator sourceXmlData = (XPathNavigator)source.cbz("GetSystemInfo", new object[] { });
-            XPathNavigator destinationXmlData = (XPathNavigator)destination.cbz("GetSystemInfo", new object[] { });
+            XPathNavigator sourceXmlData = (XPathNavigator)source.Invoke("GetSystemInfo", new object[] { });
+            XPathNavigator destinationXmlData = (XPathNavigator)destination.Invoke("GetSystemInfo", new object[] { });
             PathReplacer xmlSystemInfo = new PathReplacer(sourceXmlData, destinationXmlData);
             context.SetState(this.GetType().ToString() , xmlSystemInfo);
         }
@@ -52,7 +52,7 @@ namespace SystemInfoComparison
 
         public override void Update(SyncContext context, SyncItem ownerSet, ref SyncItem collection, ref bool shouldUpdateSetObject)
         {
-            foreach (ConfigAttribute key in collection.iqs)
+            foreach (ConfigAttribute key in collection.Attributes)
             {
                 if ((key.Kind & AttributeKind.Path) == AttributeKind.Path)
                 { 

@@ -100,6 +100,14 @@ namespace fy
         }
 
         /// <summary>
+        /// The provider settings the object was made from, or null for an object its parent made.
+        /// </summary>
+        public Providers4.ProviderInfo ProviderInfo
+        {
+            get { return _provider.Info; }
+        }
+
+        /// <summary>
         /// The kind of the object, such as dirPath or filePath.
         /// </summary>
         public string Name

@@ -130,12 +130,12 @@ namespace App.Gac
             bool isSourcePathAbsolute = false;
             ml.ConfigAttribute attributeData;
             // When the attribute is missing, the source is treated as not absolute.
-            if (sourceExtendedAttributes.iqs.fhl(GacInstallProvider.IsAbsolutePathAttributeName, out attributeData))
+            if (sourceExtendedAttributes.Attributes.TryGetValue(GacInstallProvider.IsAbsolutePathAttributeName, out attributeData))
             {
                 isSourcePathAbsolute = attributeData.GetValue<bool>();
             }
 
-            GacInstallProvider sourceEntryPoint = sourceExtendedAttributes.ira as GacInstallProvider;
+            GacInstallProvider sourceEntryPoint = sourceExtendedAttributes.Provider as GacInstallProvider;
             if (sourceEntryPoint != null)
             {
                 if (Paths2.PathHelper.IsFullyQualified(this.AssemblyPath) && (!isSourcePathAbsolute))
@@ -159,7 +159,7 @@ namespace App.Gac
                     {
                         // The write stream is closed before the copy or install reads the temp
                         // file.
-                        using (Stream sourceStream = sourceExtendedAttributes.cbj())
+                        using (Stream sourceStream = sourceExtendedAttributes.GetStream())
                         {
                             Streams.StreamHelper.CopyStreamWithBuffer(sourceStream, tempFileStream, this.mnu.CopyBuffer);
                         }

@@ -28,9 +28,9 @@ namespace App.Rules.Events
         {
             get
             {
-                string sind = sourceEntry.irc;
+                string sind = sourceEntry.ProviderPath;
                 string dind = SyncErrors.ProviderDifferenceException.BuildDifferenceDetails(sourceEntry, destinationEntry, false, sizeOnly);
-                return an.StringFormatter.Format(Deployment.Resources.StringResources.RuleReplaceSource, sourceEntry.iqo, sind, dind, rule.ProviderName);
+                return an.StringFormatter.Format(Deployment.Resources.StringResources.RuleReplaceSource, sourceEntry.Name, sind, dind, rule.ProviderName);
             }
         }
 

@@ -67,7 +67,7 @@ namespace App.Sync.Diff
                 // Trimming the shared ends first shrinks the O(mn) matrix to the part that really
                 // differs. For example [A,B,C] against [A,X,C] leaves only [B] against [X], a 2 by
                 // 2 matrix.
-                prefixChanges.Add(new gq.SyncChange(Sequences.SequenceKind.Symmetric, before[startBefore], after[startAfter]));
+                prefixChanges.Add(new gq.SyncChange(Sequences.SequenceKind.Update, before[startBefore], after[startAfter]));
                 startBefore++;
                 startAfter++;
             }
@@ -78,7 +78,7 @@ namespace App.Sync.Diff
             {
                 // The bounds checks in both loops stop an element already used by the prefix from
                 // also being taken as suffix. This matters when one list is a prefix of the other.
-                suffixChanges.Add(new gq.SyncChange(Sequences.SequenceKind.Symmetric, before[endBefore], after[endAfter]));
+                suffixChanges.Add(new gq.SyncChange(Sequences.SequenceKind.Update, before[endBefore], after[endAfter]));
                 endBefore--;
                 endAfter--;
             }
@@ -175,7 +175,7 @@ namespace App.Sync.Diff
                 {
                     // Symmetric, because item *is* in both enumerations, and we're
                     // doing reverse generation. :D 
-                    current.Attachment = new gq.SyncChange(Sequences.SequenceKind.Symmetric,
+                    current.Attachment = new gq.SyncChange(Sequences.SequenceKind.Update,
                         beforeItems[x - 1], afterItems[y - 1]);
                     // Push item and its predececessor pair onto the stack.
                     executions.Push(current);
@@ -191,7 +191,7 @@ namespace App.Sync.Diff
                     if (y > 0 && (x == 0 || lcsLengths[x, y - 1] >= lcsLengths[x - 1, y]))
                     {
                         // Assymetric addition to 2nd enumerations
-                        current.Attachment = new gq.SyncChange(Sequences.SequenceKind.RightInsert,
+                        current.Attachment = new gq.SyncChange(Sequences.SequenceKind.Add,
                             null, afterItems[y - 1]);
                         // Push item and its predecessor pair onto the stack.
                         executions.Push(current);
@@ -203,7 +203,7 @@ namespace App.Sync.Diff
                     else if (x > 0 && (y == 0 || lcsLengths[x, y - 1] < lcsLengths[x - 1, y]))
                     {
                         // Assymetric addition to first enumeration
-                        current.Attachment = new gq.SyncChange(Sequences.SequenceKind.LeftInsert, beforeItems[x - 1], null);
+                        current.Attachment = new gq.SyncChange(Sequences.SequenceKind.Delete, beforeItems[x - 1], null);
                         // Push item and its predecessor pair onto the stack.
                         executions.Push(current);
                         // The pair (0, 0) matches no branch and is simply dropped, which ends that
