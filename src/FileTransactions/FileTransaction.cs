@@ -47,7 +47,7 @@ namespace FileTransactions
         /// <summary>
         /// Writing this flag sets IsCommitted, so a derived type must accept the internal setter.
         /// </summary>
-        bool ty.IChangeTracked.mjh
+        bool ty.IChangeTracked.IsEnabled
         {
             get { return this.IsCommitted; }
             set { this.IsCommitted = value; }

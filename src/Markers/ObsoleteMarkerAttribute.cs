@@ -3,9 +3,9 @@ using System;
 namespace Markers
 {
     /// <summary>
-    /// May appear once on a struct and is not inherited.
+    /// Marks a built-in skip directive class; may appear once on a class and is not inherited.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ObsoleteMarkerAttribute : Attribute
     {
         public ObsoleteMarkerAttribute()

@@ -81,7 +81,7 @@ namespace PackageReaders
                 XPathDocument parametersDocument = new XPathDocument(xmlReader);
                 _remoteParameters = new qk.AccessControlList();
                 // Parameters from the package are loaded under the "Remote" name.
-                _remoteParameters.gcw(parametersDocument.CreateNavigator(), "Remote");
+                _remoteParameters.AddParameters(parametersDocument.CreateNavigator(), "Remote");
             }
         }
 

@@ -5,12 +5,12 @@ namespace Packages
     /// </summary>
     public interface IPackageInfo
     {
-        string Title { get; }
+        string ProviderName { get; }
 
-        string Description { get; }
+        string DisplayName { get; }
 
-        string Publisher { get; }
+        string Description2 { get; }
 
-        string Location { get; }
+        string Category { get; }
     }
 }

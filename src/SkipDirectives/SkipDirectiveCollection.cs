@@ -110,7 +110,7 @@ namespace SkipDirectives
             foreach (SkipDirectiveSet skipSet in this)
             {
                 XmlElement skipNode = document.CreateElement("skipDirective");
-                skipNode.SetAttribute("name", skipSet.Name);
+                skipNode.SetAttribute("name", skipSet.ProviderName);
                 skipNode.SetAttribute("enabled", skipSet.Enabled.ToString());
                 foreach (ObjectAttribute item in skipSet)
                 {

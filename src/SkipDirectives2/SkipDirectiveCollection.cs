@@ -108,7 +108,7 @@ namespace SkipDirectives2
             foreach (SkipDirectiveSet directive in this.items)
             {
                 StringBuilder builder = new StringBuilder();
-                builder.Append(directive.Name);
+                builder.Append(directive.ProviderName);
                 builder.Append(":");
                 builder.Append(directive.Enabled.ToString());
                 builder.Append(":");
@@ -367,10 +367,10 @@ namespace SkipDirectives2
                 if (directive.Enabled &&
                     directive.MatchesProvider(skipObject))
                 {
-                    skipObject.iqx.Trace(
-                        new aai.ProgressEvent(directive.Name,
-                            skipObject.iqo,
-                            skipObject.irc));
+                    skipObject.Context.Trace(
+                        new aai.ProgressEvent(directive.ProviderName,
+                            skipObject.Name,
+                            skipObject.ProviderPath));
                     return true;
                 }
             }
@@ -405,10 +405,10 @@ namespace SkipDirectives2
                     directive.MatchesAllProviders(skipObject, hasStrictObjectTypeMatch))
                 {
                     matchedDirective = directive;
-                    skipObject.iqx.Trace(
-                        new aai.ProgressEvent(directive.Name,
-                            skipObject.iqo,
-                            skipObject.irc));
+                    skipObject.Context.Trace(
+                        new aai.ProgressEvent(directive.ProviderName,
+                            skipObject.Name,
+                            skipObject.ProviderPath));
                     return true;
                 }
             }

@@ -8,6 +8,11 @@ using Deployment.Resources;
 using Packages;
 using XmlUtilities;
 using an;
+using en;
+using fy;
+using la;
+using Model.NamedItem;
+using ty;
 
 namespace SkipRules
 {
@@ -15,7 +20,7 @@ namespace SkipRules
     /// A named set of skip rules, each matched against a sync object. Rule names are
     /// case-insensitive and at most one rule exists per name.
     /// </summary>
-    [DebuggerDisplay("Name = {Name,nq}, Enabled = {Enabled}, {GetDirectiveString(),nq}")]
+    [DebuggerDisplay("Name = {ProviderName,nq}, Enabled = {Enabled}, {GetDirectiveString(),nq}")]
     public class SkipDirectiveSet : IEnumerable<ObjectAttribute>, IEnumerable, IPackageInfo, IParameterSerializable, IChangeTracked
     {
         private Dictionary<string, ObjectAttribute> _directiveElements;
@@ -201,7 +206,7 @@ namespace SkipRules
         {
             // Throws on a duplicate name, compared case-insensitively. The change flag is set only
             // after the add succeeds.
-            _directiveElements.Add(element.Name, element);
+            _directiveElements.Add(element.ObjectName, element);
             _collectionChanged = true;
         }
 
@@ -282,7 +287,7 @@ namespace SkipRules
                 {
                     directive.Append(",");
                 }
-                directive.Append(directiveElement.Name);
+                directive.Append(directiveElement.ObjectName);
                 directive.Append("=");
                 if (directiveElement.Value.IndexOf('"') == -1)
                 {
@@ -318,22 +323,22 @@ namespace SkipRules
             }
         }
 
-        public string Name
+        public string ProviderName
         {
             get { return _name; }
         }
 
-        public string RuleName
+        public string DisplayName
         {
             get { return _name; }
         }
 
-        public string DirectiveText
+        public string Description2
         {
             get { return StringFormatter.Format(StringResources.DescriptionSkipDirective, new object[] { _name }); }
         }
 
-        public virtual string ExtraInfo
+        public virtual string Category
         {
             get { return string.Empty; }
         }
@@ -342,7 +347,7 @@ namespace SkipRules
         /// The explicit interface implementation forwards to the public property so that both views
         /// share one flag.
         /// </summary>
-        bool IChangeTracked.IsModified
+        bool IChangeTracked.IsEnabled
         {
             get
             {

@@ -166,7 +166,7 @@ namespace Deployment.Settings {
         /// Change tracking is the same state as IsEnabled. Reading it reports true if either the
         /// path flag or the component collection has changes.
         /// </summary>
-        bool ty.IChangeTracked.IsChanged {
+        bool ty.IChangeTracked.IsEnabled {
             get {
                 return IsEnabled;
             }

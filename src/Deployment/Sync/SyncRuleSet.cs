@@ -18,7 +18,7 @@ namespace Deployment.Sync
 		private ou.ProviderCollection rules;
 		private bool whatIf;
 
-		private os.CancelCheck host;
+		private Callbacks.CancelCheck host;
 		private qk.AccessControlList declaredParameters;
 		private bool useChecksum;
 		private bool appStoreEnabled = true;
@@ -159,7 +159,7 @@ namespace Deployment.Sync
 					var xMLDoc = new XmlDocument();
 					xMLDoc.XmlResolver = null;
 					xMLDoc.Load(reader);
-					this.declaredParameters.Load(xMLDoc.CreateNavigator(), "Remote");
+					this.declaredParameters.AddParameters(xMLDoc.CreateNavigator(), "Remote");
 				}
 			}
 		}
@@ -306,7 +306,7 @@ namespace Deployment.Sync
 				this.doNotDelete = value;
 			}
 		}
-		public os.CancelCheck Host
+		public Callbacks.CancelCheck Host
 		{
 			get
 			{

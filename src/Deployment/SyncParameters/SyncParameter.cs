@@ -20,6 +20,7 @@ using SyncRules;
 using Text;
 using Validation;
 using an;
+using qk;
 
 
 namespace Deployment.SyncParameters
@@ -362,7 +363,7 @@ namespace Deployment.SyncParameters
 
         #region Internal Section
 
-        bool IChangeTracked.IsDirty
+        bool IChangeTracked.IsEnabled
         {
             get
             {

@@ -1,4 +1,4 @@
-namespace Model.ToggleAccess
+namespace ty
 {
     /// <summary>
     /// IsEnabled is read-write, so callers can both query the state and change it.

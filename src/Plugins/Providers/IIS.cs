@@ -147,7 +147,7 @@ namespace Plugins.Providers {
             if (right == null) {
                 return 1;
             }
-            return string.Compare(left.Title, right.Title, System.StringComparison.OrdinalIgnoreCase);
+            return string.Compare(left.ProviderName, right.ProviderName, System.StringComparison.OrdinalIgnoreCase);
         }
         /// <summary>
         /// Same ordering as CompareByTitle, but keyed on Type.FullName.

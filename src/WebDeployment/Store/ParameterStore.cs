@@ -550,13 +550,13 @@ namespace WebDeployment.Store
                 }
                 else
                 {
-                    parameters.AddItem(new SyncParameter(parameter));
+                    parameters.Add(new SyncParameter(parameter));
                 }
                 knownNames.Add(parameter.Name);
             }
             foreach (SyncParameter parameter in deferred)
             {
-                parameters.AddItem(new SyncParameter(parameter));
+                parameters.Add(new SyncParameter(parameter));
             }
             return ApplyProviderValues(path, parameters);
         }
@@ -605,7 +605,7 @@ namespace WebDeployment.Store
             {
                 if ((parameter.Tag & OptionFlags.Generated) != OptionFlags.Generated)
                 {
-                    parameters.AddItem(new SyncParameter(parameter));
+                    parameters.Add(new SyncParameter(parameter));
                 }
             }
 
@@ -715,7 +715,7 @@ namespace WebDeployment.Store
             }
 
             parameters = ApplyProviderValues(String.Empty, parameters);
-            parameters.AddItem(ProviderUtilities.CreateDefaultDatabaseReplacement());
+            parameters.Add(ProviderUtilities.CreateDefaultDatabaseReplacement());
             foreach (DiscoveryEntry database in DeployContext.PopulateEntryPaths(String.Empty, new List<DiscoveryEntry>()))
             {
                 string connectionString = parameters[database.ParamName].Value;

@@ -60,7 +60,7 @@ namespace App.Extensions.Links
                         // An unknown name with a valid enabled value is ignored without an error.
                         if (this.TryGetExtension(name, out extension))
                         {
-                            extension.DisableLink = isExtensionEnabled;
+                            extension.DisableLink = !isExtensionEnabled;
                         }
                     }
                     else
@@ -118,7 +118,7 @@ namespace App.Extensions.Links
         {
             foreach (Type type in Plugins.Providers.ProviderCatalog.BindingTypes)
             {
-                SyncProviders.SyncProviderBase extension = SyncProviders.SyncProviderBase.cqm(type);
+                SyncProviders.SyncProviderBase extension = SyncProviders.SyncProviderBase.CreateProvider(type);
                 this.AddExtension(extension);
             }
         }
