@@ -22,7 +22,7 @@ namespace FileTimeRules
                 return 0;
             }
             else if (context.IsForced && 
-                oldElement.iqo.Equals("filePath", StringComparison.Ordinal) && 
+                oldElement.Name.Equals("filePath", StringComparison.Ordinal) && 
                 oldAttribute.Name.Equals("lastWriteTime", StringComparison.Ordinal))
             {
                 return 0;

@@ -36,7 +36,7 @@ namespace SourceSkipRules {
         public override void SyncSource(SyncContext context, SyncItem source, ref bool include) {
             // Only items still included are checked, so a skip by an earlier rule is not traced a
             // second time.
-            if (include && !source.IsValid) {
+            if (include && !source.Succeeded) {
                 context.DestinationObject.Context.Trace(new SourceSkipIssue(source));
                 include = false;
             }

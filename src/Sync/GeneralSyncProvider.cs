@@ -1,6 +1,6 @@
 using System;
 using App.Util.Dates;
-using cg;
+using TargetAttributes;
 using Deployment.Resources;
 using FileTimes;
 using fy;

@@ -2,7 +2,7 @@ using System;
 using App.Attributes;
 using App.IisVersions;
 using App.SystemInfoCache;
-using cg;
+using TargetAttributes;
 using Deployment.Resources;
 using fy;
 using gv;

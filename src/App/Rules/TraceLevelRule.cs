@@ -41,7 +41,7 @@ namespace App.Rules
         {
             // The level is read after the sync, so it reflects what the destination actually
             // logged.
-            TraceLevel traceLevel = operationContext.DestinationObject.iqx.MinimumTraceLevel;
+            TraceLevel traceLevel = operationContext.DestinationObject.Context.MinimumTraceLevel;
             if (ShouldIFire(traceLevel))
             {
                 throw new DeploymentException(Deployment.Resources.StringResources.DependencySyncFailure, this.ProviderName, traceLevel);
