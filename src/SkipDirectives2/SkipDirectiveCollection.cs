@@ -108,7 +108,7 @@ namespace SkipDirectives2
             foreach (SkipDirectiveSet directive in this.items)
             {
                 StringBuilder builder = new StringBuilder();
-                builder.Append(directive.Name);
+                builder.Append(directive.ProviderName);
                 builder.Append(":");
                 builder.Append(directive.Enabled.ToString());
                 builder.Append(":");
@@ -368,7 +368,7 @@ namespace SkipDirectives2
                     directive.MatchesProvider(skipObject))
                 {
                     skipObject.Context.Trace(
-                        new aai.ProgressEvent(directive.Name,
+                        new aai.ProgressEvent(directive.ProviderName,
                             skipObject.Name,
                             skipObject.ProviderPath));
                     return true;
@@ -406,7 +406,7 @@ namespace SkipDirectives2
                 {
                     matchedDirective = directive;
                     skipObject.Context.Trace(
-                        new aai.ProgressEvent(directive.Name,
+                        new aai.ProgressEvent(directive.ProviderName,
                             skipObject.Name,
                             skipObject.ProviderPath));
                     return true;
