@@ -132,7 +132,7 @@ namespace SyncEngine
                 // Parameters are compared both ways: declared but absent or changed, and present
                 // but no longer declared. Each difference counts once.
                 if (destination.Package != null) {
-                    qk.AccessControlList parameters = destination.Package.Parameters;
+                    qk.AccessControlList parameters = destination.Package.Definition;
                     foreach (Deployment.SyncParameters.SyncParameter current in _ruleSet.DeclaredParameters) {
                         Deployment.SyncParameters.SyncParameter existing;
                         if (parameters.TryGetParameter(current.Name, out existing)) {

@@ -67,7 +67,7 @@ namespace SyncErrors
                         // gives just the name.
                         if(srcParam != null)
                         {
-                            error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { srcParam.mue.jpb, lp.mue.jpb }));
+                            error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { srcParam.Value.ValueText, lp.Value.ValueText }));
                         }
                     }
                 }
@@ -94,10 +94,10 @@ namespace SyncErrors
             {
                 // When no parameter differs, a checksum mismatch is named if sync plugins exist
                 // and the provider is not the fallback; otherwise "parameters" is given.
-                if(syncPluginsPresent && destinationManifest.Provider.GetType() != typeof(tg.FallbackProvider) && sourceManifest.Provider.mnq != destinationManifest.Provider.mnq)
+                if(syncPluginsPresent && destinationManifest.Provider.GetType() != typeof(tg.FallbackProvider) && sourceManifest.Provider.ContentHash != destinationManifest.Provider.ContentHash)
                 {
                     error.Append("checksum");
-                    error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { sourceManifest.Provider.mnq, destinationManifest.Provider.mnq }));
+                    error.Append(an.StringFormatter.FormatInvariant("['{0}','{1}']", new object[] { sourceManifest.Provider.ContentHash, destinationManifest.Provider.ContentHash }));
                 }
                 else
                 {

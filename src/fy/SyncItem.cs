@@ -186,7 +186,7 @@ namespace fy
         /// <summary>
         /// The package this object belongs to, or null outside a package.
         /// </summary>
-        public SettingsBase.SettingsBaseType Package
+        internal SettingsBase.SettingsBaseType Package
         {
             get
             {
