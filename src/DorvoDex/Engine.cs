@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+using Deployment.Options;
+using Deployment.Resources;
+using Deployment.Settings;
+using Deployment.Sync;
+using fy;
+
+namespace DorvoDex
+{
+    /// <summary>
+    /// Runs a parsed command line through the engine: dump lists the objects of the source, sync
+    /// makes the destination match the source under the rules, links and skip directives given,
+    /// and prints the change summary.
+    /// </summary>
+    internal static class Engine
+    {
+        internal static void Run(CommandLine commandLine, TextWriter output)
+        {
+            DeploymentOptions sourceOptions = CreateOptions(commandLine, output);
+            using (SyncItem source = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Source), sourceOptions))
+            {
+                if (commandLine.Verb == "dump")
+                {
+                    Dump(source, output);
+                    return;
+                }
+
+                if (commandLine.Dest == null)
+                {
+                    throw new ArgumentException(String.Format(System.Globalization.CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "dest"), "dest");
+                }
+                DeploymentOptions destinationOptions = CreateOptions(commandLine, output);
+                using (SyncItem destination = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Dest), destinationOptions))
+                {
+                    SyncReporting.SyncResults results = source.SyncTo(destination, CreateRuleSet(commandLine));
+                    output.WriteLine(results.CreateNavigator().OuterXml);
+                }
+            }
+        }
+
+        private static DeploymentOptions CreateOptions(CommandLine commandLine, TextWriter output)
+        {
+            DeploymentOptions options = new DeploymentOptions();
+            options.TraceMessage += (sender, traceEvent) =>
+            {
+                if (traceEvent.Level <= TraceLevel.Info)
+                {
+                    output.WriteLine(traceEvent.Message);
+                }
+            };
+            foreach (SyncProviders.SyncProviderBase link in options.LinkExtensions)
+            {
+                if (commandLine.EnabledLinks.Contains(link.ProviderName))
+                {
+                    link.DisableLink = false;
+                }
+                if (commandLine.DisabledLinks.Contains(link.ProviderName))
+                {
+                    link.DisableLink = true;
+                }
+            }
+            return options;
+        }
+
+        private static ProviderSettings CreateSettings(ProviderArgument argument)
+        {
+            ProviderSettings settings = new ProviderSettings(argument.Provider);
+            settings.Path = argument.Path;
+            foreach (KeyValuePair<string, string> setting in argument.Settings)
+            {
+                settings.Components[setting.Key].Value = setting.Value;
+            }
+            return settings;
+        }
+
+        /// <summary>
+        /// The default rules, with those named by -enableRule: added and those named by
+        /// -disableRule: taken out, and one skip rule for each -skip:.
+        /// </summary>
+        private static SyncRuleSet CreateRuleSet(CommandLine commandLine)
+        {
+            SyncRuleSet ruleSet = new SyncRuleSet();
+            ou.ProviderCollection defaultRules = SyncRuleSet.LoadDefaultRules();
+            foreach (string name in commandLine.EnabledRules)
+            {
+                WebDeployment.HandlerProvider rule;
+                if (!defaultRules.TryGet(name, out rule))
+                {
+                    throw new Microsoft.Web.Deployment.DeploymentException(StringResources.UnknownRule, name);
+                }
+                if (!ruleSet.Rules.Contains(name))
+                {
+                    ruleSet.Rules.Add(rule);
+                }
+            }
+            foreach (string name in commandLine.DisabledRules)
+            {
+                if (ruleSet.Rules.Contains(name))
+                {
+                    ruleSet.Rules.Remove(name);
+                }
+            }
+            int skipNumber = 0;
+            foreach (ProviderArgument skip in commandLine.Skips)
+            {
+                XmlDocument document = new XmlDocument();
+                XmlElement element = document.CreateElement("skip");
+                element.SetAttribute(skip.Provider, skip.Path);
+                foreach (KeyValuePair<string, string> setting in skip.Settings)
+                {
+                    element.SetAttribute(setting.Key, setting.Value);
+                }
+                document.AppendChild(element);
+                skipNumber++;
+                ruleSet.Rules.Add(new rn.SkipRule("skip" + skipNumber, document.DocumentElement.CreateNavigator()));
+            }
+            return ruleSet;
+        }
+
+        /// <summary>
+        /// Writes each object below the manifest the registry wraps the source in: its kind and
+        /// its full path, one object a line, parents before children.
+        /// </summary>
+        private static void Dump(SyncItem item, TextWriter output)
+        {
+            if (!item.Exists)
+            {
+                throw new Microsoft.Web.Deployment.DeploymentException(item.Error, StringResources.InvalidSource);
+            }
+            foreach (SyncItem child in item.GetChildren())
+            {
+                output.WriteLine(child.Name + " " + child.ProviderPath);
+                Dump(child, output);
+            }
+        }
+    }
+}
