@@ -42,7 +42,7 @@ namespace AppPoolSettings2
         {
             get
             {
-                PipelineMode pipelineMode = ProviderConfig.GetValue<PipelineMode>("PipelineMode", PipelineMode.Integrated);
+                PipelineMode pipelineMode = ProviderConfig.GetSettingValue<PipelineMode>("PipelineMode", PipelineMode.Integrated);
                 return pipelineMode.ToString();
             }
         }

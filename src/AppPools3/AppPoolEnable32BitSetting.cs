@@ -33,7 +33,7 @@ namespace AppPools3
         {
             get
             {
-                bool bEnable = mnv.ProviderConfig.GetValue<bool>("Enable32Bit", false);
+                bool bEnable = mnv.ProviderConfig.GetSettingValue<bool>("Enable32Bit", false);
 
                 return bEnable.ToString();
             }

@@ -325,7 +325,7 @@ namespace Discovery
                 mf.ComponentSetting attr;
                 // Only an existing component is changed. The edited entry is then republished
                 // through the event publisher.
-                if (store.Components.fmu(name, out attr))
+                if (store.Components.TryGetItem(name, out attr))
                 {
                     store.Components[name].jkr = value;
                     this.EventPublisher.ReplaceWebItem(new wp.ParameterEntry(extractIndex, store.Path, store));

@@ -94,13 +94,13 @@ namespace RecycleProviders
 
         private Shapes.Shape RecycleMode
         {
-            get { return this.mnv.Target.fmv<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
+            get { return this.mnv.Target.GetSettingValue<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
         }
 
         private int Timeout
         {
             // -1 is used when no timeout is set.
-            get { return this.mnv.Target.fmv<int>("timeout", -1); }
+            get { return this.mnv.Target.GetSettingValue<int>("timeout", -1); }
         }
 
         private string AppPool

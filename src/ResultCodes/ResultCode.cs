@@ -32,5 +32,7 @@ namespace ResultCodes
         Failure = 2,
         
         Skipped = 3,
+        
+        SetParam = 4,
     }
 }

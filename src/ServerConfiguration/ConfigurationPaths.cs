@@ -1,5 +1,8 @@
 namespace ServerConfiguration
 {
+    using rf;
+    using ip;
+    using abs;
     using System;
     using Paths2;
     using Visibility;

@@ -11,5 +11,55 @@ namespace a
         internal static int KeywordMask = -1;
 
         internal static int LevelThreshold = (int)TraceLevel.Info;
+
+        private static DeploymentSettings.RegistrySettings _settings;
+
+        /// <summary>
+        /// The tool's registry settings, read on first use.
+        /// </summary>
+        private static DeploymentSettings.RegistrySettings Settings
+        {
+            get
+            {
+                if (_settings == null)
+                {
+                    _settings = new DeploymentSettings.RegistrySettings();
+                }
+                return _settings;
+            }
+        }
+
+        /// <summary>
+        /// The registry's InstallPath; empty when absent.
+        /// </summary>
+        internal static string InstallPath
+        {
+            get { return Settings.InstallPath; }
+        }
+
+        /// <summary>
+        /// The 32-bit install path (InstallPath_x86) that a 32-bit process on 64-bit Windows reads;
+        /// empty when absent.
+        /// </summary>
+        internal static string WowInstallPath
+        {
+            get { return Settings.InstallPathX86; }
+        }
+
+        /// <summary>
+        /// The registry's Version; null when absent.
+        /// </summary>
+        internal static System.Version ProductVersionOverride
+        {
+            get { return Settings.Version; }
+        }
+
+        /// <summary>
+        /// The registry's MinimumSupportedVersion; null when absent.
+        /// </summary>
+        internal static System.Version MinimumVersionOverride
+        {
+            get { return Settings.MinimumSupportedVersion; }
+        }
     }
 }

@@ -17,6 +17,14 @@ namespace mf
             _setting = setting;
         }
 
+        /// <summary>
+        /// The provider factory whose setting this is.
+        /// </summary>
+        public yb.ProviderBase Provider
+        {
+            get { return _provider; }
+        }
+
         public string Name
         {
             get { return _setting.Name; }

@@ -234,7 +234,7 @@ namespace App.Commands
 
         private bool DontUseCommandExe
         {
-            get { return Info.Target.GetSetting<bool>("dontUseCommandExe", false); }
+            get { return Info.Target.GetSettingValue<bool>("dontUseCommandExe", false); }
         }
 
         /// <summary>
@@ -243,17 +243,17 @@ namespace App.Commands
         /// </summary>
         private int WaitAttempts
         {
-            get { return Info.Target.GetSetting<int>("waitAttempts", Context.TimeoutSeconds); }
+            get { return Info.Target.GetSettingValue<int>("waitAttempts", Context.TimeoutSeconds); }
         }
 
         private int WaitInterval
         {
-            get { return Info.Target.GetSetting<int>("waitInterval", Context.RetryCount); }
+            get { return Info.Target.GetSettingValue<int>("waitInterval", Context.RetryCount); }
         }
 
         private bool DontUseJobObject
         {
-            get { return Info.Target.GetSetting<bool>("dontUseJobObject", false); }
+            get { return Info.Target.GetSettingValue<bool>("dontUseJobObject", false); }
         }
     }
 }

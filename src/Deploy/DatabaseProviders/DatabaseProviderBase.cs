@@ -51,7 +51,7 @@ namespace Deploy.DatabaseProviders
 		/// <returns>True if the target says so or the name is a compact database file, otherwise False</returns>
 		private static bool IsSqlCeDatabase(string name, ProviderInfo providerInfo)
 		{
-			bool queryResult = providerInfo.Target.GetValue<bool>(string.Empty, false);
+			bool queryResult = providerInfo.Target.GetSettingValue<bool>(string.Empty, false);
 			if (!queryResult)
 			{
 				queryResult = SqlDatabaseProvider.IsSqlCeFile(name);

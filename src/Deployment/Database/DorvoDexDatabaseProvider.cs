@@ -79,7 +79,7 @@ namespace Deployment.Database
             {
                 // The value is read on every access and is not cached, unlike the other
                 // option-backed properties.
-                return Provider.Target.GetValue<int>("commandTimeout", DefaultCommandTimeout);
+                return Provider.Target.GetSettingValue<int>("commandTimeout", DefaultCommandTimeout);
             }
         }
 
@@ -459,7 +459,7 @@ namespace Deployment.Database
             {
                 if (!this._dropDestinationDacpac.HasValue)
                 {
-                    this._dropDestinationDacpac = Provider.Target.GetValue<bool>(
+                    this._dropDestinationDacpac = Provider.Target.GetSettingValue<bool>(
                         "dropDestinationDatabase",
                         false);
                 }
@@ -779,7 +779,7 @@ namespace Deployment.Database
                 {
                     // The value is read once and cached. The default is None, which skips action
                     // output logging.
-                    _dacpacAction = Provider.Target.GetValue<Kind2>("dacpacAction", Kind2.None);
+                    _dacpacAction = Provider.Target.GetSettingValue<Kind2>("dacpacAction", Kind2.None);
                 }
                 return _dacpacAction.Value;
             }

@@ -471,5 +471,24 @@ namespace Deployment.Options
 		{
 			return this.defaults.TryGetValue(providerName, out settings);
 		}
+		/// <summary>
+		/// Every default setting that holds a value, provider by provider.
+		/// </summary>
+		internal IEnumerable<mf.ComponentSetting> DefaultSettings
+		{
+			get
+			{
+				foreach (SettingsCollections.SettingsCollection settings in this.defaults.Values)
+				{
+					foreach (mf.ComponentSetting setting in settings)
+					{
+						if (setting.Value != null)
+						{
+							yield return setting;
+						}
+					}
+				}
+			}
+		}
 	}
 }

@@ -1,5 +1,8 @@
 namespace Deployment.Session
 {
+    using qk;
+    using fy;
+    using abn;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

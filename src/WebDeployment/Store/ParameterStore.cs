@@ -685,7 +685,7 @@ namespace WebDeployment.Store
                         if (providerKind == TimeoutLimit.DbFullSql && ScriptingDefaults.TryGetValue(component.Name, out defaultValue))
                         {
                             ComponentSetting engineType;
-                            if (String.Equals(component.Name, "CopyAllLogins", StringComparison.OrdinalIgnoreCase) && settings.Components.TryGetComponent("targetDatabaseEngineType", out engineType) && engineType.Value != null && String.Equals(engineType.Value.ToString(), "SQLAzureDatabase", StringComparison.OrdinalIgnoreCase))
+                            if (String.Equals(component.Name, "CopyAllLogins", StringComparison.OrdinalIgnoreCase) && settings.Components.TryGetItem("targetDatabaseEngineType", out engineType) && engineType.Value != null && String.Equals(engineType.Value.ToString(), "SQLAzureDatabase", StringComparison.OrdinalIgnoreCase))
                             {
                                 writer.WriteAttributeString(component.Name, "false");
                             }

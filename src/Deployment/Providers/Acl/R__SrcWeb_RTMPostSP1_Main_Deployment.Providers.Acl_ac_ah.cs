@@ -288,7 +288,7 @@ namespace Deployment.Providers.Acl
             {
                 // An unset value gives an empty string, which selects the application pool
                 // identity.
-                return ProviderInfo.Target.GetSetting<string>("setAclUser", string.Empty);
+                return ProviderInfo.Target.GetSettingValue<string>("setAclUser", string.Empty);
             }
         }
 
@@ -301,7 +301,7 @@ namespace Deployment.Providers.Acl
             {
                 if (!accessRights.HasValue)
                 {
-                    accessRights = new System.Nullable<System.Security.AccessControl.FileSystemRights>( ProviderInfo.Target.GetSetting<System.Security.AccessControl.FileSystemRights>("setAclAccess", System.Security.AccessControl.FileSystemRights.Read) );
+                    accessRights = new System.Nullable<System.Security.AccessControl.FileSystemRights>( ProviderInfo.Target.GetSettingValue<System.Security.AccessControl.FileSystemRights>("setAclAccess", System.Security.AccessControl.FileSystemRights.Read) );
                 }
 
                 return accessRights.Value;

@@ -84,11 +84,11 @@ namespace Deployment.Providers.BackupManager
         {
             path = providerInfo.Native.Path;
             ComponentSetting setting = null;
-            if (Info.Target.TryGetValue("connectionString", out setting))
+            if (Info.Target.TryGetItem("connectionString", out setting))
             {
                 connectionString = (string)setting.Value;
             }
-            if (Info.Target.TryGetValue("useLatest", out setting))
+            if (Info.Target.TryGetItem("useLatest", out setting))
             {
                 if (setting.Value == null)
                 {
@@ -377,7 +377,7 @@ namespace Deployment.Providers.BackupManager
             ComponentSetting skipInvalid;
             // skipInvalid is set so manifest entries that cannot be resolved are skipped instead
             // of failing the backup.
-            if (settings.Components.TryGetValue("skipInvalid", out skipInvalid))
+            if (settings.Components.TryGetItem("skipInvalid", out skipInvalid))
             {
                 skipInvalid.Value = true;
             }

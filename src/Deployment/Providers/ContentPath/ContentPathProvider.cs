@@ -58,7 +58,7 @@ namespace Deployment.Providers.ContentPath
             {
                 if (!_syncPackageTimeStamps.HasValue)
                 {
-                    _syncPackageTimeStamps = Info.Target.GetValueOrDefault<bool>("syncPackageTimeStamps", false);
+                    _syncPackageTimeStamps = Info.Target.GetSettingValue<bool>("syncPackageTimeStamps", false);
                 }
                 return _syncPackageTimeStamps.Value;
             }
@@ -186,7 +186,7 @@ namespace Deployment.Providers.ContentPath
             if (!SyncPackageTimeStamps)
             {
                 ComponentSetting isAppRoot = null;
-                if (appRootNode.Components.TryGetValue("isAppRoot", out isAppRoot))
+                if (appRootNode.Components.TryGetItem("isAppRoot", out isAppRoot))
                 {
                     isAppRoot.Value = true;
                 }

@@ -1,0 +1,18 @@
+namespace hh
+{
+    /// <summary>
+    /// Whether work runs under the remote agent's per-user delegation. The delegation is in effect
+    /// only when the program is hosted by the web server (the agent handler); the command-line tool
+    /// is never hosted.
+    /// </summary>
+    internal static class DiagnosticsSettings
+    {
+        /// <summary>
+        /// The default for DeploymentOptions.EnableDiagnostics.
+        /// </summary>
+        internal static bool IsEnabled()
+        {
+            return System.Web.Hosting.HostingEnvironment.IsHosted;
+        }
+    }
+}
