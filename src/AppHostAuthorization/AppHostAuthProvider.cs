@@ -36,7 +36,7 @@ namespace AppHostAuthorization
             // path is ignored with an informational trace.
             if (syncContext.HasPackage)
             {
-                if (!syncContext.Credentials.SupportsIis7)
+                if (!syncContext.Credentials.IsWebServerDirectoryAvailable)
                 {
                     throw new EncryptionException(KeyCode.AppHostAuthOverrideBadProvider, StringResources.ProviderNeedsIIS7, StringResources.ProviderNeedsIIS7);
                 }

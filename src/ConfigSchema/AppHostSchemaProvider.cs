@@ -42,7 +42,7 @@ namespace ConfigSchema
         {
             // The schema folder is opened on attribute read, so a missing or inaccessible path
             // surfaces here as a DeploymentException.
-            _pathToSchemaFile = Context.Credentials.ConfigPath;
+            _pathToSchemaFile = Context.Credentials.SchemaPath;
             try
             {
                 _schemaFolder = new ProviderFolder(_pathToSchemaFile);

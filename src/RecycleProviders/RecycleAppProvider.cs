@@ -56,7 +56,7 @@ namespace RecycleProviders
             {
                 // Recycling needs the toggle checked here; without it a package target fails with
                 // NeedIIS7ForRecycleApp.
-                if (!rf.FeatureToggles.mwr)
+                if (!rf.FeatureToggles.IsWebServerInstalled)
                 {
                     throw new xe.DeploymentBaseException(StringResources.NeedIIS7ForRecycleApp);
                 }
@@ -64,7 +64,7 @@ namespace RecycleProviders
                 return;
             }
 
-            if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.mwr)
+            if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.IsWebServerInstalled)
             {
                 string str = this.AppPool;
                 elements.Add(new nb.AttributeData(RecycleAppProvider.AppPoolAttributeName, str, pe.AttributeKind.DoNotDelete));

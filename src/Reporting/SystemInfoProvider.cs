@@ -76,7 +76,7 @@ namespace Reporting
 
                 ComponentSetting nextCheckSyncTuningSync;
                 if ((null != Info.Native) && 
-                    (Info.Native.Settings.TryGetValue("showConnectionData", out nextCheckSyncTuningSync)) &&
+                    (Info.Native.Components.TryGetItem("showConnectionData", out nextCheckSyncTuningSync)) &&
                     (null != nextCheckSyncTuningSync.Value) && ((bool)nextCheckSyncTuningSync.Value == true))
                 {
                     // When the showConnectionData setting is true, it adds 49152 hidden 'A'

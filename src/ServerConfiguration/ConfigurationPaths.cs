@@ -24,6 +24,12 @@ namespace ServerConfiguration
 
         private string _sharedConfigOverride;
 
+        private string _rootWebConfigPath;
+
+        private string _computerName;
+
+        private string _applicationPath;
+
         /// <summary>
         /// Starts from the registry's operation mode at construction and can be overridden
         /// afterwards.
@@ -167,6 +173,51 @@ namespace ServerConfiguration
             set
             {
                 _sharedConfigOverride = value;
+            }
+        }
+
+        /// <summary>
+        /// The root web.config of the framework that path expansion uses; null when not set.
+        /// </summary>
+        public string RootWebConfigPath
+        {
+            get
+            {
+                return _rootWebConfigPath;
+            }
+            set
+            {
+                _rootWebConfigPath = value;
+            }
+        }
+
+        /// <summary>
+        /// The machine whose values path expansion uses; null when not set.
+        /// </summary>
+        public string ComputerName
+        {
+            get
+            {
+                return _computerName;
+            }
+            set
+            {
+                _computerName = value;
+            }
+        }
+
+        /// <summary>
+        /// The application path that path expansion uses; null when not set.
+        /// </summary>
+        public string ApplicationPath
+        {
+            get
+            {
+                return _applicationPath;
+            }
+            set
+            {
+                _applicationPath = value;
             }
         }
 

@@ -75,14 +75,14 @@ namespace SkipDirectives
                 oldSkipSets.Clear();
                 foreach (ObjectAttribute item in skipSet)
                 {
-                    if (item.ObjectName.Equals("objectName", StringComparison.OrdinalIgnoreCase) &&
+                    if (item.Name.Equals("objectName", StringComparison.OrdinalIgnoreCase) &&
                         System.Text.RegularExpressions.Regex.IsMatch(item.Value, pattern))
                     {
                         oldSkipSets.Add(item);
 
                         // ok now build the new entries.
                         string newPath = RegexHelper.ReplaceAll(item.Value, pattern, replacement);
-                        newSkipSets.Add(new ObjectAttribute(item.ObjectName, RegexHelper.EscapeSafe(newPath)));
+                        newSkipSets.Add(new ObjectAttribute(item.Name, RegexHelper.EscapeSafe(newPath)));
                     }
                 }
 
@@ -90,7 +90,7 @@ namespace SkipDirectives
                 // while it is enumerated; all removals run before the additions.
                 foreach (ObjectAttribute item in oldSkipSets)
                 {
-                    skipSet.RemoveRule(item.ObjectName);
+                    skipSet.RemoveRule(item.Name);
                 }
 
                 foreach (ObjectAttribute item in newSkipSets)
@@ -115,7 +115,7 @@ namespace SkipDirectives
                 foreach (ObjectAttribute item in skipSet)
                 {
                     XmlElement skipElement = document.CreateElement("skip");
-                    skipElement.SetAttribute(item.ObjectName, item.Value);
+                    skipElement.SetAttribute(item.Name, item.Value);
                     skipNode.AppendChild(skipElement);
                 }
                 root.AppendChild(skipNode);

@@ -42,7 +42,7 @@ namespace Deployment.AppHost
         internal AppHostConfigProvider(ProviderInfo providerSettings, DeploymentContext baseOptions)
             : base(providerSettings, baseOptions)
         {
-            if (!baseOptions.Credentials.IsAppHostAvailable)
+            if (!baseOptions.Credentials.IsWebServerDirectoryAvailable)
             {
                 throw new Microsoft.Web.Deployment.DeploymentException(StringResources.AppHostNotExist);
             }

@@ -544,7 +544,7 @@ namespace Deployment.Connections2
                     if (File.Exists(PathUtilities.PathHelper.CombinePaths(DeployStore.RootPath, "web.config")))
                     {
                         DeploymentOptions options = new DeploymentOptions();
-                        options.ExtraParameters.AppHostConfigPath = DeployStore.DefinitionManager.AppHostConfigPath;
+                        options.ExtraParameters.ApplicationHostConfigPath = DeployStore.DefinitionManager.AppHostConfigPath;
                         options.ExtraParameters.RootWebConfigPath = DeployStore.DefinitionManager.RootWebConfigPath;
                         using (ExpansionContext context = new ExpansionContext(options, null))
                         {

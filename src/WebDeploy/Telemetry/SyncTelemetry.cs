@@ -151,7 +151,7 @@ namespace WebDeploy.Telemetry
                 startEvent.Properties["VS.WebDeploy.Sync.Provider"] = providerSettings.ProviderKind.Name;
                 // The destination comes from options.ProviderSettings, not the providerSettings
                 // argument, which only supplies the provider name.
-                startEvent.Properties["VS.WebDeploy.Sync.Destination"] = ClassifyDestination(options.ProviderSettings.Location);
+                startEvent.Properties["VS.WebDeploy.Sync.Destination"] = ClassifyDestination(options.ProviderSettings.AgentServiceUrl);
                 startEvent.Properties["VS.WebDeploy.Sync.UseChecksum"] = ruleSet.UseChecksum;
                 startEvent.Properties["VS.WebDeploy.Sync.WhatIf"] = ruleSet.WhatIf;
                 TelemetryBridge.PostEvent(startEvent);
