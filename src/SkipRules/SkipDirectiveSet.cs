@@ -8,6 +8,7 @@ using Deployment.Resources;
 using Packages;
 using XmlUtilities;
 using an;
+using la;
 
 namespace SkipRules
 {
