@@ -56,7 +56,7 @@ namespace RecycleProviders
             {
                 // Recycling needs the toggle checked here; without it a package target fails with
                 // NeedIIS7ForRecycleApp.
-                if (!rf.FeatureToggles.mwr)
+                if (!rf.FeatureToggles.IsWebServerInstalled)
                 {
                     throw new xe.DeploymentBaseException(StringResources.NeedIIS7ForRecycleApp);
                 }
@@ -64,7 +64,7 @@ namespace RecycleProviders
                 return;
             }
 
-            if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.mwr)
+            if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.IsWebServerInstalled)
             {
                 string str = this.AppPool;
                 elements.Add(new nb.AttributeData(RecycleAppProvider.AppPoolAttributeName, str, pe.AttributeKind.DoNotDelete));
@@ -94,13 +94,13 @@ namespace RecycleProviders
 
         private Shapes.Shape RecycleMode
         {
-            get { return this.mnv.Target.fmv<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
+            get { return this.mnv.Target.GetSettingValue<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
         }
 
         private int Timeout
         {
             // -1 is used when no timeout is set.
-            get { return this.mnv.Target.fmv<int>("timeout", -1); }
+            get { return this.mnv.Target.GetSettingValue<int>("timeout", -1); }
         }
 
         private string AppPool
