@@ -228,10 +228,10 @@ namespace App.Sync.Diff
         /// </summary>
         bool AreEquivalent(fy.SyncItem item1, fy.SyncItem item2)
         {
-            Assemblies.AssemblyKind result = syncContext.CompareObjects(item1, item2);
-            if (result == Assemblies.AssemblyKind.Ignore)
+            global::Assemblies.AssemblyKind result = syncContext.CompareObjects(item1, item2);
+            if (result == global::Assemblies.AssemblyKind.Ignore)
                 return true;
-            if (result == Assemblies.AssemblyKind.Different || result == Assemblies.AssemblyKind.Conflicting)
+            if (result == global::Assemblies.AssemblyKind.Different || result == global::Assemblies.AssemblyKind.Conflicting)
                 return false;
             // The false argument is passed unchanged to the attribute comparison.
             return syncContext.AttributesMatch(item1, item2, false);
