@@ -114,7 +114,7 @@ namespace Deployment.Options
 			{
 				if (extension.DisableLink)
 				{
-					list.Add(extension.Name);
+					list.Add(extension.ProviderName);
 				}
 			}
 			info.AddValue("linkExtensions", list.ToArray());
