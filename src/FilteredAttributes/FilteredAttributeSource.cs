@@ -64,12 +64,12 @@ namespace FilteredAttributes
 
         public override nb.AttributeData CreateKeyAttributeData()
         {
-            return (_newKey == null ? null : _newKey.mud);
+            return (_newKey == null ? null : (nb.AttributeData)_newKey);
         }
 
-        public override String ObjectName { get { return InternalSource.Name; } }
+        public override String ProviderName { get { return InternalSource.Name; } }
         public override dk.ObjectResolver GetObjectResolver() { return InternalSource.Provider.GetObjectResolver(); }
-        public override Access.AccessFlags AccessFlags { get { return InternalSource.Flags; } }
+        public override Access.AccessFlags EntryFlags { get { return InternalSource.Flags; } }
 
         public override Stream GetStream()
         {

@@ -43,5 +43,22 @@ namespace Phases
         Completing = 7,
         
         Finished = 8,
+
+        // The kinds of a parameter entry (SyncRules.SyncRule.Kind, parameters.xml
+        // parameterEntry/@kind); Unknown is the kind of an entry that names none.
+
+        Unknown = 9,
+
+        XmlFile = 10,
+
+        TextFile = 11,
+
+        TextFilePosition = 12,
+
+        DeploymentObjectAttribute = 13,
+
+        ProviderPath = 14,
+
+        Binding = 15,
     }
 }

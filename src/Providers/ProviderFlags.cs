@@ -13,5 +13,13 @@ namespace Providers
         BitTwo = 2,
         BitFour = 4,
         BitEight = 8,
+
+        // The kinds of a parameter's validation (parameters.xml parameterValidation/@kind);
+        // AllowEmpty combines with any of them and lets an empty value pass.
+
+        Boolean = 16,
+        Enumeration = 32,
+        Regex = 64,
+        AllowEmpty = 128,
     }
 }

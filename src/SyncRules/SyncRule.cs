@@ -20,7 +20,7 @@ using Paths2;
 using Providers3;
 using Streams;
 using SyncEngine;
-using SyncRules.Phases;
+using RuleKind = Phases.Phase;
 using tg;
 using ul;
 using ur;
@@ -51,7 +51,7 @@ namespace SyncRules
         /// Lines skipped before the replacement. It is at least 1, and LineNumber exposes it.
         /// </summary>
         private int _skipCount;
-        private RuleKind _kind;
+        private RuleKind _kind = RuleKind.Unknown;
         private Regex _scope;
         private string _match;
         /// <summary>
@@ -394,10 +394,10 @@ namespace SyncRules
 
                         // Both temp files are created before it is known which one is needed. XML
                         // processing rewrites contentFile in place and leaves replacedFile unused.
-                        TempFile contentFile = TempFile.Create(".params", sourceObject.WorkingDirectory);
-                        TempFile replacedFile = TempFile.Create(".params", sourceObject.WorkingDirectory);
+                        TempFile contentFile = TempFile.Create(".params", sourceObject.Context);
+                        TempFile replacedFile = TempFile.Create(".params", sourceObject.Context);
 
-                        Stream sourceStream = sourceObject.GetReadStream();
+                        Stream sourceStream = sourceObject.GetStream();
                         try
                         {
                             Stream destinationStream = contentFile.GetWriteStream();
@@ -497,7 +497,7 @@ namespace SyncRules
                             // destinationObject.
                             ConfigAttribute attribute = sourceObject.Attributes[item.LocalName];
 
-                            destinationObject = sourceObject.CloneToDestination(new AttributeData(attribute.Subcomponent, replacementValue, attribute.Namespace));
+                            destinationObject = sourceObject.WithAttribute(new AttributeData(attribute.Name, replacementValue, attribute.Kind));
                         }
                     }
                 }
@@ -828,10 +828,10 @@ namespace SyncRules
         {
             if (contentFile == null)
             {
-                return SyncItem.Create(new FallbackProvider(sourceObject), sourceObject.ParentObject);
+                return SyncItem.Create(new FallbackProvider(sourceObject), sourceObject.Parent);
             }
 
-            return SyncItem.Create(new FileContentProvider(sourceObject, contentFile), sourceObject.ParentObject);
+            return SyncItem.Create(new FileContentProvider(sourceObject, contentFile), sourceObject.Parent);
         }
 
         /// <summary>
@@ -1081,10 +1081,10 @@ namespace SyncRules
 
             destinationObject = null;
 
-            if (sourceObject.LocalName == "virtualDirectory")
+            if (sourceObject.Name == "virtualDirectory")
             {
-                SyncItem parentObject = sourceObject.ParentObject;
-                if (parentObject == null || parentObject.LocalName != "application")
+                SyncItem parentObject = sourceObject.Parent;
+                if (parentObject == null || parentObject.Name != "application")
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "ExpectingParentApplication");
                 }
@@ -1098,18 +1098,18 @@ namespace SyncRules
                     parentPath = string.Empty;
                 }
 
-                SyncItem grandParentObject = parentObject.ParentObject;
+                SyncItem grandParentObject = parentObject.Parent;
 
                 if (grandParentObject == null)
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "NoGrandParent");
                 }
 
-                if (grandParentObject.LocalName == "site")
+                if (grandParentObject.Name == "site")
                 {
                     parentOrigin = grandParentObject.Attributes["name"].GetValue<string>() + parentPath + sourcePath;
                 }
-                else if (grandParentObject.LocalName == "appHostConfig")
+                else if (grandParentObject.Name == "appHostConfig")
                 {
                     parentOrigin = grandParentObject.Attributes["path"].GetValue<string>() + sourcePath;
                 }
@@ -1123,13 +1123,13 @@ namespace SyncRules
                     processed = true;
 
                     ConfigAttribute propertyInfo = sourceObject.Attributes["physicalPath"];
-                    destinationObject = sourceObject.CloneToDestination(new AttributeData(propertyInfo.Subcomponent, replacementValue, propertyInfo.Namespace));
+                    destinationObject = sourceObject.WithAttribute(new AttributeData(propertyInfo.Name, replacementValue, propertyInfo.Kind));
                 }
             }
-            else if (sourceObject.LocalName == "metaProperty")
+            else if (sourceObject.Name == "metaProperty")
             {
-                SyncItem parentObject = sourceObject.ParentObject;
-                if (parentObject == null || parentObject.LocalName != "metaKey")
+                SyncItem parentObject = sourceObject.Parent;
+                if (parentObject == null || parentObject.Name != "metaKey")
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "ExpectingParentMetaKey");
                 }
@@ -1139,7 +1139,7 @@ namespace SyncRules
                     processed = true;
 
                     ConfigAttribute propertyInfo = sourceObject.Attributes["value"];
-                    destinationObject = sourceObject.CloneToDestination(new AttributeData(propertyInfo.Subcomponent, replacementValue, propertyInfo.Namespace));
+                    destinationObject = sourceObject.WithAttribute(new AttributeData(propertyInfo.Name, replacementValue, propertyInfo.Kind));
                 }
             }
 
@@ -1157,24 +1157,24 @@ namespace SyncRules
 
             destinationObject = null;
 
-            if (sourceObject.LocalName == "binding")
+            if (sourceObject.Name == "binding")
             {
-                SyncItem parentObject = sourceObject.ParentObject;
+                SyncItem parentObject = sourceObject.Parent;
 
-                if (parentObject == null || parentObject.LocalName != "bindings")
+                if (parentObject == null || parentObject.Name != "bindings")
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "ExpectingParentBindings");
                 }
 
-                SyncItem grandParentObject = parentObject.ParentObject;
+                SyncItem grandParentObject = parentObject.Parent;
 
-                if (grandParentObject == null || grandParentObject.LocalName != "site")
+                if (grandParentObject == null || grandParentObject.Name != "site")
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "ExpectingGrandParentSite");
                 }
 
                 ConfigAttribute propertyInfo;
-                if (!grandParentObject.Attributes.TryGetAttribute("name", out propertyInfo))
+                if (!grandParentObject.Attributes.TryGetValue("name", out propertyInfo))
                 {
                     return processed;
                 }
@@ -1183,7 +1183,7 @@ namespace SyncRules
                 {
                     ConfigAttribute bindingInformation;
                     ConfigAttribute protocol;
-                    if (!sourceObject.Attributes.TryGetAttribute("bindingInformation", out bindingInformation) || !sourceObject.Attributes.TryGetAttribute("protocol", out protocol))
+                    if (!sourceObject.Attributes.TryGetValue("bindingInformation", out bindingInformation) || !sourceObject.Attributes.TryGetValue("protocol", out protocol))
                     {
                         return processed;
                     }
@@ -1195,20 +1195,20 @@ namespace SyncRules
                         RegexHelper.IsMatchSafe(bindingInformation.GetValue<string>(), _match))
                     {
                         processed = true;
-                        destinationObject = sourceObject.CloneToDestination(new AttributeData(bindingInformation.Subcomponent, replacementValue, bindingInformation.Namespace));
+                        destinationObject = sourceObject.WithAttribute(new AttributeData(bindingInformation.Name, replacementValue, bindingInformation.Kind));
                     }
                 }
             }
-            else if (sourceObject.LocalName == "metaProperty")
+            else if (sourceObject.Name == "metaProperty")
             {
-                SyncItem parentObject = sourceObject.ParentObject;
-                if (parentObject == null || parentObject.LocalName != "metaKey")
+                SyncItem parentObject = sourceObject.Parent;
+                if (parentObject == null || parentObject.Name != "metaKey")
                 {
                     throw SyncErrors.StructureError(sourceObject.Path, "ExpectingParentMetaKey");
                 }
 
                 ConfigAttribute nameAttribute;
-                if (!sourceObject.Attributes.TryGetAttribute("name", out nameAttribute))
+                if (!sourceObject.Attributes.TryGetValue("name", out nameAttribute))
                 {
                     return processed;
                 }
@@ -1218,7 +1218,7 @@ namespace SyncRules
                     if (IsScopeMatch(parentObject.Path))
                     {
                         ConfigAttribute valueAttribute;
-                        if (!sourceObject.Attributes.TryGetAttribute("value", out valueAttribute))
+                        if (!sourceObject.Attributes.TryGetValue("value", out valueAttribute))
                         {
                             return processed;
                         }
@@ -1227,7 +1227,7 @@ namespace SyncRules
                         {
                             processed = true;
 
-                            destinationObject = sourceObject.CloneToDestination(new AttributeData(valueAttribute.Subcomponent, replacementValue, valueAttribute.Namespace));
+                            destinationObject = sourceObject.WithAttribute(new AttributeData(valueAttribute.Name, replacementValue, valueAttribute.Kind));
                         }
                     }
                 }

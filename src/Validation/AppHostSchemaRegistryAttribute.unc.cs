@@ -153,12 +153,12 @@ namespace Validation
 
         private ProviderFlags kindBase
         {
-            get { return Kind & ~ProviderFlags.Optional; }
+            get { return Kind & ~ProviderFlags.AllowEmpty; }
         }
 
         private bool isOptional
         {
-            get { return (Kind & ProviderFlags.Optional) == ProviderFlags.Optional; }
+            get { return (Kind & ProviderFlags.AllowEmpty) == ProviderFlags.AllowEmpty; }
         }
 
         /// <summary>

@@ -27,5 +27,23 @@ namespace a
         /// When set, a file written from a known size is first extended to that size.
         /// </summary>
         internal static bool PreallocateFiles;
+
+        /// <summary>
+        /// The most bytes of an XML file a parameter entry reads, or of a value file named in a
+        /// parameter value; 0: no limit.
+        /// </summary>
+        internal static uint MaxParameterFileSize;
+
+        /// <summary>
+        /// The most bytes of an object's content a parameter entry copies to rewrite it; 0: no
+        /// limit.
+        /// </summary>
+        internal static uint MaxContentSize;
+
+        /// <summary>
+        /// The most bytes (two per character) of replacement values one parameter entry writes
+        /// into one object; 0: no limit.
+        /// </summary>
+        internal static uint MaxReplacementDataSize;
     }
 }

@@ -168,5 +168,11 @@ namespace acp
         public virtual void Dispose()
         {
         }
+
+        /// <summary>
+        /// The length of the object's content as a rule measured it (the Parameterization rule
+        /// stores the lengths of web.config files after encryption); 0 until set.
+        /// </summary>
+        public virtual long Size { get; set; }
     }
 }

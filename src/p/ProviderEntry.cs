@@ -204,5 +204,14 @@ namespace p
         {
             return string.IsNullOrEmpty(securityDescriptor) || securityDescriptor == "D:";
         }
+
+        /// <summary>
+        /// A file's content may be rewritten by the parameter entries that name it (TextFile,
+        /// XmlFile, TextFilePosition).
+        /// </summary>
+        public override bool IsParameterizable
+        {
+            get { return true; }
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace App.Resolution
                 return (int)fa.Kind - (int)fb.Kind;
             }
 
-            if ((fa.Kind == Phase.Match) && (fb.Kind == Phase.Match))
+            if ((fa.Kind == Phase.TextFilePosition) && (fb.Kind == Phase.TextFilePosition))
             {
                 if (fa.LineNumber == fb.LineNumber)
                 {
@@ -82,17 +82,17 @@ namespace App.Resolution
             var result = OriginalFilter.ApplyTo(context, foundLI, LocationFilter, out newLi, out hrefInValue, out hrefOutValue);
             if (result)
             {
-                context.DestinationObject.Context.Trace(new ResolvedPathEvent(Path, LineNumber, foundLI.SourceLine));
+                context.DestinationObject.Context.Trace(new ResolvedPathEvent(Path, LineNumber, foundLI.ProviderPath));
                 // Marks the rule as used so FinishIfNotHandled stays silent for it.
                 _isApplied = true;
             }
             if (!string.IsNullOrEmpty(hrefInValue))
             {
-                context.DestinationObject.Context.Trace(new ProviderMessage(Path, LineNumber, foundLI.SourceLine, hrefInValue));
+                context.DestinationObject.Context.Trace(new ProviderMessage(Path, LineNumber, foundLI.ProviderPath, hrefInValue));
             }
             if (!string.IsNullOrEmpty(hrefOutValue))
             {
-                context.DestinationObject.Context.Trace(new ProviderMessage(Path, LineNumber, foundLI.SourceLine, hrefOutValue));
+                context.DestinationObject.Context.Trace(new ProviderMessage(Path, LineNumber, foundLI.ProviderPath, hrefOutValue));
             }
             return result;
         }
@@ -146,7 +146,7 @@ namespace App.Resolution
             // regex form of the pattern failed.
             if (DeploymentProviderRegistry.IsDatabaseProvider(sourceLocation) && OriginalFilter.IsScopeMatch(sourceLocation))
             {
-                if (OriginalFilter.Match == null || ParseHelpers.Matches(RegexHelper.UnescapePattern(OriginalFilter.Match), azureFilterLocation))
+                if (OriginalFilter.Match == null || ParseHelpers.ConnectionStringMatches(RegexHelper.UnescapePattern(OriginalFilter.Match), azureFilterLocation))
                 {
                     context.Trace(new ResolvedPathEvent(Path, LineNumber, sourceLocation + "/" + azureFilterLocation));
                     _isApplied = true;

@@ -14,7 +14,7 @@ using WebDeployment;
 using an;
 using fy;
 using ml;
-using TransformOptions = Microsoft.Web.Deployment.EncryptWebConfigRuleHandler.TransformWebConfigOptions;
+using TransformOptions = yv.WebConfigEncryptor.TransformWebConfigOptions;
 
 namespace App.WebConfigEncryption
 {
@@ -52,7 +52,7 @@ namespace App.WebConfigEncryption
         /// </summary>
         public override void PreSync(SyncContext context)
         {
-            foreach (SyncParameter parameter in context.SourceObject.Parameters)
+            foreach (SyncParameter parameter in (context.SourceObject.Package != null ? context.SourceObject.Package.Definition : new qk.AccessControlList()))
             {
                 if (parameter.Value == null)
                 {
@@ -65,7 +65,7 @@ namespace App.WebConfigEncryption
 
             if (context.Options.ParameterOptions.Mode != 0)
             {
-                if (context.DestinationObject.Declaration == null || context.DestinationObject.Declaration.Parameters == null)
+                if (context.DestinationObject.Package == null || context.DestinationObject.Package.Definition == null)
                 {
                     throw new Microsoft.Web.Deployment.DeploymentClientServerException(
                         StringFormatter.Format(StringResources.NoDeclaredParameters, new object[] { context.DestinationObject.Name }),
@@ -76,12 +76,12 @@ namespace App.WebConfigEncryption
 
             // Resolvers are built from the source parameters. An empty list turns off all
             // parameter handling in CompareAttribute and Update.
-            context.ExtraRules = PathResolver.CreateList(context.SourceObject.Parameters);
+            context.ExtraRules = PathResolver.CreateList(context.SourceObject.Package != null ? context.SourceObject.Package.Definition : null);
 
             HandlerProvider handlerProvider = null;
             // Encrypted-size comparison is available only when the EncryptWebConfig handler is
             // registered.
-            if (context.Providers.TryGetValue("EncryptWebConfig", out handlerProvider))
+            if (context.Providers.TryGet("EncryptWebConfig", out handlerProvider))
             {
                 _encryptionProvider = handlerProvider.Handler as yv.WebConfigEncryptor;
             }
@@ -103,7 +103,7 @@ namespace App.WebConfigEncryption
                         && fileSource != null
                         && sourceAttribute.Name == "size"
                         && EncryptionProvider != null
-                        && string.Equals(PathHelper.GetFileName(fileSource.FilePath), "web.config", StringComparison.OrdinalIgnoreCase))
+                        && string.Equals(PathHelper.GetFileName(fileSource.FullPath), "web.config", StringComparison.OrdinalIgnoreCase))
                     {
                         return CompareEncryptedLength(cache.CachedAttribute, sourceItem);
                     }

@@ -354,5 +354,18 @@ namespace Deployment.Sync
 				this.deleteDestination = value;
 			}
 		}
+
+		private ParameterOptions parameterOptions = new ParameterOptions();
+
+		/// <summary>
+		/// How the sync treats parameters; not serialized, so a remote sync uses the defaults.
+		/// </summary>
+		public ParameterOptions ParameterOptions
+		{
+			get
+			{
+				return this.parameterOptions;
+			}
+		}
 	}
 }

@@ -3,24 +3,23 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Xml;
 using System.Text.RegularExpressions;
-using AccessControl;
+using qk;
 using App.Regex;
-using ChangeTracking;
-using ConfigErrors;
+using ty;
+using en;
 using Deployment.Resources;
 using Formatting;
 using Options.Flags;
 using Packages;
-using ParameterSerialization;
+using Model.NamedItem;
 using Phases;
-using ProviderRegistry;
+using ip;
 using Providers;
 using SqlEscaping;
 using SyncRules;
 using Text;
 using Validation;
 using an;
-using qk;
 
 
 namespace Deployment.SyncParameters
@@ -465,7 +464,7 @@ namespace Deployment.SyncParameters
                 foreach (SyncRule tag in _deploymentSyncTags)
                 {
                     // Only the first matching destination rule for each entry counts.
-                    if (tag.Kind == Phase.Destination &&
+                    if (tag.Kind == Phase.ProviderPath &&
                         removedDst == null &&
                         RegexHelper.IsMatchSafe(param.Key, tag.Match))
                     {
