@@ -71,6 +71,7 @@ namespace Tests
         }
     }
 
+    [Collection("Registry")]
     public class InstallPathsTests
     {
         [Fact]

@@ -40,6 +40,7 @@ namespace Tests
         }
     }
 
+    [Collection("Registry")]
     public class RegistrySettingsTests
     {
         private const string KeyPath = @"Software\Microsoft\IIS Extensions\DorvoDex\3";
