@@ -371,5 +371,22 @@ namespace fy
         public void Dispose()
         {
         }
+
+        /// <summary>
+        /// The time the object was last written, in UTC, as its lastWriteTime attribute gives it;
+        /// DateTime.MinValue for an object that reports no such time.
+        /// </summary>
+        public DateTime LastWriteTimeUtc
+        {
+            get
+            {
+                ConfigAttribute attribute;
+                if (_attributes.TryGetValue("lastWriteTime", out attribute))
+                {
+                    return attribute.GetValue<DateTime>().ToUniversalTime();
+                }
+                return DateTime.MinValue;
+            }
+        }
     }
 }

@@ -1,9 +1,10 @@
 using Attributes;
-using AttributeWriters;
+using aab;
 using Deployment.Session;
-using ProviderNodes;
+using nb;
+using acp;
 using Providers4;
-using SyncItems;
+using fy;
 using XmlConfig;
 
 namespace Deployment.AutoKeys
@@ -20,7 +21,7 @@ namespace Deployment.AutoKeys
             return null;
         }
 
-        public override string KeyTypeName
+        public override string ProviderName
         {
             get
             {
@@ -39,8 +40,8 @@ namespace Deployment.AutoKeys
         public static SyncItem BuildEntry(SyncItem originalSyncItem, SyncItem previousSyncItem)
         {
             return SyncItem.Create(
-                                new XmlConfigProvider(null, originalSyncItem.RelativePath, previousSyncItem.LastWriteTimeUtc, GetMemoryStreamContent(previousSyncItem.GetKey())),
-                                originalSyncItem.ProvisioningFlags);
+                                new XmlConfigProvider(null, originalSyncItem.Path, previousSyncItem.LastWriteTimeUtc, GetMemoryStreamContent(previousSyncItem.KeyAttribute)),
+                                originalSyncItem.Parent);
         }
     }
 }

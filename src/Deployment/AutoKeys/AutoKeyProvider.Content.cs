@@ -1,0 +1,42 @@
+using System.IO;
+using System.Text;
+using acp;
+using fy;
+
+namespace Deployment.AutoKeys
+{
+    partial class AutoKeyProvider
+    {
+        /// <summary>
+        /// auto stands for whatever source it is synced with, so it takes a source of any kind.
+        /// </summary>
+        public override bool IsVirtual
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Makes, on this machine, an object of the source's own kind at the source's path: the
+        /// factory of the source's provider creates it from the source's settings in this
+        /// destination's context. The sync then adds it from the source, so the source kind's own
+        /// Add runs here (for runCommand, the command runs).
+        /// </summary>
+        public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
+        {
+            return source.ProviderInfo.Application.CreateProvider(source.ProviderInfo, Context);
+        }
+
+        /// <summary>
+        /// The key's value as UTF-8 text in a stream read from its start; empty for an object
+        /// that has no key.
+        /// </summary>
+        private static MemoryStream GetMemoryStreamContent(ml.ConfigAttribute key)
+        {
+            string text = key == null ? null : key.GetValue<string>();
+            return new MemoryStream(Encoding.UTF8.GetBytes(text ?? string.Empty));
+        }
+    }
+}
