@@ -368,6 +368,15 @@ namespace fy
             return context.SyncObject(destination, this);
         }
 
+        /// <summary>
+        /// The object as XML: an element named after its kind, with its attributes and its
+        /// children's elements.
+        /// </summary>
+        public System.Xml.XPath.XPathNavigator CreateNavigator()
+        {
+            return new XmlNavigation.DeploymentXPathNavigator(this);
+        }
+
         public void Dispose()
         {
         }
