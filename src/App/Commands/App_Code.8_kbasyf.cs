@@ -782,24 +782,6 @@ namespace App.ReturnCodes
     }
 }
 
-namespace App.Messages
-{
-    internal class ProviderMessage : ResolvedPathEvent
-    {
-        private string _parameterName;
-
-        public ProviderMessage(string eventName, int position, string resolvedPath, string parameterName) : base(SequenceKind.Parameterization, eventName, position, resolvedPath)
-        {
-            _parameterName = parameterName;
-        }
-
-        public override string Message
-        {
-            get { return StringFormatter.Format(StringResources.WarningParameterizationOfObject, new object[] { EventName, Position, ResolvedPath, _parameterName }); }
-        }
-    }
-}
-
 namespace App.IisFilters
 {
     internal class IisFilterPath
