@@ -21,5 +21,27 @@ namespace Attributes
         Bit12 = 0x1000,
         Bit13 = 0x2000,
         Bit14 = 0x4000,
+
+        // The meanings of the defined bits, as a package stream's object header carries them
+        // (Packages2.PackageEntry reads them). The optional fields after an object's kind follow
+        // the bit order: secondary name, provider type, exception, settings, extra id.
+
+        /// <summary>The object has content (a payload follows, unless StreamConsumed).</summary>
+        Read = Bit1,
+        Write = Bit3,
+        Delete = Bit5,
+        Required = Bit6,
+        /// <summary>No payload follows, or the content was already taken.</summary>
+        StreamConsumed = Bit7,
+        NoKeyAttribute = Bit8,
+        /// <summary>The first attribute of the header is the key attribute.</summary>
+        HasKeyAttribute = Bit9,
+        HasSecondaryName = Bit10,
+        /// <summary>The type name of the object's resolver follows.</summary>
+        HasProviderType = Bit11,
+        HasException = Bit12,
+        /// <summary>The serialized provider settings follow.</summary>
+        HasSettings = Bit13,
+        HasExtraId = Bit14,
     }
 }

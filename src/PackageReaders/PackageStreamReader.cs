@@ -48,11 +48,11 @@ namespace PackageReaders
             // length-limited string parsed with the safe XML reader settings.
             if (NextEntryType() != EntryKind.SystemInfo)
             {
-                throw et.bdr.gyv("Stream", "StreamMustBeginWithSystemInfo");
+                throw et.DeploymentErrors.Create("Stream", "StreamMustBeginWithSystemInfo");
             }
 
             string manifestXml;
-            if (!Streams.StreamHelper.TryReadString(_reader, out manifestXml, a.ConnectionLimits.jsd))
+            if (!Streams.StreamHelper.TryReadString(_reader, out manifestXml, a.ConnectionLimits.SerializationBufferMaxReadSize))
             {
                 throw new zg.DeployException(Keys.KeyCode.DeserializeLargeString, StringResources.DeserializeLargeStringError, StringResources.DeserializeLargeStringError);
             }
@@ -66,11 +66,11 @@ namespace PackageReaders
 
             if (NextEntryType() != EntryKind.Parameters)
             {
-                throw et.bdr.gyv("Stream", "StreamExpectingParameters");
+                throw et.DeploymentErrors.Create("Stream", "StreamExpectingParameters");
             }
 
             string parametersXml;
-            if (!Streams.StreamHelper.TryReadString(_reader, out parametersXml, a.ConnectionLimits.jsd))
+            if (!Streams.StreamHelper.TryReadString(_reader, out parametersXml, a.ConnectionLimits.SerializationBufferMaxReadSize))
             {
                 throw new zg.DeployException(Keys.KeyCode.DeserializeLargeString, StringResources.DeserializeLargeStringError, StringResources.DeserializeLargeStringError);
             }
@@ -139,7 +139,7 @@ namespace PackageReaders
             PackageEntry entry = new PackageEntry(_context, this);
             // Only entries flagged as having a payload and read-only wait for a Payload entry with
             // their id. Every new entry stays open until its EndObjectChildren entry.
-            if (entry.mns && entry.IsReadOnly)
+            if (entry.HasContent && entry.IsReadOnly)
             {
                 _pendingPayloadOwners.Add(entry.SourceId, entry);
             }
@@ -151,13 +151,13 @@ namespace PackageReaders
         {
             switch (entryType)
             {
-                case EntryKind.Object:
-                case EntryKind.ObjectUpdate:
-                case EntryKind.ObjectDelete:
+                case EntryKind.SourceObject:
+                case EntryKind.DirectoryObject:
+                case EntryKind.FileObject:
                     return true;
             }
-            // ObjectReference is an object entry too, just checked outside the switch.
-            return entryType == EntryKind.ObjectReference;
+            // Error (an object that could not be read) is an object entry too, just checked outside the switch.
+            return entryType == EntryKind.Error;
         }
 
         private void PushBackEntryType(EntryKind entryType)
@@ -166,7 +166,7 @@ namespace PackageReaders
             // throws.
             if (_pushedBackEntryType != EntryKind.None)
             {
-                throw et.bdr.gyv(_pushedBackEntryType, "CannotPushBackNextEntryType");
+                throw et.DeploymentErrors.Create(_pushedBackEntryType, "CannotPushBackNextEntryType");
             }
             _pushedBackEntryType = entryType;
         }
@@ -198,18 +198,18 @@ namespace PackageReaders
                 EntryKind entryType = NextEntryType();
                 if (entryType == EntryKind.Payload)
                 {
-                    ke.awx payload = new ke.awx(this);
+                    ke.PayloadStream payload = new ke.PayloadStream(this);
                     PackageEntry owner = null;
                     // Every payload must belong to an entry still waiting for one; it is removed
                     // so a second payload for the same id fails.
-                    _pendingPayloadOwners.TryGetValue(payload.lxw, out owner);
+                    _pendingPayloadOwners.TryGetValue(payload.OwnerId, out owner);
                     if (owner == null)
                     {
-                        throw et.bdr.gyv(payload.lxw, "CannotFindPayloadEntryOwner");
+                        throw et.DeploymentErrors.Create(payload.OwnerId, "CannotFindPayloadEntryOwner");
                     }
-                    _pendingPayloadOwners.Remove(payload.lxw);
+                    _pendingPayloadOwners.Remove(payload.OwnerId);
 
-                    if (ownerId == payload.lxw)
+                    if (ownerId == payload.OwnerId)
                     {
                         // The target payload is handed over as a live stream, so the caller reads
                         // it before anything else is read from the stream.
@@ -259,7 +259,7 @@ namespace PackageReaders
                     _openEntries.TryGetValue(child.SourceVersion, out parent);
                     if (parent == null)
                     {
-                        throw et.bdr.gyv(child.SourceVersion, "CannotFindParentForObject");
+                        throw et.DeploymentErrors.Create(child.SourceVersion, "CannotFindParentForObject");
                     }
                     parent.AddChild(child);
                 }
@@ -299,7 +299,7 @@ namespace PackageReaders
                     _openEntries.TryGetValue(entry.SourceVersion, out parent);
                     if (parent == null)
                     {
-                        throw et.bdr.gyv(entry.SourceVersion, "CannotFindParentForObject");
+                        throw et.DeploymentErrors.Create(entry.SourceVersion, "CannotFindParentForObject");
                     }
 
                     if (entry.SourceVersion == parentId)
@@ -339,7 +339,7 @@ namespace PackageReaders
             _openEntries.TryGetValue(id, out entry);
             if (entry == null)
             {
-                throw et.bdr.gyv(id, "CannotProcessEndObjectChildrenEntry");
+                throw et.DeploymentErrors.Create(id, "CannotProcessEndObjectChildrenEntry");
             }
             // Closing an entry's children marks it as skipped and removes it, so later children or
             // payloads that name it fail.

@@ -38,9 +38,9 @@ namespace Packages2
 			{
 				case zt.EntryKind.Error:
 					{
-						string message = ReadString(reader, a.ConnectionLimits.jsd);
+						string message = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 						bool result = false;
-						Exception ex = (Exception)StreamHelper.TryReadValue(message, out result, a.ConnectionLimits.jsw);
+						Exception ex = (Exception)StreamHelper.TryReadValue(message, out result, a.ConnectionLimits.MaxDeflatedObjectSize);
 						if (!result)
 						{
 							throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
@@ -60,20 +60,20 @@ namespace Packages2
 						{
 							keyAttribute = null;
 						}
-						objectName = ReadString(reader, a.ConnectionLimits.jsd);
+						objectName = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 						if ((flags & ResourceFlags.HasSecondaryName) == ResourceFlags.HasSecondaryName)
 						{
-							secondaryName = ReadString(reader, a.ConnectionLimits.jsd);
+							secondaryName = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 						}
 						if ((flags & ResourceFlags.HasProviderType) == ResourceFlags.HasProviderType)
 						{
-							string providerType = ReadString(reader, a.ConnectionLimits.jsd);
+							string providerType = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 							this.packageSource.RegisterProvider(objectName, providerType);
 						}
 						if ((flags & ResourceFlags.HasException) == ResourceFlags.HasException)
 						{
 							bool result = false;
-							storedException = (Exception)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.jsd), out result, a.ConnectionLimits.jsw);
+							storedException = (Exception)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize), out result, a.ConnectionLimits.MaxDeflatedObjectSize);
 							if (!result)
 							{
 								throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
@@ -82,12 +82,12 @@ namespace Packages2
 						if ((flags & ResourceFlags.HasSettings) == ResourceFlags.HasSettings)
 						{
 							bool result = false;
-							Deployment.Settings.ProviderSettings settings = (Deployment.Settings.ProviderSettings)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.jsd), out result, a.ConnectionLimits.jsw);
+							Deployment.Settings.ProviderSettings settings = (Deployment.Settings.ProviderSettings)StreamHelper.TryReadValue(ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize), out result, a.ConnectionLimits.MaxDeflatedObjectSize);
 							if (!result)
 							{
 								throw new zg.DeployException(Keys.KeyCode.ArchiveCorrupted, Deployment.Resources.StringResources.DeserializeLargeStringError, Deployment.Resources.StringResources.DeserializeLargeStringError);
 							}
-							hci(new Providers4.ProviderInfo(settings));
+							SetInfo(new Providers4.ProviderInfo(settings));
 						}
 						if ((flags & ResourceFlags.HasExtraId) == ResourceFlags.HasExtraId)
 						{
@@ -98,15 +98,15 @@ namespace Packages2
 						// Read attributes until an attribute with an empty name is found
 						while (true)
 						{
-							string attrName = ReadString(reader, a.ConnectionLimits.jsd);
+							string attrName = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 							if (String.IsNullOrEmpty(attrName))
 							{
 								break;
 							}
-							byte[] value = ReadSmallBlob(reader, a.ConnectionLimits.jsd);
-							string tn = ReadString(reader, a.ConnectionLimits.jsd);
+							byte[] value = ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
+							string tn = ReadString(reader, a.ConnectionLimits.SerializationBufferMaxReadSize);
 							pe.AttributeKind kind = (pe.AttributeKind)reader.ReadUInt32();
-							nb.AttributeData kad = nb.AttributeData.fus(tn, attrName, value, kind);
+							nb.AttributeData kad = nb.AttributeData.FromSerialized(tn, attrName, value, kind);
 							if ((flags & ResourceFlags.HasKeyAttribute) == ResourceFlags.HasKeyAttribute && this.keyAttribute == null)
 							{
 								this.keyAttribute = kad;
@@ -122,11 +122,11 @@ namespace Packages2
 					{
 						sourceId = reader.ReadInt32();
 						sourceVersion = reader.ReadInt32();
-						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd)));
+						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize)));
 						objectName = "dirPath";
-						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
-						attributes.Add(new nb.AttributeData("parentSecurityDescriptors", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd)), pe.AttributeKind.ChildOwned));
-						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
+						attributes.Add(new nb.AttributeData("parentSecurityDescriptors", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize)), pe.AttributeKind.ChildOwned));
+						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
 						packageSource.RegisterProvider(objectName, dirPathProviderType);
 						break;
 					}
@@ -134,13 +134,13 @@ namespace Packages2
 					{
 						sourceId = reader.ReadInt32();
 						sourceVersion = reader.ReadInt32();
-						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd)));
+						keyAttribute = new nb.AttributeData("path", new vv.PathValue(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize)));
 						objectName = "filePath";
 						flags |= ResourceFlags.Read;
-						attributes.Add(new nb.AttributeData("size", new Int64Values.Int64Value(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
-						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
-						attributes.Add(new nb.AttributeData("lastWriteTime", new ValueTypes.DateTimeValue(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
-						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.jsd))));
+						attributes.Add(new nb.AttributeData("size", new Int64Values.Int64Value(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
+						attributes.Add(new nb.AttributeData("attributes", new ps.AttributeValue(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
+						attributes.Add(new nb.AttributeData("lastWriteTime", new ValueTypes.DateTimeValue(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
+						attributes.Add(new nb.AttributeData("securityDescriptor", new StringBlobs.StringBlob(ReadSmallBlob(reader, a.ConnectionLimits.SerializationBufferMaxReadSize))));
 						contentLength = reader.ReadInt64();
 						if (reader.ReadChar() == 1)
 						{
@@ -192,7 +192,7 @@ namespace Packages2
 			}
 		}
 
-		public override Access.AccessFlags AccessFlags
+		public override Access.AccessFlags EntryFlags
 		{
 			get
 			{
@@ -212,7 +212,17 @@ namespace Packages2
 				return change;
 			}
 		}
-		public override string ObjectName
+		/// <summary>
+		/// A payload with the object's content belongs to it (its header carries the Read flag).
+		/// </summary>
+		public override bool HasContent
+		{
+			get
+			{
+				return (flags & ResourceFlags.Read) == ResourceFlags.Read;
+			}
+		}
+		public override string ProviderName
 		{
 			get
 			{
@@ -225,7 +235,7 @@ namespace Packages2
 		}
 		public override dk.ObjectResolver GetObjectResolver()
 		{
-			return PrivateSource.GetProvider(ObjectName);
+			return PrivateSource.GetProvider(ProviderName);
 		}
 		public override XPathNavigator Navigator
 		{
@@ -275,7 +285,7 @@ namespace Packages2
 			}
 			return ret;
 		}
-		public override long ContentLength
+		public override long Size
 		{
 			get
 			{
@@ -392,8 +402,8 @@ namespace Packages2
 		public override void UpdateDeclaredParameters(qk.AccessControlList declaredParameters)
 		{
 		}
-		public static int FormatVersionMin { get { return a.ConnectionLimits.jsc; } }
-		public static int FormatVersionMax { get { return a.ConnectionLimits.jse; } }
+		public static int FormatVersionMin { get { return a.ConnectionLimits.SerializationBufferSize; } }
+		public static int FormatVersionMax { get { return a.ConnectionLimits.TraceEventBufferSize; } }
 		private static string dirPathProviderType = AssemblyLoading2.AssemblyLoader.GetAssemblyIdentity(typeof(FilePaths.FilePathProvider));
 		private static string filePathProviderType = AssemblyLoading2.AssemblyLoader.GetAssemblyIdentity(typeof(DeployProviders.DeployProvider));
 	}

@@ -32,7 +32,7 @@ namespace ProviderContexts
             // Only applications that implement the manifest factory can produce manifest objects.
             Manifests.IManifestFactory factory = info.Application as Manifests.IManifestFactory;
             if (factory == null)
-                throw et.bdr.gyv(settings.Path, "ProviderDoesNotSupportManifestObjects");
+                throw et.DeploymentErrors.Create(settings.Path, "ProviderDoesNotSupportManifestObjects");
             return factory.CreateManifestObject(info, this);
         }
     }

@@ -88,8 +88,8 @@ namespace ZipArchive
 		{
 			if (item.Name == "dirPath")
 			{
-				FileAttributes dirAttributes = item.Attributes["attributes"].GetValueTyped<FileAttributes>();
-				byte[] securityBytes = EncodeSecurityDescriptor(item.Attributes["securityDescriptor"].GetValueTyped<string>());
+				FileAttributes dirAttributes = item.Attributes["attributes"].GetValue<FileAttributes>();
+				byte[] securityBytes = EncodeSecurityDescriptor(item.Attributes["securityDescriptor"].GetValue<string>());
 				ushort fatDate, fatTime;
 				long fileTime = DateTime.Now.ToFileTimeUtc();
 				Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToDosDateTime(ref fileTime, out fatDate, out fatTime);
@@ -106,26 +106,26 @@ namespace ZipArchive
 			}
 			if (item.Name == "filePath")
 			{
-				FileAttributes fileAttributes = item.Attributes["attributes"].GetValueTyped<FileAttributes>();
-				DateTime lastWriteTime = item.Attributes["lastWriteTime"].GetValueTyped<DateTime>();
-				string securityDescriptor = item.Attributes["securityDescriptor"].GetValueTyped<string>();
-				long size = item.Attributes["size"].GetValueTyped<long>();
+				FileAttributes fileAttributes = item.Attributes["attributes"].GetValue<FileAttributes>();
+				DateTime lastWriteTime = item.Attributes["lastWriteTime"].GetValue<DateTime>();
+				string securityDescriptor = item.Attributes["securityDescriptor"].GetValue<string>();
+				long size = item.Attributes["size"].GetValue<long>();
 				if (size > int.MaxValue)
 				{
 					throw et.ZipErrors.Create(name, "SourceFileTooLargeForZipFile");
 				}
 				bool compress = package.IsCompressible(name, (int)size);
 				BinaryWriter packageWriter = package.Writer;
-				using (Stream source = item.OpenStream())
+				using (Stream source = item.GetStream())
 				{
 					WriteEntry(name, compress, packageWriter, source, fileAttributes, lastWriteTime, securityDescriptor, size);
 				}
 				return;
 			}
-			if (item.WellKnownObject.IsStreamable)
+			if (item.HasStream)
 			{
 				BinaryWriter packageWriter = package.Writer;
-				using (Stream source = item.OpenStream())
+				using (Stream source = item.GetStream())
 				{
 					WriteEntry(name, true, packageWriter, source, (FileAttributes)0, DateTime.UtcNow, "D:", -1L);
 				}

@@ -95,5 +95,41 @@ namespace a
         /// into one object; 0: no limit.
         /// </summary>
         internal static uint MaxReplacementDataSize;
+
+        /// <summary>
+        /// The buffer size, in bytes, of the streams a package is written to and read from
+        /// (registry SerializationBufferSize; 64 KB by default).
+        /// </summary>
+        internal static int SerializationBufferSize
+        {
+            get { return Settings.SerializationBufferSize; }
+        }
+
+        /// <summary>
+        /// The most bytes one string or value of a package stream may take
+        /// (registry SerializationBufferMaxReadSize; 512 KB by default).
+        /// </summary>
+        internal static uint SerializationBufferMaxReadSize
+        {
+            get { return Settings.SerializationBufferMaxReadSize; }
+        }
+
+        /// <summary>
+        /// The most bytes a serialized object (an exception, provider settings) read from a
+        /// package may take once inflated (registry MaxDeflatedObjectSizeInBytes; 1 MB by default).
+        /// </summary>
+        internal static uint MaxDeflatedObjectSize
+        {
+            get { return Settings.MaxDeflatedObjectSize; }
+        }
+
+        /// <summary>
+        /// The buffer size, in bytes, of the stream trace events are written to
+        /// (registry TraceEventBufferSize; 64 KB by default).
+        /// </summary>
+        internal static int TraceEventBufferSize
+        {
+            get { return Settings.TraceEventBufferSize; }
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace acp
     /// </summary>
     public abstract class ProviderBase : IDisposable
     {
-        private readonly ProviderInfo _info;
+        private ProviderInfo _info;
         private readonly DeploymentContext _context;
 
         protected ProviderBase(ProviderInfo info, DeploymentContext context)
@@ -174,5 +174,30 @@ namespace acp
         /// stores the lengths of web.config files after encryption); 0 until set.
         /// </summary>
         public virtual long Size { get; set; }
+
+        /// <summary>
+        /// Releases what the provider holds; disposing is false when called from a finalizer.
+        /// Providers that hold streams or child providers override it.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        /// <summary>
+        /// Sets the provider settings the object was made from, for a provider that learns them
+        /// only after it is made (a package entry reads them from the package).
+        /// </summary>
+        protected void SetInfo(ProviderInfo info)
+        {
+            _info = info;
+        }
+
+        /// <summary>
+        /// True when the object has content to copy (by default: its entry flags say HasStream).
+        /// </summary>
+        public virtual bool HasContent
+        {
+            get { return (EntryFlags & AccessFlags.HasStream) == AccessFlags.HasStream; }
+        }
     }
 }

@@ -46,6 +46,14 @@ namespace ja
             throw Unreachable();
         }
 
+        /// <summary>
+        /// The package entry the remote agent read the object from.
+        /// </summary>
+        internal Packages2.PackageEntry PackageEntry
+        {
+            get { throw Unreachable(); }
+        }
+
         internal static Exception Unreachable()
         {
             return new Deployment2.DeploymentErrorException(KeyCode.ConnectFailure, StringResources.ERROR_DESTINATION_NOT_REACHABLE);

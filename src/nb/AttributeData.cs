@@ -40,5 +40,23 @@ namespace nb
             }
             return new StringBlobs.StringBlob(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
         }
+
+        /// <summary>
+        /// An attribute read back from a package: the value is made from its serialized bytes by
+        /// the value type its type name gives (an empty type name: a plain text value).
+        /// </summary>
+        public static AttributeData FromSerialized(string typeName, string name, byte[] value, AttributeKind kind)
+        {
+            ValueBase data;
+            if (string.IsNullOrEmpty(typeName))
+            {
+                data = new StringBlobs.StringBlob(value);
+            }
+            else
+            {
+                data = Deployment.Serializers.SerializerFactory.GetOrCreateSerializer(typeName, value);
+            }
+            return new AttributeData(name, data, kind);
+        }
     }
 }

@@ -6,6 +6,7 @@ namespace Deployment.Serializers
     using System.Runtime.Versioning;
     using Deployment.Resources;
     using Values;
+    using xe;
     using System.Reflection;
 
     /// <summary>
