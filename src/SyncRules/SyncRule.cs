@@ -729,7 +729,7 @@ namespace SyncRules
             StreamWriter destinationWriter = new StreamWriter(replacedFile.GetWriteStream());
             try
             {
-                StreamReader sourceReader = new StreamReader(contentFile.OpenRead());
+                StreamReader sourceReader = new StreamReader(contentFile.GetFileReadStream());
                 try
                 {
                     if (_kind == RuleKind.TextFilePosition)
@@ -851,7 +851,7 @@ namespace SyncRules
                 xmlDocument.XmlResolver = null;
                 xmlDocument.PreserveWhitespace = true;
 
-                Stream sourceStream = contentFile.OpenRead();
+                Stream sourceStream = contentFile.GetFileReadStream();
                 try
                 {
                     XmlReader xmlReader = XmlReader.Create(sourceStream, XmlHelper.CreateSafeReaderSettings());

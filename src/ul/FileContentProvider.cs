@@ -64,7 +64,7 @@ namespace ul
                 }
                 if (attribute.Name == "size")
                 {
-                    using (Stream content = _content.OpenRead())
+                    using (Stream content = _content.GetFileReadStream())
                     {
                         writer.Add(new nb.AttributeData(attribute.Name, content.Length, attribute.Kind));
                     }
@@ -81,7 +81,7 @@ namespace ul
 
         public override Stream GetStream()
         {
-            return _content.OpenRead();
+            return _content.GetFileReadStream();
         }
     }
 }

@@ -14,9 +14,26 @@ namespace ur
     {
         private readonly string _filePath;
 
-        private TempFile(string filePath)
+        internal TempFile(string filePath)
         {
             _filePath = filePath;
+        }
+
+        /// <summary>
+        /// Makes an empty file named fileName followed by extension; with no file name, a new
+        /// unique one is used.
+        /// </summary>
+        protected TempFile(string fileName, string extension)
+            : this(Path.Combine(Path.GetTempPath(), (string.IsNullOrEmpty(fileName) ? Guid.NewGuid().ToString("N") : fileName) + extension))
+        {
+            using (File.Create(_filePath))
+            {
+            }
+        }
+
+        internal string FilePath
+        {
+            get { return _filePath; }
         }
 
         /// <summary>
@@ -39,12 +56,12 @@ namespace ur
         /// <summary>
         /// Opens the file for writing from its start, dropping what it held.
         /// </summary>
-        internal Stream GetWriteStream()
+        public Stream GetWriteStream()
         {
             return new FileStream(_filePath, FileMode.Create, FileAccess.Write, FileShare.Read);
         }
 
-        internal Stream OpenRead()
+        internal Stream GetFileReadStream()
         {
             return new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
         }

@@ -10,14 +10,14 @@ namespace App.Temp
     /// <summary>
     /// Temporary file writer. Dispose runs the cleanup object once, and later calls do nothing.
     /// </summary>
-    class TempFileWriter : ur.apn, rz.WriteStreamProvider, IDisposable
+    class TempFileWriter : ur.TempFile, rz.WriteStreamProvider, IDisposable
     {
         System.IDisposable cleanup;
 
         public TempFileWriter(string fileName, string extension)
             : base(fileName, extension)
         {
-            this.cleanup = new he.bhn(this.jnb);
+            this.cleanup = new ur.TempFile(this.FilePath);
         }
 
         /// <summary>
