@@ -11,10 +11,10 @@ namespace DorvoDex
         {
             try
             {
-                CommandLine.Parse(args);
+                Engine.Run(CommandLine.Parse(args), Console.Out);
                 return 0;
             }
-            catch (ArgumentException e)
+            catch (Exception e)
             {
                 Console.Error.WriteLine(e.Message);
                 return 1;

@@ -62,11 +62,6 @@ namespace ks
             get { return _name; }
         }
 
-        public override bool SupportsOrderedChildren
-        {
-            get { return true; }
-        }
-
         /// <summary>
         /// In delete mode the destination's entries are deleted rather than synced.
         /// </summary>

@@ -147,6 +147,7 @@ namespace p
                 using (Stream output = FileStreams.FileStreamFactory.OpenFileStream(FullPath, FileMode.Create, FileAccess.Write))
                 {
                     input.CopyTo(output);
+                    Context.Summary.AddBytesCopied(output.Position);
                 }
                 ml.ConfigAttribute attribute;
                 if (source.Attributes.TryGetValue("lastWriteTime", out attribute))
