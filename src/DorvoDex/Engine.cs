@@ -20,6 +20,12 @@ namespace DorvoDex
     {
         internal static void Run(CommandLine commandLine, TextWriter output)
         {
+            if (commandLine.Help)
+            {
+                WriteHelp(commandLine, output);
+                return;
+            }
+
             DeploymentOptions sourceOptions = CreateOptions(commandLine, output);
             using (SyncItem source = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Source), sourceOptions))
             {
@@ -40,6 +46,31 @@ namespace DorvoDex
                     output.WriteLine(results.CreateNavigator().OuterXml);
                 }
             }
+        }
+
+        /// <summary>
+        /// The settings the source's provider supports: their names, or with -serialize the
+        /// serialized settings as the data attribute of a result element, as DorvoDexExecutor reads
+        /// them.
+        /// </summary>
+        private static void WriteHelp(CommandLine commandLine, TextWriter output)
+        {
+            ach.DeploymentSetting[] settings = ip.DeploymentProviderRegistry.ProviderFactories.GetFactory(commandLine.Source.Provider).GetSupportedSettings();
+            if (!commandLine.Serialize)
+            {
+                foreach (ach.DeploymentSetting setting in settings)
+                {
+                    output.WriteLine(setting.Name);
+                }
+                return;
+            }
+            using (XmlWriter writer = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("result");
+                writer.WriteAttributeString("data", Streams.StreamHelper.FormatObject(settings));
+                writer.WriteEndElement();
+            }
+            output.WriteLine();
         }
 
         private static DeploymentOptions CreateOptions(CommandLine commandLine, TextWriter output)
