@@ -2,6 +2,9 @@ using System;
 using Deployment.Resources;
 using SyncEngine;
 using TargetAttributes;
+using kc;
+using fy;
+using ml;
 
 namespace ApplicationRules
 {

@@ -209,6 +209,14 @@ namespace fy
             get { return (Flags & AccessFlags.HasStream) == AccessFlags.HasStream; }
         }
 
+        /// <summary>
+        /// True for a file, whose content is a stream of bytes.
+        /// </summary>
+        public bool IsFile
+        {
+            get { return (Flags & AccessFlags.File) == AccessFlags.File; }
+        }
+
         public bool IsEmptyContentRoot
         {
             get { return false; }

@@ -70,7 +70,7 @@ namespace Deployment.Providers.EncryptedConfig
         private static SyncItem WrapIfWebConfig(SyncItem item)
         {
             SyncItem result = null;
-            if (item.Provider.SupportsStream)
+            if (item.HasStream)
             {
                 if (item.IsFile)
                 {
@@ -109,7 +109,7 @@ namespace Deployment.Providers.EncryptedConfig
             // encrypted section is reported twice. The item is wrapped whether or not anything is
             // found.
             string[] xpaths = new string[] { "//configProtectedData", "//EncryptedData" };
-            using (Stream stream = tempFile.OpenRead())
+            using (Stream stream = tempFile.GetFileReadStream())
             using (XmlReader reader = XmlReader.Create(stream, XmlHelper.CreateSafeReaderSettings()))
             {
                 document.Load(reader);
