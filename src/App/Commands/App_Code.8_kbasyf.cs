@@ -1447,28 +1447,3 @@ namespace App.SystemInfoCache
         }
     }
 }
-
-namespace App.DeleteGuard
-{
-    [EnumTarget]
-    internal class BlockHarmfulDeleteRule : ProtectedItemFilter
-    {
-        private static ws.NameSet _protectedNames;
-
-        public BlockHarmfulDeleteRule() : base(true, "BlockHarmfulDeleteOperations", StringResources.FriendlyNameRuleBlockHarmfulDeleteOperations, StringResources.DescriptionRuleBlockHarmfulDeleteOperations, StringResources.BlockHarmfulProviderDelete)
-        {
-        }
-
-        internal override bool Contains(string name)
-        {
-            return _protectedNames.Contains(name);
-        }
-
-        internal static bool IsHarmfulDeleteBlocked(yb.ProviderBase provider)
-        {
-            // All providers whose required permissions include HarmfulDelete are treated as
-            // blocked.
-            return (provider.ProviderKind & Permissions.PermissionFlags.HarmfulDelete) == Permissions.PermissionFlags.HarmfulDelete;
-        }
-    }
-}
