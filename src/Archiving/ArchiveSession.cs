@@ -14,7 +14,7 @@ namespace Archiving
     using kd;
     using kr;
     using RegistrySecurity;
-    using zu;
+    using Services.CommitOps;
 
     /// <summary>
     /// Holds the data of a deployment archive and writes it to the archive folder when it has changed.
@@ -66,7 +66,7 @@ namespace Archiving
             {
                 if (!DirectoryAccess.Exists(this.archive.Path))
                 {
-                    DirectoryAccess.CreateDirectory(this.archive.Path);
+                    DirectoryAccess.Create(this.archive.Path);
                 }
 
                 // If the archive was just created, secure it to admins only

@@ -17,6 +17,7 @@ using XmlUtilities;
 using en;
 using jk;
 using kv;
+using dk;
 
 namespace ManifestXml
 {

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Xml;
 using System.Xml.XPath;
 using Microsoft.Win32;
+using dk;
 
 namespace Manifests2
 {
@@ -90,7 +91,7 @@ namespace Manifests2
 
 		public acp.ProviderBase ResolveLocation(DeploymentContext context, fy.SyncItem syncItem, string providerName)
 		{
-			string text = syncItem.Parameters["path"].GetValue<string>();
+			string text = syncItem.Attributes["path"].GetValue<string>();
 			// The provider name becomes the first path segment; trimming the leading slash keeps
 			// an empty provider name from producing a rooted path such as "/site".
 			string text2 = providerName + "/" + text;
@@ -138,7 +139,7 @@ namespace Archiving2
 	using XmlUtilities;
 	using zg;
 	using ZipArchive;
-	using zu;
+	using Services.CommitOps;
 
 	/// <summary>
 	/// Represents one package zip: reads its central directory into a path tree, rewrites the whole
@@ -432,7 +433,7 @@ namespace Archiving2
 			// blocked; the current user is added below.
 			security.SetSecurityDescriptorSddlForm("D:PAI(A;;FA;;;BA)(A;OICIIO;FA;;;BA)");
 			FileAccessRule rule = new FileAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow);
-			security.AddAccessRule(rule);
+			security.AddRule(rule);
 			// Failing to set the ACL is only traced, so an unprivileged caller can still save the
 			// package.
 			try
@@ -724,7 +725,7 @@ namespace Archiving2
 							{
 								attempt++;
 								FileOperations.ClearAttributes(path);
-								FileOperations.MoveFile(fileStoreAccess.FilePath, path);
+								FileOperations.MoveFile(fileStoreAccess.FilePath, path, true);
 								return;
 							}
 							catch (IOException inner)
@@ -854,7 +855,7 @@ namespace Archiving2
 			{
 				string directoryPath = Path.Combine(destinationDirectory, sourceDirectory.FullPath);
 				EnsureWithinDirectory(destinationDirectory, directoryPath);
-				DirectoryAccess.CreateDirectory(directoryPath);
+				DirectoryAccess.Create(directoryPath);
 				foreach (KeyValuePair<string, PathNode> child in sourceDirectory.Children)
 				{
 					WriteItem(child.Value, destinationDirectory, ref used, maxBufferSize, unlimitedBuffer);

@@ -113,7 +113,7 @@ namespace PackageProviders
             get { return _zipPackage.Parameters; }
         }
 
-        public override string PackageName
+        public override string ProviderName
         {
             get
             {
@@ -159,7 +159,7 @@ namespace PackageProviders
             return null;
         }
 
-        public override AccessFlags ItemKind
+        public override AccessFlags EntryFlags
         {
             get
             {
@@ -238,7 +238,7 @@ namespace PackageProviders
         {
             if (!_zipPackage.IsReadOnly)
             {
-                Context.ConnectionState.Serialize(_zipPackage);
+                Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
             }
 
@@ -254,13 +254,13 @@ namespace PackageProviders
         {
             if (!_zipPackage.IsReadOnly)
             {
-                Context.ConnectionState.Serialize(_zipPackage);
+                Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
             }
 
             if (_initializedWithInvalidPath)
             {
-                XmlElement newNode = _zipPackage.Manifest.CreateElement(childNode.Kind);
+                XmlElement newNode = _zipPackage.Manifest.CreateElement(childNode.Name);
                 _zipPackage.Manifest.AppendChild(newNode);
 
                 _objMap = new SettingsElement(_zipPackage.Manifest.DocumentElement, _zipPackage.Options, _zipPackage.ContentTypes);
@@ -288,7 +288,7 @@ namespace PackageProviders
             }
 
             _zipPackage.LoadSystemInfo(childNode);
-            _zipPackage.ContentTypes.UpdateResolver(childNode.Content);
+            _zipPackage.ContentTypes.UpdateResolver(childNode);
             _zipInitializationException = null;
         }
 
@@ -306,7 +306,7 @@ namespace PackageProviders
         {
             if (!_zipPackage.IsReadOnly)
             {
-                Context.ConnectionState.Serialize(_zipPackage);
+                Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
             }
 
@@ -336,12 +336,12 @@ namespace PackageProviders
         {
             if (!_zipPackage.IsReadOnly && !isPathUniquenessSufficient)
             {
-                Context.ConnectionState.Serialize(_zipPackage);
+                Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
             }
 
             _zipPackage.LoadSystemInfo(childNode);
-            _zipPackage.ContentTypes.UpdateResolver(childNode.Content);
+            _zipPackage.ContentTypes.UpdateResolver(childNode);
 
             if (_parsedRootNode != null)
             {
@@ -358,9 +358,9 @@ namespace PackageProviders
 
             else if (_objMap != null)
             {
-                if (_objMap.ElementName != childNode.Kind)
+                if (_objMap.ElementName != childNode.Name)
                 {
-                    _objMap.RenameElement(childNode.Kind);
+                    _objMap.RenameElement(childNode.Name);
                 }
                 string filepath = _objMap.StreamRelativePath;
 
@@ -370,7 +370,7 @@ namespace PackageProviders
                 }
                 _objMap.WriteSettings(childNode);
 
-                if (childNode.Content.IsFile && !isPathUniquenessSufficient)
+                if (childNode.IsFile && !isPathUniquenessSufficient)
                 {
                     filepath = _objMap.StreamRelativePath;
                     PathNode newNode = _zipPackage.RootItem.EnsureNode(filepath, "filePath", true);
@@ -389,17 +389,17 @@ namespace PackageProviders
         {
             if (!_zipPackage.IsReadOnly && !isPathUniquenessSufficient)
             {
-                Context.ConnectionState.Serialize(_zipPackage);
+                Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
             }
 
             _zipPackage.LoadSystemInfo(childNode);
-            _zipPackage.ContentTypes.UpdateResolver(childNode.Content);
+            _zipPackage.ContentTypes.UpdateResolver(childNode);
 
             if (_parsedRootNode != null)
             {
                 string filepath = childNode.Attributes["path"].GetValue<string>();
-                PathNode childEntry = _parsedRootNode.EnsureNode(filepath, childNode.Kind, false);
+                PathNode childEntry = _parsedRootNode.EnsureNode(filepath, childNode.Name, false);
                 return new ZipPackageProvider(null, Context, _zipPackage, childEntry, null, null);
             }
             else if (_objMap != null)
@@ -407,18 +407,18 @@ namespace PackageProviders
                 ProviderBase updateSource = null;
                 ConfigAttribute kav;
                 SettingsElement childMap = null;
-                if ((childNode.Kind == "dirPath" || childNode.Kind == "filePath")
+                if ((childNode.Name == "dirPath" || childNode.Name == "filePath")
                     && childNode.Attributes.TryGetValue("path", out kav))
                 {
                     string childPath = _zipPackage.ToEntryPath(kav.GetValue<string>());
-                    childMap = _objMap.AddProviderChild(childNode.Kind, kav.GetValue<string>(), depth, childNode.Filter);
-                    PathNode newNode = _zipPackage.RootItem.EnsureNode(childPath, childNode.Kind, false);
-                    updateSource = CreatePathProvider(childMap.ProviderOptions, childMap, newNode, kav.GetValue<string>(), childNode.Filter);
+                    childMap = _objMap.AddProviderChild(childNode.Name, kav.GetValue<string>(), depth, childNode.LinkName);
+                    PathNode newNode = _zipPackage.RootItem.EnsureNode(childPath, childNode.Name, false);
+                    updateSource = CreatePathProvider(childMap.ProviderOptions, childMap, newNode, kav.GetValue<string>(), childNode.LinkName);
                 }
                 else
                 {
-                    childMap = _objMap.InsertChild(childNode.Kind, depth);
-                    updateSource = CreateElementProvider(childMap.ProviderOptions, childMap, childNode.Filter);
+                    childMap = _objMap.InsertChild(childNode.Name, depth);
+                    updateSource = CreateElementProvider(childMap.ProviderOptions, childMap, childNode.LinkName);
                     updateSource.Update(childNode, isPathUniquenessSufficient);
                 }
 

@@ -97,6 +97,11 @@ namespace a
         internal static uint MaxReplacementDataSize;
 
         /// <summary>
+        /// The most bytes that extracting a package's files may write in all; 0: no limit.
+        /// </summary>
+        internal static uint MaxBufferSize;
+
+        /// <summary>
         /// The buffer size, in bytes, of the streams a package is written to and read from
         /// (registry SerializationBufferSize; 64 KB by default).
         /// </summary>

@@ -10,6 +10,20 @@ namespace abn
     public class ArchiveOptions
     {
         private readonly List<ArchiveSessionBase> _sessions = new List<ArchiveSessionBase>();
+        private readonly Deployment.Session.DeploymentContext _context;
+
+        internal ArchiveOptions(Deployment.Session.DeploymentContext context)
+        {
+            _context = context;
+        }
+
+        /// <summary>
+        /// The context of the side whose changes these are: the sessions trace through it.
+        /// </summary>
+        internal Deployment.Session.DeploymentContext Context
+        {
+            get { return _context; }
+        }
 
         public void Add(ArchiveSessionBase session)
         {

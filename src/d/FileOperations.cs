@@ -45,6 +45,17 @@ namespace d
         /// <summary>
         /// Moves the file; with overwrite, a file already at the destination is replaced.
         /// </summary>
+        /// <summary>
+        /// Clears the read-only and other attributes of an existing file, so it can be replaced.
+        /// </summary>
+        public static void ClearAttributes(string path)
+        {
+            if (File.Exists(path))
+            {
+                File.SetAttributes(path, FileAttributes.Normal);
+            }
+        }
+
         public static void MoveFile(string sourcePath, string destinationPath, bool overwrite)
         {
             if (overwrite && File.Exists(destinationPath))

@@ -17,6 +17,14 @@ namespace kr
             Directory.CreateDirectory(path);
         }
 
+        /// <summary>
+        /// True for a path that is null, empty or only white space.
+        /// </summary>
+        public static bool IsBlank(string path)
+        {
+            return string.IsNullOrWhiteSpace(path);
+        }
+
         public static void Delete(string path, bool recursive)
         {
             Directory.Delete(path, recursive);

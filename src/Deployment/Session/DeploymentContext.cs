@@ -37,7 +37,7 @@ namespace Deployment.Session
         internal DeploymentContext(DeploymentOptions options, SyncItem package)
         {
             this.options = options;
-            this.connectionState = new ArchiveOptions();
+            this.connectionState = new ArchiveOptions(this);
             this.values = new Dictionary<string, object>();
             this.package = package;
             this.resourceMap = new ObjectIndex();

@@ -10,6 +10,15 @@ using Deployment.Settings;
 using Keys;
 using Providers4;
 using Streams;
+using nb;
+using ml;
+using pe;
+using fy;
+using dk;
+using dd;
+using a;
+using zg;
+using ri;
 using ArchiveEncryptionContext = Microsoft.Web.Deployment.ArchiveEncryptionContext;
 
 namespace Deployment.Settings2
@@ -204,7 +213,7 @@ namespace Deployment.Settings2
 
             foreach (ConfigAttribute attribute in item.Attributes)
             {
-                string value = attribute.Data.Value;
+                string value = attribute.Value.ValueText;
                 if ((attribute.Kind & AttributeKind.Encrypted) == AttributeKind.Encrypted)
                 {
                     // Encrypts with the same InfoPath and name that BuildAttributes uses for
@@ -220,7 +229,7 @@ namespace Deployment.Settings2
                         // The method is written as the flags entry for the name
                         // "EncryptionMethod", which gives "DorvoDex.EncryptionMethod", the
                         // attribute the reader looks for.
-                        ConfigAttribute encryptionMethod = new ConfigAttribute(new AttributeData(EncryptionMethodAttribute, method, AttributeKind.Internal), item.Type, item.Definition.GetObjectResolver());
+                        ConfigAttribute encryptionMethod = new AttributeData(EncryptionMethodAttribute, method, AttributeKind.Internal);
                         SetAttributeFlags(encryptionMethod);
                     }
                 }
@@ -240,12 +249,12 @@ namespace Deployment.Settings2
                 _serializer.SetAttribute(KeyAttributeNameAttribute, item.KeyAttribute.Name);
             }
 
-            if (item.ProviderOptions != null)
+            if (item.ProviderInfo != null)
             {
-                _serializer.SetAttribute(ProviderOptionsAttribute, StreamHelper.FormatObject(item.ProviderOptions.Native));
+                _serializer.SetAttribute(ProviderOptionsAttribute, StreamHelper.FormatObject(item.ProviderInfo.Native));
             }
 
-            AccessFlags flags = item.Definition.Flags;
+            AccessFlags flags = item.Flags;
 
             // Flags will always be Mergeable So remove it to check for other properties
             flags = flags & (~AccessFlags.Mergeable);
@@ -256,7 +265,7 @@ namespace Deployment.Settings2
                 _serializer.SetAttribute(ObjectFlagsAttribute, flagsString);
             }
 
-            if (item.Definition.HasStream)
+            if (item.HasStream)
             {
                 _serializer.SetAttribute(StreamRelativeFilePathAttribute, item.StreamPath);
             }
@@ -269,9 +278,9 @@ namespace Deployment.Settings2
                 _serializer.SetAttribute(Prefix + attribute.Name, ((int)attribute.Kind).ToString(CultureInfo.InvariantCulture));
             }
 
-            if (!String.IsNullOrEmpty(attribute.TypeInfo.AssemblyQualifiedTypeName))
+            if (!String.IsNullOrEmpty(attribute.Value.TypeName))
             {
-                _serializer.SetAttribute(Prefix + attribute.Name + TypeSuffix, attribute.TypeInfo.AssemblyQualifiedTypeName);
+                _serializer.SetAttribute(Prefix + attribute.Name + TypeSuffix, attribute.Value.TypeName);
             }
         }
 
@@ -442,9 +451,9 @@ namespace Deployment.Settings2
                 {
                     objectSerializerXmlElement.SetAttribute(Prefix + attribute.Name, ((int)attribute.Kind).ToString(CultureInfo.InvariantCulture));
                 }
-                if (!String.IsNullOrEmpty(attribute.TypeInfo.AssemblyQualifiedTypeName))
+                if (!String.IsNullOrEmpty(attribute.Value.TypeName))
                 {
-                    objectSerializerXmlElement.SetAttribute(Prefix + attribute.Name + TypeSuffix, attribute.TypeInfo.AssemblyQualifiedTypeName);
+                    objectSerializerXmlElement.SetAttribute(Prefix + attribute.Name + TypeSuffix, attribute.Value.TypeName);
                 }
             }
 
@@ -504,7 +513,7 @@ namespace Deployment.Settings2
 
                 if (this.KeyAttribute != null)
                 {
-                    s.AppendFormat(CultureInfo.InvariantCulture, "[@{0}='{1}']", this.KeyAttribute.Name, this.KeyAttribute.TypeInfo.StringValue);
+                    s.AppendFormat(CultureInfo.InvariantCulture, "[@{0}='{1}']", this.KeyAttribute.Name, this.KeyAttribute.Value.ValueText);
                 }
 
                 return s.ToString();

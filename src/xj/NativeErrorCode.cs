@@ -1,0 +1,10 @@
+namespace xj
+{
+    /// <summary>
+    /// The Windows error codes (as HRESULTs) the file code tells apart.
+    /// </summary>
+    internal enum NativeErrorCode : uint
+    {
+        SharingViolation = 0x80070020u,
+    }
+}
