@@ -151,7 +151,7 @@ namespace ManifestXml
                                 }
                                 if (!attributeIsReserved)
                                 {
-                                    objectKey.Components[attribute.Name].CurrentValue = attribute.Value;
+                                    objectKey.Components[attribute.Name].Value = attribute.Value;
 
                                 }
                             }

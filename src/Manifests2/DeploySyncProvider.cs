@@ -366,7 +366,7 @@ namespace Archiving2
 				{
 					using (XmlTextWriter writer = new XmlTextWriter(stream, Encoding.UTF8))
 					{
-						writer.Formatting = Formatting.Indented;
+						writer.Formatting = System.Xml.Formatting.Indented;
 						_doc.Save(writer);
 					}
 				}
@@ -382,7 +382,7 @@ namespace Archiving2
 				{
 					using (XmlTextWriter writer2 = new XmlTextWriter(stream2, Encoding.UTF8))
 					{
-						writer2.Formatting = Formatting.Indented;
+						writer2.Formatting = System.Xml.Formatting.Indented;
 						// System info gathered from a sync item takes precedence over what was
 						// loaded from the package.
 						XPathNavigator navigator = (_systemInfoParameters != null) ? _systemInfoParameters : _systemInfo;
@@ -404,7 +404,7 @@ namespace Archiving2
 					{
 						using (XmlTextWriter writer3 = new XmlTextWriter(stream3, Encoding.UTF8))
 						{
-							writer3.Formatting = Formatting.Indented;
+							writer3.Formatting = System.Xml.Formatting.Indented;
 							_parameters.CreateNavigator().WriteSubtree(writer3);
 							writer3.Flush();
 						}

@@ -256,6 +256,24 @@ namespace fy
             get { return false; }
         }
 
+        /// <summary>
+        /// The name of the manifest entry the object was made from, or null: no provider here
+        /// carries one yet.
+        /// </summary>
+        public string LinkName
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Where a package keeps the content of an object that is not a file: below its kind, by
+        /// its full path.
+        /// </summary>
+        public string StreamPath
+        {
+            get { return Name + "/" + ProviderPath; }
+        }
+
         public Stream GetStream()
         {
             return _provider.GetStream();

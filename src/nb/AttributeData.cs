@@ -58,5 +58,19 @@ namespace nb
             }
             return new AttributeData(name, data, kind);
         }
+
+        /// <summary>
+        /// An attribute read back from a package manifest: the value is made from its text by the
+        /// value type its type name gives (an empty type name: a plain text value).
+        /// </summary>
+        public static AttributeData Create(string typeName, string name, string value, AttributeKind kind)
+        {
+            if (string.IsNullOrEmpty(typeName))
+            {
+                return new AttributeData(name, value, kind);
+            }
+            ValueBase factory = (ValueBase)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(Type.GetType(typeName, true));
+            return new AttributeData(name, factory.CreateInstance(value), kind);
+        }
     }
 }

@@ -348,7 +348,7 @@ namespace Deployment.Settings2
                 bool succeeded = false;
                 // The stored string is limited to MaxStringLength. Anything that does not
                 // deserialize within that limit throws.
-                ProviderSettings providerSettings = (ProviderSettings)StreamHelper.TryReadValue(provOptionsString, out succeeded, ConnectionLimits.MaxStringLength);
+                ProviderSettings providerSettings = (ProviderSettings)StreamHelper.TryReadValue(provOptionsString, out succeeded, ConnectionLimits.SerializationBufferMaxReadSize);
                 if (!succeeded)
                 {
                     throw new DeployException(KeyCode.DeserializationFailed, StringResources.DeserializeLargeStringError, StringResources.DeserializeLargeStringError);
@@ -446,7 +446,7 @@ namespace Deployment.Settings2
 
             foreach (AttributeData attribute in attributes)
             {
-                objectSerializerXmlElement.SetAttribute(attribute.Name, attribute.Value);
+                objectSerializerXmlElement.SetAttribute(attribute.Name, attribute.Value.ValueText);
                 if (attribute.Kind != AttributeKind.None)
                 {
                     objectSerializerXmlElement.SetAttribute(Prefix + attribute.Name, ((int)attribute.Kind).ToString(CultureInfo.InvariantCulture));
