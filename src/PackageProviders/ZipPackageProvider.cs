@@ -131,7 +131,7 @@ namespace PackageProviders
 
         public override ObjectResolver GetObjectResolver()
         {
-            ObjectResolver resolver = _zipPackage.ContentTypes.GetChildResolver(PackageName);
+            ObjectResolver resolver = _zipPackage.ContentTypes.GetChildResolver(ProviderName);
             if (resolver == null)
             {
                 return base.GetObjectResolver();
