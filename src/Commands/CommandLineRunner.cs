@@ -6,7 +6,6 @@ using App.Tracing.Messages;
 using Deployment.Processes;
 using Deployment.Resources;
 using Deployment2;
-using gi;
 using Keys;
 using NativeHandles;
 using Operations;
@@ -86,8 +85,8 @@ namespace Commands
                 // Output events are forwarded only while this is true; it is set before the pumps
                 // start.
                 _inProc = true;
-                process.StartErrorPump(new DataReceivedHandler(OnErrorDataReceived));
-                process.StartOutputPump(new DataReceivedHandler(OnOutputDataReceived));
+                process.StartErrorPump(new LineHandler(OnErrorDataReceived));
+                process.StartOutputPump(new LineHandler(OnOutputDataReceived));
                 process.Resume();
                 // Waits at most maxWaitCount times waitMilliseconds, warning after each timeout;
                 // when the loop runs out, the process is disposed without further waiting. A count

@@ -9,6 +9,12 @@ namespace DorvoDex
     {
         internal static int Main(string[] args)
         {
+            // Where the environment names no command interpreter (off Windows), runCommand's
+            // %COMSPEC% is the stand-in beside the program (stubs/cmd).
+            if (Environment.GetEnvironmentVariable("COMSPEC") == null)
+            {
+                Environment.SetEnvironmentVariable("COMSPEC", System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Program).Assembly.Location), "cmd"));
+            }
             try
             {
                 Engine.Run(CommandLine.Parse(args), Console.Out);

@@ -11,5 +11,18 @@ namespace Operations
         None = 0x00,
         Primary = 0x01,
         Secondary = 0x02,
+        /// <summary>
+        /// The child's standard streams are pipes that the parent reads.
+        /// </summary>
+        RedirectStreams = 0x04,
+        /// <summary>
+        /// The child runs outside a job object.
+        /// </summary>
+        NoJobObject = 0x08,
+        /// <summary>
+        /// The parent waits for the child and reads its output, so its streams are redirected.
+        /// </summary>
+        WaitForExit = 0x10 | RedirectStreams,
+        RetryOnNonZeroExitCode = 0x20,
     }
 }

@@ -16,8 +16,8 @@ namespace StreamLines
         /// </summary>
         private Stream stream = null;
         private readonly object streamLock = new object();
-        private tq.bij textHandler;
-        public StreamLineReader(StreamReader reader, tq.bij callback)
+        private tq.LineHandler textHandler;
+        public StreamLineReader(StreamReader reader, tq.LineHandler callback)
         {
             stream = reader.BaseStream;
             streamEncoding = reader.CurrentEncoding;
@@ -91,7 +91,7 @@ namespace StreamLines
             // deadlocking.
             if (text != null)
             {
-                tq.bij tmp = textHandler;
+                tq.LineHandler tmp = textHandler;
                 if (tmp != null)
                 {
                     tmp(text);

@@ -8,7 +8,7 @@ namespace Deployment.Processes
     using System.Threading;
     using Microsoft.Win32.SafeHandles;
     using NativeHandles;
-    using Operations;
+    using global::Operations;
     using StreamLines;
     using NativeMethods = Microsoft.Web.Deployment.ProcessInfoWrapper.NativeMethods;
     using ProcessIdentity = Microsoft.Web.Deployment.ProcessInfoWrapper.ProcessIdentity;
@@ -21,7 +21,7 @@ namespace Deployment.Processes
 
         private SafeCloseHandle threadHandle;
 
-        private Process process;
+        private NativeProcess process;
 
         private Stream inputStream;
 
@@ -58,7 +58,7 @@ namespace Deployment.Processes
             }
 
             // The Process wrapper is used to wait for exit and read the exit code.
-            process = Process.GetProcessById(processInformation.dwProcessId);
+            process = NativeProcess.GetProcessById(processInformation.dwProcessId);
             process.EnableRaisingEvents = true;
         }
 
@@ -75,7 +75,7 @@ namespace Deployment.Processes
         public bool WaitForExitOrTimeout(int timeout)
         {
             bool closed;
-            Process current = process;
+            NativeProcess current = process;
             if (current == null)
             {
                 closed = AreStreamsClosed();
@@ -169,7 +169,7 @@ namespace Deployment.Processes
                 threadHandle = null;
                 disposable.Dispose();
             }
-            Process current = process;
+            NativeProcess current = process;
             if (current != null)
             {
                 process = null;
@@ -214,7 +214,7 @@ namespace Deployment.Processes
             return false;
         }
 
-        private static int? TerminateProcess(SafeFileHandle job, Process target)
+        private static int? TerminateProcess(SafeFileHandle job, NativeProcess target)
         {
             int? code;
             code = default(int?);

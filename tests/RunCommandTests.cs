@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using DorvoDex;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// runCommand through dorvodex: the command runs once as the auto destination adds it, under
+    /// the command interpreter stand-in (stubs/cmd) unless dontUseCommandExe is set.
+    /// </summary>
+    public class RunCommandTests
+    {
+        private static string Run(int expectedExitCode, params string[] args)
+        {
+            TextWriter output = Console.Out;
+            TextWriter error = Console.Error;
+            StringWriter captured = new StringWriter();
+            Console.SetOut(captured);
+            Console.SetError(captured);
+            try
+            {
+                Assert.Equal(expectedExitCode, Program.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(output);
+                Console.SetError(error);
+            }
+            return captured.ToString();
+        }
+
+        [Fact]
+        public void TheCommandsOutputComesBack()
+        {
+            string output = Run(0, "-verb:sync", "-source:runCommand=echo hello", "-dest:auto");
+            Assert.Contains("hello", output);
+            Assert.Contains("ProcessExitedWithCode", output);
+        }
+
+        [Fact]
+        public void AnExitCodeOutsideSuccessReturnCodesFailsTheSync()
+        {
+            Run(0, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0;3", "-dest:auto");
+            string output = Run(1, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0", "-dest:auto");
+            Assert.Contains("ProcessExitedWithCode", output);
+        }
+
+        [Fact]
+        public void ACommandStillRunningAfterTheWaitsIsWarnedAboutAndStopped()
+        {
+            DateTime start = DateTime.UtcNow;
+            string output = Run(1, "-verb:sync", "-source:runCommand=sleep 30,waitAttempts=1,waitInterval=500", "-dest:auto");
+            Assert.Contains("ProcessIsStillRunning", output);
+            Assert.Contains("ProcessWasTerminated", output);
+            Assert.True(DateTime.UtcNow - start < TimeSpan.FromSeconds(20));
+        }
+
+        [Fact]
+        public void DontUseCommandExeRunsTheCommandLineItself()
+        {
+            Assert.Contains("hi there", Run(0, "-verb:sync", "-source:runCommand=/bin/echo hi there,dontUseCommandExe=true", "-dest:auto"));
+            // Without the interpreter, shell words are plain arguments.
+            Assert.Contains("a;b", Run(0, "-verb:sync", "-source:runCommand=/bin/echo a;b,dontUseCommandExe=true", "-dest:auto"));
+        }
+    }
+}
