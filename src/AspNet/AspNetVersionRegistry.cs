@@ -24,7 +24,7 @@ namespace AspNet
 
         private void GetAspDotNetVersions(string regkey)
         {
-            using (var key = RegistryHelper.hfm(regkey, false, false, false))
+            using (var key = RegistryHelper.OpenKey(regkey, false, false, false))
             {
                 if (key != null)
                 {

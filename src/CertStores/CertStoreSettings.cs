@@ -42,7 +42,7 @@ namespace CertStores
 
             // The key is opened writable for this call only and closed in the finally block, apart
             // from the cached read-only key.
-            Microsoft.Win32.RegistryKey ccpKey = jw.RegistryHelper.hfm(
+            Microsoft.Win32.RegistryKey ccpKey = jw.RegistryHelper.OpenKey(
                     "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\IIS\\CentralCertProvider",
                     true, true, true
                     );
@@ -117,7 +117,7 @@ namespace CertStores
             if (fForceDelete) return;
 
             Microsoft.Win32.RegistryKey ccpKey =
-                jw.RegistryHelper.hfm(IisRegistryPath, true, false, false);
+                jw.RegistryHelper.OpenKey(IisRegistryPath, true, false, false);
 
             try
             {
@@ -217,7 +217,7 @@ namespace CertStores
             // A forced update returns after the checks and writes nothing.
             if (fForceUpdate) return;
 
-            Microsoft.Win32.RegistryKey ccpKey = jw.RegistryHelper.hfm(
+            Microsoft.Win32.RegistryKey ccpKey = jw.RegistryHelper.OpenKey(
                                 "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\IIS\\CentralCertProvider",
                                 true, true, true);
 
@@ -256,7 +256,7 @@ namespace CertStores
                 // repeats while the key is missing.
                 if (centralCertProviderKey == null)
                 {
-                    centralCertProviderKey = jw.RegistryHelper.hfm(
+                    centralCertProviderKey = jw.RegistryHelper.OpenKey(
                         "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\IIS\\CentralCertProvider", false, false, false);
                 }
                 return centralCertProviderKey;

@@ -9,7 +9,7 @@ namespace ObjectProviders
 			name = status;
 			
 		}
-		public override string ObjectName
+		public override string ProviderName
 		{
 			get
 			{
@@ -22,7 +22,7 @@ namespace ObjectProviders
 		}
 		public override void GetAttributes(aab.AttributeWriter writer)
 		{
-			throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.ProviderNotSupported, ObjectName);
+			throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.ProviderNotSupported, ProviderName);
 		}
 	}
 }

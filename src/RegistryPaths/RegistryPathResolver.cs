@@ -8,7 +8,7 @@ namespace RegistryPaths
             // for example "HKLM\Soft" plus "Run" gives "HKLM\Soft\Run".
             if (obj.Parent != null && obj.Parent.Name == "regKey")
             {
-                return obj.Parent.Path + "\\" + obj.KeyAttribute.GetValue<string>();
+                return obj.Parent.ProviderPath + "\\" + obj.KeyAttribute.GetValue<string>();
             }
 
             return obj.KeyAttribute.GetValue<string>();

@@ -65,9 +65,18 @@ namespace RegistryProviders
         /// <summary>
         /// Gets the kind name of this provider.
         /// </summary>
-        public override string ProviderKind
+        public override string ProviderName
         {
             get { return ProviderKindLabel; }
+        }
+
+        /// <summary>
+        /// Empty for the value a sync starts from, so that the two sides' roots match; a value
+        /// below a key is matched by its name.
+        /// </summary>
+        public override string Path
+        {
+            get { return m_rootElem == null ? string.Empty : null; }
         }
 
         #region SkipDirective core logic
@@ -92,7 +101,7 @@ namespace RegistryProviders
             // round-trips.
             if (value == null)
             {
-                using (RegistryKey key = jw.RegistryHelper.hfl(this.NormalizedPath, true))
+                using (RegistryKey key = jw.RegistryHelper.OpenKey(this.NormalizedPath, true))
                 {
                     try
                     {
@@ -115,7 +124,7 @@ namespace RegistryProviders
         /// <returns></returns>
         public override dk.ObjectResolver GetObjectResolver()
         {
-            return new mt.ObjectResolver();
+            return new RegistryPaths.RegistryPathResolver();
         }
 
         /// <summary>
@@ -210,7 +219,7 @@ namespace RegistryProviders
             }
 
             // Deleting a value that is absent, or under a key that cannot be opened, does nothing.
-            using (RegistryKey registry = jw.RegistryHelper.hfm(this.NormalizedPath, true, false, false))
+            using (RegistryKey registry = jw.RegistryHelper.OpenKey(this.NormalizedPath, true, false, false))
             {
                 if ((registry != null)
                     && (registry.GetValue(m_valueName, null) != null))
@@ -239,7 +248,7 @@ namespace RegistryProviders
                 valueKind,
                 source.Attributes["value"].GetValue<string>());
 
-            using (RegistryKey valueRoot = jw.RegistryHelper.hfm(this.NormalizedPath, true, true, true))
+            using (RegistryKey valueRoot = jw.RegistryHelper.OpenKey(this.NormalizedPath, true, true, true))
             {
                 valueRoot.SetValue(m_valueName, valueData, valueKind);
             }
@@ -268,7 +277,7 @@ namespace RegistryProviders
                 {
                     if (this.m_rootElem != null)
                     {
-                        this.m_normPath = this.m_rootElem.moy;
+                        this.m_normPath = this.m_rootElem.KeyPath;
                     }
                     else
                     {

@@ -54,6 +54,13 @@ namespace Reporting
         {
             try
             {
+                if (jc.RuntimeContext.IsNonWindowsPlatform)
+                {
+                    // Off Windows the registry has no Windows NT key: the version is the system's.
+                    attrs.Add(new AttributeData("osVersion", Environment.OSVersion.Version.ToString(2)));
+                }
+                else
+                {
                 // Info from registry
                 RegistryKey key = RegistryHelper.OpenKey("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", true);
                 try
@@ -69,6 +76,7 @@ namespace Reporting
                     {
                         key.Dispose();
                     }
+                }
                 }
 
                 // Info from environment

@@ -6,11 +6,19 @@ namespace oo
     /// A true/false setting of a provider (dontUseCommandExe, skipInvalid, isAppRoot ...).
     /// </summary>
     [Serializable]
-    internal abstract class ProviderSettingBase : ach.DeploymentSetting
+    internal class ProviderSettingBase : ach.DeploymentSetting
     {
+        private readonly bool _isRootOnly;
+
         protected ProviderSettingBase(string name, string providerName)
             : base(name, providerName)
         {
+        }
+
+        internal ProviderSettingBase(string name, string providerName, bool isRootOnly)
+            : base(name, providerName)
+        {
+            _isRootOnly = isRootOnly;
         }
 
         public override Type ValueType
@@ -23,7 +31,7 @@ namespace oo
         /// </summary>
         public virtual bool IsRootOnly
         {
-            get { return false; }
+            get { return _isRootOnly; }
         }
     }
 }

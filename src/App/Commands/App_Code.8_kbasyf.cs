@@ -1160,56 +1160,6 @@ namespace App.Disposal
     }
 }
 
-namespace App.ComObjects
-{
-    internal sealed class ComObject32Provider : RegistryProviderBase
-    {
-        public const string Comobject32Name = "comObject32";
-
-        public ComObject32Provider(ProviderInfo info, DeploymentContext context) : base(info, context)
-        {
-        }
-
-        public override string ProviderName
-        {
-            get { return Comobject32Name; }
-        }
-
-        protected override string RegistryRootPath
-        {
-            get
-            {
-                // Under WOW64 class registrations for 32-bit COM objects live under Wow6432Node,
-                // so both the root and incoming key paths are redirected there.
-                if (RegistryProviderBase.IsWow64)
-                {
-                    return "HKEY_CLASSES_ROOT\\Wow6432Node\\CLSID\\";
-                }
-                return "HKEY_CLASSES_ROOT\\CLSID\\";
-            }
-        }
-
-        protected override string TranslateKeyPath(string keyPath)
-        {
-            if (!RegistryProviderBase.IsWow64)
-            {
-                return keyPath;
-            }
-            if (string.IsNullOrEmpty(keyPath))
-            {
-                return keyPath;
-            }
-            if (keyPath.StartsWith("HKEY_CLASSES_ROOT\\CLSID\\", StringComparison.OrdinalIgnoreCase))
-            {
-                // Only paths under the plain CLSID root are rewritten; others are returned
-                // unchanged.
-                return "HKEY_CLASSES_ROOT\\Wow6432Node\\CLSID\\" + keyPath.Substring("HKEY_CLASSES_ROOT\\CLSID\\".Length);
-            }
-            return keyPath;
-        }
-    }
-}
-
 namespace App.Hosting
 {
     internal class ApplicationCollectionWrapper : IVirtualDirectoryProvider, IConfigItemCollection<ConfigItem>, IEnumerable<ConfigItem>, IEnumerable
@@ -1301,52 +1251,6 @@ namespace App.ApplicationSync
         public override Permissions.PermissionFlags ProviderKind
         {
             get { return Permissions.PermissionFlags.Administrator | Permissions.PermissionFlags.Create; }
-        }
-    }
-}
-
-namespace App.SystemInfoApps
-{
-    [Provider]
-    internal class SystemInfoProvider : yb.ProviderBase
-    {
-        public const string SystemInfoName = "systemInfo";
-        public const string ShowConnectionDataName = "showConnectionData";
-
-        public override string Name
-        {
-            get { return SystemInfoName; }
-        }
-
-        protected override acp.ProviderBase Create(ProviderInfo info, DeploymentContext context)
-        {
-            return new Reporting.SystemInfoProvider(info, context);
-        }
-
-        public override string DisplayName
-        {
-            get { return StringResources.SystemInfoProviderDescription; }
-        }
-
-        public override string SiteName
-        {
-            get { return string.Empty; }
-        }
-
-        public override string Description
-        {
-            get { return StringResources.ProviderFriendlyNameSystemInfo; }
-        }
-
-        public override DeploymentSetting[] GetSupportedSettings()
-        {
-            ProviderSettingBase setting = new ProviderSettingBase(ShowConnectionDataName, SystemInfoName, true);
-            return new DeploymentSetting[] { setting };
-        }
-
-        public override Permissions.PermissionFlags ProviderKind
-        {
-            get { return Permissions.PermissionFlags.Administrator | Permissions.PermissionFlags.HarmfulDelete | Permissions.PermissionFlags.ReadOnly; }
         }
     }
 }
