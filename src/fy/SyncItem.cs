@@ -131,12 +131,12 @@ namespace fy
         }
 
         /// <summary>
-        /// The path of the object below the root of its sync (empty for the root), or null where
-        /// the object is matched by its key alone.
+        /// The path of the object below the root of its sync (empty for the root; for the entries
+        /// of a manifest, the entry's name), or null where the object is matched by its key alone.
         /// </summary>
         public string Path
         {
-            get { return _provider.Path; }
+            get { return _parent != null && _parent.Provider is ks.XmlConfigProvider ? ((ks.XmlConfigProvider)_parent.Provider).GetEntryPath(_provider) : _provider.Path; }
         }
 
         /// <summary>

@@ -82,6 +82,16 @@ namespace ks
         }
 
         /// <summary>
+        /// The path of an entry's object below the manifest: the entry's name ("Child1",
+        /// "Child2" ...), so that entries of the same kind are told apart when two manifests are
+        /// synced.
+        /// </summary>
+        internal string GetEntryPath(acp.ProviderBase child)
+        {
+            return _entries[_children.IndexOf(child)].Name;
+        }
+
+        /// <summary>
         /// Reports the first entry that cannot be read, which makes the manifest not exist.
         /// </summary>
         public override void GetAttributes(aab.AttributeWriter writer)
