@@ -6,7 +6,7 @@ using Deployment.Resources;
 namespace DorvoDex
 {
     /// <summary>
-    /// The arguments of dorvodex.exe: -verb:, -source:, -dest:, -enableRule:, -disableRule:,
+    /// The arguments of dorvodex.exe: -verb: (sync, dump or a method's name), -source:, -dest:, -enableRule:, -disableRule:,
     /// -enableLink:, -disableLink:, -skip:, -help and -serialize.
     /// </summary>
     internal class CommandLine
@@ -44,7 +44,7 @@ namespace DorvoDex
                 switch (name.ToLowerInvariant())
                 {
                     case "verb":
-                        commandLine.Verb = Verbs.Find(v => string.Equals(v, value, StringComparison.OrdinalIgnoreCase)) ?? throw Invalid("verb", value);
+                        commandLine.Verb = Verbs.Find(v => string.Equals(v, value, StringComparison.OrdinalIgnoreCase)) ?? FindMethod(value) ?? throw Invalid("verb", value);
                         break;
                     case "source":
                         commandLine.Source = ProviderArgument.Parse(value);
@@ -89,6 +89,16 @@ namespace DorvoDex
             }
 
             return commandLine;
+        }
+
+        /// <summary>
+        /// The name of the method (getParameters, getSystemInfo ...) that the catalog or the
+        /// settings file registers under the given name, compared without case; null when none.
+        /// </summary>
+        private static string FindMethod(string name)
+        {
+            fn.ExtensionMethodBase method;
+            return ip.DeploymentProviderRegistry.CreateMethodsCollection().TryGet(name, out method) ? method.Name : null;
         }
 
         private static ArgumentException Invalid(string name, string value)

@@ -14,7 +14,8 @@ namespace DorvoDex
     /// <summary>
     /// Runs a parsed command line through the engine: dump lists the objects of the source, sync
     /// makes the destination match the source under the rules, links and skip directives given,
-    /// and prints the change summary.
+    /// and prints the change summary; any other verb names a method, run on the source and its
+    /// result printed as XML.
     /// </summary>
     internal static class Engine
     {
@@ -32,6 +33,12 @@ namespace DorvoDex
                 if (commandLine.Verb == "dump")
                 {
                     Dump(source, output);
+                    return;
+                }
+
+                if (commandLine.Verb != "sync")
+                {
+                    output.WriteLine(((System.Xml.XPath.XPathNavigator)source.Invoke(commandLine.Verb)).OuterXml);
                     return;
                 }
 

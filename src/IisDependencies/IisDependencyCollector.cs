@@ -55,7 +55,7 @@ namespace IisDependencies {
                 dependenciesRoot.SetExcludedDependencies(excludeDependencies.ToArray());
             }
 
-            XPathNavigator systemInformation = (XPathNavigator)sourceObject.InvokeProvider("GetSystemInfo");
+            XPathNavigator systemInformation = (XPathNavigator)sourceObject.Invoke("GetSystemInfo");
             // Reset before each walk because this field lives on the instance and would otherwise
             // carry a result over from an earlier Invoke.
             m_metaKeyExists = false;

@@ -23,6 +23,7 @@ namespace fy
         private Exception _error;
         private bool _succeeded = true;
         private Dictionary<string, object> _cache;
+        private qk.AccessControlList _parameters;
 
         private SyncItem(acp.ProviderBase provider, SyncItem parent)
         {
@@ -267,6 +268,34 @@ namespace fy
             {
                 yield return Create(child, this);
             }
+        }
+
+        /// <summary>
+        /// The parameters declared for the object: its package's, or else the item's own list,
+        /// empty until filled.
+        /// </summary>
+        public qk.AccessControlList Parameters
+        {
+            get { return Package != null ? Package.Definition : _parameters ?? (_parameters = new qk.AccessControlList()); }
+        }
+
+        public bool HasParameters
+        {
+            get { return Parameters.Count > 0; }
+        }
+
+        /// <summary>
+        /// Runs the method of that name (getSystemInfo, getParameters ..., compared without case)
+        /// that the registry's methods collection holds on this object and returns its result.
+        /// </summary>
+        public object Invoke(string methodName, params object[] args)
+        {
+            fn.ExtensionMethodBase method;
+            if (!ip.DeploymentProviderRegistry.CreateMethodsCollection().TryGet(methodName, out method))
+            {
+                throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.MethodNotFound, methodName);
+            }
+            return method.Invoke(this, args);
         }
 
         public object GetCachedValue(string key)

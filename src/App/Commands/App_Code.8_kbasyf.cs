@@ -663,37 +663,6 @@ namespace App.Assemblies
     }
 }
 
-namespace App.Parameters
-{
-    [Operation]
-    internal class GetParametersFunction : ExtensionMethodBase
-    {
-        public override string Name
-        {
-            get { return "getParameters"; }
-        }
-
-        public override object Invoke(SyncItem item, params object[] args)
-        {
-            if (!item.HasParameters)
-            {
-                throw new DeploymentException(StringResources.NoDeclaredParameters, new object[] { item.Name });
-            }
-            return item.Parameters.Document.CreateNavigator();
-        }
-
-        public override string Description
-        {
-            get { return StringResources.GetParametersMethodDescription; }
-        }
-
-        public override string HelpText
-        {
-            get { return StringResources.MethodFriendlyNameGetParameters; }
-        }
-    }
-}
-
 namespace App.Tracing2
 {
     internal abstract class TraceEventBase : TraceEvent
@@ -1436,7 +1405,7 @@ namespace App.SystemInfoCache
                 {
                     item = context.DestinationObject;
                 }
-                XPathNavigator navigator = (XPathNavigator)item.InvokeMethod("GetSystemInfo", new object[0]);
+                XPathNavigator navigator = (XPathNavigator)item.Invoke("GetSystemInfo", new object[0]);
                 if (navigator != null)
                 {
                     systemInfo = new OperatingSystemInfo(navigator);

@@ -16,13 +16,13 @@ namespace Deployment.Operations
 		public override object Invoke(fy.SyncItem methodContext, params object[] args)
 		{
 			XPathNavigator xPathNavigator = null;
-			if (methodContext.HasSettings)
+			if (methodContext.Package != null)
 			{
-				xPathNavigator = methodContext.Settings.Navigator;
+				xPathNavigator = methodContext.Package.Navigator;
 			}
 			if (xPathNavigator == null)
 			{
-				xPathNavigator = (XPathNavigator)methodContext.GetValue("SystemInfoObject");
+				xPathNavigator = (XPathNavigator)methodContext.GetCachedValue("SystemInfoObject");
 				if (xPathNavigator == null)
 				{
 					bool value;
@@ -41,7 +41,7 @@ namespace Deployment.Operations
 						setting.Value = value;
 					}
 					xPathNavigator = ip.DeploymentProviderRegistry.GetObjectFromSettings(settings, methodContext.Context).CreateNavigator();
-					methodContext.SetValue("SystemInfoObject", xPathNavigator);
+					methodContext.SetCachedValue("SystemInfoObject", xPathNavigator);
 				}
 			}
 			return xPathNavigator.Clone();
