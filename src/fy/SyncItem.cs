@@ -262,11 +262,19 @@ namespace fy
             return _provider.GetStream();
         }
 
+        /// <summary>
+        /// The children of the object, less those an enabled skip directive of the sync's options
+        /// (built-in, settings file, registry) names.
+        /// </summary>
         public IEnumerable<SyncItem> GetChildren()
         {
             foreach (acp.ProviderBase child in _provider.GetChildProviders())
             {
-                yield return Create(child, this);
+                SyncItem item = Create(child, this);
+                if (!item.Context.Manifest.ApplyDirectives(item))
+                {
+                    yield return item;
+                }
             }
         }
 
