@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using DorvoDex;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Tests that write the machine registry's skip directives, which every sync reads: they run
+    /// after the others, one at a time.
+    /// </summary>
+    [CollectionDefinition("Registry writers", DisableParallelization = true)]
+    public class RegistryWritersCollection
+    {
+    }
+
+    /// <summary>
+    /// Manifests, method verbs and skip directives, run through Main as a user runs them.
+    /// </summary>
+    [Collection("Registry writers")]
+    public class ManifestTests : IDisposable
+    {
+        private const string KeyPath = @"Software\Microsoft\IIS Extensions\DorvoDex\3";
+
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+
+        public ManifestTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_root, "A", "sub"));
+            Directory.CreateDirectory(Path.Combine(_root, "B"));
+            File.WriteAllText(Path.Combine(_root, "A", "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(_root, "A", "sub", "b.txt"), "world");
+            File.WriteAllText(Path.Combine(_root, "B", "c.txt"), "other");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+
+        private string Run(int expectedExitCode, params string[] args)
+        {
+            TextWriter output = Console.Out;
+            StringWriter captured = new StringWriter();
+            Console.SetOut(captured);
+            try
+            {
+                Assert.Equal(expectedExitCode, Program.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            return captured.ToString();
+        }
+
+        private string P(params string[] parts)
+        {
+            return Path.Combine(_root, Path.Combine(parts));
+        }
+
+        private string Manifest(string name, string first, string second)
+        {
+            File.WriteAllText(P(name), "<m><dirPath path=\"" + P(first) + "\"/><dirPath path=\"" + P(second) + "\"/></m>");
+            return P(name);
+        }
+
+        [Fact]
+        public void AManifestOfTwoFoldersSyncsEachIntoItsCounterpartAndDumpsBoth()
+        {
+            string source = Manifest("m.xml", "A", "B");
+            string destination = Manifest("m2.xml", "C", "D");
+
+            Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination);
+            Assert.Equal("world", File.ReadAllText(P("C", "sub", "b.txt")));
+            Assert.Equal("other", File.ReadAllText(P("D", "c.txt")));
+            Assert.False(File.Exists(P("D", "a.txt")));
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination));
+
+            string dump = Run(0, "-verb:dump", "-source:manifest=" + source);
+            Assert.Contains("filePath " + P("A", "sub", "b.txt"), dump);
+            Assert.Contains("filePath " + P("B", "c.txt"), dump);
+        }
+
+        [Fact]
+        public void MethodVerbsRunOnTheSource()
+        {
+            Assert.Contains("<systemInfo ", Run(0, "-verb:getSystemInfo", "-source:dirPath=" + P("A")));
+            Run(1, "-verb:getParameters", "-source:dirPath=" + P("A"));
+        }
+
+        [Fact]
+        public void ARegistrySkipDirectiveLeavesTheMatchingFileOut()
+        {
+            try
+            {
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(KeyPath + @"\SkipDirectives\noA"))
+                {
+                    key.SetValue("objectName", "filePath");
+                    key.SetValue("absPath", System.Text.RegularExpressions.Regex.Escape(P("A", "a.txt")));
+                }
+                Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"));
+                Assert.False(File.Exists(P("E", "a.txt")));
+                Assert.True(File.Exists(P("E", "sub", "b.txt")));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
+            }
+        }
+    }
+}
