@@ -23,6 +23,7 @@ namespace fy
         private Exception _error;
         private bool _succeeded = true;
         private Dictionary<string, object> _cache;
+        private qk.AccessControlList _parameters;
 
         private SyncItem(acp.ProviderBase provider, SyncItem parent)
         {
@@ -131,12 +132,12 @@ namespace fy
         }
 
         /// <summary>
-        /// The path of the object below the root of its sync (empty for the root), or null where
-        /// the object is matched by its key alone.
+        /// The path of the object below the root of its sync (empty for the root; for the entries
+        /// of a manifest, the entry's name), or null where the object is matched by its key alone.
         /// </summary>
         public string Path
         {
-            get { return _provider.Path; }
+            get { return _parent != null && _parent.Provider is ks.XmlConfigProvider ? ((ks.XmlConfigProvider)_parent.Provider).GetEntryPath(_provider) : _provider.Path; }
         }
 
         /// <summary>
@@ -279,12 +280,48 @@ namespace fy
             return _provider.GetStream();
         }
 
+        /// <summary>
+        /// The children of the object, less those an enabled skip directive of the sync's options
+        /// (built-in, settings file, registry) names.
+        /// </summary>
         public IEnumerable<SyncItem> GetChildren()
         {
             foreach (acp.ProviderBase child in _provider.GetChildProviders())
             {
-                yield return Create(child, this);
+                SyncItem item = Create(child, this);
+                if (!item.Context.Manifest.ApplyDirectives(item))
+                {
+                    yield return item;
+                }
             }
+        }
+
+        /// <summary>
+        /// The parameters declared for the object: its package's, or else the item's own list,
+        /// empty until filled.
+        /// </summary>
+        public qk.AccessControlList Parameters
+        {
+            get { return Package != null ? Package.Definition : _parameters ?? (_parameters = new qk.AccessControlList()); }
+        }
+
+        public bool HasParameters
+        {
+            get { return Parameters.Count > 0; }
+        }
+
+        /// <summary>
+        /// Runs the method of that name (getSystemInfo, getParameters ..., compared without case)
+        /// that the registry's methods collection holds on this object and returns its result.
+        /// </summary>
+        public object Invoke(string methodName, params object[] args)
+        {
+            fn.ExtensionMethodBase method;
+            if (!ip.DeploymentProviderRegistry.CreateMethodsCollection().TryGet(methodName, out method))
+            {
+                throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.MethodNotFound, methodName);
+            }
+            return method.Invoke(this, args);
         }
 
         public object GetCachedValue(string key)
