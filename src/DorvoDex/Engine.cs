@@ -160,8 +160,8 @@ namespace DorvoDex
         }
 
         /// <summary>
-        /// Writes each object below the manifest the registry wraps the source in: its kind and
-        /// its full path, one object a line, parents before children.
+        /// Writes each object below the manifest the registry wraps the source in: its kind, its
+        /// full path and its other attributes, one object a line, parents before children.
         /// </summary>
         private static void Dump(SyncItem item, TextWriter output)
         {
@@ -171,7 +171,15 @@ namespace DorvoDex
             }
             foreach (SyncItem child in item.GetChildren())
             {
-                output.WriteLine(child.Name + " " + child.ProviderPath);
+                System.Text.StringBuilder line = new System.Text.StringBuilder(child.Name + " " + child.ProviderPath);
+                foreach (ml.ConfigAttribute attribute in child.Attributes)
+                {
+                    if (child.KeyAttribute == null || attribute.Name != child.KeyAttribute.Name)
+                    {
+                        line.Append(" " + attribute.Name + "=\"" + (attribute.Value == null ? string.Empty : attribute.Value.ValueText) + "\"");
+                    }
+                }
+                output.WriteLine(line.ToString());
                 Dump(child, output);
             }
         }
