@@ -68,6 +68,7 @@ namespace Archiving
                 {
                     DirectoryAccess.Create(this.archive.Path);
                 }
+                if (jc.RuntimeContext.IsNonWindowsPlatform) return;
 
                 // If the archive was just created, secure it to admins only
                 RegistryAccessSecurity dirSecurity = new RegistryAccessSecurity();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using aab;
+using Access;
 using acl;
 using acp;
 using ds;
@@ -19,7 +20,7 @@ namespace Location
         string _pathTag;
 
         public LocationProvider(LocationElement objectProvider, string path)
-            : base(objectProvider.ObjectProvider)
+            : base(objectProvider.Context)
         {
             _objectProvider = objectProvider;
             _pathTag = path;
@@ -46,7 +47,7 @@ namespace Location
             return _objectProvider.GetChildProviders();
         }
 
-        public override string LocationTag
+        public override string ProviderName
         {
             get { return "locationTag"; }
         }
@@ -59,7 +60,7 @@ namespace Location
             return null;
         }
 
-        public override AccessFlags ProviderType
+        public override AccessFlags EntryFlags
         {
             get { return AccessFlags.IsExplicit; }
         }

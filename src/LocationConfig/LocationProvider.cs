@@ -26,7 +26,7 @@ namespace LocationConfig
             return this.pathNode.GetChildProviders();
         }
 
-        public override string ElementName
+        public override string ProviderName
         {
             get { return "location"; }
         }
@@ -52,7 +52,7 @@ namespace LocationConfig
 
             // The new element is wrapped in whitespace taken from the document so the indentation
             // stays consistent.
-            ds.XmlConfigProvider.GetWhitespaceForInsert(xmlDoc.DocumentElement, out nlWs, out spaceWs);
+            ds.ManifestRule.GetWhitespaceForInsert(xmlDoc.DocumentElement, out nlWs, out spaceWs);
 
             // A locationTag sync item is stored as a location element; any other tag keeps its own
             // name.
@@ -62,7 +62,7 @@ namespace LocationConfig
             xmlDoc.DocumentElement.AppendChild(sectionRef);
             xmlDoc.DocumentElement.AppendChild(spaceWs);
 
-            ds.XmlConfigProvider clr = new ds.XmlConfigProvider(sectionRef, this.Context, this.pathNode.RuleSet.Host);
+            ds.ManifestRule clr = new ds.ManifestRule(sectionRef, this.Context, this.pathNode.RuleSet.SourcePath);
             // The rule is registered with the path node before a nested location provider is
             // created on top of it.
             this.pathNode.AddRule(clr);

@@ -15,7 +15,6 @@ using Manifests;
 using ProviderContexts;
 using XmlUtilities;
 using en;
-using jk;
 using kv;
 using dk;
 
@@ -156,8 +155,8 @@ namespace ManifestXml
                                 }
                             }
                             var buildObject = context.CreateManifest(objectKey);
-                            buildObject.DorvodexLinkName = linkName;
-                            var xmlNode = CreateElement(buildObject.DorvodexName);
+                            buildObject.LinkName = linkName;
+                            var xmlNode = CreateElement(buildObject.TypeName);
                             SettingsElement.WriteElement(buildObject, xmlNode);
                             rootElement.AppendChild(xmlNode);
                             providerCache.Add(buildObject);

@@ -122,14 +122,13 @@ namespace Archiving2
 	using FileSystem;
 	using fy;
 	using gv;
-	using hj;
-	using jk;
 	using Keys;
 	using kr;
 	using lk;
 	using Manifests3;
 	using ManifestXml;
 	using Paths2;
+	using ProviderContexts;
 	using pt;
 	using qk;
 	using rf;
@@ -371,7 +370,7 @@ namespace Archiving2
 					}
 				}
 				PathNode directoryAccess = _fileSystemAccess.EnsureNode("archive.xml", "filePath", false);
-				using (Stream input = archiveFile.OpenReadStream())
+				using (Stream input = archiveFile.GetFileReadStream())
 				{
 					directoryAccess.ManifestItem = new ZipEntryRecord("archive.xml", input, this);
 				}
@@ -391,7 +390,7 @@ namespace Archiving2
 					}
 				}
 				PathNode directoryAccess2 = _fileSystemAccess.EnsureNode("systemInfo.xml", "filePath", false);
-				using (Stream input2 = systemInfoFile.OpenReadStream())
+				using (Stream input2 = systemInfoFile.GetFileReadStream())
 				{
 					directoryAccess2.ManifestItem = new ZipEntryRecord("systemInfo.xml", input2, this);
 				}
@@ -410,7 +409,7 @@ namespace Archiving2
 						}
 					}
 					PathNode directoryAccess3 = _fileSystemAccess.EnsureNode("parameters.xml", "filePath", false);
-					using (Stream input3 = parametersFile.OpenReadStream())
+					using (Stream input3 = parametersFile.GetFileReadStream())
 					{
 						directoryAccess3.ManifestItem = new ZipEntryRecord("parameters.xml", input3, this);
 					}
@@ -423,7 +422,7 @@ namespace Archiving2
 			// Security is applied after the move because the move replaces the file at the package
 			// path.
 			WriteArchive(_containerLoc, options.Context);
-			ApplyPackageSecurity(options);
+			if (!jc.RuntimeContext.IsNonWindowsPlatform) ApplyPackageSecurity(options);
 		}
 
 		private void ApplyPackageSecurity(ArchiveOptions options)

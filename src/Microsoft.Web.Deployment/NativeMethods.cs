@@ -17,7 +17,9 @@ namespace Microsoft.Web.Deployment
             ERROR_FILE_NOT_FOUND = 2,
             PathNotFound = 3,
             AccessDenied = 5,
+            ERROR_INVALID_HANDLE = 6,
             SharingViolation = 32,
+            ERROR_INVALID_NAME = 123,
         }
 
         /// <summary>

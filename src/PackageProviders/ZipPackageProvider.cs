@@ -270,7 +270,7 @@ namespace PackageProviders
             {
                 if (_parsedRootNode.ManifestItem != null)
                 {
-                    throw DeploymentSyncHelper.GetException(_parsedRootNode.ManifestItem.EntryName, "EntryAlreadyExists");
+                    throw ZipErrors.Create(_parsedRootNode.ManifestItem.EntryName, "EntryAlreadyExists");
                 }
                 else if (!isPathUniquenessSufficient)
                 {
@@ -284,7 +284,7 @@ namespace PackageProviders
             }
             else
             {
-                throw DeploymentSyncHelper.GetException(_zipPackage.PackagePath, "CorruptZipPackage");
+                throw ZipErrors.Create(_zipPackage.PackagePath, "CorruptZipPackage");
             }
 
             _zipPackage.LoadSystemInfo(childNode);
@@ -312,7 +312,7 @@ namespace PackageProviders
 
             if (_parsedRootNode == null && _objMap == null)
             {
-                throw DeploymentSyncHelper.GetException(_zipPackage.PackagePath, "CorruptZipPackage");
+                throw ZipErrors.Create(_zipPackage.PackagePath, "CorruptZipPackage");
             }
 
             if (_parsedRootNode != null && deleteStream)
@@ -381,7 +381,7 @@ namespace PackageProviders
             }
             else
             {
-                throw DeploymentSyncHelper.GetException(_zipPackage.PackagePath, "CorruptZipPackage");
+                throw ZipErrors.Create(_zipPackage.PackagePath, "CorruptZipPackage");
             }
         }
 
@@ -426,7 +426,7 @@ namespace PackageProviders
             }
             else
             {
-                throw DeploymentSyncHelper.GetException(_zipPackage.PackagePath, "CorruptZipPackage");
+                throw ZipErrors.Create(_zipPackage.PackagePath, "CorruptZipPackage");
             }
         }
 

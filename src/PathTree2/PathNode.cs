@@ -115,6 +115,22 @@ namespace PathTree2
             }
         }
 
+        /// <summary>
+        /// The objects of this node: its rules, and its locations each as a location provider
+        /// with this node's path.
+        /// </summary>
+        public IEnumerable<acp.ProviderBase> GetChildProviders()
+        {
+            foreach (FilterEntry entry in _ruleEntries)
+            {
+                yield return (acp.ProviderBase)entry;
+            }
+            foreach (FilterEntry entry in _locationEntries)
+            {
+                yield return new Location.LocationProvider((acl.LocationElement)entry, FullPath);
+            }
+        }
+
         public string FullPath
         {
             get

@@ -80,6 +80,17 @@ namespace ZipArchive
 		}
 
 		/// <summary>
+		/// The record of a package's root directory: a directory with no descriptor, which is never
+		/// written into the zip.
+		/// </summary>
+		public ZipEntryRecord(string name)
+		{
+			entryName = name;
+			attributes = FileAttributes.Directory;
+			extraField = new byte[0];
+		}
+
+		/// <summary>
 		/// Directory items only fill in metadata and write nothing. File items over int.MaxValue
 		/// bytes are rejected. Other streamable items are always compressed and get the default
 		/// descriptor "D:".

@@ -195,6 +195,16 @@ namespace acp
         /// <summary>
         /// True when the object has content to copy (by default: its entry flags say HasStream).
         /// </summary>
+        /// <summary>
+        /// The provider a child object is read through, given the link extension it came from.
+        /// Objects are not told apart by link here (fy.SyncItem.LinkName is null), so the provider
+        /// is taken as it is.
+        /// </summary>
+        protected ProviderBase ApplyFilter(ProviderBase provider, string linkName)
+        {
+            return provider;
+        }
+
         public virtual bool HasContent
         {
             get { return (EntryFlags & AccessFlags.HasStream) == AccessFlags.HasStream; }

@@ -37,6 +37,19 @@ namespace d
             File.Delete(path);
         }
 
+        /// <summary>
+        /// Writes the changed sections of the security descriptor to the file.
+        /// </summary>
+        public static void SetAccessControl(string path, Deployment.Security.SecurityDescriptorBase security)
+        {
+            security.SaveSecurity(path, false);
+        }
+
+        public static Deployment.Security.SecurityDescriptorBase GetAccessControl(string path, AccessControlSections sections)
+        {
+            return new global::RegistrySecurity.RegistryAccessSecurity(path, sections);
+        }
+
         public static void CopyFile(string sourcePath, string destinationPath)
         {
             File.Copy(sourcePath, destinationPath);

@@ -18,6 +18,19 @@ namespace kr
         }
 
         /// <summary>
+        /// Writes the changed sections of the security descriptor to the folder.
+        /// </summary>
+        public static void SetAccessControl(string path, Deployment.Security.SecurityDescriptorBase security)
+        {
+            security.SaveSecurity(path, true);
+        }
+
+        public static Deployment.Security.SecurityDescriptorBase GetAccessControl(string path, System.Security.AccessControl.AccessControlSections sections)
+        {
+            return new global::RegistrySecurity.RegistryAccessSecurity(path, sections);
+        }
+
+        /// <summary>
         /// True for a path that is null, empty or only white space.
         /// </summary>
         public static bool IsBlank(string path)

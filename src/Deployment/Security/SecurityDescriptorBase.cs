@@ -7,10 +7,9 @@ using adt;
 using Deployment.Resources;
 using PathUtilities;
 
-using NativeMethods = Microsoft.Web.Deployment.NativeMethods;
-
 namespace Deployment.Security
 {
+    using NativeMethods = Microsoft.Web.Deployment.NativeMethods;
     /// <summary>
     /// SecurityDescriptorBase class represents the security acl for a file or directory.
     /// It provides methods to modify the acl.
