@@ -11,6 +11,24 @@ namespace Crc
         /// </summary>
         private static uint[] _generatedTable;
 
+        /// <summary>
+        /// The table of the zip checksum (CRC-32, reversed polynomial 0xEDB88320): entry n is the
+        /// checksum of the byte n.
+        /// </summary>
+        static Crc32Calculator()
+        {
+            _generatedTable = new uint[256];
+            for (uint n = 0; n < 256; n++)
+            {
+                uint value = n;
+                for (int bit = 0; bit < 8; bit++)
+                {
+                    value = (value & 1) != 0 ? (value >> 1) ^ 0xEDB88320u : value >> 1;
+                }
+                _generatedTable[n] = value;
+            }
+        }
+
         public void UpdateByte(byte inputByte)
         {
             // The low byte of the running value, XORed with the input byte, selects the table

@@ -22,7 +22,7 @@ namespace DorvoDex
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine(e.Message);
+                Console.Error.WriteLine(e.ToString());
                 return 1;
             }
         }

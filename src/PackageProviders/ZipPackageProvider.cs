@@ -36,6 +36,8 @@ namespace PackageProviders
         private Exception _zipInitializationException;
         private string _path;
         private SettingsElement _objMap;
+        private System.Collections.Generic.List<ProviderBase> _children;
+        private string _entryName;
 
         public ZipPackageProvider(ProviderInfo info, DeploymentContext context, string path) : base(info, context)
         {
@@ -127,6 +129,67 @@ namespace PackageProviders
                 }
                 return ZipPackageProvider.PackageTypeName;
             }
+        }
+
+        /// <summary>
+        /// The package itself takes any source: it stores whatever objects it is given.
+        /// </summary>
+        public override bool IsVirtual
+        {
+            get { return _initializedWithInvalidPath; }
+        }
+
+        /// <summary>
+        /// The name of an object directly under the package: "Child" and its place in the
+        /// manifest ("Child1", "Child2" ...), as the registry names the entries of the manifest it
+        /// wraps a provider in, so that a package synced back out matches its destination.
+        /// </summary>
+        public override string Path
+        {
+            get { return _entryName; }
+        }
+
+        /// <summary>
+        /// The objects stored under this one: the entries under a folder entry of the zip, or the
+        /// objects the manifest holds under this element, each read through a package provider.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<ProviderBase> GetChildProviders()
+        {
+            if (_children == null)
+            {
+                _children = new System.Collections.Generic.List<ProviderBase>();
+                if (_parsedRootNode != null)
+                {
+                    foreach (PathNode child in _parsedRootNode.Children.Values)
+                    {
+                        _children.Add(new ZipPackageProvider(null, Context, _zipPackage, child, null, null));
+                    }
+                }
+                else if (_objMap != null)
+                {
+                    foreach (SettingsElement childMap in _objMap.Children)
+                    {
+                        string providerName;
+                        string entryPath;
+                        ProviderBase child;
+                        if (childMap.TryGetProviderName(out providerName, out entryPath))
+                        {
+                            PathNode entry = _zipPackage.RootItem.FindNode(_zipPackage.ToEntryPath(entryPath));
+                            child = CreatePathProvider(childMap.ProviderOptions, childMap, entry, entryPath, childMap.LinkName);
+                        }
+                        else
+                        {
+                            child = CreateElementProvider(childMap.ProviderOptions, childMap, childMap.LinkName);
+                        }
+                        if (_initializedWithInvalidPath)
+                        {
+                            ((ZipPackageProvider)child)._entryName = "Child" + (_children.Count + 1);
+                        }
+                        _children.Add(child);
+                    }
+                }
+            }
+            return _children;
         }
 
         public override ObjectResolver GetObjectResolver()

@@ -428,7 +428,9 @@ namespace fy
         public SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet)
         {
             SyncContext context = new SyncContext(ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex());
-            return context.SyncObject(destination, this);
+            SyncReporting.SyncResults results = context.SyncObject(destination, this);
+            destination.Context.ConnectionState.Commit();
+            return results;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace ur
         /// </summary>
         public Stream GetWriteStream()
         {
-            return new FileStream(_filePath, FileMode.Create, FileAccess.Write, FileShare.Read);
+            return new FileStream(_filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
         }
 
         internal Stream GetFileReadStream()

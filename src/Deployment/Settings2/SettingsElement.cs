@@ -317,6 +317,24 @@ namespace Deployment.Settings2
             return serializerNode;
         }
 
+        /// <summary>
+        /// The elements under this one, each as the settings of a child object.
+        /// </summary>
+        public IEnumerable<SettingsElement> Children
+        {
+            get
+            {
+                foreach (XmlNode node in _serializer.ChildNodes)
+                {
+                    XmlElement element = node as XmlElement;
+                    if (element != null)
+                    {
+                        yield return new SettingsElement(this, element, _encryptionProvider);
+                    }
+                }
+            }
+        }
+
         public string ElementName
         {
             get { return _serializer.Name; }
