@@ -22,7 +22,7 @@ namespace DorvoDex
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine(e.ToString());
+                Console.Error.WriteLine(e.Message);
                 return 1;
             }
         }

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using DorvoDex;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The package jobs of dorvodex, run through Main as a user runs them.
+    /// </summary>
+    public class PackageJobTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+
+        public PackageJobTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_root, "A", "sub"));
+            File.WriteAllText(Path.Combine(_root, "A", "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(_root, "A", "sub", "b.txt"), new string('x', 1000));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+
+        private string Run(int expectedExitCode, params string[] args)
+        {
+            TextWriter output = Console.Out;
+            StringWriter captured = new StringWriter();
+            Console.SetOut(captured);
+            try
+            {
+                Assert.Equal(expectedExitCode, Program.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            return captured.ToString();
+        }
+
+        private string P(params string[] parts)
+        {
+            return Path.Combine(_root, Path.Combine(parts));
+        }
+
+        [Fact]
+        public void DirPathToPackageAndBackGivesTheSameFiles()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.OpenRead(P("p.zip"))))
+            {
+                Assert.NotNull(zip.GetEntry("archive.xml"));
+                Assert.NotNull(zip.GetEntry("systemInfo.xml"));
+            }
+
+            string dump = Run(0, "-verb:dump", "-source:package=" + P("p.zip"));
+            Assert.Contains("filePath " + P("A", "sub", "b.txt"), dump);
+
+            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
+            Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
+            Assert.Equal(2, Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories).Length);
+        }
+
+        [Fact]
+        public void AFileThatIsNotAZipIsRefused()
+        {
+            File.WriteAllText(P("bad.zip"), "not a zip");
+            Run(1, "-verb:sync", "-source:package=" + P("bad.zip"), "-dest:dirPath=" + P("C"));
+            Assert.False(Directory.Exists(P("C")));
+        }
+    }
+}
