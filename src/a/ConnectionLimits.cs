@@ -136,5 +136,40 @@ namespace a
         {
             get { return Settings.TraceEventBufferSize; }
         }
+
+        /// <summary>
+        /// The program sourceControl runs (registry SourceControlHandler; environment variables
+        /// are expanded by the caller).
+        /// </summary>
+        internal static string SourceControlTempPath
+        {
+            get { return Settings.SourceControlHandler; }
+        }
+
+        /// <summary>
+        /// The command line sourceControl hands its program, its first word the program's name
+        /// (registry SourceControlDefaultCommand), unless the provider's "command" setting gives
+        /// one.
+        /// </summary>
+        internal static string DefaultCommand
+        {
+            get { return Settings.SourceControlDefaultCommand; }
+        }
+
+        /// <summary>
+        /// The command line sourceControl hands its program in a what-if run (registry
+        /// SourceControlWhatIfCommand).
+        /// </summary>
+        internal static string WhatIfCommand
+        {
+            get { return Settings.SourceControlWhatIfCommand; }
+        }
+
+        /// <summary>
+        /// When set, sourceControl waits for its program with its output redirected and traced
+        /// line by line. Set by default: the command runner always reads the program's output,
+        /// which needs the streams redirected.
+        /// </summary>
+        internal static bool IsSynchronous = true;
     }
 }

@@ -11,7 +11,7 @@ namespace act
   using Deployment.Resources;
   using Deployment.Session;
   using fy;
-  using gi;
+  using App.Tracing.Messages;
   using Keys;
   using nb;
   using Operations;
@@ -42,7 +42,7 @@ namespace act
 
     public override AttributeData CreateKeyAttributeData()
     {
-      return new AttributeData("path", this.ProviderInfo.Name, AttributeKind.Required);
+      return new AttributeData("path", this.Info.Name, AttributeKind.Required);
     }
 
     public override void GetAttributes(AttributeWriter deploymentObject)
@@ -69,11 +69,11 @@ namespace act
     {
       string environmentableRandomFolderPath;
 
-      SettingsCollection providerSettings = this.ProviderInfo.Target;
+      SettingsCollection providerSettings = this.Info.Target;
       environmentableRandomFolderPath = System.Environment.ExpandEnvironmentVariables(ConnectionLimits.SourceControlTempPath);
-      // The expanded temp path must already exist. Otherwise the command is not configured, and
-      // the error names the registry values to set.
-      if (!FileOperations.DirectoryExists(environmentableRandomFolderPath))
+      // The expanded handler path (the program to run) must be an existing file. Otherwise the
+      // command is not configured, and the error names the registry values to set.
+      if (!FileOperations.FileExists(environmentableRandomFolderPath))
       {
         string errorText = StringResources.SourceControlNotConfiguredClientMessage;
         string errorDetails = StringFormatter.Format(StringResources.SourceControlNotConfiguredServerMessage, new object[] { @"Software\Microsoft\IIS Extensions\DorvoDex\3", "SourceControlHandler", "SourceControlDefaultCommand", "SourceControlWhatIfCommand" });
@@ -121,7 +121,7 @@ namespace act
       get
       {
         // When no "waitAttempts" setting is given, the context timeout in seconds is used.
-        return this.ProviderInfo.Target.GetSettingValue<int>("waitAttempts", this.Context.TimeoutSeconds);
+        return this.Info.Target.GetSettingValue<int>("waitAttempts", this.Context.TimeoutSeconds);
       }
     }
 
@@ -130,7 +130,7 @@ namespace act
       get
       {
         // When no "waitInterval" setting is given, the context retry count is used.
-        return this.ProviderInfo.Target.GetSettingValue<int>("waitInterval", this.Context.RetryCount);
+        return this.Info.Target.GetSettingValue<int>("waitInterval", this.Context.RetryCount);
       }
     }
 

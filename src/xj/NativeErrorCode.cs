@@ -5,6 +5,7 @@ namespace xj
     /// </summary>
     internal enum NativeErrorCode : uint
     {
+        FileNotFound = 0x80070002u,
         SharingViolation = 0x80070020u,
     }
 }
