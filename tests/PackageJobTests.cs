@@ -65,6 +65,35 @@ namespace Tests
             Assert.Equal(2, Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories).Length);
         }
 
+        private void AddParameters()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.Open(P("p.zip"), FileMode.Open), ZipArchiveMode.Update))
+            using (StreamWriter writer = new StreamWriter(zip.CreateEntry("parameters.xml").Open()))
+            {
+                writer.Write("<parameters><parameter name=\"Greeting\" defaultValue=\"goodbye\">"
+                    + "<parameterEntry kind=\"TextFile\" scope=\"a\\.txt$\" match=\"hel+o\" /></parameter></parameters>");
+            }
+        }
+
+        [Fact]
+        public void APackageParameterReplacesTextInASyncedFile()
+        {
+            AddParameters();
+            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            Assert.Equal("goodbye", File.ReadAllText(P("C", "a.txt")));
+            Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
+        }
+
+        [Fact]
+        public void GetParametersListsThePackageParameters()
+        {
+            AddParameters();
+            string parameters = Run(0, "-verb:getParameters", "-source:package=" + P("p.zip"));
+            Assert.Contains("name=\"Greeting\"", parameters);
+            Assert.Contains("kind=\"TextFile\"", parameters);
+        }
+
         [Fact]
         public void AFileThatIsNotAZipIsRefused()
         {

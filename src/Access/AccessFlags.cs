@@ -34,7 +34,7 @@ namespace Access
         
         Execute = 4,
         Administrator = 8,
-        AllowSameKind = 16,
+        AllowSameKind = File | HasStream,
         Continue = 32,
         Delete = 64,
         File = 128,

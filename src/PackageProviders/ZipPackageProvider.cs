@@ -142,7 +142,9 @@ namespace PackageProviders
         /// <summary>
         /// The name of an object directly under the package: "Child" and its place in the
         /// manifest ("Child1", "Child2" ...), as the registry names the entries of the manifest it
-        /// wraps a provider in, so that a package synced back out matches its destination.
+        /// wraps a provider in, so that a package synced back out matches its destination. Below
+        /// such an object, the path of a stored file or folder under it, joined with backslashes
+        /// as a folder's files are ("web.config", "sub\\b.txt").
         /// </summary>
         public override string Path
         {
@@ -162,7 +164,9 @@ namespace PackageProviders
                 {
                     foreach (PathNode child in _parsedRootNode.Children.Values)
                     {
-                        _children.Add(new ZipPackageProvider(null, Context, _zipPackage, child, null, null));
+                        ZipPackageProvider entry = new ZipPackageProvider(null, Context, _zipPackage, child, null, null);
+                        entry._entryName = _path != null ? child.Name : _entryName + "\\" + child.Name;
+                        _children.Add(entry);
                     }
                 }
                 else if (_objMap != null)
@@ -236,6 +240,15 @@ namespace PackageProviders
                 }
                 return AccessFlags.None;
             }
+        }
+
+        /// <summary>
+        /// A file stored in the package may have its content rewritten by the parameter entries
+        /// that name it, as a file on disk may.
+        /// </summary>
+        public override bool IsParameterizable
+        {
+            get { return _parsedRootNode != null && _parsedRootNode.Source == "filePath"; }
         }
 
         public override bool IsReadOnly
