@@ -95,6 +95,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AManifestOfTwoFoldersGoesIntoAPackageAndBack()
+        {
+            Directory.CreateDirectory(P("B"));
+            File.WriteAllText(P("B", "c.txt"), "bee");
+            File.WriteAllText(P("m.xml"), "<m><dirPath path=\"" + P("A") + "\"/><dirPath path=\"" + P("B") + "\"/></m>");
+            File.WriteAllText(P("out.xml"), "<m><dirPath path=\"" + P("C") + "\"/><dirPath path=\"" + P("D") + "\"/></m>");
+            Run(0, "-verb:sync", "-source:manifest=" + P("m.xml"), "-dest:package=" + P("p.zip"));
+            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:manifest=" + P("out.xml"));
+            Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
+            Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
+            Assert.Equal("bee", File.ReadAllText(P("D", "c.txt")));
+        }
+
+        [Fact]
         public void AFileThatIsNotAZipIsRefused()
         {
             File.WriteAllText(P("bad.zip"), "not a zip");
