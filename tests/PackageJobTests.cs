@@ -109,6 +109,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DirPathToArchiveDirAndBackGivesTheSameFiles()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:archiveDir=" + P("D"));
+            Assert.True(File.Exists(P("D", "archive.xml")));
+            Assert.True(File.Exists(P("D", "systemInfo.xml")));
+
+            Run(0, "-verb:sync", "-source:archiveDir=" + P("D"), "-dest:dirPath=" + P("C"));
+            Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
+            Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
+            Assert.Equal(2, Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories).Length);
+        }
+
+        [Fact]
         public void AFileThatIsNotAZipIsRefused()
         {
             File.WriteAllText(P("bad.zip"), "not a zip");

@@ -82,6 +82,20 @@ namespace ks
         }
 
         /// <summary>
+        /// Adds an entry after the others, named by its place ("Child1", "Child2" ...), and returns
+        /// its object.
+        /// </summary>
+        internal acp.ProviderBase AddEntry(ProviderSettings settings)
+        {
+            GetChildProviders();
+            _entries.Add(new ProviderEntry(settings, "Child" + (_entries.Count + 1)));
+            ProviderInfo info = new ProviderInfo(settings);
+            acp.ProviderBase child = info.Application.CreateProvider(info, Context);
+            _children.Add(child);
+            return child;
+        }
+
+        /// <summary>
         /// The path of an entry's object below the manifest: the entry's name ("Child1",
         /// "Child2" ...), so that entries of the same kind are told apart when two manifests are
         /// synced.
