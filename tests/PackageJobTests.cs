@@ -122,6 +122,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondSyncIntoAPackageStoresTheChangedFile()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            File.WriteAllText(P("A", "sub", "b.txt"), "changed");
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            Assert.Equal("changed", File.ReadAllText(P("C", "sub", "b.txt")));
+            Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
+        }
+
+        [Fact]
         public void AFileThatIsNotAZipIsRefused()
         {
             File.WriteAllText(P("bad.zip"), "not a zip");

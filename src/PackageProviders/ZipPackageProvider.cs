@@ -164,9 +164,7 @@ namespace PackageProviders
                 {
                     foreach (PathNode child in _parsedRootNode.Children.Values)
                     {
-                        ZipPackageProvider entry = new ZipPackageProvider(null, Context, _zipPackage, child, null, null);
-                        entry._entryName = _path != null ? child.Name : _entryName + "\\" + child.Name;
-                        _children.Add(entry);
+                        _children.Add(CreateEntryProvider(child));
                     }
                 }
                 else if (_objMap != null)
@@ -476,7 +474,7 @@ namespace PackageProviders
             {
                 string filepath = childNode.Attributes["path"].GetValue<string>();
                 PathNode childEntry = _parsedRootNode.EnsureNode(filepath, childNode.Name, false);
-                return new ZipPackageProvider(null, Context, _zipPackage, childEntry, null, null);
+                return CreateEntryProvider(childEntry);
             }
             else if (_objMap != null)
             {
@@ -509,6 +507,17 @@ namespace PackageProviders
         private ProviderBase CreatePathProvider(ProviderInfo info, SettingsElement map, PathNode entry, string entryPath, string filter)
         {
             return ApplyFilter(new ZipPackageProvider(info, Context, _zipPackage, entry, entryPath, map), filter);
+        }
+
+        /// <summary>
+        /// The object of a file or folder stored below this one, with its path below the synced
+        /// folder.
+        /// </summary>
+        private ZipPackageProvider CreateEntryProvider(PathNode entry)
+        {
+            ZipPackageProvider provider = new ZipPackageProvider(null, Context, _zipPackage, entry, null, null);
+            provider._entryName = _path != null ? entry.Name : _entryName + "\\" + entry.Name;
+            return provider;
         }
 
         private ProviderBase CreateElementProvider(ProviderInfo info, SettingsElement map, string filter)
