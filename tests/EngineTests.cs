@@ -24,11 +24,16 @@ namespace Tests
             Directory.Delete(_root, true);
         }
 
-        private string Run(int expectedExitCode, params string[] args)
+        /// <summary>
+        /// Runs dorvodex's Main with the arguments, checks its exit code and returns what it wrote.
+        /// </summary>
+        internal static string Run(int expectedExitCode, params string[] args)
         {
             TextWriter output = Console.Out;
+            TextWriter error = Console.Error;
             StringWriter captured = new StringWriter();
             Console.SetOut(captured);
+            Console.SetError(captured);
             try
             {
                 Assert.Equal(expectedExitCode, Program.Main(args));
@@ -36,6 +41,7 @@ namespace Tests
             finally
             {
                 Console.SetOut(output);
+                Console.SetError(error);
             }
             return captured.ToString();
         }

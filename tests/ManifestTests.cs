@@ -39,22 +39,6 @@ namespace Tests
             Directory.Delete(_root, true);
         }
 
-        private string Run(int expectedExitCode, params string[] args)
-        {
-            TextWriter output = Console.Out;
-            StringWriter captured = new StringWriter();
-            Console.SetOut(captured);
-            try
-            {
-                Assert.Equal(expectedExitCode, Program.Main(args));
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            return captured.ToString();
-        }
-
         private string P(params string[] parts)
         {
             return Path.Combine(_root, Path.Combine(parts));
@@ -72,13 +56,13 @@ namespace Tests
             string source = Manifest("m.xml", "A", "B");
             string destination = Manifest("m2.xml", "C", "D");
 
-            Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination);
+            EngineTests.Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination);
             Assert.Equal("world", File.ReadAllText(P("C", "sub", "b.txt")));
             Assert.Equal("other", File.ReadAllText(P("D", "c.txt")));
             Assert.False(File.Exists(P("D", "a.txt")));
-            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination));
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:manifest=" + source, "-dest:manifest=" + destination));
 
-            string dump = Run(0, "-verb:dump", "-source:manifest=" + source);
+            string dump = EngineTests.Run(0, "-verb:dump", "-source:manifest=" + source);
             Assert.Contains("filePath " + P("A", "sub", "b.txt"), dump);
             Assert.Contains("filePath " + P("B", "c.txt"), dump);
         }
@@ -86,8 +70,8 @@ namespace Tests
         [Fact]
         public void MethodVerbsRunOnTheSource()
         {
-            Assert.Contains("<systemInfo ", Run(0, "-verb:getSystemInfo", "-source:dirPath=" + P("A")));
-            Run(1, "-verb:getParameters", "-source:dirPath=" + P("A"));
+            Assert.Contains("<systemInfo ", EngineTests.Run(0, "-verb:getSystemInfo", "-source:dirPath=" + P("A")));
+            EngineTests.Run(1, "-verb:getParameters", "-source:dirPath=" + P("A"));
         }
 
         [Fact]
@@ -100,7 +84,7 @@ namespace Tests
                     key.SetValue("objectName", "filePath");
                     key.SetValue("absPath", System.Text.RegularExpressions.Regex.Escape(P("A", "a.txt")));
                 }
-                Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"));
+                EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"));
                 Assert.False(File.Exists(P("E", "a.txt")));
                 Assert.True(File.Exists(P("E", "sub", "b.txt")));
             }

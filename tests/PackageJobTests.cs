@@ -25,22 +25,6 @@ namespace Tests
             Directory.Delete(_root, true);
         }
 
-        private string Run(int expectedExitCode, params string[] args)
-        {
-            TextWriter output = Console.Out;
-            StringWriter captured = new StringWriter();
-            Console.SetOut(captured);
-            try
-            {
-                Assert.Equal(expectedExitCode, Program.Main(args));
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            return captured.ToString();
-        }
-
         private string P(params string[] parts)
         {
             return Path.Combine(_root, Path.Combine(parts));
@@ -49,17 +33,17 @@ namespace Tests
         [Fact]
         public void DirPathToPackageAndBackGivesTheSameFiles()
         {
-            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
             using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.OpenRead(P("p.zip"))))
             {
                 Assert.NotNull(zip.GetEntry("archive.xml"));
                 Assert.NotNull(zip.GetEntry("systemInfo.xml"));
             }
 
-            string dump = Run(0, "-verb:dump", "-source:package=" + P("p.zip"));
+            string dump = EngineTests.Run(0, "-verb:dump", "-source:package=" + P("p.zip"));
             Assert.Contains("filePath " + P("A", "sub", "b.txt"), dump);
 
-            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
             Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
             Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
             Assert.Equal(2, Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories).Length);
@@ -67,7 +51,7 @@ namespace Tests
 
         private void AddParameters()
         {
-            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
             using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.Open(P("p.zip"), FileMode.Open), ZipArchiveMode.Update))
             using (StreamWriter writer = new StreamWriter(zip.CreateEntry("parameters.xml").Open()))
             {
@@ -80,7 +64,7 @@ namespace Tests
         public void APackageParameterReplacesTextInASyncedFile()
         {
             AddParameters();
-            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
             Assert.Equal("goodbye", File.ReadAllText(P("C", "a.txt")));
             Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
         }
@@ -89,7 +73,7 @@ namespace Tests
         public void GetParametersListsThePackageParameters()
         {
             AddParameters();
-            string parameters = Run(0, "-verb:getParameters", "-source:package=" + P("p.zip"));
+            string parameters = EngineTests.Run(0, "-verb:getParameters", "-source:package=" + P("p.zip"));
             Assert.Contains("name=\"Greeting\"", parameters);
             Assert.Contains("kind=\"TextFile\"", parameters);
         }
@@ -101,8 +85,8 @@ namespace Tests
             File.WriteAllText(P("B", "c.txt"), "bee");
             File.WriteAllText(P("m.xml"), "<m><dirPath path=\"" + P("A") + "\"/><dirPath path=\"" + P("B") + "\"/></m>");
             File.WriteAllText(P("out.xml"), "<m><dirPath path=\"" + P("C") + "\"/><dirPath path=\"" + P("D") + "\"/></m>");
-            Run(0, "-verb:sync", "-source:manifest=" + P("m.xml"), "-dest:package=" + P("p.zip"));
-            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:manifest=" + P("out.xml"));
+            EngineTests.Run(0, "-verb:sync", "-source:manifest=" + P("m.xml"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:manifest=" + P("out.xml"));
             Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
             Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
             Assert.Equal("bee", File.ReadAllText(P("D", "c.txt")));
@@ -111,11 +95,11 @@ namespace Tests
         [Fact]
         public void DirPathToArchiveDirAndBackGivesTheSameFiles()
         {
-            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:archiveDir=" + P("D"));
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:archiveDir=" + P("D"));
             Assert.True(File.Exists(P("D", "archive.xml")));
             Assert.True(File.Exists(P("D", "systemInfo.xml")));
 
-            Run(0, "-verb:sync", "-source:archiveDir=" + P("D"), "-dest:dirPath=" + P("C"));
+            EngineTests.Run(0, "-verb:sync", "-source:archiveDir=" + P("D"), "-dest:dirPath=" + P("C"));
             Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
             Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
             Assert.Equal(2, Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories).Length);
@@ -124,10 +108,10 @@ namespace Tests
         [Fact]
         public void ASecondSyncIntoAPackageStoresTheChangedFile()
         {
-            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
             File.WriteAllText(P("A", "sub", "b.txt"), "changed");
-            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
-            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"));
             Assert.Equal("changed", File.ReadAllText(P("C", "sub", "b.txt")));
             Assert.Equal("hello", File.ReadAllText(P("C", "a.txt")));
         }
@@ -136,7 +120,7 @@ namespace Tests
         public void AFileThatIsNotAZipIsRefused()
         {
             File.WriteAllText(P("bad.zip"), "not a zip");
-            Run(1, "-verb:sync", "-source:package=" + P("bad.zip"), "-dest:dirPath=" + P("C"));
+            EngineTests.Run(1, "-verb:sync", "-source:package=" + P("bad.zip"), "-dest:dirPath=" + P("C"));
             Assert.False(Directory.Exists(P("C")));
         }
     }

@@ -45,22 +45,6 @@ namespace Tests
             Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + CopyClsid, false);
         }
 
-        private static string Run(int expectedExitCode, params string[] args)
-        {
-            TextWriter output = Console.Out;
-            StringWriter captured = new StringWriter();
-            Console.SetOut(captured);
-            try
-            {
-                Assert.Equal(expectedExitCode, Program.Main(args));
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            return captured.ToString();
-        }
-
         [Fact]
         public void RegKeyCopiesValuesOfEachKindAndSubkeysAndDeletesWhatTheSourceLacks()
         {
@@ -69,7 +53,7 @@ namespace Tests
                 b.SetValue("OnlyHere", "gone");
             }
 
-            Assert.Contains("objectsDeleted=\"1\"", Run(0, "-verb:sync", @"-source:regKey=" + Hkcu + @"\A", @"-dest:regKey=" + Hkcu + @"\B"));
+            Assert.Contains("objectsDeleted=\"1\"", EngineTests.Run(0, "-verb:sync", @"-source:regKey=" + Hkcu + @"\A", @"-dest:regKey=" + Hkcu + @"\B"));
 
             using (RegistryKey b = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Root + @"\B"))
             {
@@ -86,8 +70,8 @@ namespace Tests
                 Assert.Equal("deep", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Root + @"\B\Sub").GetValue("Inner"));
             }
 
-            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", Run(0, "-verb:sync", @"-source:regKey=" + Hkcu + @"\A", @"-dest:regKey=" + Hkcu + @"\B"));
-            string dump = Run(0, "-verb:dump", @"-source:regKey=" + Hkcu + @"\B");
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", @"-source:regKey=" + Hkcu + @"\A", @"-dest:regKey=" + Hkcu + @"\B"));
+            string dump = EngineTests.Run(0, "-verb:dump", @"-source:regKey=" + Hkcu + @"\B");
             Assert.Contains("regValue " + Hkcu + @"\B\Number", dump);
             Assert.Contains("regValue " + Hkcu + @"\B\sub\Inner", dump, StringComparison.OrdinalIgnoreCase);
         }
@@ -95,15 +79,15 @@ namespace Tests
         [Fact]
         public void AKeyThatDoesNotExistFails()
         {
-            Run(1, "-verb:dump", @"-source:regKey=" + Hkcu + @"\Missing");
-            Run(1, "-verb:sync", @"-source:regKey=" + Hkcu + @"\Missing", @"-dest:regKey=" + Hkcu + @"\B");
+            EngineTests.Run(1, "-verb:dump", @"-source:regKey=" + Hkcu + @"\Missing");
+            EngineTests.Run(1, "-verb:sync", @"-source:regKey=" + Hkcu + @"\Missing", @"-dest:regKey=" + Hkcu + @"\B");
             Assert.Null(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Root + @"\B"));
         }
 
         [Fact]
         public void RegValueCopiesOneValue()
         {
-            Run(0, "-verb:sync", @"-source:regValue=" + Hkcu + @"\A\Number", @"-dest:regValue=" + Hkcu + @"\C\Number");
+            EngineTests.Run(0, "-verb:sync", @"-source:regValue=" + Hkcu + @"\A\Number", @"-dest:regValue=" + Hkcu + @"\C\Number");
             using (RegistryKey c = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Root + @"\C"))
             {
                 Assert.Equal(42, c.GetValue("Number"));
@@ -124,7 +108,7 @@ namespace Tests
             foreach (string provider in new[] { "comObject64", "comObject32" })
             {
                 Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + CopyClsid, false);
-                Run(0, "-verb:sync", "-source:" + provider + "=" + Clsid, "-dest:" + provider + "=" + CopyClsid);
+                EngineTests.Run(0, "-verb:sync", "-source:" + provider + "=" + Clsid, "-dest:" + provider + "=" + CopyClsid);
                 using (RegistryKey copy = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"CLSID\" + CopyClsid))
                 {
                     Assert.Equal("Example Class", copy.GetValue(""));
@@ -136,7 +120,7 @@ namespace Tests
         [Fact]
         public void SystemInfoReportsThisMachine()
         {
-            Assert.StartsWith("systemInfo", Run(0, "-verb:dump", "-source:systemInfo"));
+            Assert.StartsWith("systemInfo", EngineTests.Run(0, "-verb:dump", "-source:systemInfo"));
 
             DeploymentContext context = new DeploymentContext(new DeploymentOptions(), null);
             fy.SyncItem item = ip.DeploymentProviderRegistry.GetObjectFromSettings(new Deployment.Settings.ProviderSettings("systemInfo"), context);

@@ -11,29 +11,10 @@ namespace Tests
     /// </summary>
     public class RunCommandTests
     {
-        private static string Run(int expectedExitCode, params string[] args)
-        {
-            TextWriter output = Console.Out;
-            TextWriter error = Console.Error;
-            StringWriter captured = new StringWriter();
-            Console.SetOut(captured);
-            Console.SetError(captured);
-            try
-            {
-                Assert.Equal(expectedExitCode, Program.Main(args));
-            }
-            finally
-            {
-                Console.SetOut(output);
-                Console.SetError(error);
-            }
-            return captured.ToString();
-        }
-
         [Fact]
         public void TheCommandsOutputComesBack()
         {
-            string output = Run(0, "-verb:sync", "-source:runCommand=echo hello", "-dest:auto");
+            string output = EngineTests.Run(0, "-verb:sync", "-source:runCommand=echo hello", "-dest:auto");
             Assert.Contains("hello", output);
             Assert.Contains("ProcessExitedWithCode", output);
         }
@@ -41,8 +22,8 @@ namespace Tests
         [Fact]
         public void AnExitCodeOutsideSuccessReturnCodesFailsTheSync()
         {
-            Run(0, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0;3", "-dest:auto");
-            string output = Run(1, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0", "-dest:auto");
+            EngineTests.Run(0, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0;3", "-dest:auto");
+            string output = EngineTests.Run(1, "-verb:sync", "-source:runCommand=exit 3,successReturnCodes=0", "-dest:auto");
             Assert.Contains("ProcessExitedWithCode", output);
         }
 
@@ -50,7 +31,7 @@ namespace Tests
         public void ACommandStillRunningAfterTheWaitsIsWarnedAboutAndStopped()
         {
             DateTime start = DateTime.UtcNow;
-            string output = Run(1, "-verb:sync", "-source:runCommand=sleep 30,waitAttempts=1,waitInterval=500", "-dest:auto");
+            string output = EngineTests.Run(1, "-verb:sync", "-source:runCommand=sleep 30,waitAttempts=1,waitInterval=500", "-dest:auto");
             Assert.Contains("ProcessIsStillRunning", output);
             Assert.Contains("ProcessWasTerminated", output);
             Assert.True(DateTime.UtcNow - start < TimeSpan.FromSeconds(20));
@@ -59,9 +40,9 @@ namespace Tests
         [Fact]
         public void DontUseCommandExeRunsTheCommandLineItself()
         {
-            Assert.Contains("hi there", Run(0, "-verb:sync", "-source:runCommand=/bin/echo hi there,dontUseCommandExe=true", "-dest:auto"));
+            Assert.Contains("hi there", EngineTests.Run(0, "-verb:sync", "-source:runCommand=/bin/echo hi there,dontUseCommandExe=true", "-dest:auto"));
             // Without the interpreter, shell words are plain arguments.
-            Assert.Contains("a;b", Run(0, "-verb:sync", "-source:runCommand=/bin/echo a;b,dontUseCommandExe=true", "-dest:auto"));
+            Assert.Contains("a;b", EngineTests.Run(0, "-verb:sync", "-source:runCommand=/bin/echo a;b,dontUseCommandExe=true", "-dest:auto"));
         }
     }
 }
