@@ -13,7 +13,7 @@ namespace Versioning
 	{
 		private AssemblyName _assemblyName;
 
-		public IOrdered Version
+		public IOrdered Node
 		{
 			get
 			{
