@@ -6,7 +6,7 @@ namespace mw
     /// <summary>
     /// Saves the given document to filePath when the archive commits.
     /// </summary>
-    internal class XmlDocumentCommitter : zu.ArchiveSessionBase, IDisposable
+    internal class XmlDocumentCommitter : Services.CommitOps.ArchiveSessionBase, IDisposable
     {
         private XmlDocument document;
         private string filePath;
