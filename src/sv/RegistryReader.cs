@@ -1,0 +1,27 @@
+using Microsoft.Win32;
+
+namespace sv
+{
+    /// <summary>
+    /// Reads values from the registry.
+    /// </summary>
+    internal static class RegistryReader
+    {
+        /// <summary>
+        /// The value named valueName under root\subKeyPath as a string; null when the key or the
+        /// value is absent.
+        /// </summary>
+        internal static string GetValue(RegistryKey root, string subKeyPath, string valueName)
+        {
+            using (RegistryKey key = root.OpenSubKey(subKeyPath))
+            {
+                if (key == null)
+                {
+                    return null;
+                }
+                object value = key.GetValue(valueName);
+                return value == null ? null : value.ToString();
+            }
+        }
+    }
+}
