@@ -1,5 +1,5 @@
 using System.IO;
-using uw;
+using IO.DirectoryQuery;
 
 namespace FileSystem3
 {
