@@ -29,7 +29,7 @@ namespace TelemetryEvents
         internal RetryTelemetryEvent(string originalMessage, SequenceKind operationType, SyncItem source, int retryAttempt, int retryCount)
             : base(System.Diagnostics.TraceLevel.Warning)
         {
-            Set(originalMessage, operationType, source.ProviderName, source.RelativePath, retryAttempt, retryCount);
+            Set(originalMessage, operationType, source.Name, source.Path, retryAttempt, retryCount);
         }
 
         private void Set(string originalMessage, SequenceKind operationType, string providerName, string relativePath, int retryAttempt, int retryCount)
