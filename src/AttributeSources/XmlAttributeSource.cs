@@ -29,7 +29,7 @@ namespace AttributeSources
             }
         }
 
-        public override string ElementName
+        public override string ProviderName
         {
             get
             {
@@ -62,7 +62,7 @@ namespace AttributeSources
             return null;
         }
 
-        public override AccessFlags SourceKind
+        public override AccessFlags EntryFlags
         {
             get
             {
