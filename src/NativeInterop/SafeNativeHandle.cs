@@ -17,7 +17,7 @@ namespace NativeInterop
 
         protected override bool ReleaseHandle()
         {
-            return NativeMethods.CloseHandle(handle);
+            return yi.NativeMethods.CloseHandle(handle);
         }
     }
 }
