@@ -14,19 +14,30 @@ namespace a
 
         /// <summary>
         /// Non-zero when a file locked by another process is copied aside and back before its
-        /// write is tried again.
+        /// write is tried again (the registry's RenameLockedFiles).
         /// </summary>
-        internal static int LockedFileMode;
+        internal static int LockedFileMode
+        {
+            get { return Settings.RenameLockedFiles; }
+        }
 
         /// <summary>
-        /// The extensions of the files LockedFileMode applies to.
+        /// The extensions of the files LockedFileMode applies to (the registry's
+        /// LockedFileExtensions).
         /// </summary>
-        internal static string LockedFileExtensions;
+        internal static string LockedFileExtensions
+        {
+            get { return Settings.LockedFileExtensions; }
+        }
 
         /// <summary>
-        /// When set, a file written from a known size is first extended to that size.
+        /// When set, a file written from a known size is first extended to that size (the
+        /// registry's EnableFileSizeAllocation).
         /// </summary>
-        internal static bool PreallocateFiles;
+        internal static bool PreallocateFiles
+        {
+            get { return Settings.EnableFileSizeAllocation; }
+        }
 
         private static DeploymentSettings.RegistrySettings _settings;
 
