@@ -26,11 +26,11 @@ namespace AppPoolIdentity
         public override int CompareAttribute(SyncContext txn, SyncItem left, ConfigAttribute leftAttr, SyncItem right, ConfigAttribute rightAttr, int compareResult)
         {
             if (compareResult == 0) return 0;
-            if (right.Kind.Equals("metaProperty") && rightAttr.Name.Equals("name"))
+            if (right.Name.Equals("metaProperty") && rightAttr.Name.Equals("name"))
             {
                 if ((rightAttr.GetValue<string>().Equals("WAMUserName") || rightAttr.GetValue<string>().Equals("WAMUserPass")))
                 {
-                    if (left.Kind.Equals("metaProperty") && leftAttr.Name.Equals("name") && leftAttr.GetValue<string>().Equals(rightAttr.GetValue<string>()) && !ShouldResolveValues(txn, right))
+                    if (left.Name.Equals("metaProperty") && leftAttr.Name.Equals("name") && leftAttr.GetValue<string>().Equals(rightAttr.GetValue<string>()) && !ShouldResolveValues(txn, right))
                         return 0;
                 }
             }
@@ -59,7 +59,7 @@ namespace AppPoolIdentity
         {
             if (txn.IsDeleting) return;
 
-            if (parent.Kind.Equals("metaProperty"))
+            if (parent.Name.Equals("metaProperty"))
             {
                 if (parent.KeyAttribute.GetValue<string>().Equals("WAMUserName") ||
                     parent.KeyAttribute.GetValue<string>().Equals("WAMUserPass"))
@@ -75,7 +75,7 @@ namespace AppPoolIdentity
 
         private static bool ShouldResolveValues(SyncContext txn, SyncItem child)
         {
-            if (!child.Kind.Equals("metaProperty"))
+            if (!child.Name.Equals("metaProperty"))
             {
                 return true;
             }
@@ -99,12 +99,12 @@ namespace AppPoolIdentity
 
         private static bool ShouldResolveValuesAcrossVersions(SyncItem obj)
         {
-            if (obj.Kind.Equals("metaProperty") && obj.KeyAttribute != null)
+            if (obj.Name.Equals("metaProperty") && obj.KeyAttribute != null)
             {
                 if (obj.KeyAttribute.GetValue<string>().Equals("WAMUserName") ||
                     obj.KeyAttribute.GetValue<string>().Equals("WAMUserPass"))
                 {
-                    if (obj.Parent != null && obj.Parent.Kind.Equals("metaKey") && obj.Parent.KeyValue.Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase))
+                    if (obj.Parent != null && obj.Parent.Name.Equals("metaKey") && obj.Parent.KeyAttribute.GetValue<string>().Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase))
                     {
                         return false;
                     }
@@ -115,12 +115,12 @@ namespace AppPoolIdentity
 
         private static bool ShouldResolveValuesOnSameVersion(SyncItem obj)
         {
-            if (obj.Kind.Equals("metaProperty") && obj.KeyAttribute != null)
+            if (obj.Name.Equals("metaProperty") && obj.KeyAttribute != null)
             {
                 if (obj.KeyAttribute.GetValue<string>().Equals("WAMUserName") ||
                     obj.KeyAttribute.GetValue<string>().Equals("WAMUserPass"))
                 {
-                    if (obj.Parent != null && obj.Parent.Kind.Equals("metaKey"))
+                    if (obj.Parent != null && obj.Parent.Name.Equals("metaKey"))
                     {
                         return IsIdentityCompatible(obj.Parent);
                     }
@@ -150,12 +150,12 @@ namespace AppPoolIdentity
 
         private static bool ShouldDeleteValuesAcrossVersions(SyncItem child)
         {
-            return !(child.Kind.Equals("metaKey") && child.KeyValue.Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase));
+            return !(child.Name.Equals("metaKey") && child.KeyAttribute.GetValue<string>().Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase));
         }
 
         private static bool ShouldDeleteValuesOnSameVersion(SyncItem child)
         {
-            if (child.Kind.Equals("metaKey"))
+            if (child.Name.Equals("metaKey"))
             {
                 return IsIdentityCompatible(child);
             }
@@ -164,7 +164,7 @@ namespace AppPoolIdentity
 
         private static bool IsIdentityCompatible(SyncItem metaKey)
         {
-            if (metaKey.KeyValue.StartsWith("/LM/W3SVC/APPPOOLS", StringComparison.OrdinalIgnoreCase))
+            if (metaKey.KeyAttribute.GetValue<string>().StartsWith("/LM/W3SVC/APPPOOLS", StringComparison.OrdinalIgnoreCase))
             {
                 SyncItem identityItem = AppPoolNameResolver.FindChild(metaKey, "metaProperty", "AppPoolIdentityType");
                 if (identityItem == null)
@@ -173,14 +173,14 @@ namespace AppPoolIdentity
                 }
 
                 SyncAttribute identity = new SyncAttribute(identityItem);
-                IdentityType identityType = (IdentityType)Enum.Parse(typeof(IdentityType), identity.Value.ToString());
-                return identityType == IdentityType.SpecificUser;
+                AppPoolIdentityType identityType = (AppPoolIdentityType)Enum.Parse(typeof(AppPoolIdentityType), identity.Value.ToString());
+                return identityType == AppPoolIdentityType.SpecificUser;
             }
 
             ConfigAttribute identityAttribute;
-            if (metaKey.KeyValue.Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase)
+            if (metaKey.KeyAttribute.GetValue<string>().Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase)
                 && metaKey.Attributes.TryGetValue("AppPoolIdentityType", out identityAttribute)
-                && (IdentityType)Enum.Parse(typeof(IdentityType), identityAttribute.GetValue<string>()) != IdentityType.SpecificUser)
+                && (AppPoolIdentityType)Enum.Parse(typeof(AppPoolIdentityType), identityAttribute.GetValue<string>()) != AppPoolIdentityType.SpecificUser)
             {
                 return false;
             }

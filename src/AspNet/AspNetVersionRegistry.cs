@@ -51,7 +51,7 @@ namespace AspNet
                                     value.Append(names[0]);
                                     value.Append('.');
                                     value.Append(names[1]);
-                                    _frameworkVersions.Include(value.ToString());
+                                    _frameworkVersions.SetItem(value.ToString());
                                 }
                             }
                             catch (FormatException) { }

@@ -25,7 +25,7 @@ namespace InstalledComponents
         //<devdoc>
         //Name used to identify the tag element.
         //</devdoc>
-        public override string Name
+        public override string ProviderName
         {
             get { return ComponentKeyName; }
         }

@@ -127,6 +127,14 @@ namespace Reporting
         }
 
         /// <summary>
+        /// The web server's versions (iisSystemInfo) are part of the system info.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<ProviderBase> GetChildProviders()
+        {
+            return new ProviderBase[] { new IisInfo.IisSystemInfoProvider(Context) };
+        }
+
+        /// <summary>
         /// A cached XML form of the two version attributes, built once from an empty systemInfo
         /// element with external resolution turned off.
         /// </summary>

@@ -29,5 +29,11 @@ namespace States
         Off = 0,
         
         On = 1,
+
+        Source = Off,
+
+        Destination = On,
+
+        Default = Destination,
     }
 }

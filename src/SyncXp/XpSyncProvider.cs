@@ -33,12 +33,12 @@ namespace SyncXp
         {
             // The Off and On states appear to select the system info of the two different sides,
             // which is how the version pair is told apart.
-            if (!IisVersionChecks.CheckIis5OrOlder(SystemInfoCache2.GetOrLoadSystemInfo(context, ToggleState.Off).IisVersion))
+            if (!IisVersionChecks.CheckIis5OrOlder(SystemInfoCache2.GetOrLoadSystemInfo(context, ToggleState.Off).IisMajorVersion))
             {
                 return;
             }
             OperatingSystemInfo systemInfo = SystemInfoCache2.GetOrLoadSystemInfo(context, ToggleState.On);
-            if (!IisVersionChecks.CheckIis6OrNewer(systemInfo.IisVersion))
+            if (!IisVersionChecks.CheckIis6OrNewer(systemInfo.IisMajorVersion))
             {
                 return;
             }
@@ -50,7 +50,7 @@ namespace SyncXp
                 SyncAttribute mp = new SyncAttribute(destItem);
                 // A metabase property the destination supports but the source's catalog doesn't
                 // know is kept, not deleted.
-                if (!SyncAttribute.MessageCatalog.IsPropertySupported(mp.PropertyId, systemInfo.IisVersion))
+                if (!SyncAttribute.MessageCatalog.ShouldDeleteProperty(mp.PropertyId, systemInfo.IisMajorVersion))
                 {
                     shouldDelete = false;
                 }

@@ -32,5 +32,32 @@ namespace gv
                 return new Version(version.Value);
             }
         }
+
+        /// <summary>
+        /// The major version of the operating system (its osVersion attribute); 0 when the
+        /// document gives none.
+        /// </summary>
+        public int MajorVersion
+        {
+            get
+            {
+                XPathNavigator version = _systemInfo.SelectSingleNode("//@osVersion");
+                int major;
+                return version != null && int.TryParse(version.Value.Split('.')[0], out major) ? major : 0;
+            }
+        }
+
+        /// <summary>
+        /// The major version of the web server (the iisMajorVersion of its iisSystemInfo child); 0
+        /// when the machine has none.
+        /// </summary>
+        public int IisMajorVersion
+        {
+            get
+            {
+                XPathNavigator version = _systemInfo.SelectSingleNode("//@iisMajorVersion");
+                return version == null ? 0 : version.ValueAsInt;
+            }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace od
     {
     }
 
-    public override string ComponentName
+    public override string ProviderName
     {
       get { return "installedComponentInfo"; }
     }

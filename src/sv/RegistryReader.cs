@@ -23,5 +23,17 @@ namespace sv
                 return value == null ? null : value.ToString();
             }
         }
+
+        /// <summary>
+        /// The DWORD value named valueName under root\subKeyPath; 0 when the key or the value is
+        /// absent.
+        /// </summary>
+        internal static int ReadInt(RegistryKey root, string subKeyPath, string valueName)
+        {
+            using (RegistryKey key = root.OpenSubKey(subKeyPath))
+            {
+                return key == null ? 0 : (int)key.GetValue(valueName, 0);
+            }
+        }
     }
 }

@@ -35,7 +35,7 @@ namespace App.IisVersions
         {
             if(ctx != null)
             {
-                return CheckIis7OrNewer(ctx.IISOfferingID);
+                return CheckIis7OrNewer(ctx.IisMajorVersion);
             }
             return defaultValue;
         }
@@ -54,7 +54,7 @@ namespace App.IisVersions
         {
             if(ctx != null)
             {
-                return CheckIis6OrOlder(ctx.IISOfferingID);
+                return CheckIis6OrOlder(ctx.IisMajorVersion);
             }
             return defaultValue;
         }
@@ -73,7 +73,7 @@ namespace App.IisVersions
         {
             if(ctx != null)
             {
-                return CheckIis6OrNewer(ctx.IISOfferingID);
+                return CheckIis6OrNewer(ctx.IisMajorVersion);
             }
             return defaultValue;
         }
@@ -92,7 +92,7 @@ namespace App.IisVersions
         {
             if(ctx != null)
             {
-                return CheckIis5OrOlder(ctx.IISOfferingID);
+                return CheckIis5OrOlder(ctx.IisMajorVersion);
             }
             return defaultValue;
         }

@@ -3,7 +3,7 @@ namespace Deployment.AppPools2
     /// <summary>
     /// Rule that stops deletion of the Classic .NET AppPool metabase key.
     /// </summary>
-    [cg.EnumTarget]
+    [TargetAttributes.EnumTarget]
     internal class ClassicAppPoolProtectRule : kc.SyncRule
     {
         public override bool IsEnabled
