@@ -37,11 +37,6 @@ namespace Tests
                 get { return _node.LocalName; }
             }
 
-            public override string Path
-            {
-                get { return _node.HasAttribute("path") ? _node.GetAttribute("path") : null; }
-            }
-
             public override nb.AttributeData CreateKeyAttributeData()
             {
                 return new nb.AttributeData(_node.Attributes[0].Name, _node.Attributes[0].Value);

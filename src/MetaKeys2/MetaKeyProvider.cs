@@ -21,7 +21,7 @@ namespace MetaKeys2
         {
 #pragma warning disable 618
             // The warning is silenced because the constructor used here is marked obsolete.
-            return new uj.azo(context, info, info.Name, false);
+            return new uj.MetaKeyProvider(context, info, info.Name, false);
 #pragma warning restore 618
         }
 
@@ -47,8 +47,8 @@ namespace MetaKeys2
         {
             // Both settings are created by name alone and change how metabase keys are read.
             return new ach.DeploymentSetting[] { 
-                new cu.bas("MetadataGetInherited"), 
-                new cu.bas("UseRealAbo") };
+                new cu.DeploymentSyncAttribute("MetadataGetInherited"), 
+                new cu.DeploymentSyncAttribute("UseRealAbo") };
         }
 
         public override string Description

@@ -15,5 +15,9 @@ namespace Permissions2 {
         Copy = 128,
         Share = 256,
         Lock = 512,
+        /// <summary>
+        /// On a metabase property: the keys below inherit it (the same bit as Read).
+        /// </summary>
+        Inherit = 1,
     }
 }

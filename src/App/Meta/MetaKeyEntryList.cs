@@ -24,16 +24,16 @@ namespace App.Meta
 
             // Linear scan by id. Duplicates are prevented because a new entry is added only when
             // none matches.
-            foreach (DebugDisplay.PropertyDisplay existingEntry in index.muj)
+            foreach (DebugDisplay.PropertyDisplay existingEntry in index.Properties)
             {
-                if (existingEntry.State.mib == id)
+                if (existingEntry.State.PropertyId == id)
                 {
                     return existingEntry;
                 }
             }
 
             DebugDisplay.PropertyDisplay entry = new DebugDisplay.PropertyDisplay(id);
-            index.muj.Add(entry);
+            index.Properties.Add(entry);
             return entry;
         }
 
@@ -41,7 +41,7 @@ namespace App.Meta
         {
             // perms is set before the search, so the comparer can take it into account.
             aas.bgq searchEntry = new aas.bgq(keyPath);
-            searchEntry.mui = perms;
+            searchEntry.Mode = perms;
             // A non-negative index is an exact match. A negative index means the key is absent.
             int matchIndex = base.BinarySearch(searchEntry);
             if (matchIndex >= 0)

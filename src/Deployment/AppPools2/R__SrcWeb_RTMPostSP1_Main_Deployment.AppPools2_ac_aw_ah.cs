@@ -23,7 +23,7 @@ namespace Deployment.AppPools2
 
             // The path is compared ignoring case. Only a metaKey item at exactly this path is
             // affected.
-            if (destObject.Name == "metaKey" && destObject.Path != null && destObject.Path.Equals("/LM/W3SVC/AppPools/Classic .NET AppPool", System.StringComparison.OrdinalIgnoreCase))
+            if (destObject.Name == "metaKey" && destObject.ProviderPath != null && destObject.ProviderPath.Equals("/LM/W3SVC/AppPools/Classic .NET AppPool", System.StringComparison.OrdinalIgnoreCase))
             {
                 gv.OperatingSystemInfo systemInfo = App.SystemInfoCache.SystemInfoCache2.GetOrLoadSystemInfo( context,  States.ToggleState.Default );
                 // Blocks the deletion only when the system's major version is 6 or lower and the

@@ -8,7 +8,7 @@ namespace Deployment.Paths
             // "/LM/W3SVC" and "1" give "/LM/W3SVC/1".
             if (item.Parent != null && item.Parent.Name == "metaKey" && !uj.MetabaseKeyHelper.IsAbsoluteKey( item ))
             {
-                return item.Parent.Path + "/" + item.KeyAttribute.GetValue<string>();
+                return item.Parent.ProviderPath + "/" + item.KeyAttribute.GetValue<string>();
             }
 
             return item.KeyAttribute.GetValue<string>();

@@ -25,7 +25,7 @@ namespace Providers.Iis
 
         protected override acp.ProviderBase Create(ProviderInfo info, DeploymentContext context)
         {
-            return new uj.ApplicationWrapperObject(context, info, info.Name, true);
+            return new uj.MetaKeyProvider(context, info, info.Name, true);
         }
 
         public override string DisplayName
