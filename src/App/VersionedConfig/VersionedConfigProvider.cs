@@ -62,7 +62,7 @@ namespace App.VersionedConfig
             }
         }
 
-        public override string CacheKey
+        public override string ProviderName
         {
             get { return _currentFxVersion; }
         }
@@ -95,8 +95,10 @@ namespace App.VersionedConfig
         /// </summary>
         internal static string ExtractVersion(string fileName)
         {
-            string[] split = fileName.Split(Path.DirectorySeparatorChar);
-            string[] version = Path.GetFileName(split[split.Length-3]).TrimStart('v').Split('.');
+            string[] split = fileName.Split('\\', '/');
+            // Mono keeps the file in its version folder itself (/etc/mono/4.5/machine.config).
+            int folder = split[split.Length - 2].Equals("config", StringComparison.OrdinalIgnoreCase) ? split.Length - 3 : split.Length - 2;
+            string[] version = split[folder].TrimStart('v').Split('.');
             return string.Format("{0}.{1}", version[0], version[1]);
         }
 
@@ -127,7 +129,7 @@ namespace App.VersionedConfig
                 {
                     net11Version.Append(".0");
                 }
-                machineConfigText = GetFxPath(net11Version.ToString()) + "\\CONFIG\\machine.config";
+                machineConfigText = GetFxPath(net11Version.ToString()) + (jc.RuntimeContext.IsNonWindowsPlatform ? "/machine.config" : "\\CONFIG\\machine.config");
                 machineConfigText = machineConfigText.ToLowerInvariant();
             }
             else
@@ -150,9 +152,10 @@ namespace App.VersionedConfig
             StringBuilder foundVersions = new StringBuilder();
             foreach (string frameworkDirectory in frameworkDirectories)
             {
-                string directoryName = Path.GetFileName(frameworkDirectory);
+                string directoryName = System.IO.Path.GetFileName(frameworkDirectory);
                 foundVersions.Append(directoryName.TrimStart('v') + ", ");
-                if (directoryName.StartsWith("v" + version, StringComparison.OrdinalIgnoreCase))
+                // Mono's version folders (/etc/mono/4.5) have no "v".
+                if (directoryName.TrimStart('v').StartsWith(version, StringComparison.OrdinalIgnoreCase))
                 {
                     return frameworkDirectory;
                 }
@@ -170,6 +173,20 @@ namespace App.VersionedConfig
         private static IList<string> GetFrameworkDirectories()
         {
             IList<string> frameworkDirectories = new List<string>();
+            if (jc.RuntimeContext.IsNonWindowsPlatform)
+            {
+                // Off Windows the framework's configuration files are Mono's own: one folder a
+                // version beside the runtime's machine.config (/etc/mono/4.0, /etc/mono/4.5).
+                string monoRoot = System.IO.Path.GetDirectoryName(System.IO.Path.GetDirectoryName(new ConfigurationFileMap().MachineConfigFilename));
+                foreach (string directory in Directory.GetDirectories(monoRoot))
+                {
+                    if (File.Exists(System.IO.Path.Combine(directory, "machine.config")))
+                    {
+                        frameworkDirectories.Add(directory);
+                    }
+                }
+                return frameworkDirectories;
+            }
             string netFxRoot = Environment.GetEnvironmentVariable("SystemRoot") + "\\Microsoft.NET\\";
             string frameworkRoot = abs.RuntimeEnvironment.Is64Bit ? netFxRoot + "Framework64" : netFxRoot + "Framework";
             foreach (string directory in Directory.GetDirectories(frameworkRoot))
