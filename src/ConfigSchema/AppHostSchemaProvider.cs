@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security;
 using aab;
 using acp;
@@ -66,11 +68,24 @@ namespace ConfigSchema
         {
             // Any other provider name returns null, which the caller takes as "child cannot be
             // created".
-            if (sourceObject.ProviderName == "filePath")
+            if (sourceObject.Name == "filePath")
             {
-                return new FileAttributeSource(null, Context, null, sourceObject.Attributes["path"].GetValue<string>());
+                return new FileAttributeSource(null, Context, SchemaFolder, sourceObject.Attributes["path"].GetValue<string>());
             }
             return null;
+        }
+
+        /// <summary>
+        /// The schema folder's files, each keyed by its name below the folder.
+        /// </summary>
+        public override IEnumerable<ProviderBase> GetChildProviders()
+        {
+            return SchemaFolder.GetChildProviders().Where(child => child.ProviderName == "filePath");
+        }
+
+        private xq.ProviderFilter SchemaFolder
+        {
+            get { return new xq.ProviderFilter(Info, Context, null, _pathToSchemaFile, _schemaFolder); }
         }
     }
 }

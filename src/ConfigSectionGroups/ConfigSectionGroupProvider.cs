@@ -71,7 +71,7 @@ namespace ConfigSectionGroups
             if (parentGroup != null)
             {
                 this.parentGroup.DeleteSectionGroup(this.sectionGroup.Path);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
 
         }
@@ -101,14 +101,14 @@ namespace ConfigSectionGroups
                 retVal = this.GetSectionGroupProvider(newGroup);
                 // The child provider applies the tag's own attributes before the commit below.
                 retVal.Add(tag, simulate);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
             else if (tag.Name == "section")
             {
                 ISection section = this.sectionGroup.Sections.AddSection(tag.Attributes["name"].GetValue<string>());
                 retVal = this.GetSectionProvider(section);
                 retVal.Add(tag, simulate);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
 
             return retVal;
@@ -129,7 +129,7 @@ namespace ConfigSectionGroups
             if (tag.Attributes.TryGetValue("type", out tagValue))
             {
                 this.sectionGroup.Name = tagValue.GetValue<string>();
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
         }
     }

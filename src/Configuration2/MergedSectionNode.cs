@@ -1,12 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.XPath;
 using aab;
 using acp;
-using aq;
 using fy;
 using fz;
 using nb;
-using oe;
+using Interop.MetadataAccess;
 using Providers4;
 using Deployment.Session;
 using Deployment.Resources;
@@ -46,7 +46,7 @@ namespace Configuration2 {
         #endregion
 
         #region Public properties
-        public override string SectionName {
+        public override string ProviderName {
             get { return "mergedSection"; }
         }
         #endregion
@@ -60,7 +60,7 @@ namespace Configuration2 {
 
         private SyncItem CreateSyncItem(ProviderBase provider) {
             #region Implementation
-            return SyncItem.Create(provider);
+            return SyncItem.FromProvider(provider);
             #endregion
         }
         #endregion
@@ -123,7 +123,7 @@ namespace Configuration2 {
                 throw new Microsoft.Web.Deployment.DeploymentException(StringResources.UnrecognizedSection, realPath);
             }
 
-            ConfigurationElement2 section = this.configurationHost.Manager.GetAdminSection(ruleName, appHost);
+            ConfigurationElement2 section = this.configurationHost.AdminManager.GetAdminSection(ruleName, appHost);
             ElementProvider element = this.CreateElementProvider(section);
 
             if (sectionPath == null) {
@@ -157,6 +157,21 @@ namespace Configuration2 {
             #endregion
         }
 
+        /// <summary>
+        /// The section (or the element the XPath picks) is the node's one child.
+        /// </summary>
+        public override IEnumerable<ProviderBase> GetChildProviders() {
+            return new ProviderBase[] { this.sectionElement };
+        }
+
+        /// <summary>
+        /// The section (or element) is written anew: the one there goes first.
+        /// </summary>
+        public override ProviderBase AddChild(SyncItem source, int position, bool whatIf) {
+            this.sectionElement.Element.Clear();
+            this.GetAttributes(null);
+            return this.sectionElement;
+        }
         #endregion
     }
 }

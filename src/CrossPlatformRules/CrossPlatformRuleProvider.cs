@@ -372,7 +372,7 @@ namespace CrossPlatformRules
                 return;
             }
 
-            ConfigurationHost provider8 = ConfigurationHost.GetHost(traceContext.DestinationObject.ProviderContext);
+            ConfigurationHost provider8 = ConfigurationHost.GetInstance(traceContext.DestinationObject.ProviderContext);
 
             if (provider8 == null || !provider8.IsAvailable)
             {

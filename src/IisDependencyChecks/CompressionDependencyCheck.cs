@@ -249,7 +249,7 @@ namespace IisDependencyChecks {
         {
            bool isSettingSet = false;
 
-           ConfigurationElement2 compressionSection = ConfigurationHost.GetHost(log).AdminManager.GetAdminSection("system.webServer/httpCompression", "MACHINE/WEBROOT/APPHOST");
+           ConfigurationElement2 compressionSection = ConfigurationHost.GetInstance(log).AdminManager.GetAdminSection("system.webServer/httpCompression", "MACHINE/WEBROOT/APPHOST");
 
            if (compressionSection != null)
            {
@@ -311,7 +311,7 @@ namespace IisDependencyChecks {
 
            bool isSettingSet = false;
 
-           ConfigurationElement2 urlCompressionSection = ConfigurationHost.GetHost(log).AdminManager.GetAdminSection("system.webServer/urlCompression", "MACHINE/WEBROOT/APPHOST");
+           ConfigurationElement2 urlCompressionSection = ConfigurationHost.GetInstance(log).AdminManager.GetAdminSection("system.webServer/urlCompression", "MACHINE/WEBROOT/APPHOST");
 
            if (urlCompressionSection != null)
            {

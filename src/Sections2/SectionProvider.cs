@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using aab;
 using acp;
 using Deployment.Session;
@@ -5,7 +6,7 @@ using fy;
 using fz;
 using Interop.ConfigManagement;
 using nb;
-using oe;
+using Interop.MetadataAccess;
 
 namespace Sections2
 {
@@ -29,7 +30,7 @@ namespace Sections2
 
         public override AttributeData CreateKeyAttributeData()
         {
-            return new AttributeData("name", _section.Name);
+            return new AttributeData("name", _section.NodeName);
         }
 
         public override void GetAttributes(AttributeWriter attrs)
@@ -40,6 +41,23 @@ namespace Sections2
         public override string ProviderName
         {
             get { return "section"; }
+        }
+
+        /// <summary>
+        /// The section's content: its element, as the location sets it.
+        /// </summary>
+        public override IEnumerable<ProviderBase> GetChildProviders()
+        {
+            return new ProviderBase[] { new ElementProvider(Context, false, _host, null, _section) };
+        }
+
+        /// <summary>
+        /// The section's element is written anew: the one there goes first.
+        /// </summary>
+        public override ProviderBase AddChild(SyncItem sourceObject, int position, bool whatIf)
+        {
+            _section.Clear();
+            return new ElementProvider(Context, false, _host, null, _configManager[_section.NodeName]);
         }
 
         public override void Add(SyncItem sourceObject, bool whatIf)
@@ -59,7 +77,7 @@ namespace Sections2
         {
             // Deletes by name through the config manager, then commits on the host so the deletion
             // is persisted.
-            _configManager.DeleteConfigSection(_section.Name);
+            _configManager.DeleteConfigSection(_section.NodeName);
             _host.CommitChanges(Context.ConnectionState);
         }
     }

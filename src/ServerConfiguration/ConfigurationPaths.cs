@@ -42,14 +42,14 @@ namespace ServerConfiguration
 
         /// <summary>
         /// An explicit value wins. Otherwise it is derived from ConfigurationPath, for example
-        /// "C:\S\config\applicationHost.config" for the server directory "C:\S". It is null when
-        /// nothing is set.
+        /// "C:\S\config\applicationHost.config" for the server directory "C:\S". When nothing is
+        /// set it lies beside the schema folder (%WINDIR%\system32\inetsrv\config).
         /// </summary>
         public string ApplicationHostConfigPath
         {
             get
             {
-                return ResolvePath(_applicationHostConfigPath, ConfigurationPath, "applicationHost.config");
+                return ResolvePath(_applicationHostConfigPath, ConfigurationPath ?? SchemaPath.Substring(0, SchemaPath.LastIndexOf('\\')), "applicationHost.config");
             }
             set
             {

@@ -170,7 +170,7 @@ namespace pr
                     // is false for these credentials.
                     if (!IisVersionChecks.IsFirstConfigMode(Context.Credentials))
                     {
-                        fz.ConfigurationHost.Get(Context).CommitChanges(archive);
+                        fz.ConfigurationHost.GetInstance(Context).CommitChanges(archive);
                     }
                 }
             }

@@ -157,7 +157,7 @@ namespace ww {
                     // when its path is one of the host's blocked paths. Any other path is traced
                     // and its children are skipped.
                     if (sourceObject.WellKnownObject is ConfigSectionGroupProvider && destObject.Name == "section") {
-                        string[] blockedSections = ConfigurationHost.FromContext(sourceObject.Context).BlockedSectionPaths;
+                        string[] blockedSections = ConfigurationHost.GetInstance(sourceObject.Context).BlockedSectionPaths;
                         foreach (string blockedSection in blockedSections) {
                             if (sectionPath.Equals(blockedSection, StringComparison.OrdinalIgnoreCase)) {
                                 return;
@@ -177,7 +177,7 @@ namespace ww {
             if (destObject.Name == "section") {
                 if (sourceObject.Name != "sectionGroup" && sourceObject.Name != "configSections") {
                     found = false;
-                    ConfigurationHost dpObj = ConfigurationHost.FromContext(sourceObject.Context);
+                    ConfigurationHost dpObj = ConfigurationHost.GetInstance(sourceObject.Context);
                     string targetPath = ConfigurationHost.GetConfigSectionPath(destObject);
 
                     string[] sectionPaths = dpObj.ConfigSectionPaths;

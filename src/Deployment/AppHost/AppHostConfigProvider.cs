@@ -4,6 +4,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
+using aab;
+using aag;
+using acp;
 using ComMetadata;
 using Delimiters;
 using Deployment.Resources;
@@ -11,8 +14,15 @@ using Deployment.Session;
 using Deployment.Tracing2;
 using Deployment2;
 using Elements2;
+using fy;
+using fz;
+using Interop.MetadataAccess;
 using Interop.ConfigManagement;
 using Keys;
+using xj;
+using ml;
+using nb;
+using pe;
 using Providers4;
 using Sequences;
 using an;
@@ -38,6 +48,7 @@ namespace Deployment.AppHost
         private ConfigurationElement2 _appHostSitesElement = null;
         private ElementProvider _appHostSiteElement = null;
         private ElementProvider _appHostAppElement = null;
+        private SyncItem _sourceElement = null;
 
         internal AppHostConfigProvider(ProviderInfo providerSettings, DeploymentContext baseOptions)
             : base(providerSettings, baseOptions)
@@ -80,13 +91,13 @@ namespace Deployment.AppHost
                 {
                     if (_serverManager != null)
                     {
-                        Marshal.ReleaseComObject(_serverManager);
+                        ComObjects.Release(_serverManager);
                         _serverManager = null;
                     }
 
                     if (_appHostSitesElement != null)
                     {
-                        Marshal.ReleaseComObject(_appHostSitesElement);
+                        ComObjects.Release(_appHostSitesElement);
                         _appHostSitesElement = null;
                     }
 
@@ -114,8 +125,8 @@ namespace Deployment.AppHost
         {
             // This step must run before Add or AddChild, because they use the admin manager, the
             // document and the sites element set here.
-            _appHostAdminManager = ConfigurationHost.GetInstance(BaseOptions);
-            _serverManager = _appHostAdminManager.GetDocument("MACHINE/WEBROOT/APPHOST");
+            _appHostAdminManager = ConfigurationHost.GetInstance(Context);
+            _serverManager = _appHostAdminManager.OpenDocument("MACHINE/WEBROOT/APPHOST");
 
             // With no app path, only the document is loaded. No site or application is looked up.
             if (!String.IsNullOrEmpty(_appPath))
@@ -124,7 +135,7 @@ namespace Deployment.AppHost
 
                 _appHostSitesElement = _serverManager.GetAdminSection("system.applicationHost/sites", "MACHINE/WEBROOT/APPHOST");
 
-                IElementCollection sites = _appHostSitesElement.Collection;
+                IElementCollection sites = _appHostSitesElement.OwnerNode;
 
                 try
                 {
@@ -141,25 +152,25 @@ namespace Deployment.AppHost
                             // Site names are matched ignoring case.
                             if (name.Kind.Equals(_sitePath, StringComparison.OrdinalIgnoreCase))
                             {
-                                _appHostSiteElement = new ElementProvider(BaseOptions, false, _appHostAdminManager, _appHostSitesElement, siteNode);
+                                _appHostSiteElement = new ElementProvider(Context, false, _appHostAdminManager, _appHostSitesElement, siteNode);
                                 break;
                             }
                             else
                             {
                                 // Release Elements that is not our Site.
-                                Marshal.ReleaseComObject(siteNode);
+                                ComObjects.Release(siteNode);
                             }
                         }
                         finally
                         {
                             // We do not need the name element when finish the pass.
-                            Marshal.ReleaseComObject(name);
+                            ComObjects.Release(name);
                         }
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(sites);
+                    ComObjects.Release(sites);
                 }
 
                 // The site must already exist. Add only creates a site when this lookup has left
@@ -174,7 +185,7 @@ namespace Deployment.AppHost
                 if (_vdirPath != null)
                 {
                     ConfigurationElement2 appNode = null;
-                    IElementCollection apps = siteNode.Collection;
+                    IElementCollection apps = siteNode.OwnerNode;
 
                     try
                     {
@@ -190,25 +201,25 @@ namespace Deployment.AppHost
                                 // "/app/sub", ignoring case.
                                 if (path.Kind.Equals(_vdirPath, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    _appHostAppElement = new ElementProvider(BaseOptions, false, _appHostAdminManager, siteNode, appNode);
+                                    _appHostAppElement = new ElementProvider(Context, false, _appHostAdminManager, siteNode, appNode);
                                     break;
                                 }
                                 else
                                 {
                                     // Release Elements that is not our APP.
-                                    Marshal.ReleaseComObject(appNode);
+                                    ComObjects.Release(appNode);
                                 }
                             }
                             finally
                             {
                                 // We do not need the path element when finish the pass.
-                                Marshal.ReleaseComObject(path);
+                                ComObjects.Release(path);
                             }
                         }
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(apps);
+                        ComObjects.Release(apps);
                     }
 
                     if (_appHostAppElement == null)
@@ -227,6 +238,49 @@ namespace Deployment.AppHost
             }
         }
 
+        /// <summary>
+        /// The site (or application) of the source stands for this provider's own: this
+        /// provider's element matches it.
+        /// </summary>
+        public override void PreSync(SyncItem source, bool whatIf)
+        {
+            foreach (SyncItem child in source.GetChildren())
+            {
+                if (child.KeyAttribute != null && child.Name == (_vdirPath == null ? "site" : "application"))
+                {
+                    _sourceElement = child;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The whole configuration's locations; or the site (or application) element, then the
+        /// locations at and below it, each by its path relative to it.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<ProviderBase> GetChildProviders()
+        {
+            System.Collections.Generic.List<ProviderBase> children = new System.Collections.Generic.List<ProviderBase>();
+            if (!String.IsNullOrEmpty(_appPath))
+            {
+                ElementProvider element = _vdirPath == null ? _appHostSiteElement : _appHostAppElement;
+                element.Counterpart = _sourceElement;
+                children.Add(element);
+            }
+            for (int i = 0; i < _serverManager.Locations.Count; i++)
+            {
+                IConfigManager location = _serverManager.Locations[i];
+                if (String.IsNullOrEmpty(_appPath))
+                {
+                    children.Add(new LocationProvider(Context, _appHostAdminManager, _serverManager, location));
+                }
+                else if (location.Name.Equals(_appPath, StringComparison.OrdinalIgnoreCase) || location.Name.StartsWith(_appPath + "/", StringComparison.OrdinalIgnoreCase))
+                {
+                    children.Add(new RelativeLocationProvider(Context, _appHostAdminManager, _serverManager, location, location.Name.Substring(_appPath.Length).TrimStart('/')));
+                }
+            }
+            return children;
+        }
+
         public override AttributeData CreateKeyAttributeData()
         {
             return new AttributeData(PathAttributeName, _path, AttributeKind.Key);
@@ -236,24 +290,24 @@ namespace Deployment.AppHost
         {
             // Checks that the parent's key has the same shape (site-only or site/path) as this
             // provider's path.
-            CheckForPathMissmatch(child.Parent.KeyAttribute.GetInfo<string>(), _path);
+            CheckForPathMissmatch(child.Parent.KeyAttribute.GetValue<string>(), _path);
 
             // adding config for entire site
-            if (child.Type == "location" && String.IsNullOrEmpty(_appPath))
+            if (child.Name == "location" && String.IsNullOrEmpty(_appPath))
             {
                 // A "location" child is accepted only when the provider covers the whole
                 // configuration. Its path attribute is used as given.
-                IConfigManager location = _serverManager.Locations.AddLocation(child.Attributes["path"].GetInfo<string>());
+                IConfigManager location = _serverManager.Locations.AddLocation(child.Attributes["path"].GetValue<string>());
 
-                _appHostAdminManager.SaveChanges(BaseOptions.ConnectionState);
-                return new LocationProvider(BaseOptions, _appHostAdminManager, _serverManager, location);
+                _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                return new LocationProvider(Context, _appHostAdminManager, _serverManager, location);
             }
 
 
             // adding config for a virutal directory
-            if (child.Type == "relativeLocation" && !String.IsNullOrEmpty(_appPath))
+            if (child.Name == "relativeLocation" && !String.IsNullOrEmpty(_appPath))
             {
-                string path = child.Attributes["path"].GetInfo<string>();
+                string path = child.Attributes["path"].GetValue<string>();
                 // A relative location path is joined to the app path: app "Default/app" with
                 // "sub/" gives "Default/app/sub".
                 string locationPath = _appPath + "/" + path; // Location path && relativeLocation path is different
@@ -262,9 +316,9 @@ namespace Deployment.AppHost
 
                 // Changes are saved right after each location is added, before the child provider
                 // is returned.
-                _appHostAdminManager.SaveChanges(BaseOptions.ConnectionState);
+                _appHostAdminManager.CommitChanges(Context.ConnectionState);
 
-                return new RelativeLocationProvider(BaseOptions, _appHostAdminManager, _serverManager, location, path);
+                return new RelativeLocationProvider(Context, _appHostAdminManager, _serverManager, location, path);
             }
 
             // Any other child type or scope combination gives no provider.
@@ -281,14 +335,14 @@ namespace Deployment.AppHost
             uint siteId = 0;
             bool foundIdAttribute = false;
 
-            if (!site.Type.Equals(ProviderTag, StringComparison.OrdinalIgnoreCase))
+            if (!site.Name.Equals(ProviderTag, StringComparison.OrdinalIgnoreCase))
             {
                 throw new DeploymentErrorException(KeyCode.SiteNotFound, StringResources.UnknownSiteName, new object[] { _sitePath });
             }
 
             foreach (var child in site.GetChildren())
             {
-                if (!foundIdAttribute && child.Type.Equals("site", StringComparison.OrdinalIgnoreCase))
+                if (!foundIdAttribute && child.Name.Equals("site", StringComparison.OrdinalIgnoreCase))
                 {
                     ConfigAttribute siteIdAttribtue;
                     if (!child.Attributes.TryGetValue("id", out siteIdAttribtue))
@@ -296,7 +350,7 @@ namespace Deployment.AppHost
                         throw new DeploymentErrorException(KeyCode.SiteNotFound, StringResources.UnknownSiteName, new object[] { _sitePath });
                     }
 
-                    siteId = UInt32.Parse(siteIdAttribtue.GetInfo<string>(), CultureInfo.InvariantCulture);
+                    siteId = UInt32.Parse(siteIdAttribtue.GetValue<string>(), CultureInfo.InvariantCulture);
                     foundIdAttribute = true;
                 }
             }
@@ -312,7 +366,7 @@ namespace Deployment.AppHost
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         public override void Add(SyncItem sourceObject, bool whatIfFlag)
         {
-            CheckForPathMissmatch(sourceObject.KeyAttribute.GetInfo<string>(), _path);
+            CheckForPathMissmatch(sourceObject.KeyAttribute.GetValue<string>(), _path);
 
             if (!String.IsNullOrEmpty(_sitePath))
             {
@@ -325,9 +379,9 @@ namespace Deployment.AppHost
                     {
                         attemptCount++;
 
-                        ConfigurationElement2 site = _appHostSitesElement.Collection.CreateNewElement("site");
+                        ConfigurationElement2 site = _appHostSitesElement.OwnerNode.CreateNewElement("site");
 
-                        _appHostSiteElement = new ElementProvider(BaseOptions, false, _appHostAdminManager, _appHostSitesElement, site);
+                        _appHostSiteElement = new ElementProvider(Context, false, _appHostAdminManager, _appHostSitesElement, site);
 
                         site.Properties["name"].Value = _sitePath;
                         site.Properties["id"].Value = siteId;
@@ -335,20 +389,20 @@ namespace Deployment.AppHost
                         try
                         {
                             // Since we are manually generating siteId, we should not add element by position.
-                            _appHostSitesElement.Collection.AddElement(site, -1);
+                            _appHostSitesElement.OwnerNode.AddElement(site, -1);
 
-                            _appHostAdminManager.SaveChanges(BaseOptions.ConnectionState);
+                            _appHostAdminManager.CommitChanges(Context.ConnectionState);
                             break;
                         }
                         catch (COMException ex)
                         {
                             // Retries only when the error is "already exists", up to
                             // TimeoutSeconds attempts. Any other COM error is rethrown.
-                            if (attemptCount <= BaseOptions.TimeoutSeconds && ComErrorHelper.IsHResult(ex, NativeErrorCode.AlreadyExists))
+                            if (attemptCount <= Context.TimeoutSeconds && ComErrorHelper.HResultEquals(ex, NativeErrorCode.AlreadyExists))
                             {
-                                string msg = StringFormatter.Format(StringResources.DeploymentRetryMessage, new object[] { ex.Message, SequenceKind.Current, ProviderName, _appPath, attemptCount, BaseOptions.TimeoutSeconds });
+                                string msg = StringFormatter.Format(StringResources.DeploymentRetryMessage, new object[] { ex.Message, SequenceKind.Current, ProviderName, _appPath, attemptCount, Context.TimeoutSeconds });
                                 var eventArgs = new TraceProvider(TraceLevel.Info, msg);
-                                BaseOptions.Trace(eventArgs);
+                                Context.Trace(eventArgs);
                                 // Random.Next is non-negative, so the cast always gives a value in
                                 // 0..int.MaxValue.
                                 siteId = unchecked((uint)new Random().Next());
@@ -362,15 +416,15 @@ namespace Deployment.AppHost
 
                 // The application is added even when the site was just created. _vdirPath is null
                 // for a site-only name.
-                ConfigurationElement2 app = _appHostSiteElement.Element.Collection.CreateNewElement("application");
+                ConfigurationElement2 app = _appHostSiteElement.Element.OwnerNode.CreateNewElement("application");
 
-                _appHostAppElement = new ElementProvider(BaseOptions, false, _appHostAdminManager, _appHostSiteElement.Element, app);
+                _appHostAppElement = new ElementProvider(Context, false, _appHostAdminManager, _appHostSiteElement.Element, app);
 
                 app.Properties["path"].Value = _vdirPath;
 
-                _appHostSiteElement.Element.Collection.AddElement(app, -1);
+                _appHostSiteElement.Element.OwnerNode.AddElement(app, -1);
 
-                _appHostAdminManager.SaveChanges(BaseOptions.ConnectionState);
+                _appHostAdminManager.CommitChanges(Context.ConnectionState);
             }
             else
             {
@@ -381,7 +435,7 @@ namespace Deployment.AppHost
 
         public override void Update(SyncItem destObject, bool whatIfFlag)
         {
-            CheckForPathMissmatch(destObject.KeyAttribute.GetInfo<string>(), _path);
+            CheckForPathMissmatch(destObject.KeyAttribute.GetValue<string>(), _path);
         }
 
         // This function checks if the requested SitePath or AppPath are handled by this provider instance

@@ -2,17 +2,17 @@ using Configuration2;
 using Deployment.Resources;
 using Deployment.Session;
 using Permissions;
-using ProviderAttributes;
+using mr;
 using Providers4;
 
 namespace Deployment.ConfigSections
 {
     [ProviderAttribute]
-    class ConfigSectionProvider : ProviderBases.ProviderBase
+    class ConfigSectionProvider : yb.ProviderBase
     {
         public const string ConfigSectionName = "configSection";
         
-        public override string ProviderName
+        public override string Name
         {
             get
             {
@@ -20,7 +20,7 @@ namespace Deployment.ConfigSections
             }
         }
 
-        protected override ProviderNodes.ProviderBase Create(ProviderInfo provider, DeploymentContext context)
+        protected override acp.ProviderBase Create(ProviderInfo provider, DeploymentContext context)
         {
             // The node is built under the provider's own name.
             return new MergedSectionNode(provider, context, provider.Name);
@@ -31,7 +31,7 @@ namespace Deployment.ConfigSections
             get { return StringResources.MergedSectionProviderDescription; }
         }
 
-        public override string SiteXPath
+        public override string SiteName
         {
             // Fixed to the site with id 1.
             get { return "system.applicationHost/sites/site[@id='1']"; }
@@ -42,7 +42,7 @@ namespace Deployment.ConfigSections
             get { return StringResources.ProviderFriendlyNameMergedSection; }
         }
 
-        public override PermissionFlags ProviderCategory
+        public override PermissionFlags ProviderKind
         {
             get { return PermissionFlags.Configuration; }
         }

@@ -549,7 +549,7 @@ namespace Deployment.Connections2
                         options.ExtraParameters.RootWebConfigPath = DeployStore.DefinitionManager.RootWebConfigPath;
                         using (ExpansionContext context = new ExpansionContext(options, null))
                         {
-                            ConfigurationHost host = ConfigurationHost.Create(context);
+                            ConfigurationHost host = ConfigurationHost.GetInstance(context);
                             // The document is opened through the IIS configuration system under
                             // the site folder, so settings inherited from parent levels are
                             // applied.

@@ -1,0 +1,11 @@
+namespace aac
+{
+    /// <summary>
+    /// The web server's configuration admin manager: a section of the configuration at a
+    /// configuration path (MACHINE/WEBROOT/APPHOST[/site[/app]]).
+    /// </summary>
+    internal interface aok
+    {
+        Interop.MetadataAccess.ConfigurationElement2 GetAdminSection(string sectionName, string configPath);
+    }
+}

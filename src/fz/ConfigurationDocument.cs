@@ -1,0 +1,26 @@
+namespace fz
+{
+    /// <summary>
+    /// A document of the web server's configuration: its sections at a configuration path and
+    /// its locations.
+    /// </summary>
+    internal class ConfigurationDocument
+    {
+        private readonly AppHostAdmin.AdminManager _manager;
+
+        internal ConfigurationDocument(AppHostAdmin.AdminManager manager)
+        {
+            _manager = manager;
+        }
+
+        public Interop.MetadataAccess.ConfigurationElement2 GetAdminSection(string sectionName, string configPath)
+        {
+            return _manager.GetAdminSection(sectionName, configPath);
+        }
+
+        public Locations.ILocationCollection Locations
+        {
+            get { return _manager.Locations; }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using abn;
+using Deployment.Session;
+using Services.CommitOps;
+
+namespace fz
+{
+    /// <summary>
+    /// The web server's configuration as a sync reaches it: the admin manager and the document
+    /// over the applicationHost.config file and the schema folder that the context's
+    /// configuration paths name, one a context, and the commit that writes their changes.
+    /// </summary>
+    internal class ConfigurationHost : ArchiveSessionBase
+    {
+        private const string ContextKey = "fz.ConfigurationHost";
+        private readonly AppHostAdmin.AdminManager _manager;
+
+        private ConfigurationHost(AppHostAdmin.AdminManager manager)
+        {
+            _manager = manager;
+        }
+
+        /// <summary>
+        /// The context's host, made on first use. The admin objects are the stand-in over the
+        /// file (stubs/AppHostAdmin): no COM activation is tried.
+        /// </summary>
+        internal static ConfigurationHost GetInstance(DeploymentContext context)
+        {
+            ConfigurationHost host = (ConfigurationHost)context.GetValue(ContextKey);
+            if (host == null)
+            {
+                ServerConfiguration.ConfigurationPaths paths = context.Credentials;
+                host = new ConfigurationHost(new AppHostAdmin.AdminManager(paths.ApplicationHostConfigPath, paths.SchemaPath));
+                context.SetValue(ContextKey, host);
+            }
+            return host;
+        }
+
+        public aac.aok AdminManager
+        {
+            get { return _manager; }
+        }
+
+        /// <summary>
+        /// The configuration document (applicationHost.config, whatever the path below
+        /// MACHINE/WEBROOT/APPHOST).
+        /// </summary>
+        public ConfigurationDocument OpenDocument(string path)
+        {
+            return new ConfigurationDocument(_manager);
+        }
+
+        /// <summary>
+        /// The sections the configuration declares, as group/section paths.
+        /// </summary>
+        public IEnumerable<string> SectionPaths
+        {
+            get { return _manager.SectionPaths; }
+        }
+
+        /// <summary>
+        /// Writes the configuration's changes to its file.
+        /// </summary>
+        public void CommitChanges(ArchiveOptions options)
+        {
+            _manager.Save();
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
