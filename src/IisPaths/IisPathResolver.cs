@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using aag;
 using ComMetadata;
 using Delimiters;
 using Deployment.Resources;
@@ -8,7 +9,7 @@ using Deployment2;
 using Elements2;
 using Keys;
 using Microsoft.Web.Deployment;
-using oe;
+using Interop.MetadataAccess;
 using Paths2;
 
 namespace IisPaths
@@ -24,7 +25,7 @@ namespace IisPaths
             }
             finally
             {
-                Marshal.ReleaseComObject(propertyHolder);
+                ComObjects.Release(propertyHolder);
             }
         }
 
@@ -39,7 +40,7 @@ namespace IisPaths
             }
             finally
             {
-                Marshal.ReleaseComObject(propertyHolder);
+                ComObjects.Release(propertyHolder);
             }
         }
         
@@ -88,17 +89,17 @@ namespace IisPaths
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(matchedDir);
+                        ComObjects.Release(matchedDir);
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(matchedApp);
+                    ComObjects.Release(matchedApp);
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(site);
+                ComObjects.Release(site);
             }
         }
 
@@ -128,17 +129,17 @@ namespace IisPaths
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(matchedApp);
+                        ComObjects.Release(matchedApp);
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(matchedSite);
+                    ComObjects.Release(matchedSite);
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(site);
+                ComObjects.Release(site);
             }
         }
 
@@ -174,11 +175,11 @@ namespace IisPaths
             try
             {
                 site = GetSiteElement(appHost, siteName);
-                nChildElems = site.mrc;
+                nChildElems = site.OwnerNode;
 
                 for (int j = 0; j < nChildElems.Count; j++)
                 {
-                    if (string.Equals(nChildElems[j].mrb, "application", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(nChildElems[j].NodeName, "application", StringComparison.OrdinalIgnoreCase))
                     {
                         string relpath = nChildElems[j].GetPropertyByName("path").Kind;
                         if (relpath == "/")
@@ -196,12 +197,12 @@ namespace IisPaths
             {
                 if (site != null)
                 {
-                    Marshal.ReleaseComObject(site);
+                    ComObjects.Release(site);
                 }
 
                 if (nChildElems != null)
                 {
-                    Marshal.ReleaseComObject(nChildElems);
+                    ComObjects.Release(nChildElems);
                 }
             }
 
@@ -220,12 +221,12 @@ namespace IisPaths
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(defaults);
+                    ComObjects.Release(defaults);
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(sitesCollection);
+                ComObjects.Release(sitesCollection);
             }
         }
 
@@ -258,9 +259,9 @@ namespace IisPaths
         internal static ConfigurationElement2 FindBestMatchingChild(ConfigurationElement2 element, string childRelativePath)
         {
             ConfigurationElement2 matched = null;
-            for (int i = 0; i < element.mrc.Count; i++)
+            for (int i = 0; i < element.OwnerNode.Count; i++)
             {
-                ConfigurationElement2 currentChild = element.mrc[i];
+                ConfigurationElement2 currentChild = element.OwnerNode[i];
                 string siteRelativePath = GetPath(currentChild);
                 if (childRelativePath.Equals(siteRelativePath, StringComparison.OrdinalIgnoreCase))
                 {
@@ -282,7 +283,7 @@ namespace IisPaths
 
             if (matched == null)
             {
-                throw new DeploymentException(StringResources.CannotMapPath, childRelativePath, element.mrb);
+                throw new DeploymentException(StringResources.CannotMapPath, childRelativePath, element.NodeName);
             }
 
             return matched;
@@ -298,9 +299,9 @@ namespace IisPaths
             ConfigurationElement2 section = appHost.GetAdminSection(sectionPath, "MACHINE/WEBROOT/APPHOST");
             try
             {
-                for (int i = 0; i < section.mrc.Count; i++)
+                for (int i = 0; i < section.OwnerNode.Count; i++)
                 {
-                    ConfigurationElement2 currentElement = section.mrc[i];
+                    ConfigurationElement2 currentElement = section.OwnerNode[i];
 
                     try
                     {
@@ -316,14 +317,14 @@ namespace IisPaths
                     {
                         if (currentElement != null)
                         {
-                            Marshal.ReleaseComObject(currentElement);
+                            ComObjects.Release(currentElement);
                         }
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(section);
+                ComObjects.Release(section);
             }
 
             element = null;

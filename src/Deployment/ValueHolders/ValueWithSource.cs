@@ -1,4 +1,4 @@
-using Hosting;
+using fz;
 
 namespace Deployment.ValueHolders
 {
