@@ -81,13 +81,13 @@ namespace Paths2
 
         /// <summary>
         /// Accepts drive paths like "C:\x" and UNC or device paths starting with two separators. On
-        /// platforms other than Windows, every path counts.
+        /// platforms other than Windows, a path rooted at "/" counts too.
         /// </summary>
         public static bool IsFullyQualified(string path)
         {
             if (RuntimeContext.IsNonWindowsPlatform)
             {
-                return true;
+                return !string.IsNullOrEmpty(path) && (path[0] == '/' || path.Length > 2 && path[1] == ':' && (path[2] == '\\' || path[2] == '/'));
             }
             if (string.IsNullOrEmpty(path) || path.Length < 3)
             {
