@@ -47,7 +47,7 @@ namespace DorvoDex
                     throw new ArgumentException(String.Format(System.Globalization.CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "dest"), "dest");
                 }
                 DeploymentOptions destinationOptions = CreateOptions(commandLine, output);
-                using (SyncItem destination = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Dest), destinationOptions))
+                using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(CreateSettings(commandLine.Dest)), destinationOptions, source))
                 {
                     SyncReporting.SyncResults results = source.SyncTo(destination, CreateRuleSet(commandLine));
                     output.WriteLine(results.CreateNavigator().OuterXml);

@@ -196,7 +196,7 @@ namespace FileContent
 
                 // The source stream opens before impersonation starts, so only the destination is
                 // opened under the impersonated identity.
-                using (Stream sourceStream = tag.OpenStream())
+                using (Stream sourceStream = tag.GetStream())
                 using (IDisposable oldSecurityContext = CreateSecurityCtx(FileLocation))
                 using (Stream fileStream = this.GetWriteStream())
                 {
@@ -216,11 +216,12 @@ namespace FileContent
             Add(tag, simulate);
         }
 
-        public override Access.AccessFlags ItemKind
+        public override Access.AccessFlags EntryFlags
         {
             get
             {
-                return Access.AccessFlags.File;
+                // A script is a file with content, which a package stores.
+                return Access.AccessFlags.File | Access.AccessFlags.HasStream;
             }
         }
 
@@ -255,7 +256,7 @@ namespace FileContent
                 try
                 {
                     // The file is held open by another process: open it again allowing shared writes.
-                    if (aag.ComErrorHelper.MatchesHResult(e, xj.NativeErrorCode.SharingViolation))
+                    if (aag.ComErrorHelper.HResultEquals(e, xj.NativeErrorCode.SharingViolation))
                     {
                         using (IDisposable oldSecurityContext = CreateSecurityCtx(FileLocation))
                         {

@@ -7,7 +7,6 @@ using Microsoft.Web.Deployment.MySqlHelper;
 using App.TraceHelpers;
 using Deployment.Resources;
 using a;
-using em;
 using ob;
 using sv;
 using vz;

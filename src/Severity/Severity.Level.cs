@@ -6,5 +6,9 @@ namespace Severity {
         Low = 0,
         Medium = 1,
         High = 2,
+        Unknown = 3,
+        Physical = 4,
+        Read = 5,
+        Write = 6,
     }
 }

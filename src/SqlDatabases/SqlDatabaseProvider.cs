@@ -130,10 +130,10 @@ namespace SqlDatabases
                     // Pooling is turned off for server connections.
                     builder.Pooling = false;
                 }
-                // The connect timeout is capped at a.ConnectionLimits.jru.
-                if (builder.ConnectTimeout > a.ConnectionLimits.jru)
+                // The connect timeout is capped at a.ConnectionLimits.ConnectionTimeout.
+                if (builder.ConnectTimeout > a.ConnectionLimits.ConnectionTimeout)
                 {
-                    builder.ConnectTimeout = (int)a.ConnectionLimits.jru;
+                    builder.ConnectTimeout = (int)a.ConnectionLimits.ConnectionTimeout;
                 }
                 return builder;
             }

@@ -21,7 +21,7 @@ namespace SqlProviders
         {
             dd.IManifestObject manifest = new dd.IManifestObject(info, this.Name);
 
-            manifest.iwe = new nb.AttributeData(this.PathAttributeName, info.Name);
+            manifest.KeyAttribute = new nb.AttributeData(this.PathAttributeName, info.Name);
             FileEntry fileAttributes = context.GetFileSystem(info.Name);
             
             // A directory is rejected with a file-not-found error, since only a single script can
@@ -34,12 +34,12 @@ namespace SqlProviders
             // Size and last write time form the child entry, so a changed script shows as a
             // difference.
             dd.IManifestObject fileSize = new dd.IManifestObject(null, "sqlScript");
-            fileSize.iwf.Add(new nb.AttributeData("size", fileAttributes.Size));
-            fileSize.iwf.Add(new nb.AttributeData("lastWriteTime", fileAttributes.LastWriteTime));
-            fileSize.iwc = Access.AccessFlags.Continue;
-            fileSize.iwi = info.Name;
+            fileSize.Attributes.Add(new nb.AttributeData("size", fileAttributes.Size));
+            fileSize.Attributes.Add(new nb.AttributeData("lastWriteTime", fileAttributes.LastWriteTime));
+            fileSize.Flags = Access.AccessFlags.Continue;
+            fileSize.StreamRelativePath = info.Name;
 
-            manifest.iwg.Add(fileSize);
+            manifest.Children.Add(fileSize);
             return manifest;
         }
     }

@@ -13,7 +13,7 @@ namespace TransactedDatabase
     /// One shared database connection per connection string and transacted mode, kept for the whole
     /// deployment.
     /// </summary>
-    internal class TransactedConnection : zu.ArchiveSessionBase, IDisposable
+    internal class TransactedConnection : Services.CommitOps.ArchiveSessionBase, IDisposable
     {
         private DatabaseCreator database;
         private bool transacted;
@@ -55,7 +55,7 @@ namespace TransactedDatabase
             this.transacted = transacted;
             // Registered with the connection state, which is assumed to handle commit and
             // disposal.
-            context.ccv(this);
+            context.Add(this);
         }
 
         public void ExecuteWithConnection(Deployment.Sql.SqlStatement dbObject, DeploymentContext contentSourceBase, int index)
@@ -80,7 +80,7 @@ namespace TransactedDatabase
             dbObject.Execute(this.connection, this.transaction, contentSourceBase, index);
         }
 
-        private bool IsTransacted
+        internal bool IsTransacted
         {
             get { return this.transacted; }
         }

@@ -182,5 +182,36 @@ namespace a
         /// which needs the streams redirected.
         /// </summary>
         internal static bool IsSynchronous = true;
+
+        /// <summary>
+        /// The longest a database connection may take to open, in seconds (registry
+        /// DBConnectionTimeout); a connection string asking for more is capped to it.
+        /// </summary>
+        internal static uint ConnectionTimeout
+        {
+            get { return Settings.DbConnectionTimeout; }
+        }
+
+        /// <summary>
+        /// The longest a database command may run, in seconds (registry DBCommandTimeout): the
+        /// default of a provider's commandTimeout and its cap.
+        /// </summary>
+        internal static uint MaximumCommandTimeout
+        {
+            get { return Settings.DbCommandTimeout; }
+        }
+
+        /// <summary>
+        /// The database dump tools (registry SqliteDumpPath, MySqlDumpPath); empty when unset.
+        /// </summary>
+        internal static string SqliteDumpPath
+        {
+            get { return Settings.SqliteDumpPath; }
+        }
+
+        internal static string MySqlDumpPath
+        {
+            get { return Settings.MySqlDumpPath; }
+        }
     }
 }

@@ -268,11 +268,11 @@ namespace fy
 
         /// <summary>
         /// Where a package keeps the content of an object that is not a file: below its kind, by
-        /// its full path.
+        /// its full path, or where it has none (a database's script), below its parent's place.
         /// </summary>
         public string StreamPath
         {
-            get { return Name + "/" + ProviderPath; }
+            get { return Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty)); }
         }
 
         public Stream GetStream()

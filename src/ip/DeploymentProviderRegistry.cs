@@ -331,7 +331,7 @@ namespace ip
         }
 
 
-        static private fy.SyncItem GetObject(ProviderInfo providerInfo, DeploymentOptions baseOptions, fy.SyncItem parent)
+        static internal fy.SyncItem GetObject(ProviderInfo providerInfo, DeploymentOptions baseOptions, fy.SyncItem parent)
         {
             return GetObject(providerInfo, baseOptions, parent, null);
         }

@@ -36,5 +36,44 @@ namespace rk
             }
             return true;
         }
+
+        /// <summary>
+        /// The connection string with the key set to the value, added when absent.
+        /// </summary>
+        internal static string SetParameter(string connectionString, string key, string value)
+        {
+            DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+            builder.ConnectionString = connectionString;
+            builder[key] = value;
+            return builder.ConnectionString;
+        }
+
+        /// <summary>
+        /// The connection string as SqlClient's builder takes it: an embedded (SQL CE) database's
+        /// string keeps only the keys that builder knows; a server's is taken as written.
+        /// </summary>
+        internal static string fjg(string connectionString, bool isEmbedded)
+        {
+            return isEmbedded ? fjk(connectionString) : connectionString;
+        }
+
+        /// <summary>
+        /// The connection string less the keys SqlClient's builder does not know (those of a
+        /// SQL CE file, such as Max Database Size or Version).
+        /// </summary>
+        internal static string fjk(string connectionString)
+        {
+            DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+            builder.ConnectionString = connectionString;
+            System.Data.SqlClient.SqlConnectionStringBuilder known = new System.Data.SqlClient.SqlConnectionStringBuilder();
+            foreach (string key in new System.Collections.ArrayList(builder.Keys))
+            {
+                if (!known.ContainsKey(key))
+                {
+                    builder.Remove(key);
+                }
+            }
+            return builder.ConnectionString;
+        }
     }
 }

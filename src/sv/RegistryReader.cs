@@ -23,5 +23,16 @@ namespace sv
                 return value == null ? null : value.ToString();
             }
         }
+
+        /// <summary>
+        /// The names of the subkeys of root\subKeyPath; none when the key is absent.
+        /// </summary>
+        internal static string[] GetSubKeyNames(RegistryKey root, string subKeyPath)
+        {
+            using (RegistryKey key = root.OpenSubKey(subKeyPath))
+            {
+                return key == null ? new string[0] : key.GetSubKeyNames();
+            }
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace App.Sqlite
                 dbFilePath = DatabasePath;
             }
 
-            Provider.Native.Path = dbFilePath;
+            Info.Native.Path = dbFilePath;
 
             return new AttributeData(PathAttributeName, dbFilePath, AttributeKind.String);
         }
@@ -56,7 +56,7 @@ namespace App.Sqlite
             get
             {
                 // Defaults to "END;" when the target has no commandDelimiter setting.
-                return Provider.Target.GetSettingValue<string>("commandDelimiter", "END;");
+                return Info.Target.GetSettingValue<string>("commandDelimiter", "END;");
             }
         }
 
@@ -75,7 +75,7 @@ namespace App.Sqlite
             // Convert the database to either schema or data in a import/export command file which can be loaded on the destination.
             string m_importfile = DatabaseInfo.DatabaseName;
 
-            string tempfile = Path.GetTempFileName();
+            string tempfile = System.IO.Path.GetTempFileName();
             try
             {
                 string getArgument = (GetData) ? ".dump" : ".schema";

@@ -1,0 +1,23 @@
+using System;
+
+namespace mp
+{
+    /// <summary>
+    /// Runs the caller's work under the process's own identity.
+    /// </summary>
+    internal static class IdentityProvider
+    {
+        /// <summary>
+        /// A thread that impersonates a user reverts to the process identity until the result is
+        /// disposed. Off Windows a thread never impersonates, so there is nothing to revert.
+        /// </summary>
+        internal static IDisposable Impersonate()
+        {
+            if (jc.RuntimeContext.IsNonWindowsPlatform)
+            {
+                return System.IO.Stream.Null;
+            }
+            return System.Security.Principal.WindowsIdentity.Impersonate(IntPtr.Zero);
+        }
+    }
+}

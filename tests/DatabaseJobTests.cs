@@ -1,0 +1,82 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The database jobs of dorvodex, run through Main as a user runs them, over SQLite files made
+    /// and read with the sqlite3 tool.
+    /// </summary>
+    public class DatabaseJobTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+
+        public DatabaseJobTests()
+        {
+            Directory.CreateDirectory(_root);
+            Sqlite(P("a.db"), "create table t(id integer primary key, n text); insert into t(n) values('x'), ('it''s');");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+
+        private string P(string name)
+        {
+            return Path.Combine(_root, name);
+        }
+
+        /// <summary>
+        /// Runs SQL on a SQLite file with the sqlite3 tool and returns what it prints.
+        /// </summary>
+        internal static string Sqlite(string file, string sql)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("sqlite3", "\"" + file + "\" \"" + sql + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output.Replace("\r", string.Empty);
+            }
+        }
+
+        [Fact]
+        public void DbSqliteCopiesTablesAndRowsIntoANewFile()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:dbSqlite=Data Source=" + P("b.db"));
+            Assert.Equal("1|x\n2|it's\n", Sqlite(P("b.db"), "select * from t"));
+        }
+
+        [Fact]
+        public void DbSqliteGoesIntoAPackageAndBackOut()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:package=" + P("p.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dbSqlite=Data Source=" + P("c.db"));
+            Assert.Equal("1|x\n2|it's\n", Sqlite(P("c.db"), "select * from t"));
+        }
+
+        [Fact]
+        public void IncludeDataFalseCopiesTheSchemaAlone()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db") + ",includeData=false", "-dest:dbSqlite=Data Source=" + P("b.db"));
+            Assert.Equal("0\n", Sqlite(P("b.db"), "select count(*) from t"));
+        }
+
+        [Fact]
+        public void AMissingSourceDatabaseIsRefusedAndNotMade()
+        {
+            EngineTests.Run(1, "-verb:sync", "-source:dbSqlite=Data Source=" + P("none.db"), "-dest:dbSqlite=Data Source=" + P("b.db"));
+            Assert.False(File.Exists(P("none.db")));
+        }
+
+        [Fact]
+        public void ATransactedRunTakesTheDumpsOwnTransactionIntoItsOwn()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:dbSqlite=Data Source=" + P("b.db") + ",transacted=true");
+            Assert.Equal("1|x\n2|it's\n", Sqlite(P("b.db"), "select * from t"));
+        }
+    }
+}
