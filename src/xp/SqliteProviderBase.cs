@@ -99,6 +99,22 @@ namespace xp
         }
 
         /// <summary>
+        /// A destination database that does not exist yet is made.
+        /// </summary>
+        public override void Add(fy.SyncItem source, bool whatIf)
+        {
+            if (!whatIf)
+            {
+                DatabaseInfo.EnsureDatabase(CommandTimeout);
+            }
+        }
+
+        private int CommandTimeout
+        {
+            get { return Math.Min(Info.Target.GetSettingValue<int>("commandTimeout", (int)a.ConnectionLimits.MaximumCommandTimeout), (int)a.ConnectionLimits.MaximumCommandTimeout); }
+        }
+
+        /// <summary>
         /// A source has one child, its script; a destination is only given scripts to run.
         /// </summary>
         public override IEnumerable<acp.ProviderBase> GetChildProviders()
@@ -121,8 +137,7 @@ namespace xp
         public override acp.ProviderBase AddChild(fy.SyncItem source, int position, bool whatIf)
         {
             TransactedConnection connection = TransactedConnection.GetOrCreate(Context, DatabaseInfo, GetFlag("transacted", false));
-            int timeout = Info.Target.GetSettingValue<int>("commandTimeout", (int)a.ConnectionLimits.MaximumCommandTimeout);
-            return new za.SqlScriptExecutor(Context, connection, CommandDelimiter, GetFlag("removeCommandDelimiter", false), Math.Min(timeout, (int)a.ConnectionLimits.MaximumCommandTimeout), false);
+            return new za.SqlScriptExecutor(Context, connection, CommandDelimiter, GetFlag("removeCommandDelimiter", false), CommandTimeout, false);
         }
 
         /// <summary>
