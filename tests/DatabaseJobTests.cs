@@ -18,7 +18,7 @@ namespace Tests
         {
             _mariaDb = mariaDb;
             Directory.CreateDirectory(_root);
-            Sqlite(P("a.db"), "create table t(id integer primary key, n text); insert into t(n) values('x'), ('it''s');");
+            Sqlite(P("a.db"), "create table t(id integer primary key, n text); insert into t(n) values('x'), ('it''s'); create trigger tr after delete on t begin select 1; end;");
         }
 
         public void Dispose()
@@ -50,6 +50,8 @@ namespace Tests
         {
             EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:dbSqlite=Data Source=" + P("b.db"));
             Assert.Equal("1|x\n2|it's\n", Sqlite(P("b.db"), "select * from t"));
+            // The dump is run in batches that end with END; (a trigger's end), which they keep.
+            Assert.Equal("tr\n", Sqlite(P("b.db"), "select name from sqlite_master where type = 'trigger'"));
         }
 
         [Fact]
@@ -93,6 +95,25 @@ namespace Tests
             EngineTests.Run(0, "-verb:sync", "-source:dbMySql=" + MySql("a", "pw"), "-dest:dbMySql=" + MySql("b", "pw"));
             Assert.Equal("1\tx\n2\tit's\n", _mariaDb.Sql("select * from b.t"));
             EngineTests.Run(1, "-verb:sync", "-source:dbMySql=" + MySql("a", "wrong"), "-dest:dbMySql=" + MySql("c", "pw"));
+        }
+
+        [Fact]
+        public void ATransactedScriptThatFailsHalfWayLeavesNothingBehind()
+        {
+            Sqlite(P("a.db"), "create table u(y);");
+            Sqlite(P("b.db"), "create table u(y);");
+            EngineTests.Run(1, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:dbSqlite=Data Source=" + P("b.db") + ",transacted=true");
+            Assert.Equal("u\n", Sqlite(P("b.db"), ".tables"));
+        }
+
+        [Fact]
+        public void DbFullSqlRunsAScriptFileIntoASqlCeFile()
+        {
+            File.WriteAllText(P("s.sql"), "create table a(x int)\nGO\ninsert into a values(1)\ngo\n");
+            EngineTests.Run(0, "-verb:sync", "-source:dbFullSql=" + P("s.sql"), "-dest:dbFullSql=Data Source=" + P("x.sdf"));
+            Assert.Equal("1\n", Sqlite(P("x.sdf"), "select x from a"));
+            EngineTests.Run(0, "-verb:sync", "-source:dbFullSql=" + P("s.sql"), "-dest:dbFullSql=" + P("copy.sql"));
+            Assert.Equal(File.ReadAllText(P("s.sql")), File.ReadAllText(P("copy.sql")));
         }
     }
 }

@@ -24,7 +24,15 @@ namespace ChildItems
             // Only checks that the path can be read; no attributes are written, and a failed check
             // stops enumeration.
             FileContent.FileContentProvider.ValidateAccess(SourcePath, Severity.Level.Read,
-                            SourcePath, mnu);
+                            SourcePath, Context);
+        }
+
+        /// <summary>
+        /// The script file is the one child, read from the path.
+        /// </summary>
+        protected override System.Collections.Generic.IEnumerable<App.SqlScripts.SqlScriptProviderBase> GetActualChildObjects()
+        {
+            return new App.SqlScripts.SqlScriptProviderBase[] { new FileContent.FileContentProvider(Context, SourcePath, Severity.Level.Read) };
         }
 
         /// @exclude
@@ -34,7 +42,7 @@ namespace ChildItems
         public override acp.ProviderBase AddChild(fy.SyncItem config, int depth, bool forceAdd)
         {
             // Each child gets a file content provider opened for write on the same source path.
-            return new FileContent.FileContentProvider(mnu,
+            return new FileContent.FileContentProvider(Context,
                         SourcePath, Severity.Level.Write);
         }
     }

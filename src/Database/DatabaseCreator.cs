@@ -114,6 +114,12 @@ namespace Database
             }
         }
 
+        // Forgets the database name read so far, for a database that was made again.
+        public void Reset()
+        {
+            _database = null;
+        }
+
         // Sets the connection string builder to the specified value.
         protected void SetConnectionStringBuilder(DbConnectionStringBuilder builder)
         {

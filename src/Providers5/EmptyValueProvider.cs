@@ -14,5 +14,12 @@ namespace Providers5 {
         protected override string KeyPath {
             get { return string.Empty; }
         }
+
+        /// <summary>
+        /// A database named by no path has no script.
+        /// </summary>
+        protected override System.Collections.Generic.IEnumerable<App.SqlScripts.SqlScriptProviderBase> GetActualChildObjects() {
+            return new App.SqlScripts.SqlScriptProviderBase[0];
+        }
     }
 }

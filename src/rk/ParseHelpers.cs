@@ -75,5 +75,23 @@ namespace rk
             }
             return builder.ConnectionString;
         }
+
+        /// <summary>
+        /// The connection string with the value of the key (its password) as the program uses it.
+        /// The program keeps no password in an encrypted form, so the value stays as written; a
+        /// text that is not a connection string throws.
+        /// </summary>
+        internal static string DecryptValue(string connectionString, string key)
+        {
+            try
+            {
+                new DbConnectionStringBuilder().ConnectionString = connectionString;
+            }
+            catch (ArgumentException e)
+            {
+                throw new Microsoft.Web.Deployment.DeploymentException(e, Deployment.Resources.StringResources.InvalidConnectionString, connectionString);
+            }
+            return connectionString;
+        }
     }
 }

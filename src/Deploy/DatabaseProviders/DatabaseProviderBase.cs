@@ -5,7 +5,6 @@ using Access;
 using an;
 using App.Databases;
 using App.SqlScripts;
-using bw;
 using ChildItems;
 using Deployment.Resources;
 using Deployment.Session;
@@ -51,7 +50,8 @@ namespace Deploy.DatabaseProviders
 		/// <returns>True if the target says so or the name is a compact database file, otherwise False</returns>
 		private static bool IsSqlCeDatabase(string name, ProviderInfo providerInfo)
 		{
-			bool queryResult = providerInfo.Target.GetSettingValue<bool>(string.Empty, false);
+			// The setting's name is empty, which no provider declares: read it only when present.
+			bool queryResult = providerInfo.Target.HasSetting(string.Empty) && providerInfo.Target.GetSettingValue<bool>(string.Empty, false);
 			if (!queryResult)
 			{
 				queryResult = SqlDatabaseProvider.IsSqlCeFile(name);
@@ -118,9 +118,15 @@ namespace Deploy.DatabaseProviders
 
 		/// <summary>Gets the type of the provider.</summary>
 		/// <value>The provider type.</value>
-		public override AccessFlags ProviderType
+		public override AccessFlags EntryFlags
 		{
 			get { return AccessFlags.FullSql; }
+		}
+
+		/// <summary>Gets the script providers that are the children of this provider.</summary>
+		public override IEnumerable<ProviderBase> GetChildProviders()
+		{
+			return GetActualChildObjects();
 		}
 
 		/// <summary>

@@ -152,6 +152,11 @@ namespace Deployment.Settings {
                 isChanged = true;
             }
         }
+        /// <summary>
+        /// The provider path with its password resolved (a database provider's connection
+        /// string), kept apart from Path.
+        /// </summary>
+        public string ProtectedValue { get; set; }
         public yb.ProviderBase ProviderKind {
             get {
                 return settings.Provider;

@@ -3,9 +3,11 @@ using System.Data.SqlClient;
 using Database;
 using Deploy.DatabaseProviders;
 using Deployment.Session;
+using a;
 using Limits;
 using Parsing;
 using Providers4;
+using rk;
 using SettingsCollections;
 using SqlDatabases;
 using TransactedDatabase;
@@ -61,7 +63,7 @@ namespace Deployment.Sql2
                     // provider; if decryption throws a deployment exception, the raw source path
                     // is used as the key.
                     ret = ParseHelpers.DecryptValue(SourcePath, "password");
-                    Provider.Native.Password = ret;
+                    Info.Native.ProtectedValue = ret;
                     return ret;
                 }
                 catch (Microsoft.Web.Deployment.DeploymentException)
@@ -83,7 +85,7 @@ namespace Deployment.Sql2
                 if (!_dropDestinationDatabase.HasValue)
                 {
                     // Read once and cached; later changes to the target settings are not seen.
-                    _dropDestinationDatabase = Provider.Target.GetSettingValue<bool>("dropDestinationDatabase", false);
+                    _dropDestinationDatabase = Info.Target.GetSettingValue<bool>("dropDestinationDatabase", false);
                 }
                 return _dropDestinationDatabase.Value;
             }             
@@ -91,18 +93,18 @@ namespace Deployment.Sql2
 
         internal string CreateConnectionString
         {
-            get { return Provider.Target.GetSettingValue<string>("createDBConnectionString", String.Empty); } 
+            get { return Info.Target.GetSettingValue<string>("createDBConnectionString", String.Empty); } 
         }
 
         internal string CommandDelimiter
         {
             // The default delimiter is a GO line between newlines.
-            get { return Provider.Target.GetSettingValue<string>("commandDelimiter", "\\nGO\\n"); }
+            get { return Info.Target.GetSettingValue<string>("commandDelimiter", "\\nGO\\n"); }
         }
 
         internal bool RemoveCommandDelimiter
         {
-            get { return Provider.Target.GetSettingValue<bool>("removeCommandDelimiter", true); }
+            get { return Info.Target.GetSettingValue<bool>("removeCommandDelimiter", true); }
         }
 
         internal int CommandTimeout
@@ -111,7 +113,7 @@ namespace Deployment.Sql2
             {
                 if (!_commandTimeout.HasValue)
                 {
-                    _commandTimeout = GetCommandTimeout(Provider.Target);
+                    _commandTimeout = GetCommandTimeout(Info.Target);
                 }
 
                 return _commandTimeout.Value;
