@@ -35,5 +35,16 @@ namespace sv
                 return key == null ? 0 : (int)key.GetValue(valueName, 0);
             }
         }
+
+        /// <summary>
+        /// The names of the subkeys of root\subKeyPath; none when the key is absent.
+        /// </summary>
+        internal static string[] GetSubKeyNames(RegistryKey root, string subKeyPath)
+        {
+            using (RegistryKey key = root.OpenSubKey(subKeyPath))
+            {
+                return key == null ? new string[0] : key.GetSubKeyNames();
+            }
+        }
     }
 }
