@@ -70,6 +70,21 @@ namespace AttributeSources
             }
         }
 
+        /// <summary>
+        /// The element's child elements, each an object of its own.
+        /// </summary>
+        public override IEnumerable<acp.ProviderBase> GetChildProviders()
+        {
+            foreach (XmlNode node in this._xe.ChildNodes)
+            {
+                XmlElement child = node as XmlElement;
+                if (child != null)
+                {
+                    yield return new XmlAttributeSource(child, Context, _basePath, _ifb);
+                }
+            }
+        }
+
         public override void GetAttributes(aab.AttributeWriter export)
         {
             foreach (XmlAttribute a in this._xe.Attributes)
