@@ -10,7 +10,7 @@ namespace AssemblyCache
     internal class AssemblyCacheInfo : IDisposable
     {
         string filePath;
-        yw.IAssemblyCache ac;
+        Interop.AssemblyInstaller.IAssemblyCache ac;
 
         internal AssemblyCacheInfo(string requestContentDir, string nameToSearch)
         {
@@ -22,7 +22,7 @@ namespace AssemblyCache
 
             int hr;
 
-            hr = global::NativeMethods.FusionNativeMethods.CreateAssemblyCache(out ac, 0);
+            hr = Fusion.FusionNativeMethods.CreateAssemblyCache(out ac, 0);
 
             if (hr == 0)
                 hr = ac.QueryAssemblyInfo(0, nameToSearch, ref assemblyInfo);
@@ -42,12 +42,12 @@ namespace AssemblyCache
         public void Dispose()
         {
             // The field is cleared before the release, so a second Dispose does nothing.
-            yw.IAssemblyCache iac = ac;
+            Interop.AssemblyInstaller.IAssemblyCache iac = ac;
             if (iac != null)
             {
                 ac = null;
 
-                Marshal.ReleaseComObject(iac);
+                aag.ComObjects.Release(iac);
             }
         }
     }

@@ -6,9 +6,9 @@ using AssemblyLoading2;
 using Deployment.Assemblies;
 using Deployment.Resources;
 using Deployment.Session;
-using NativeMethods;
+using Fusion;
 using xj;
-using yw;
+using Interop.AssemblyInstaller;
 
 namespace AssemblyCache2
 {
@@ -57,7 +57,7 @@ namespace AssemblyCache2
                 Exception e = System.Runtime.InteropServices.Marshal.GetExceptionForHR(hr);
                 // Only a bad-format failure in a 64-bit process raises an exception. Every other
                 // failure code returns silently.
-                if (ComErrorHelper.IsErrorCode(e, NativeErrorCode.BadFormat)
+                if (ComErrorHelper.HResultEquals(e, NativeErrorCode.BadFormat)
                     && RuntimeEnvironment.Is64Bit)
                 {
                     throw new Microsoft.Web.Deployment.DeploymentException(e, StringResources.GacAssemblyProviderFailedToGacAssembly, new object[] { assemblyPath });

@@ -8,7 +8,7 @@ namespace Fusion {
     [System.Runtime.InteropServices.GuidAttribute("21b8916c-f28e-11d2-a473-00c04f8ef448")]
     internal interface IAssemblyEnum {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-        int GetNextAssembly(System.IntPtr appContext, out wb.IAssemblyName assemblyName, int flags);
+        int GetNextAssembly(System.IntPtr appContext, out Interop.AssemblyCache.IAssemblyName assemblyName, int flags);
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
         int Reset();
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]

@@ -22,6 +22,10 @@ namespace App.Gac
 
         private string path;
 
+        // True once a name has been resolved to its file in the cache: the path is then absolute,
+        // but the source still named an assembly.
+        private bool resolvedFromName;
+
         #region IAttributeEntryPoint Members
 
         /// <summary>
@@ -35,7 +39,7 @@ namespace App.Gac
                 throw new xe.DeploymentBaseException(Deployment.Resources.StringResources.InvalidObjectPath, string.Empty);
             }
 
-            if (this.mnu.HasPackage)
+            if (this.Context.HasPackage)
             {
                 throw new DeploymentException(Deployment.Resources.StringResources.FileNotFound_FileName, (Object)this.AssemblyPath);
             }
@@ -45,7 +49,7 @@ namespace App.Gac
             // or an assembly.
             if (Paths2.PathHelper.IsFullyQualified(this.AssemblyPath))
             {
-                isAbsolutePath = true;
+                isAbsolutePath = !this.resolvedFromName;
                 if (!AssemblyCache2.GacUtilities.VerifyStrongName(this.AssemblyPath))
                 {
                     throw new xe.DeploymentBaseException(Deployment.Resources.StringResources.AssemblyToBeGacedMustBeSigned, this.AssemblyPath);
@@ -67,6 +71,7 @@ namespace App.Gac
 
                 // From here on the key attribute and the stream use the resolved file path.
                 this.path = fullFilePath[0];
+                this.resolvedFromName = true;
             }
 
             attributes.Add(new nb.AttributeData(GacInstallProvider.IsAbsolutePathAttributeName, isAbsolutePath));
@@ -78,7 +83,7 @@ namespace App.Gac
             return new nb.AttributeData(GacInstallProvider.PathAttributeName, this.path, pe.AttributeKind.FileOrDirectory);
         }
 
-        public override string ProviderKey
+        public override string ProviderName
         {
             get
             {
@@ -86,7 +91,7 @@ namespace App.Gac
             }
         }
 
-        public override Access.AccessFlags ProviderType
+        public override Access.AccessFlags EntryFlags
         {
             get
             {
@@ -144,13 +149,13 @@ namespace App.Gac
                 }
                 else
                 {
-                    AssemblyCache2.GacUtilities.InstallToGac(sourceEntryPoint.AssemblyPath, this.mnu);
+                    AssemblyCache2.GacUtilities.InstallToGac(sourceEntryPoint.AssemblyPath, this.Context);
                 }
             }
             else
             {
-                string fileName = Path.GetFileNameWithoutExtension(this.AssemblyPath);
-                string extension = Path.GetExtension(this.AssemblyPath);
+                string fileName = System.IO.Path.GetFileNameWithoutExtension(this.AssemblyPath);
+                string extension = System.IO.Path.GetExtension(this.AssemblyPath);
                 // The temp file keeps the assembly's name and extension, and the using block
                 // removes it afterwards.
                 using (App.Temp.TempFileWriter tempFile = new App.Temp.TempFileWriter(fileName, extension))
@@ -161,17 +166,17 @@ namespace App.Gac
                         // file.
                         using (Stream sourceStream = sourceExtendedAttributes.GetStream())
                         {
-                            Streams.StreamHelper.CopyStreamWithBuffer(sourceStream, tempFileStream, this.mnu.CopyBuffer);
+                            Streams.StreamHelper.CopyStreamWithBuffer(sourceStream, tempFileStream, this.Context.CopyBuffer);
                         }
                     }
 
                     if (Paths2.PathHelper.IsFullyQualified(this.AssemblyPath) && (!isSourcePathAbsolute))
                     {
-                        File.Copy(tempFile.jnb, this.AssemblyPath, true);
+                        File.Copy(tempFile.FilePath, this.AssemblyPath, true);
                     }
                     else
                     {
-                        AssemblyCache2.GacUtilities.InstallToGac(tempFile.jnb, this.mnu);
+                        AssemblyCache2.GacUtilities.InstallToGac(tempFile.FilePath, this.Context);
                     }
                 }
             }
