@@ -268,11 +268,12 @@ namespace fy
 
         /// <summary>
         /// Where a package keeps the content of an object that is not a file: below its kind, by
-        /// its full path, or where it has none (a database's script), below its parent's place.
+        /// its full path, or where it has none (a database's script), below its parent's place;
+        /// with forward slashes only, as the package reads it back.
         /// </summary>
         public string StreamPath
         {
-            get { return Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty)); }
+            get { return (Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty))).Replace('\\', '/'); }
         }
 
         public Stream GetStream()
