@@ -442,8 +442,17 @@ namespace fy
             return new XmlNavigation.DeploymentXPathNavigator(this);
         }
 
+        /// <summary>
+        /// An object a sync starts from releases what its objects kept in their context (a
+        /// database's connection, temporary files).
+        /// </summary>
         public void Dispose()
         {
+            IDisposable context = _parent == null ? _provider.Context as kl.ExpansionContext : null;
+            if (context != null)
+            {
+                context.Dispose();
+            }
         }
 
         /// <summary>

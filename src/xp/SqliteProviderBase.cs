@@ -125,7 +125,7 @@ namespace xp
             }
             if (_script == null)
             {
-                _script = new FileContent.FileContentProvider(Context, System.IO.Path.GetTempFileName(), Severity.Level.Physical, this);
+                _script = new FileContent.FileContentProvider(Context, ur.TempFile.Create(".sql", Context).FilePath, Severity.Level.Physical, this);
             }
             return new acp.ProviderBase[] { _script };
         }
