@@ -372,6 +372,8 @@ namespace ip
                 }
             }
 
+            // The providers of a manifest go to the trace, database paths hidden.
+            Deployment.Logging.ConnectionStringLogger.LogConnectionStrings(providerObject.ProviderName, providerObject);
             fy.SyncItem aObj = fy.SyncItem.Create(providerObject, true);
 
             // When a package is involved, a failed item is returned as is rather than thrown.

@@ -67,6 +67,14 @@ namespace ks
         /// </summary>
         internal bool DeleteMode { get; set; }
 
+        /// <summary>
+        /// The entries of the manifest, each a provider's settings under its name.
+        /// </summary>
+        internal IEnumerable<ProviderEntry> Entries
+        {
+            get { return _entries; }
+        }
+
         public override IEnumerable<acp.ProviderBase> GetChildProviders()
         {
             if (_children == null)
