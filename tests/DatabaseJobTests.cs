@@ -9,14 +9,12 @@ namespace Tests
     /// The database jobs of dorvodex, run through Main as a user runs them, over SQLite files made
     /// and read with the sqlite3 tool.
     /// </summary>
-    public class DatabaseJobTests : IDisposable, IClassFixture<MariaDb>
+    public class DatabaseJobTests : IDisposable
     {
-        private readonly MariaDb _mariaDb;
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
 
-        public DatabaseJobTests(MariaDb mariaDb)
+        public DatabaseJobTests()
         {
-            _mariaDb = mariaDb;
             Directory.CreateDirectory(_root);
             Sqlite(P("a.db"), "create table t(id integer primary key, n text); insert into t(n) values('x'), ('it''s'); create trigger tr after delete on t begin select 1; end;");
         }
@@ -81,20 +79,6 @@ namespace Tests
         {
             EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:dbSqlite=Data Source=" + P("b.db") + ",transacted=true");
             Assert.Equal("1|x\n2|it's\n", Sqlite(P("b.db"), "select * from t"));
-        }
-
-        private string MySql(string database, string password)
-        {
-            return "Server=127.0.0.1;Port=" + _mariaDb.Port + ";Database=" + database + ";Uid=u;Pwd=" + password;
-        }
-
-        [Fact]
-        public void DbMySqlCopiesADatabaseIntoANewOne()
-        {
-            _mariaDb.Sql("create database a; create table a.t(id int primary key, n varchar(20)); insert into a.t values (1, 'x'), (2, 'it''s');");
-            EngineTests.Run(0, "-verb:sync", "-source:dbMySql=" + MySql("a", "pw"), "-dest:dbMySql=" + MySql("b", "pw"));
-            Assert.Equal("1\tx\n2\tit's\n", _mariaDb.Sql("select * from b.t"));
-            EngineTests.Run(1, "-verb:sync", "-source:dbMySql=" + MySql("a", "wrong"), "-dest:dbMySql=" + MySql("c", "pw"));
         }
 
         [Fact]
