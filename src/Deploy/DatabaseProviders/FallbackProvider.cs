@@ -45,7 +45,7 @@ namespace Deploy.DatabaseProviders
             if (SyncOptions == null)
             {
                 string transacted = Info.Target.GetSettingValue<string>("transacted", null);
-                SyncOptions = TransactedConnection.GetOrCreate(Context, DatabaseSettings, string.IsNullOrEmpty(transacted) || bool.Parse(transacted));
+                SyncOptions = TransactedConnection.GetOrCreate(Context, DatabaseSettings, !string.IsNullOrEmpty(transacted) && bool.Parse(transacted));
             }
             return new za.SqlScriptExecutor(Context, SyncOptions, CommandDelimiter, RemoveCommandDelimiter, CommandTimeout, false);
         }
