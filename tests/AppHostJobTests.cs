@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Xml;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The web server configuration jobs of dorvodex, run through Main over an
+    /// applicationHost.config in a folder WINDIR points at, with the stand-in's schema file.
+    /// </summary>
+    [Collection("Registry")]
+    public class AppHostJobTests : IDisposable
+    {
+        private const string InetStp = @"SOFTWARE\Microsoft\InetStp";
+        private const string AppHostConfig =
+            "<configuration><configSections>"
+            + "<sectionGroup name=\"system.applicationHost\"><section name=\"sites\" /><section name=\"applicationPools\" /></sectionGroup>"
+            + "<sectionGroup name=\"system.webServer\"><section name=\"defaultDocument\" /></sectionGroup></configSections>"
+            + "<system.applicationHost><applicationPools><add name=\"DefaultAppPool\" /></applicationPools>"
+            + "<sites><site name=\"Site A\" id=\"1\"><application path=\"/\" applicationPool=\"DefaultAppPool\">"
+            + "<virtualDirectory path=\"/\" physicalPath=\"{0}\" /></application></site></sites></system.applicationHost>"
+            + "<system.webServer><defaultDocument enabled=\"true\"><files><add value=\"index.html\" /></files></defaultDocument></system.webServer>"
+            + "<location path=\"Site A\"><system.webServer><defaultDocument enabled=\"false\" /></system.webServer></location></configuration>";
+
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+        private readonly string _windir = Environment.GetEnvironmentVariable("WINDIR");
+        private readonly bool _hadInetStp;
+
+        public AppHostJobTests()
+        {
+            string config = P("win", "system32", "inetsrv", "config");
+            Directory.CreateDirectory(Path.Combine(config, "schema"));
+            Directory.CreateDirectory(P("www"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppHostAdmin_schema.xml"), Path.Combine(config, "schema", "AppHostAdmin_schema.xml"));
+            File.WriteAllText(Path.Combine(config, "applicationHost.config"), string.Format(AppHostConfig, P("www")));
+            Environment.SetEnvironmentVariable("WINDIR", P("win"));
+            // The web server counts as installed when its setup key names version 7 or later.
+            _hadInetStp = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(InetStp) != null;
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(InetStp))
+            {
+                key.SetValue("MajorVersion", 10, RegistryValueKind.DWord);
+            }
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("WINDIR", _windir);
+            if (!_hadInetStp)
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(InetStp, false);
+            }
+            Directory.Delete(_root, true);
+        }
+
+        private string P(params string[] parts)
+        {
+            return Path.Combine(_root, Path.Combine(parts));
+        }
+
+        private XmlElement Site(string name)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));
+            return (XmlElement)document.SelectSingleNode("//site[@name='" + name + "']");
+        }
+
+        [Fact]
+        public void AppHostConfigDumpListsTheSiteItsApplicationAndVirtualDirectory()
+        {
+            string dump = EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A");
+            Assert.Contains("site Site A id=\"1\"", dump);
+            Assert.Contains("application / applicationPool=\"DefaultAppPool\"", dump);
+            Assert.Contains("virtualDirectory / physicalPath=\"" + P("www") + "\"", dump);
+        }
+
+        [Fact]
+        public void AppHostConfigSyncAddsTheSiteWithANewIdAndTheSameApplication()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B");
+            XmlElement site = Site("Site B");
+            Assert.NotEqual("1", site.GetAttribute("id"));
+            Assert.Equal(P("www"), site.SelectSingleNode("application[@path='/']/virtualDirectory[@path='/']/@physicalPath").Value);
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B"));
+        }
+
+        [Fact]
+        public void AppHostConfigThroughAPackageGivesTheSameSite()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:package=" + P("s.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostConfig=Site C");
+            Assert.Equal("DefaultAppPool", Site("Site C").SelectSingleNode("application[@path='/']/@applicationPool").Value);
+            Assert.Equal(1, Site("Site C").SelectNodes("application").Count);
+        }
+
+        [Fact]
+        public void ASiteThatIsNotInTheFileFails()
+        {
+            EngineTests.Run(1, "-verb:dump", "-source:appHostConfig=Nowhere");
+        }
+
+        [Fact]
+        public void ConfigSectionIsReadMergedOverTheServerLevelAndWrittenIntoItsLocation()
+        {
+            Assert.Contains("defaultDocument  enabled=\"true\"", EngineTests.Run(0, "-verb:dump", "-source:configSection=system.webServer/defaultDocument"));
+            string location = "-dest:configSection=[MACHINE/WEBROOT/APPHOST/Site A]system.webServer/defaultDocument";
+            string merged = EngineTests.Run(0, "-verb:dump", location.Replace("-dest:", "-source:"));
+            Assert.Contains("defaultDocument  enabled=\"false\"", merged);
+            Assert.Contains("add index.html", merged);
+
+            EngineTests.Run(0, "-verb:sync", "-source:configSection=system.webServer/defaultDocument", location);
+            XmlDocument document = new XmlDocument();
+            document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));
+            Assert.Equal("true", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        [Fact]
+        public void AppHostSchemaListsTheSchemaFiles()
+        {
+            Assert.Contains("filePath AppHostAdmin_schema.xml", EngineTests.Run(0, "-verb:dump", "-source:appHostSchema"));
+        }
+
+        [Fact]
+        public void FrameworkConfigProvidersDumpTheirFileWithItsVersion()
+        {
+            foreach (string provider in new[] { "machineConfig32", "rootWebConfig32", "machineConfig64", "rootWebConfig64" })
+            {
+                Assert.Contains(provider + " / version=\"4.0\"", EngineTests.Run(0, "-verb:dump", "-source:" + provider + "=/,NetFxVersion=4.0"));
+            }
+        }
+    }
+}
