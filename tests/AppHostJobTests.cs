@@ -95,6 +95,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWholeConfigurationThroughAPackageRestoresItsDeclarationsEntriesAndLocations()
+        {
+            string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=", "-dest:package=" + P("w.zip"));
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<section name=\"defaultDocument\" />", "")
+                .Replace("DefaultAppPool\" />", "Other\" />").Replace("enabled=\"false\"", "enabled=\"true\""));
+
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig=");
+            XmlDocument document = new XmlDocument();
+            document.Load(file);
+            Assert.NotNull(document.SelectSingleNode("//sectionGroup[@name='system.webServer']/section[@name='defaultDocument']"));
+            Assert.Equal("DefaultAppPool", document.SelectSingleNode("//applicationPools/add/@name").Value);
+            Assert.Equal(1, document.SelectNodes("//applicationPools/add").Count);
+            Assert.Equal("false", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        [Fact]
         public void ASiteThatIsNotInTheFileFails()
         {
             EngineTests.Run(1, "-verb:dump", "-source:appHostConfig=Nowhere");

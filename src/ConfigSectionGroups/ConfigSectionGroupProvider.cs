@@ -49,7 +49,7 @@ namespace ConfigSectionGroups
             return null;
         }
 
-        public override string ElementName
+        public override string ProviderName
         {
             get {
                 // An empty Path marks the root group, which is serialized as configSections
@@ -76,6 +76,23 @@ namespace ConfigSectionGroups
 
         }
 
+
+        /// <summary>
+        /// The group's section groups, then its sections.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<acp.ProviderBase> GetChildProviders()
+        {
+            System.Collections.Generic.List<acp.ProviderBase> children = new System.Collections.Generic.List<acp.ProviderBase>();
+            for (int i = 0; i < this.sectionGroup.Count; i++)
+            {
+                children.Add(this.GetSectionGroupProvider(this.sectionGroup[i]));
+            }
+            for (int i = 0; i < this.sectionGroup.Sections.Count; i++)
+            {
+                children.Add(this.GetSectionProvider(this.sectionGroup.Sections[i]));
+            }
+            return children;
+        }
 
         ConfigSectionGroupProvider GetSectionGroupProvider(ISectionGroup group)
         {

@@ -18,6 +18,14 @@ namespace fz
             return _manager.GetAdminSection(sectionName, configPath);
         }
 
+        /// <summary>
+        /// The section declarations (configSections).
+        /// </summary>
+        public SectionGroups.ISectionGroup RootSectionGroup
+        {
+            get { return _manager.RootSectionGroup; }
+        }
+
         public Locations.ILocationCollection Locations
         {
             get { return _manager.Locations; }

@@ -10,7 +10,8 @@ namespace fz
 {
     /// <summary>
     /// A location of the web server's configuration (the server level "" or a location path such
-    /// as "Site A/app") as a synced object: keyed by its path, its children the sections it sets.
+    /// as "Site A/app") as a synced object: keyed by its path, its children the sections it sets
+    /// (and at the server level the section declarations first).
     /// </summary>
     internal class LocationProvider : ProviderBase
     {
@@ -41,9 +42,24 @@ namespace fz
             return new AttributeData("path", KeyPath, AttributeKind.Key);
         }
 
+        /// <summary>
+        /// The server level's section declarations (configSections).
+        /// </summary>
+        private ProviderBase Declarations
+        {
+            get { return new ConfigSectionGroups.ConfigSectionGroupProvider(Context, _host, _document.RootSectionGroup, null); }
+        }
+
+        /// <summary>
+        /// The section declarations (at the server level), then the sections the location sets.
+        /// </summary>
         public override IEnumerable<ProviderBase> GetChildProviders()
         {
             List<ProviderBase> sections = new List<ProviderBase>();
+            if (_location.Name.Length == 0)
+            {
+                sections.Add(Declarations);
+            }
             for (int i = 0; i < _location.Count; i++)
             {
                 sections.Add(new Sections2.SectionProvider(Context, _host, _location, _location[i]));
@@ -53,6 +69,10 @@ namespace fz
 
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
         {
+            if (source.Name == "configSections" && _location.Name.Length == 0)
+            {
+                return Declarations;
+            }
             if (source.Name != "section")
             {
                 return null;

@@ -112,6 +112,23 @@ namespace AppHostAdmin
             return path.Trim('/');
         }
 
+        /// <summary>
+        /// The section declarations (configSections, made when missing).
+        /// </summary>
+        internal SectionGroups.ISectionGroup RootSectionGroup
+        {
+            get
+            {
+                XmlElement declarations = _document.DocumentElement["configSections"];
+                if (declarations == null)
+                {
+                    declarations = _document.CreateElement("configSections");
+                    _document.DocumentElement.PrependChild(declarations);
+                }
+                return new SectionGroup(declarations);
+            }
+        }
+
         public Locations.ILocationCollection Locations
         {
             get { return new LocationCollection(this); }
