@@ -266,6 +266,7 @@ namespace Deployment.AppHost
                 element.Counterpart = _sourceElement;
                 children.Add(element);
             }
+            string subPath;
             for (int i = 0; i < _serverManager.Locations.Count; i++)
             {
                 IConfigManager location = _serverManager.Locations[i];
@@ -273,9 +274,9 @@ namespace Deployment.AppHost
                 {
                     children.Add(new LocationProvider(Context, _appHostAdminManager, _serverManager, location));
                 }
-                else if (location.Name.Equals(_appPath, StringComparison.OrdinalIgnoreCase) || location.Name.StartsWith(_appPath + "/", StringComparison.OrdinalIgnoreCase))
+                else if (IsRequestedPathSupported(location.Name, out subPath))
                 {
-                    children.Add(new RelativeLocationProvider(Context, _appHostAdminManager, _serverManager, location, location.Name.Substring(_appPath.Length).TrimStart('/')));
+                    children.Add(new RelativeLocationProvider(Context, _appHostAdminManager, _serverManager, location, subPath));
                 }
             }
             return children;
