@@ -168,8 +168,10 @@ namespace Configuration2 {
         /// The section (or element) is written anew: the one there goes first.
         /// </summary>
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf) {
-            this.sectionElement.Element.Clear();
-            this.GetAttributes(null);
+            if (!whatIf) {
+                this.sectionElement.Element.Clear();
+                this.GetAttributes(null);
+            }
             return this.sectionElement;
         }
         #endregion

@@ -56,7 +56,10 @@ namespace Sections2
         /// </summary>
         public override ProviderBase AddChild(SyncItem sourceObject, int position, bool whatIf)
         {
-            _section.Clear();
+            if (!whatIf)
+            {
+                _section.Clear();
+            }
             return new ElementProvider(Context, false, _host, null, _configManager[_section.NodeName]);
         }
 

@@ -21,16 +21,18 @@ namespace fz
     /// </summary>
     internal class ElementProvider : ProviderBase
     {
-        private readonly bool _nested;
         private readonly ConfigurationHost _host;
         private readonly ConfigurationElement2 _parent;
         private readonly ConfigurationElement2 _element;
         private List<ProviderBase> _children;
 
+        /// <summary>
+        /// nested is true for the elements an element provider hands on, false for the one a
+        /// provider names; both are synced alike.
+        /// </summary>
         public ElementProvider(DeploymentContext context, bool nested, ConfigurationHost host, ConfigurationElement2 parent, ConfigurationElement2 element)
             : base(context)
         {
-            _nested = nested;
             _host = host;
             _parent = parent;
             _element = element;
