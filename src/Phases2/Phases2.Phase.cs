@@ -7,5 +7,13 @@ namespace Phases2 {
         Started = 0,
         Running = 1,
         Finished = 2,
+        /// <summary>
+        /// An SSL binding of an address and port alone.
+        /// </summary>
+        IPOnly = 0,
+        /// <summary>
+        /// An SSL binding of a host name on an address and port.
+        /// </summary>
+        SNIPort = 1,
     }
 }

@@ -5,7 +5,7 @@ using abn;
 using Microsoft.Web.Deployment.AxNative;
 using mp;
 using Phases2;
-using zu;
+using Services.CommitOps;
 
 namespace SslConfiguration
 {

@@ -19,5 +19,14 @@ namespace mp
             }
             return System.Security.Principal.WindowsIdentity.Impersonate(IntPtr.Zero);
         }
+
+        /// <summary>
+        /// The identity the caller runs as, to run work under later; off Windows none (a thread
+        /// runs as the process).
+        /// </summary>
+        internal static System.Security.Principal.WindowsIdentity GetCurrentIdentity()
+        {
+            return jc.RuntimeContext.IsNonWindowsPlatform ? null : System.Security.Principal.WindowsIdentity.GetCurrent();
+        }
     }
 }
