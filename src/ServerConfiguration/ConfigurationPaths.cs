@@ -102,6 +102,14 @@ namespace ServerConfiguration
         }
 
         /// <summary>
+        /// True when the web server's configuration (applicationHost.config) is there to read.
+        /// </summary>
+        internal bool IsIisAvailable
+        {
+            get { return System.IO.File.Exists(ApplicationHostConfigPath); }
+        }
+
+        /// <summary>
         /// Without a server directory, the system inetsrv schema path is used. A 32-bit process on
         /// 64-bit Windows goes through sysnative so the 64-bit system folder is reached.
         /// </summary>

@@ -10,5 +10,13 @@ namespace adi
             applySlotOnRoot = false;
             return path;
         }
+
+        /// <summary>
+        /// Every site slot runs in this process, as its account.
+        /// </summary>
+        public System.Security.Principal.IdentityReference GetAppPoolIdentity(string siteSlotId)
+        {
+            return new System.Security.Principal.NTAccount(System.Environment.UserName);
+        }
     }
 }

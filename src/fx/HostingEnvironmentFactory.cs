@@ -17,6 +17,11 @@ namespace fx
             {
                 throw ja.NestedProviderInfo.Unreachable();
             }
+
+            public System.Security.Principal.IdentityReference GetAppPoolIdentity(string siteSlotId)
+            {
+                throw ja.NestedProviderInfo.Unreachable();
+            }
         }
     }
 }

@@ -28,5 +28,27 @@ namespace mp
         {
             return jc.RuntimeContext.IsNonWindowsPlatform ? null : System.Security.Principal.WindowsIdentity.GetCurrent();
         }
+
+        /// <summary>
+        /// The account of the name a setting gives. On Windows an account that does not exist is
+        /// refused (NTAccountIsNotValid, naming the setting); off Windows the name is taken as it
+        /// is, and the tool that uses it refuses an unknown user.
+        /// </summary>
+        internal static System.Security.Principal.NTAccount ResolveAccount(string accountName, string settingName)
+        {
+            System.Security.Principal.NTAccount account = new System.Security.Principal.NTAccount(accountName);
+            if (!jc.RuntimeContext.IsNonWindowsPlatform)
+            {
+                try
+                {
+                    account.Translate(typeof(System.Security.Principal.SecurityIdentifier));
+                }
+                catch (System.Security.Principal.IdentityNotMappedException e)
+                {
+                    throw new Microsoft.Web.Deployment.DeploymentException(e, Deployment.Resources.StringResources.NTAccountIsNotValid, accountName, settingName);
+                }
+            }
+            return account;
+        }
     }
 }

@@ -7,5 +7,10 @@ namespace vi
     public interface IHostingEnvironment
     {
         string GetPathFromSiteSlotId(string path, ServerConfiguration.ConfigurationPaths credentials, out bool applySlotOnRoot);
+
+        /// <summary>
+        /// The account the application pool of the site slot runs as.
+        /// </summary>
+        System.Security.Principal.IdentityReference GetAppPoolIdentity(string siteSlotId);
     }
 }

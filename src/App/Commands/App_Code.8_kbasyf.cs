@@ -175,33 +175,6 @@ namespace App.Tracing2
     }
 }
 
-namespace App.Acl
-{
-    internal class SetAclAccessSetting : DeploymentSetting
-    {
-        internal const string SetAclAccessName = "setAclAccess";
-
-        internal SetAclAccessSetting() : base(SetAclAccessName, "setAcl")
-        {
-        }
-
-        public override Type ValueType
-        {
-            get { return typeof(System.Security.AccessControl.FileSystemRights); }
-        }
-
-        public override string DisplayName
-        {
-            get { return StringResources.SetAclAccessSettingDescription; }
-        }
-
-        public override string Description
-        {
-            get { return StringResources.FriendlyNameSetAclAccessSetting; }
-        }
-    }
-}
-
 namespace App.Libraries
 {
     internal static class NativeLibraryLoader

@@ -36,7 +36,7 @@ namespace Deployment.Providers.Acl
             }
         }
 
-        public override string SettingName
+        public override string ProviderName
         {
             get
             {
@@ -97,21 +97,21 @@ namespace Deployment.Providers.Acl
                     throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.DirectoryAlreadyExists, new object[] {System.IO.Path.GetFileName(path)});
                 }
 
-                if (!d.FileOperations.Exists(path))
+                if (!d.FileOperations.FileExists(path))
                 {
                     using (System.IO.FileStream stream = FileStreams.FileStreamFactory.OpenFile(path, System.IO.FileMode.CreateNew))
                     {
                     }
                 }
 
-                security = d.FileOperations.GetAccessControl(path, System.Security.AccessControl.AccessControlSections.Access);
+                security = jc.RuntimeContext.IsNonWindowsPlatform ? null : d.FileOperations.GetAccessControl(path, System.Security.AccessControl.AccessControlSections.Access);
                 // Rules on a file cannot be inherited, so no inheritance flags are used.
                 inheritance = System.Security.AccessControl.InheritanceFlags.None;
             }
             else
             {
                 // A directory target fails if a file of that name exists.
-                if (d.FileOperations.Exists(path))
+                if (d.FileOperations.FileExists(path))
                 {
                     throw new Microsoft.Web.Deployment.DeploymentException(Deployment.Resources.StringResources.FileAlreadyExists, new object[] {System.IO.Path.GetFileName(path)});
                 }
@@ -121,7 +121,7 @@ namespace Deployment.Providers.Acl
                     kr.DirectoryAccess.Create(path);
                 }
 
-                security = kr.DirectoryAccess.GetAccessControl(path, System.Security.AccessControl.AccessControlSections.Access);
+                security = jc.RuntimeContext.IsNonWindowsPlatform ? null : kr.DirectoryAccess.GetAccessControl(path, System.Security.AccessControl.AccessControlSections.Access);
                 // Directory rules flow down to child folders and files.
                 inheritance = System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit;
             }
@@ -134,6 +134,12 @@ namespace Deployment.Providers.Acl
             }
 
             identity = ResolveIdentity();
+            // Off Windows the rule is the user's POSIX ACL entry.
+            if (jc.RuntimeContext.IsNonWindowsPlatform)
+            {
+                Deployment.Security.PosixAcl.SetAccess(path, identity.Value, AccessRights, inheritance);
+                return;
+            }
             ((System.Security.AccessControl.ObjectSecurity) security).PurgeAccessRules( identity );
             // Zero rights leave the identity with no rule at all, which removes its access.
             if (AccessRights != 0)
@@ -199,7 +205,7 @@ namespace Deployment.Providers.Acl
 
                 if (App.IisVersions.IisVersionChecks.IsFirstConfigMode(Context.Credentials))
                 {
-                    identity = ip.DeploymentProviderRegistry.ActiveHost.GetAppPoolIdentity(ProviderInfo.Name);
+                    identity = ip.DeploymentProviderRegistry.ActiveHost.GetAppPoolIdentity(Info.Name);
                 }
                 else if (!yd.ContextChecks.IsRestricted(Context) && App.IisVersions.IisVersionChecks.ShouldSkipFileValidation(Context.Credentials))
                 {
@@ -288,7 +294,7 @@ namespace Deployment.Providers.Acl
             {
                 // An unset value gives an empty string, which selects the application pool
                 // identity.
-                return ProviderInfo.Target.GetSettingValue<string>("setAclUser", string.Empty);
+                return Info.Target.GetSettingValue<string>("setAclUser", string.Empty);
             }
         }
 
@@ -301,7 +307,7 @@ namespace Deployment.Providers.Acl
             {
                 if (!accessRights.HasValue)
                 {
-                    accessRights = new System.Nullable<System.Security.AccessControl.FileSystemRights>( ProviderInfo.Target.GetSettingValue<System.Security.AccessControl.FileSystemRights>("setAclAccess", System.Security.AccessControl.FileSystemRights.Read) );
+                    accessRights = new System.Nullable<System.Security.AccessControl.FileSystemRights>( Info.Target.GetSettingValue<System.Security.AccessControl.FileSystemRights>("setAclAccess", System.Security.AccessControl.FileSystemRights.Read) );
                 }
 
                 return accessRights.Value;
@@ -323,7 +329,7 @@ namespace Deployment.Providers.Acl
             {
                 if (!isFile.HasValue)
                 {
-                    isFile = new System.Nullable<bool>( App.SetAcl.SetAclProvider.IsResourceTypeEnabled( ProviderInfo.Target ) );
+                    isFile = new System.Nullable<bool>( App.SetAcl.SetAclProvider.IsResourceTypeEnabled( Info.Target ) );
                 }
 
                 return isFile.Value;
