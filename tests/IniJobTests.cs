@@ -61,5 +61,31 @@ namespace Tests
                 "environmentVariable PHPRC value=\"/etc\"\nenvironmentVariable PHP_FCGI_MAX_REQUESTS value=\"100\"\n", dump);
             Assert.Single(dump.Split('\n'), l => l.StartsWith("application"));
         }
+
+        [Fact]
+        public void IniSettingsSyncIntoTheWebServerConfiguration()
+        {
+            string config = Path.Combine(_root, "system32", "inetsrv", "config");
+            Directory.CreateDirectory(Path.Combine(config, "schema"));
+            foreach (string schema in new[] { "RequestFiltering_schema.xml", "FastCgi_schema.xml" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, schema), Path.Combine(config, "schema", schema));
+            }
+            File.WriteAllText(Path.Combine(config, "applicationHost.config"), "<configuration />");
+            Ini("urlscan/urlscan.ini", "[options]", "UseAllowExtensions=1", "[AllowExtensions]", ".htm", "[RequestLimits]", "MaxQueryString=100");
+            Ini("fcgiext.ini", "[Types]", "php=PHP", "[PHP]", "ExePath=/usr/bin/php-cgi", "EnvironmentVars=PHPRC:/etc");
+
+            EngineTests.Run(0, "-verb:sync", "-source:urlScanConfig=ini", "-dest:urlScanConfig=apphost");
+            EngineTests.Run(0, "-verb:sync", "-source:fcgiExtConfig=ini", "-dest:fcgiExtConfig=apphost");
+            string written = File.ReadAllText(Path.Combine(config, "applicationHost.config"));
+            Assert.Contains("<fileExtensions allowUnlisted=\"false\" applyToWebDAV=\"true\">", written);
+            Assert.Contains("<add fileExtension=\".htm\" allowed=\"true\" />", written);
+            Assert.Contains("maxQueryString=\"100\"", written);
+            Assert.Contains("<application fullPath=\"/usr/bin/php-cgi\">", written);
+            Assert.Contains("<environmentVariable name=\"PHPRC\" value=\"/etc\" />", written);
+
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:fcgiExtConfig=ini", "-dest:fcgiExtConfig=apphost"));
+            Assert.Contains("application /usr/bin/php-cgi", EngineTests.Run(0, "-verb:dump", "-source:fcgiExtConfig=apphost"));
+        }
     }
 }
