@@ -85,6 +85,15 @@ namespace Tests
             Assert.Contains("<environmentVariable name=\"PHPRC\" value=\"/etc\" />", written);
 
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:fcgiExtConfig=ini", "-dest:fcgiExtConfig=apphost"));
+
+            // The rule UrlScanSkipIncompat keeps the configuration's hiddenSegments and its own applyToWebDAV.
+            string file = Path.Combine(config, "applicationHost.config");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<verbs allowUnlisted=\"false\" applyToWebDAV=\"true\" />",
+                "<hiddenSegments><add segment=\"bin\" /></hiddenSegments><verbs allowUnlisted=\"false\" applyToWebDAV=\"false\" />"));
+            EngineTests.Run(0, "-verb:sync", "-source:urlScanConfig=ini", "-dest:urlScanConfig=apphost");
+            written = File.ReadAllText(file);
+            Assert.Contains("<add segment=\"bin\" />", written);
+            Assert.Contains("applyToWebDAV=\"false\"", written);
             Assert.Contains("application /usr/bin/php-cgi", EngineTests.Run(0, "-verb:dump", "-source:fcgiExtConfig=apphost"));
         }
     }

@@ -16,8 +16,10 @@ namespace App.UrlScan
 
         public override int CompareAttribute(SyncContext context, SyncItem sourceItem, ConfigAttribute sourceAttribute, SyncItem destItem, ConfigAttribute destAttribute, int result)
         {
-            // For the urlScanConfig section, a difference in applyToWebDAV is ignored.
-            if (result != 0 && destAttribute.Name.Equals("applyToWebDAV") && destItem.Path.Contains("urlScanConfig"))
+            // For the urlScanConfig section, a difference in applyToWebDAV is ignored. A
+            // configuration element has no Path (it is matched by its place), so the element's
+            // place below its root (its StreamPath) tells whether it is urlScanConfig's.
+            if (result != 0 && destAttribute.Name.Equals("applyToWebDAV") && destItem.StreamPath.Contains("urlScanConfig"))
             {
                 return 0;
             }
@@ -27,7 +29,7 @@ namespace App.UrlScan
         public override void Delete(SyncContext context, SyncItem item, SyncItem destItem, ref bool proceed)
         {
             // hiddenSegments under urlScanConfig are never deleted from the destination.
-            if (item.Name.Equals("hiddenSegments") && destItem.Path.Contains("urlScanConfig"))
+            if (item.Name.Equals("hiddenSegments") && destItem.StreamPath.Contains("urlScanConfig"))
             {
                 proceed = false;
             }
