@@ -6,7 +6,7 @@ namespace Microsoft.Web.Deployment
     /// <summary>
     /// The Win32 types that the file calls of lk.NativeFileApi pass and return.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         /// <summary>
         /// The Win32 error codes that the file layer tells apart.
