@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
@@ -9,6 +10,7 @@ namespace Tests
     /// setAcl through dorvodex: the folder or file is made and the user's access set as a POSIX
     /// ACL entry (setfacl), read back with getfacl.
     /// </summary>
+    [Collection("Registry")]
     public class SetAclJobTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
@@ -62,6 +64,46 @@ namespace Tests
 
             // A physical path needs the user named.
             Assert.Contains("ParameterRequiredWithPhysicalPath", EngineTests.Run(1, "-verb:sync", "-source:setAcl", "-dest:setAcl=" + Path.Combine(_root, "g")));
+        }
+
+        [Fact]
+        public void ASitePathGivesAccessToTheAnonymousUserOrThePoolIdentity()
+        {
+            const string inetStp = @"SOFTWARE\Microsoft\InetStp";
+            string windir = Environment.GetEnvironmentVariable("WINDIR");
+            System.Reflection.FieldInfo cached = typeof(App.IisVersions.IisVersionChecks).GetField("s_iisMajorVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            string config = Path.Combine(_root, "win", "system32", "inetsrv", "config");
+            string www = Path.Combine(_root, "www");
+            Directory.CreateDirectory(Path.Combine(config, "schema"));
+            Directory.CreateDirectory(www);
+            foreach (string schema in new[] { "AppHostAdmin_schema.xml", "AnonymousAuthentication_schema.xml" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, schema), Path.Combine(config, "schema", schema));
+            }
+            File.WriteAllText(Path.Combine(config, "applicationHost.config"), "<configuration><system.applicationHost><applicationPools><add name=\"P\">"
+                + "<processModel identityType=\"SpecificUser\" userName=\"daemon\" /></add></applicationPools><sites><site name=\"Site A\" id=\"1\">"
+                + "<application path=\"/\" applicationPool=\"P\"><virtualDirectory path=\"/\" physicalPath=\"" + www + "\" /></application></site></sites>"
+                + "</system.applicationHost><location path=\"Site A\"><system.webServer><security><authentication><anonymousAuthentication userName=\"nobody\" />"
+                + "</authentication></security></system.webServer></location></configuration>");
+            Environment.SetEnvironmentVariable("WINDIR", Path.Combine(_root, "win"));
+            try
+            {
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(inetStp))
+                {
+                    key.SetValue("MajorVersion", 10, RegistryValueKind.DWord);
+                }
+                cached.SetValue(null, null);
+                EngineTests.Run(0, "-verb:sync", "-source:setAcl", "-dest:setAcl=Site A,setAclUser=anonymousAuthenticationUser,setAclAccess=Read");
+                Assert.Contains("\nuser:nobody:r--\n", GetFacl(www));
+                EngineTests.Run(0, "-verb:sync", "-source:setAcl", "-dest:setAcl=Site A,setAclAccess=ReadAndExecute");
+                Assert.Contains("\nuser:daemon:r-x\n", GetFacl(www));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WINDIR", windir);
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(inetStp, false);
+                cached.SetValue(null, null);
+            }
         }
     }
 }

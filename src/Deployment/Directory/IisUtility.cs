@@ -10,12 +10,20 @@ namespace Deployment.Directory
     internal static class IisUtility
     {
         /// <summary>
-        /// The folder a web server path names, read from the web server's configuration. No web
-        /// server configuration is reachable here, so this fails as a missing one does.
+        /// The folder a web server path names ("Site A/app/sub": the physical path of the closest
+        /// virtual directory, joined with the rest), read from the web server's configuration; a
+        /// configuration that is not there fails with AppHostNotExist.
         /// </summary>
         internal static string ConvertMetabasePathToAppHostPath(string path, DeploymentContext context)
         {
-            throw new Microsoft.Web.Deployment.DeploymentException(StringResources.AppHostNotExist);
+            if (!context.Credentials.IsIisAvailable)
+            {
+                throw new Microsoft.Web.Deployment.DeploymentException(StringResources.AppHostNotExist);
+            }
+            string site;
+            string virtualPath;
+            IisPaths.IisPathResolver.SplitSiteAndPath(path, out site, out virtualPath);
+            return IisPaths.IisPathResolver.ResolvePhysicalPath(fz.ConfigurationHost.GetInstance(context).AdminManager, site, virtualPath);
         }
     }
 }
