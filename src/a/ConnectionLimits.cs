@@ -57,6 +57,15 @@ namespace a
         }
 
         /// <summary>
+        /// When set, the folder table of the change journal (file reference numbers to names) is
+        /// kept in a file between runs (the registry's SerializeFRNs).
+        /// </summary>
+        internal static bool SerializeFrns
+        {
+            get { return Settings.SerializeFrns; }
+        }
+
+        /// <summary>
         /// The registry's InstallPath; empty when absent.
         /// </summary>
         internal static string InstallPath

@@ -49,7 +49,7 @@ namespace App.FileCache
             if (ShouldPersist)
             {
                 // A cache file that cannot be deserialized is deleted and the empty table is kept.
-                if (d.FileOperations.dia(CacheFilePath))
+                if (d.FileOperations.FileExists(CacheFilePath))
                 {
                     try
                     {
@@ -57,7 +57,7 @@ namespace App.FileCache
                     }
                     catch (System.Runtime.Serialization.SerializationException)
                     {
-                        d.FileOperations.dhx(CacheFilePath);
+                        d.FileOperations.DeleteFile(CacheFilePath);
                     }
                 }
             }
@@ -157,17 +157,17 @@ namespace App.FileCache
         {
             if (entry.ChangeType == (Levels.LogLevel)Deployment.Journaling.LocalUSNReason.FileDeleted)
             {
-                table.Remove(entry.FileReferenceNumber);
+                table.Remove((ulong)entry.FileReferenceNumber);
             }
             else if (entry.ChangeType == (Levels.LogLevel)Deployment.Journaling.LocalUSNReason.RenameNewName)
             {
                 System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(Paths2.PathHelper.CombineWindowsPath(srcPath, entry.Path));
-                table.Replace(entry.FileReferenceNumber, new SettingsModel.SettingsEntry(directoryInfo.Name, entry.ParentFileReferenceNumber));
+                table.Replace((ulong)entry.FileReferenceNumber, new SettingsModel.SettingsEntry(directoryInfo.Name, (ulong)entry.ParentFileReferenceNumber));
             }
             else if (entry.ChangeType == (Levels.LogLevel)Deployment.Journaling.LocalUSNReason.FileCreate)
             {
                 System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(Paths2.PathHelper.CombineWindowsPath(srcPath, entry.Path));
-                table.Add(entry.FileReferenceNumber, new SettingsModel.SettingsEntry(directoryInfo.Name, entry.ParentFileReferenceNumber));
+                table.Add((ulong)entry.FileReferenceNumber, new SettingsModel.SettingsEntry(directoryInfo.Name, (ulong)entry.ParentFileReferenceNumber));
             }
         }
 
@@ -261,7 +261,7 @@ namespace App.FileCache
             {
                 if (!shouldPersist.HasValue)
                 {
-                    shouldPersist = a.ConnectionLimits.jrz;
+                    shouldPersist = a.ConnectionLimits.SerializeFrns;
                 }
 
                 return shouldPersist.Value;

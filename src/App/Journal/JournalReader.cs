@@ -23,12 +23,12 @@ namespace App.Journal
             // If we are the provider rejecting deleted files that are filtered out of the entire sync,
             // do a fast check to see if rootPath is filtered out by excludes.
             if (entry.IsDirectory &&
-                kr.DirectoryAccess.idk(Paths2.PathHelper.CombineWindowsPath(rootPath, entry.Path)))
+                kr.DirectoryAccess.Exists(Paths2.PathHelper.CombineWindowsPath(rootPath, entry.Path)))
                 return true;
             // If we are the sync rejecting deleted files filtered out of the entire sync,
             // do a fast check to see if rootPath is filtered out by skips.
             if (!entry.IsDirectory &&
-                d.FileOperations.dia(Paths2.PathHelper.CombineWindowsPath(rootPath, entry.Path)))
+                d.FileOperations.FileExists(Paths2.PathHelper.CombineWindowsPath(rootPath, entry.Path)))
                 return true;
             return false;
         }
@@ -120,7 +120,7 @@ namespace App.Journal
 
             if (!success)
             {
-                lk.NativeFileApi.gam();
+                lk.NativeFileApi.ThrowLastError();
             }
             journalData = (Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA)System.Runtime.InteropServices.Marshal.PtrToStructure(journalVoid, typeof(Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA));
         }
