@@ -43,5 +43,13 @@ namespace Attributes
         /// <summary>The serialized provider settings follow.</summary>
         HasSettings = Bit13,
         HasExtraId = Bit14,
+
+        // The package stream writer (Sync2.DeploymentStreamWriter) names three of the bits by what
+        // it puts there: the object's children were left out, and its entry is read-only or
+        // hidden. It writes the other bits under the names above.
+
+        ChildrenSkipped = Bit3,
+        ReadOnly = Bit5,
+        Hidden = Bit6,
     }
 }

@@ -57,14 +57,14 @@ namespace BatchQueues
                 }
 
                 sb.MessageCollector newList = new sb.MessageCollector();
-                newList.AddRange(tmp.dov());
+                newList.AddRange(tmp.GetCopy());
 
                 sb.MessageCollector oldList = this.current;
                 // Which messages carry over depends on count, which cycles through 0, 1 and 2
                 // between iterations.
                 if(count == 0)
                 {
-                    newList.AddRange(this.current.dov());
+                    newList.AddRange(this.current.GetCopy());
                 }
                 else
                 {
@@ -73,13 +73,13 @@ namespace BatchQueues
 
                 this.current = newList;
 
-                foreach(TraceConnection connection in oldList.dow())
+                foreach(TraceConnection connection in oldList.GetCopy())
                 {
                     TraceConnection e = connection;
                     // Each pass increases the counter; six or more on a non-reused connection to a
                     // machine passing the registry check counts as hung.
                     ++e.ProtocolVersion;
-                    if(!connection.ReusedConnection && (connection.ProtocolVersion >= 6) && rl.ConnectionRegistry.ecl(connection.MachineName))
+                    if(!connection.ReusedConnection && (connection.ProtocolVersion >= 6) && rl.ConnectionRegistry.Remove(connection.MachineName))
                     {
                         // this message has hung
                         string traceId = connection.ClientId;

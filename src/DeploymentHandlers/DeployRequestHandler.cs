@@ -36,6 +36,14 @@ using VisualStudioInfo;
 using an;
 using vz;
 using kl;
+using wa;
+using tr;
+using fy;
+using zg;
+using ip;
+using a;
+using hh;
+using yb;
 
 namespace DeploymentHandlers
 {
@@ -107,11 +115,16 @@ namespace DeploymentHandlers
                     HttpStatusCode statusCode;
                     Exception failure;
 
-                    // Authentication and authorization failures map to 401, and every other
-                    // failure maps to 500.
+                    // Authentication and authorization failures map to 401, a request the
+                    // client cannot make of this agent (its versions) keeps the 406 it was
+                    // answered with, and every other failure maps to 500.
                     if (e is SyncRequiredException || e is UriFailureException || e is UnauthorizedAccessException)
                     {
                         statusCode = HttpStatusCode.Unauthorized;
+                    }
+                    else if (e is Microsoft.Web.Deployment.DeploymentClientServerException)
+                    {
+                        statusCode = HttpStatusCode.NotAcceptable;
                     }
                     else
                     {
@@ -723,7 +736,7 @@ namespace DeploymentHandlers
         {
             // The sync is complete when both request tables are empty, meaning the client has no
             // more data to send, and at least one change was made.
-            if (payloadTable.Count == 0 && contentRootTable.EntryCount == 0 && destItem.Context.Summary.ChangeCount > 0)
+            if (payloadTable.Count == 0 && contentRootTable.EntryCount == 0 && destItem.Context.Summary.TotalChanges > 0)
             {
                 return !whatIf;
             }

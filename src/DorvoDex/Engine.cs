@@ -27,7 +27,7 @@ namespace DorvoDex
                 return;
             }
 
-            DeploymentOptions sourceOptions = CreateOptions(commandLine, output);
+            DeploymentOptions sourceOptions = CreateOptions(commandLine, commandLine.Source, output);
             using (SyncItem source = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Source), sourceOptions))
             {
                 if (commandLine.Verb == "dump")
@@ -46,7 +46,7 @@ namespace DorvoDex
                 {
                     throw new ArgumentException(String.Format(System.Globalization.CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "dest"), "dest");
                 }
-                DeploymentOptions destinationOptions = CreateOptions(commandLine, output);
+                DeploymentOptions destinationOptions = CreateOptions(commandLine, commandLine.Dest, output);
                 using (SyncItem destination = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Dest), destinationOptions))
                 {
                     SyncReporting.SyncResults results = source.SyncTo(destination, CreateRuleSet(commandLine));
@@ -80,9 +80,35 @@ namespace DorvoDex
             output.WriteLine();
         }
 
-        private static DeploymentOptions CreateOptions(CommandLine commandLine, TextWriter output)
+        /// <summary>
+        /// The options of one side of the command: the links enabled and disabled, and the remote
+        /// agent its provider argument names (computerName, userName, password, authType), which
+        /// are taken out of the provider's settings.
+        /// </summary>
+        private static DeploymentOptions CreateOptions(CommandLine commandLine, ProviderArgument argument, TextWriter output)
         {
             DeploymentOptions options = new DeploymentOptions();
+            string value;
+            if (argument.Settings.TryGetValue("computerName", out value))
+            {
+                options.ServerUrl = value;
+            }
+            if (argument.Settings.TryGetValue("userName", out value))
+            {
+                options.UserName = value;
+            }
+            if (argument.Settings.TryGetValue("password", out value))
+            {
+                options.Password = value;
+            }
+            if (argument.Settings.TryGetValue("authType", out value))
+            {
+                options.AuthenticationType = value;
+            }
+            foreach (string name in new string[] { "computerName", "userName", "password", "authType" })
+            {
+                argument.Settings.Remove(name);
+            }
             options.TraceMessage += (sender, traceEvent) =>
             {
                 if (traceEvent.Level <= TraceLevel.Info)

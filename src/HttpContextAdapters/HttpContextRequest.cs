@@ -185,15 +185,15 @@ namespace HttpContextAdapters
 		// will check this flag just before the request is processed and authenticated
 		private static bool TestWithValidation
 		{
-			get { return a.ConnectionLimits.jro; }
+			get { return a.ConnectionLimits.IgnoreAdminOrLocal; }
 		}
 		private static bool TestWithoutAuth
 		{
-			get { return a.ConnectionLimits.jrn; }
+			get { return a.ConnectionLimits.DisableAuthentication; }
 		}
 		private static bool EnableStreaming
 		{
-			get { return a.ConnectionLimits.jsh; }
+			get { return a.ConnectionLimits.EnableRawRequestStream; }
 		}
 	}
 }

@@ -20,5 +20,10 @@ namespace Items
         {
             this.items.AddRange(newItems);
         }
+
+        public IEnumerable<DeploymentStreamWriter> GetCopy()
+        {
+            return this.items.ToArray();
+        }
     }
 }

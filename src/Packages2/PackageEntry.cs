@@ -24,6 +24,8 @@ namespace Packages2
 		private int sourceId = -1;
 		private int sourceVersion = -1;
 		private int extraId = -1;
+		private string path;
+		private string basePath;
 		private List<nb.AttributeData> attributes = new List<nb.AttributeData>();
 		public PackageEntry(Deployment.Session.DeploymentContext dbOptions, PackageReaders.PackageStreamReader source)
 			: base(dbOptions)
@@ -307,6 +309,53 @@ namespace Packages2
 			{
 				throw new Microsoft.Web.Deployment.DeploymentException(this.storedException.Message, this.storedException);
 			}
+		}
+
+		/// <summary>
+		/// The object's path below the root of the sync, as its parent entry names it when it
+		/// hands it out: the root's children are the entries of the manifest the registry wraps
+		/// every provider in, named by their place ("Child1", "Child2" ...); below them an object
+		/// is named by its key below its parent's path (empty for an entry of the manifest).
+		/// </summary>
+		public override string Path
+		{
+			get
+			{
+				return path;
+			}
+		}
+
+		/// <summary>
+		/// The entry's children: those read so far, then the rest of them, read from the stream up
+		/// to the end of the entry's children (other entries' payloads met on the way are kept).
+		/// </summary>
+		public override IEnumerable<acp.ProviderBase> GetChildProviders()
+		{
+			while (!skipped && children != null)
+			{
+				PackageEntry child = PrivateSource.ReadObjectUntil(sourceId, true);
+				if (child == null)
+				{
+					break;
+				}
+				AddChild(child);
+			}
+			int entryNumber = 0;
+			foreach (PackageEntry child in children)
+			{
+				if (sourceVersion == -1)
+				{
+					child.path = "Child" + (++entryNumber).ToString(System.Globalization.CultureInfo.InvariantCulture);
+					child.basePath = String.Empty;
+				}
+				else if (child.keyAttribute != null)
+				{
+					string name = child.keyAttribute.Value.ValueText;
+					child.path = String.IsNullOrEmpty(basePath) ? name : basePath + "\\" + name;
+					child.basePath = child.path;
+				}
+			}
+			return children;
 		}
 
 #region add from sync only

@@ -181,8 +181,8 @@ namespace Sync2
         /// </summary>
         private void Dispatch(SyncNode node)
         {
-            if (string.Equals(node.Item.ProviderName, "dirPath", StringComparison.Ordinal) ||
-                string.Equals(node.Item.ProviderName, "filePath", StringComparison.Ordinal))
+            if (string.Equals(node.Item.Name, "dirPath", StringComparison.Ordinal) ||
+                string.Equals(node.Item.Name, "filePath", StringComparison.Ordinal))
             {
                 DispatchInLockstep(node);
             }
@@ -273,14 +273,14 @@ namespace Sync2
 
             if (IsSuppressed)
             {
-                streamLength = item.Entry.ContentLength;
+                streamLength = item.Provider.Size;
                 return true;
             }
             else if (_lengthMap == null || _lengthMap.TryGet(objectNumber, out knownStreamLength))
             {
                 if (knownStreamLength != 0)
                 {
-                    streamLength = item.Entry.ContentLength;
+                    streamLength = item.Provider.Size;
                     // For example, a mapped length of 100 with an entry length of 100 returns
                     // false, so that content is not streamed. An entry length of 120 returns true.
                     return (streamLength != knownStreamLength);
@@ -302,7 +302,7 @@ namespace Sync2
         /// </summary>
         private void TryDispatchArchiveStreamFromObject(SyncItem item, int objectNumber)
         {
-            if (!item.Entry.HasContent || !item.HasStream)
+            if (!item.Provider.HasContent || !item.HasStream)
             {
                 return;
             }
@@ -361,7 +361,7 @@ namespace Sync2
                                 summary.BytesCopied += bytesRead;
                                 if (item.Context.Summary.BytesCopied > ConnectionLimits.MaxUncompressedSize)
                                 {
-                                    string message = StringFormatter.Format(StringResources.ZipPackageTooLargeForDeflation, new object[] { item.RelativePath });
+                                    string message = StringFormatter.Format(StringResources.ZipPackageTooLargeForDeflation, new object[] { item.Path });
                                     throw new DeployException(KeyCode.ZipPackageTooLargeForDeflation, message, message);
                                 }
                             }
@@ -433,7 +433,7 @@ namespace Sync2
                     else if (current is DeployException)
                     {
                         DeployException de = current as DeployException;
-                        innerMessage = de.ClientMessage;
+                        innerMessage = de.Detail;
                         // A later DeployException deeper in the chain overwrites the code from an
                         // outer one.
                         errorCode = de.ErrorCode;
@@ -513,7 +513,7 @@ namespace Sync2
             Exception readException;
             try
             {
-                isValid = item.IsValid;
+                isValid = item.Exists;
                 readException = null;
             }
             catch (Exception e)
@@ -528,7 +528,7 @@ namespace Sync2
                 Exception failure = ToDeploymentException(_exposeErrorDetails, readException);
                 WriteString(StreamHelper.FormatObject(failure));
             }
-            else if (isValid && item.ProviderName == "dirPath" && item.LinkName == null && item.ProviderInfo == null)
+            else if (isValid && item.Name == "dirPath" && item.LinkName == null && item.ProviderInfo == null)
             {
                 ArchiveWriter.Write((short)8);
                 ArchiveWriter.Write(objectNumber);
@@ -539,7 +539,7 @@ namespace Sync2
                 WritePropertyHint(item.Attributes["parentSecurityDescriptors"].Value);
                 WritePropertyHint(item.Attributes["attributes"].Value);
             }
-            else if (isValid && item.ProviderName == "filePath" && item.LinkName == null && item.ProviderInfo == null)
+            else if (isValid && item.Name == "filePath" && item.LinkName == null && item.ProviderInfo == null)
             {
                 ArchiveWriter.Write((short)9);
                 ArchiveWriter.Write(objectNumber);
@@ -554,7 +554,7 @@ namespace Sync2
                 long contentLength = 0;
                 // The trailing char flags a filePath whose length is unknown: 1 means unknown, 0
                 // means the written length is usable.
-                if (item.Entry.HasContent && !TryGetStreamLength(item, objectNumber, out contentLength))
+                if (item.Provider.HasContent && !TryGetStreamLength(item, objectNumber, out contentLength))
                 {
                     ArchiveWriter.Write(contentLength);
                     ArchiveWriter.Write('\u0001');
@@ -572,19 +572,19 @@ namespace Sync2
                 ArchiveWriter.Write(objectNumber);
                 ArchiveWriter.Write(parentObjectNumber);
 
-                if (item.Entry.HasContent)
+                if (item.Provider.HasContent)
                 {
-                    flags |= ResourceFlags.HasContent;
+                    flags |= ResourceFlags.Read;
 
                     if (!TryGetStreamLength(item, objectNumber, out contentLength))
                     {
-                        flags |= ResourceFlags.UnknownLength;
+                        flags |= ResourceFlags.StreamConsumed;
                     }
                 }
 
                 if (item.IsIndexed)
                 {
-                    flags |= ResourceFlags.Indexed;
+                    flags |= ResourceFlags.HasExtraId;
                     fileNumber = _fileNumber++;
                     // Each indexed item takes the next file number. The item's children are
                     // skipped when the object index has no entry for that number.
@@ -594,32 +594,32 @@ namespace Sync2
                     }
                 }
 
-                if ((item.Entry.AccessFlags & AccessFlags.ReadOnly) == AccessFlags.ReadOnly)
+                if ((item.Provider.EntryFlags & AccessFlags.ReadOnly) == AccessFlags.ReadOnly)
                 {
                     flags |= ResourceFlags.ReadOnly;
                 }
 
-                if ((item.Entry.AccessFlags & AccessFlags.Hidden) == AccessFlags.Hidden)
+                if ((item.Provider.EntryFlags & AccessFlags.Hidden) == AccessFlags.Hidden)
                 {
                     flags |= ResourceFlags.Hidden;
                 }
 
                 if (!isValid)
                 {
-                    flags |= ResourceFlags.Error;
+                    flags |= ResourceFlags.HasException;
                 }
 
                 if (item.ProviderInfo != null)
                 {
-                    flags |= ResourceFlags.HasProviderInfo;
+                    flags |= ResourceFlags.HasSettings;
                 }
 
-                ObjectResolver objectResolver = item.Entry.GetObjectResolver();
+                ObjectResolver objectResolver = item.Provider.GetObjectResolver();
                 // The resolver's assembly identity is written only for the first item of each
                 // provider name. Later items of that provider omit it.
-                if (objectResolver != null && !MatchObjectProviders(item.ProviderName))
+                if (objectResolver != null && !MatchObjectProviders(item.Name))
                 {
-                    flags |= ResourceFlags.HasResolver;
+                    flags |= ResourceFlags.HasProviderType;
                 }
 
                 if (item.KeyAttribute == null)
@@ -628,42 +628,42 @@ namespace Sync2
                 }
                 else
                 {
-                    flags |= ResourceFlags.KeyAttribute;
+                    flags |= ResourceFlags.HasKeyAttribute;
                 }
 
                 if (item.LinkName != null)
                 {
-                    flags |= ResourceFlags.HasLink;
+                    flags |= ResourceFlags.HasSecondaryName;
                 }
                 // The optional fields after the provider name follow the flag order: link,
                 // resolver, error, provider info, file number. The reader depends on this order.
                 ArchiveWriter.Write((ushort)flags);
 
-                WriteString(item.ProviderName);
+                WriteString(item.Name);
 
-                if ((flags & ResourceFlags.HasLink) == ResourceFlags.HasLink)
+                if ((flags & ResourceFlags.HasSecondaryName) == ResourceFlags.HasSecondaryName)
                 {
                     WriteString(item.LinkName);
                 }
 
-                if ((flags & ResourceFlags.HasResolver) == ResourceFlags.HasResolver)
+                if ((flags & ResourceFlags.HasProviderType) == ResourceFlags.HasProviderType)
                 {
                     WriteString(AssemblyLoader.GetAssemblyIdentity(objectResolver.GetType()));
                 }
 
                 Exception exception;
-                if ((flags & ResourceFlags.Error) == ResourceFlags.Error)
+                if ((flags & ResourceFlags.HasException) == ResourceFlags.HasException)
                 {
                     exception = ToDeploymentException(_exposeErrorDetails, item.Error);
                     WriteString(StreamHelper.FormatObject(exception));
                 }
 
-                if ((flags & ResourceFlags.HasProviderInfo) == ResourceFlags.HasProviderInfo)
+                if ((flags & ResourceFlags.HasSettings) == ResourceFlags.HasSettings)
                 {
                     WriteString(StreamHelper.FormatObject(item.ProviderInfo.Native));
                 }
 
-                if ((flags & ResourceFlags.Indexed) == ResourceFlags.Indexed)
+                if ((flags & ResourceFlags.HasExtraId) == ResourceFlags.HasExtraId)
                 {
                     ArchiveWriter.Write(fileNumber);
                 }
@@ -677,7 +677,7 @@ namespace Sync2
                     WriteString(property.Name);
                     WritePropertyHint(property.Value);
                     WriteString(property.Value.TypeName);
-                    ArchiveWriter.Write((uint)property.ValueKind);
+                    ArchiveWriter.Write((uint)property.Kind);
                 }
                 WriteString(string.Empty);
             }
@@ -692,7 +692,7 @@ namespace Sync2
         private bool TryGetStreamLength(SyncItem item, int objectNumber, out long streamLength)
         {
             streamLength = 0;
-            if (item.Entry is PackageEntry && !TryGetContentLength(item, objectNumber, out streamLength))
+            if (item.Provider is PackageEntry && !TryGetContentLength(item, objectNumber, out streamLength))
             {
                 return false;
             }
@@ -767,7 +767,7 @@ namespace Sync2
         private void DispatchManifest(SyncItem item)
         {
             string manifestString;
-            XPathNavigator manifestNavigator = item.Manifest.CreateNavigator();
+            XPathNavigator manifestNavigator = item.Parameters.CreateNavigator();
             using (StringWriter stringWriter = new StringWriter(CultureInfo.InvariantCulture))
             using (XmlTextWriter xmlTextWriter = new XmlTextWriter(stringWriter))
             {

@@ -17,7 +17,7 @@ namespace ThrottledStreams
 
         public static int TickInterval
         {
-            get { return a.ConnectionLimits.jsb; }
+            get { return a.ConnectionLimits.StreamIdleTime; }
         }
 
         public ThrottledStream(Stream innerStream)
@@ -26,7 +26,7 @@ namespace ThrottledStreams
             _pendingBytes = new LinkedList<byte>();
             _syncRoot = new object();
 
-            using (mp.IdentityProvider.dwu())
+            using (mp.IdentityProvider.RevertToSelf())
             {
                 _timer = new Timer(TickInterval / 2);
                 _timer.AutoReset = true;

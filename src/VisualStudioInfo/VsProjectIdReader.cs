@@ -30,14 +30,14 @@ namespace VisualStudioInfo
                             Guid? projectId = ReadProjectId(stream);
                             if (projectId.HasValue)
                             {
-                                TraceHelper.LogInfoEvent(request.SiteName, request.lxf, string.Format(CultureInfo.CurrentCulture, ProjectIdFormat, projectId.ToString()));
+                                TraceHelper.LogInfoEvent(request.SiteName, request.UserName, string.Format(CultureInfo.CurrentCulture, ProjectIdFormat, projectId.ToString()));
                             }
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    TraceHelper.LogInfoEvent(request.SiteName, request.lxf, string.Format(CultureInfo.CurrentCulture, "Failed to get info about VS Guid from WebConfig with exception: {0}", ex.ToString()));
+                    TraceHelper.LogInfoEvent(request.SiteName, request.UserName, string.Format(CultureInfo.CurrentCulture, "Failed to get info about VS Guid from WebConfig with exception: {0}", ex.ToString()));
                 }
             }
         }

@@ -53,6 +53,8 @@ namespace XmlTracing
         {
             m_destinationPipe = new TempFileWriter(".traceOutput");
             BaseStream = m_destinationPipe.GetWriteStream();
+            m_writer = new XmlTextWriter(Buffer, System.Text.Encoding.UTF8);
+            m_writer.WriteStartElement("results");
         }
 
         public override bool WriteKeepAliveEvent()
@@ -102,7 +104,7 @@ namespace XmlTracing
 
             if (m_destinationPipe != null)
             {
-                using (Stream dataStream = m_destinationPipe.GetDataStream())
+                using (Stream dataStream = m_destinationPipe.GetFileReadStream())
                 {
                     StreamHelper.CopyStream(dataStream, scratchFile);
                 }
@@ -194,7 +196,7 @@ namespace XmlTracing
                 foreach (ContentRootEmptyMessage emptyItem in crTable.Entries)
                 {
                     Writer.WriteStartElement("contentRootEmpty");
-                    Writer.WriteAttributeString("contentRootId", emptyItem.ContentRootId.ToString(CultureInfo.InvariantCulture));
+                    Writer.WriteAttributeString("contentRootId", emptyItem.Id.ToString(CultureInfo.InvariantCulture));
                     Writer.WriteEndElement();
                 }
             }

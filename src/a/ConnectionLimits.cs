@@ -149,6 +149,71 @@ namespace a
         }
 
         /// <summary>
+        /// Reads the registry settings now, so that the agent's limits are set before its first
+        /// request is parsed.
+        /// </summary>
+        internal static void EnsureInitialized()
+        {
+            System.GC.KeepAlive(Settings);
+        }
+
+        /// <summary>
+        /// Set where the agent runs in the process of its client, which reads its results from a
+        /// queue instead of a response; the web host's agent leaves it unset.
+        /// </summary>
+        internal static bool IsInProcess;
+
+        /// <summary>
+        /// The most bytes a serialized header value (options, settings, rules) may take once
+        /// inflated (registry HeaderMaxDeflatedSizeInBytes).
+        /// </summary>
+        internal static uint MaxStringLength
+        {
+            get { return Settings.HeaderMaxDeflatedSize; }
+        }
+
+        /// <summary>
+        /// The most bytes the inflated content of a package's files may take in one sync
+        /// (registry ZipMaxDeflatedSizeInBytes); 0: no limit.
+        /// </summary>
+        internal static uint MaxUncompressedSize
+        {
+            get { return Settings.ZipMaxDeflatedSize; }
+        }
+
+        /// <summary>
+        /// The idle time, in milliseconds, after which an agent's request stream is read ahead and
+        /// a trace connection no sync took is dropped (registry StreamIdleTimeMilliseconds).
+        /// </summary>
+        internal static int StreamIdleTime
+        {
+            get { return Settings.StreamIdleTimeMilliseconds; }
+        }
+
+        /// <summary>
+        /// The agent reads a request's body as the web host streams it, unless the registry's
+        /// DisableRawRequestStream makes it read the preloaded body.
+        /// </summary>
+        internal static bool EnableRawRequestStream
+        {
+            get { return !Settings.DisableRawRequestStream; }
+        }
+
+        /// <summary>
+        /// The agent asks local and administrator requests for credentials too (registry
+        /// IgnoreAdminOrLocal).
+        /// </summary>
+        internal static bool IgnoreAdminOrLocal
+        {
+            get { return Settings.IgnoreAdminOrLocal; }
+        }
+
+        /// <summary>
+        /// Set for a test run of the agent that asks no request for credentials.
+        /// </summary>
+        internal static bool DisableAuthentication;
+
+        /// <summary>
         /// The program sourceControl runs (registry SourceControlHandler; environment variables
         /// are expanded by the caller).
         /// </summary>

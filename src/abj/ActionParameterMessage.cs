@@ -18,6 +18,16 @@ namespace abj
             _parameterName = parameterName;
         }
 
+        internal SequenceKind OperationType
+        {
+            get { return _kind; }
+        }
+
+        internal string Name
+        {
+            get { return _parameterName; }
+        }
+
         public override string Message
         {
             get

@@ -1,8 +1,7 @@
 namespace fx
 {
     /// <summary>
-    /// Makes the hosting environment of a remote agent. Stand-in: the remote agent service is not
-    /// part of this program, so the environment it gives refuses every request.
+    /// Makes the hosting environment of an engine that works through a remote agent.
     /// </summary>
     internal static class HostingEnvironmentFactory
     {
@@ -11,11 +10,16 @@ namespace fx
             return new RemoteHostingEnvironment();
         }
 
+        /// <summary>
+        /// The agent resolves site slots on its side, where the sites are: a path is handed to it
+        /// as given.
+        /// </summary>
         private class RemoteHostingEnvironment : vi.IHostingEnvironment
         {
             public string GetPathFromSiteSlotId(string path, ServerConfiguration.ConfigurationPaths credentials, out bool applySlotOnRoot)
             {
-                throw ja.NestedProviderInfo.Unreachable();
+                applySlotOnRoot = false;
+                return path;
             }
         }
     }

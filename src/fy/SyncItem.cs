@@ -24,6 +24,7 @@ namespace fy
         private bool _succeeded = true;
         private Dictionary<string, object> _cache;
         private qk.AccessControlList _parameters;
+        private bool _ownsProvider;
 
         private SyncItem(acp.ProviderBase provider, SyncItem parent)
         {
@@ -47,6 +48,13 @@ namespace fy
         /// starts from.
         /// </summary>
         public static SyncItem Create(acp.ProviderBase provider, bool isRoot)
+        {
+            SyncItem item = Create(provider, (SyncItem)null);
+            item._ownsProvider = isRoot;
+            return item;
+        }
+
+        public static SyncItem Create(acp.ProviderBase provider)
         {
             return Create(provider, (SyncItem)null);
         }
@@ -224,6 +232,15 @@ namespace fy
         }
 
         public bool SkipChildren
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// True for an object a package stream numbers as a content root, whose children the
+        /// reader may already hold; no provider here marks one.
+        /// </summary>
+        public bool IsIndexed
         {
             get { return false; }
         }
@@ -427,7 +444,22 @@ namespace fy
         /// </summary>
         public SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet)
         {
-            SyncContext context = new SyncContext(ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex());
+            ja.NestedProviderInfo remote = destination.Provider as ja.NestedProviderInfo;
+            if (remote != null)
+            {
+                return remote.SyncFrom(this, ruleSet);
+            }
+            return SyncTo(destination, ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex(), null, null);
+        }
+
+        /// <summary>
+        /// Syncs as the remote agent does for one pass of a client's sync (passId and sid number
+        /// it in the client's log): the objects whose content the pass lacked are added to
+        /// payloadTable, the content roots left empty to contentRootTable.
+        /// </summary>
+        internal SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet, OffsetTables.IntLongMap payloadTable, SerializedIndex.ObjectIndex contentRootTable, int? passId, string sid)
+        {
+            SyncContext context = new SyncContext(ruleSet, payloadTable, contentRootTable);
             SyncReporting.SyncResults results = context.SyncObject(destination, this);
             destination.Context.ConnectionState.Commit();
             return results;
@@ -442,8 +474,16 @@ namespace fy
             return new XmlNavigation.DeploymentXPathNavigator(this);
         }
 
+        /// <summary>
+        /// The object a sync starts from releases its provider (a remote agent's answer, an open
+        /// file); the other items leave theirs to their parents.
+        /// </summary>
         public void Dispose()
         {
+            if (_ownsProvider)
+            {
+                _provider.Dispose();
+            }
         }
 
         /// <summary>

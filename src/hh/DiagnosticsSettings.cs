@@ -14,5 +14,15 @@ namespace hh
         {
             return System.Web.Hosting.HostingEnvironment.IsHosted;
         }
+
+        /// <summary>
+        /// Whether the delegation rules let the request's user run the operation (Read, Write ...)
+        /// of the provider on the path. The rules are the web server's management service's, which
+        /// this machine lacks: with no rule, the agent's own checks (authentication) decide alone.
+        /// </summary>
+        internal static bool IsOperationAllowed(string providerName, string operation, string path)
+        {
+            return true;
+        }
     }
 }

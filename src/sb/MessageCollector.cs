@@ -23,5 +23,12 @@ namespace sb {
         public IEnumerable<TraceConnection> GetMessages() {
             return messages;
         }
+
+        /// <summary>
+        /// A copy of the list, which the caller may walk while the collector changes.
+        /// </summary>
+        public IEnumerable<TraceConnection> GetCopy() {
+            return messages.ToArray();
+        }
     }
 }

@@ -894,19 +894,6 @@ namespace App.FileSystem
     }
 }
 
-namespace App.Disposal
-{
-    internal static class EmptyDisposableHolder
-    {
-        private static IDisposable _emptyDisposable = new Microsoft.Web.Deployment.DisposeHelper.DummyDispose();
-
-        public static IDisposable EmptyDisposable
-        {
-            get { return _emptyDisposable; }
-        }
-    }
-}
-
 namespace App.Hosting
 {
     internal class ApplicationCollectionWrapper : IVirtualDirectoryProvider, IConfigItemCollection<ConfigItem>, IEnumerable<ConfigItem>, IEnumerable

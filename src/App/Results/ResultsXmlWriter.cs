@@ -33,7 +33,7 @@ namespace App.Results
             aak.ResultsQueue.Release(MachineName);
         }
 
-        private static void WriteResults(object state)
+        internal static void WriteConnection(object state)
         {
             using (ResultsXmlWriter resultsWriter = new ResultsXmlWriter(state as tr.ConnectionInfo))
             {

@@ -170,7 +170,7 @@ namespace Deployment.Connections
 								string attribute3 = xmlReader.GetAttribute("path");
 								string attribute4 = xmlReader.GetAttribute("message");
 								Sequences.SequenceKind operationType = (Sequences.SequenceKind)Enum.Parse(typeof(Sequences.SequenceKind), attribute);
-								traceListeners.Trace(new Tracing2.OperationTraceEvent(operationType, attribute4, attribute2, attribute3));
+								traceListeners.Trace(new global::Tracing2.OperationTraceEvent(operationType, attribute4, attribute2, attribute3));
 							}
 							else
 							{

@@ -1,0 +1,202 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using DorvoDex;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The remote agent in its web host (mono-fastcgi-server4 behind nginx, on 127.0.0.1), set up
+    /// as the README says from the program's folder, started for the tests and stopped by pid.
+    /// </summary>
+    public sealed class AgentHost : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-agent-" + Guid.NewGuid().ToString("N"));
+        private readonly Process _fastCgi;
+        private readonly Process _nginx;
+
+        public AgentHost()
+        {
+            string program = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            Directory.CreateDirectory(Path.Combine(_root, "bin"));
+            Directory.CreateDirectory(Path.Combine(_root, "temp"));
+            foreach (string file in Directory.GetFiles(program))
+            {
+                string name = Path.GetFileName(file);
+                if (name.StartsWith("dorvodex.", StringComparison.Ordinal) || name.StartsWith("Microsoft.Web.", StringComparison.Ordinal) || name.EndsWith(".so", StringComparison.Ordinal))
+                {
+                    File.Copy(file, Path.Combine(_root, "bin", name));
+                }
+            }
+            File.Copy(Path.Combine(program, "agent", "web.config"), Path.Combine(_root, "web.config"));
+            int port = FreePort();
+            int fastCgiPort = FreePort();
+            File.WriteAllText(Path.Combine(_root, "nginx.conf"), File.ReadAllText(Path.Combine(program, "agent", "nginx.conf"))
+                .Replace("@PORT@", port.ToString()).Replace("@FASTCGI_PORT@", fastCgiPort.ToString()));
+            Url = "http://127.0.0.1:" + port + "/DORVODEXAGENTSERVICE/";
+            _fastCgi = Start("fastcgi-mono-server4", "/socket=tcp:127.0.0.1:" + fastCgiPort + " /applications=/:" + _root);
+            _nginx = Start("nginx", "-p " + _root + " -c " + Path.Combine(_root, "nginx.conf"));
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    using (Head(null).GetResponse())
+                    {
+                        break;
+                    }
+                }
+                catch (WebException) when (attempt < 120)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The agent's address, as computerName takes it.
+        /// </summary>
+        public string Url { get; private set; }
+
+        /// <summary>
+        /// A HEAD request to the agent, with the Version header when one is given.
+        /// </summary>
+        public HttpWebRequest Head(string version)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
+            request.Method = "HEAD";
+            if (version != null)
+            {
+                request.Headers["Version"] = version;
+            }
+            return request;
+        }
+
+        public void Dispose()
+        {
+            foreach (Process process in new[] { _nginx, _fastCgi })
+            {
+                using (Process kill = Process.Start("kill", "-TERM " + process.Id))
+                {
+                    kill.WaitForExit();
+                }
+                process.WaitForExit(10000);
+            }
+            Directory.Delete(_root, true);
+        }
+
+        private static Process Start(string program, string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(start);
+        }
+
+        internal static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>
+    /// dorvodex against the remote agent: computerName= sends a sync to the agent or pulls from it.
+    /// </summary>
+    public class RemoteAgentTests : IClassFixture<AgentHost>, IDisposable
+    {
+        private readonly AgentHost _agent;
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+
+        public RemoteAgentTests(AgentHost agent)
+        {
+            _agent = agent;
+            Directory.CreateDirectory(Path.Combine(_root, "A", "sub"));
+            File.WriteAllText(Path.Combine(_root, "A", "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(_root, "A", "sub", "b.txt"), "world");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+
+        private string P(string name)
+        {
+            return Path.Combine(_root, name);
+        }
+
+        [Fact]
+        public void ASyncToTheAgentMakesItsFolderMatchAndPrintsTheLocalSummary()
+        {
+            string local = EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("L"));
+            string remote = EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B") + ",computerName=" + _agent.Url);
+            Assert.Equal(local, remote);
+            Assert.Equal("world", File.ReadAllText(Path.Combine(P("B"), "sub", "b.txt")));
+
+            File.WriteAllText(Path.Combine(P("A"), "a.txt"), "changed");
+            File.Delete(Path.Combine(P("A"), "sub", "b.txt"));
+            string second = EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B") + ",computerName=" + _agent.Url);
+            Assert.Contains("objectsDeleted=\"1\"", second);
+            Assert.Equal("changed", File.ReadAllText(Path.Combine(P("B"), "a.txt")));
+            Assert.False(File.Exists(Path.Combine(P("B"), "sub", "b.txt")));
+        }
+
+        [Fact]
+        public void ASyncFromTheAgentPullsItsFolder()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A") + ",computerName=" + _agent.Url, "-dest:dirPath=" + P("C"));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(P("C"), "a.txt")));
+            Assert.Equal("world", File.ReadAllText(Path.Combine(P("C"), "sub", "b.txt")));
+            Assert.Contains("objectsAdded=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A") + ",computerName=" + _agent.Url, "-dest:dirPath=" + P("C")));
+        }
+
+        [Fact]
+        public void TheAgentAnswersItsVersionsAndWhetherItHasAProvider()
+        {
+            Deployment.Options.DeploymentOptions options = new Deployment.Options.DeploymentOptions { ServerUrl = _agent.Url };
+            Version sdk, engine;
+            ip.DeploymentProviderRegistry.GetProviderVersions(options, out sdk, out engine);
+            Assert.Equal(Installation.InstallPaths.ProductVersion, sdk);
+            Assert.True(ip.DeploymentProviderRegistry.HasProvider(options, "dirPath"));
+            Assert.False(ip.DeploymentProviderRegistry.HasProvider(options, "noSuchProvider"));
+        }
+
+        [Fact]
+        public void AClientBelowTheAgentsMinimumVersionIsRefusedWith406()
+        {
+            HttpWebResponse response = (HttpWebResponse)Assert.Throws<WebException>(() => _agent.Head("7.0.0.0").GetResponse()).Response;
+            Assert.Equal(HttpStatusCode.NotAcceptable, response.StatusCode);
+            Assert.Equal("ClientMaxVersionLowerThanServer", Encoding.UTF8.GetString(Convert.FromBase64String(response.Headers["DorvoDex.ExceptionMessage"])));
+        }
+
+        [Fact]
+        public void AMethodTheAgentDoesNotKnowFailsWithItsError()
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(_agent.Url);
+            request.Method = "POST";
+            request.ContentLength = 0;
+            request.Headers["DorvoDex.Method"] = "Nope";
+            HttpWebResponse response = (HttpWebResponse)Assert.Throws<WebException>(() => request.GetResponse()).Response;
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Exception error = (Exception)Streams.StreamHelper.ReadValue(response.Headers["DorvoDex.Exception"]);
+            Assert.Contains("UnknownAgentMethod", error.Message);
+
+            request = (HttpWebRequest)WebRequest.Create(_agent.Url);
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, ((HttpWebResponse)Assert.Throws<WebException>(() => request.GetResponse()).Response).StatusCode);
+        }
+
+        [Fact]
+        public void AnAgentThatIsNotRunningIsReportedUnreachable()
+        {
+            string output = EngineTests.Run(1, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B") + ",computerName=http://127.0.0.1:" + AgentHost.FreePort() + "/DORVODEXAGENTSERVICE/");
+            Assert.Contains("ERROR_DESTINATION_NOT_REACHABLE", output);
+        }
+    }
+}
