@@ -80,7 +80,7 @@ namespace BackupConfig
                 // Requests to dorvodex.axd read the configuration under an admin read scope.
                 if (GetAccessScope())
                 {
-                    using (IdentityProvider.GetAdminReadAccessScopeEx())
+                    using (IdentityProvider.Impersonate())
                         return GetConfiguration(_backupSettingsCache, siteName);
                 }
 
@@ -170,7 +170,7 @@ namespace BackupConfig
                     {
                         // An AlreadyExists error on commit means an excluded provider name was
                         // added twice; it is reported as a deploy error.
-                        if (ComErrorHelper.HasErrorCode(ex, NativeErrorCode.AlreadyExists))
+                        if (ComErrorHelper.HResultEquals(ex, NativeErrorCode.AlreadyExists))
                         {
                             throw new DeployException(ex, KeyCode.BackupExcludedProviderAlreadyExists, StringResources.BackupExcludedProviderAlreadyExists, StringResources.BackupExcludedProviderAlreadyExists);
                         }

@@ -25,7 +25,7 @@ namespace BackupSettings {
 
         private void LoadSettings() {
             mf.ComponentSetting setting = null;
-            SettingsCollections.SettingsCollection settings = mnv.ProviderConfig;
+            SettingsCollections.SettingsCollection settings = Info.Target;
             // Each value stays null when not configured, so Update leaves the matching state field
             // unchanged.
             _enabled = settings.GetSettingValue<bool?>("enabled", default(bool?));
@@ -92,7 +92,7 @@ namespace BackupSettings {
                 string site;
                 string path;
                 IisPaths.IisPathResolver.SplitSiteAndPath(_path, out site, out path);
-                if (!hh.DiagnosticsSettings.IsAllowed("backupSettings", "Read", site)) {
+                if (!hh.DiagnosticsSettings.IsOperationAllowed("backupSettings", "Read", site)) {
                     string text3 = an.StringFormatter.Format(Deployment.Resources.StringResources.ERROR_USER_NOT_AUTHORIZED_FOR_DEPLOYMENTPROVIDER, new object[]
                     {
                         "backupSettings"
@@ -103,7 +103,7 @@ namespace BackupSettings {
                 // Otherwise they are swallowed and _sessionState can remain null, which Update and
                 // Delete then dereference.
                 try {
-                    _sessionState = qc.BackupSettingsLoader.Load(Context, _path);
+                    _sessionState = qc.BackupUtility.LoadSettings(Context, _path);
                     _settingFlags = BackupConfig.BackupSettingsStore.Flags;
                 } catch (System.Exception ex) {
                     if (Context.HasPackage) {
@@ -161,7 +161,7 @@ namespace BackupSettings {
             }
         }
 
-        public override string Name {
+        public override string ProviderName {
             get {
                 return "backupSettings";
             }

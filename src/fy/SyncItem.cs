@@ -434,6 +434,20 @@ namespace fy
         }
 
         /// <summary>
+        /// Syncs this item to a destination of the kind at the path, made with this item as its
+        /// source, and returns the changes made.
+        /// </summary>
+        public SyncReporting.SyncResults SyncTo(Limits.TimeoutLimit kind, string path, Deployment.Options.DeploymentOptions options, Deployment.Sync.SyncRuleSet ruleSet)
+        {
+            Deployment.Settings.ProviderSettings settings = new Deployment.Settings.ProviderSettings(kind);
+            settings.Path = path;
+            using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(settings), options, this))
+            {
+                return SyncTo(destination, ruleSet);
+            }
+        }
+
+        /// <summary>
         /// The object as XML: an element named after its kind, with its attributes and its
         /// children's elements.
         /// </summary>

@@ -14,5 +14,15 @@ namespace hh
         {
             return System.Web.Hosting.HostingEnvironment.IsHosted;
         }
+
+        /// <summary>
+        /// Whether the caller may run the operation of the provider on the path. The command-line
+        /// tool works as its own user and may; under the agent the delegation rules would decide,
+        /// and they are not in the build, so nothing is allowed there.
+        /// </summary>
+        internal static bool IsOperationAllowed(string providerName, string operation, string path)
+        {
+            return !IsEnabled();
+        }
     }
 }

@@ -140,11 +140,12 @@ namespace ks
         }
 
         /// <summary>
-        /// Loads the manifest file at the path and returns its root element.
+        /// Loads the manifest file at the path (or the manifest itself, given as XML) and returns
+        /// its root element.
         /// </summary>
         internal static XPathNavigator CreateNavigator(string path)
         {
-            using (StreamReader streamReader = new StreamReader(path))
+            using (TextReader streamReader = path.TrimStart().StartsWith("<") ? (TextReader)new StringReader(path) : new StreamReader(path))
             using (XmlReader reader = XmlReader.Create(streamReader, XmlHelper.CreateSafeReaderSettings()))
             {
                 XPathNavigator navigator = new XPathDocument(reader).CreateNavigator();

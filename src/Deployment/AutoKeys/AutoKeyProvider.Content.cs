@@ -22,11 +22,13 @@ namespace Deployment.AutoKeys
         /// Makes, on this machine, an object of the source's own kind at the source's path: the
         /// factory of the source's provider creates it from the source's settings in this
         /// destination's context. The sync then adds it from the source, so the source kind's own
-        /// Add runs here (for runCommand, the command runs).
+        /// Add runs here (for runCommand, the command runs). An object a package stores has no
+        /// settings of its own: it is made from its kind and full path.
         /// </summary>
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
         {
-            return source.ProviderInfo.Application.CreateProvider(source.ProviderInfo, Context);
+            Providers4.ProviderInfo info = source.ProviderInfo ?? new Providers4.ProviderInfo(new Deployment.Settings.ProviderSettings(source.Name) { Path = source.ProviderPath });
+            return info.Application.CreateProvider(info, Context);
         }
 
         /// <summary>

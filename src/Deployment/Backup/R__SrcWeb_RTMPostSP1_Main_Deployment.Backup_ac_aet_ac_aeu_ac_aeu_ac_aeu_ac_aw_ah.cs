@@ -25,7 +25,7 @@ namespace Deployment.Backup
             writer.Add(new nb.AttributeData("ReadWrite", readWrite));
         }
 
-        public override string SettingName
+        public override string ProviderName
         {
             get
             {

@@ -223,7 +223,7 @@ namespace Deployment.Providers.BackupManager
             DeployException deployException = ex as DeployException;
             if (deployException != null)
             {
-                throw new EncryptionException(ex, deployException.ErrorCode, deployException.ClientMessage, deployException.Message);
+                throw new EncryptionException(ex, deployException.ErrorCode, deployException.Message, deployException.Message);
             }
             Microsoft.Web.Deployment.DeploymentClientServerException clientServerException = ex as Microsoft.Web.Deployment.DeploymentClientServerException;
             if (clientServerException != null)
@@ -257,14 +257,14 @@ namespace Deployment.Providers.BackupManager
         private static string GetBackupFilePath(string backupFolder, string fileName)
         {
             string filePath = PathHelper.CombinePaths(backupFolder, fileName);
-            if (!FileOperations.Exists(filePath))
+            if (!FileOperations.FileExists(filePath))
             {
                 string message = StringFormatter.Format(StringResources.CannotFindBackupFile, new object[] { fileName });
                 try
                 {
                     // Called only to get the specific reason the file is missing; access failures
                     // are raised at error trace level, not-found ones at the default level.
-                    FileOperations.VerifyFile(filePath);
+                    FileOperations.GetAttributes(filePath);
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -304,7 +304,7 @@ namespace Deployment.Providers.BackupManager
             SyncRuleSet ruleSet = CreateRuleSet(BackupRules, whatIf);
 
             ConfigAttribute manifestAttribute;
-            if (item.Attributes.TryGetAttribute(manifestFilePath, out manifestAttribute))
+            if (item.Attributes.TryGetValue(manifestFilePath, out manifestAttribute))
             {
                 // A manifest creates a new backup, so naming an existing backup file as well is
                 // contradictory and rejected.
@@ -314,9 +314,10 @@ namespace Deployment.Providers.BackupManager
                 }
                 byte[] buffer = Context.CopyBuffer;
                 string manifest;
+                using (Stream source = item.GetStream())
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    StreamHelper.CopyStreamWithBuffer(item.GetStream(), stream, buffer);
+                    StreamHelper.CopyStreamWithBuffer(source, stream, buffer);
                     // Rewound so the reader starts at the beginning of the copied manifest.
                     stream.Position = 0L;
                     using (StreamReader reader = new StreamReader(stream))
@@ -437,7 +438,7 @@ namespace Deployment.Providers.BackupManager
             bool databaseFound = false;
             foreach (SyncItem child in package.GetChildren())
             {
-                if (DeploymentProviderRegistry.IsDatabaseProvider(child.ProviderName))
+                if (DeploymentProviderRegistry.IsDatabaseProvider(child.Name))
                 {
                     if (!databaseFound)
                     {
@@ -449,7 +450,7 @@ namespace Deployment.Providers.BackupManager
                         SyncParameter parameter = new SyncParameter("dbConnectionStringParam", "db connection string parameter", dbConnectionString, string.Empty);
                         // The parameter entry matches any path of that database provider and
                         // replaces it with the connection string.
-                        SyncRules.SyncRule entry = new SyncRules.SyncRule(Phase.ProviderPath, child.ProviderName, ".*", string.Empty);
+                        SyncRules.SyncRule entry = new SyncRules.SyncRule(Phase.ProviderPath, child.Name, ".*", string.Empty);
                         parameter.AddEntry(entry);
                         package.Parameters.Add(parameter);
                     }
@@ -476,7 +477,7 @@ namespace Deployment.Providers.BackupManager
             {
                 return Stream.Null;
             }
-            if (!FileOperations.Exists(manifestPath))
+            if (!FileOperations.FileExists(manifestPath))
             {
                 string message = StringFormatter.Format(StringResources.BackupManualFailedCouldNotFindManifest, new object[] { manifestPath });
                 throw new DeployException(KeyCode.InvalidBackupArgument, message, message);
@@ -504,7 +505,7 @@ namespace Deployment.Providers.BackupManager
             {
                 // Deletes the file named by the current backup file name inside the backup folder
                 // from the loaded settings.
-                FileOperations.Delete(PathHelper.CombinePaths(session.TertiaryText, backupFileName));
+                FileOperations.DeleteFile(PathHelper.CombinePaths(session.TertiaryText, backupFileName));
             }
             catch (Exception ex)
             {
@@ -518,7 +519,7 @@ namespace Deployment.Providers.BackupManager
             get { return BackupManagerName; }
         }
 
-        public override AccessFlags ProviderCategory
+        public override AccessFlags EntryFlags
         {
             get { return AccessFlags.Administrator; }
         }
