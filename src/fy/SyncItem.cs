@@ -268,11 +268,12 @@ namespace fy
 
         /// <summary>
         /// Where a package keeps the content of an object that is not a file: below its kind, by
-        /// its full path, or where it has none (a database's script), below its parent's place.
+        /// its full path, or where it has none (a database's script), below its parent's place;
+        /// with forward slashes only, as the package reads it back.
         /// </summary>
         public string StreamPath
         {
-            get { return Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty)); }
+            get { return (Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty))).Replace('\\', '/'); }
         }
 
         public Stream GetStream()
@@ -456,8 +457,17 @@ namespace fy
             return new XmlNavigation.DeploymentXPathNavigator(this);
         }
 
+        /// <summary>
+        /// An object a sync starts from releases what its objects kept in their context (a
+        /// database's connection, temporary files).
+        /// </summary>
         public void Dispose()
         {
+            IDisposable context = _parent == null ? _provider.Context as kl.ExpansionContext : null;
+            if (context != null)
+            {
+                context.Dispose();
+            }
         }
 
         /// <summary>
