@@ -85,7 +85,7 @@ namespace Microsoft.Web.Administration
             XmlElement schema;
             if (!_schema.TryGetValue(sectionPath, out schema))
             {
-                throw new COMException("Unrecognized configuration path '" + sectionPath + "'.", unchecked((int)0x80070013));
+                throw new COMException("Unrecognized configuration path '" + sectionPath + "'.", unchecked((int)0x80070490));
             }
             string[] parts = (locationPath ?? string.Empty).Trim('/').Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             bool siteFound = parts.Length == 0;
