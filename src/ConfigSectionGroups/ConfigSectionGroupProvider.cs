@@ -49,7 +49,7 @@ namespace ConfigSectionGroups
             return null;
         }
 
-        public override string ElementName
+        public override string ProviderName
         {
             get {
                 // An empty Path marks the root group, which is serialized as configSections
@@ -71,11 +71,28 @@ namespace ConfigSectionGroups
             if (parentGroup != null)
             {
                 this.parentGroup.DeleteSectionGroup(this.sectionGroup.Path);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
 
         }
 
+
+        /// <summary>
+        /// The group's section groups, then its sections.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<acp.ProviderBase> GetChildProviders()
+        {
+            System.Collections.Generic.List<acp.ProviderBase> children = new System.Collections.Generic.List<acp.ProviderBase>();
+            for (int i = 0; i < this.sectionGroup.Count; i++)
+            {
+                children.Add(this.GetSectionGroupProvider(this.sectionGroup[i]));
+            }
+            for (int i = 0; i < this.sectionGroup.Sections.Count; i++)
+            {
+                children.Add(this.GetSectionProvider(this.sectionGroup.Sections[i]));
+            }
+            return children;
+        }
 
         ConfigSectionGroupProvider GetSectionGroupProvider(ISectionGroup group)
         {
@@ -101,14 +118,14 @@ namespace ConfigSectionGroups
                 retVal = this.GetSectionGroupProvider(newGroup);
                 // The child provider applies the tag's own attributes before the commit below.
                 retVal.Add(tag, simulate);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
             else if (tag.Name == "section")
             {
                 ISection section = this.sectionGroup.Sections.AddSection(tag.Attributes["name"].GetValue<string>());
                 retVal = this.GetSectionProvider(section);
                 retVal.Add(tag, simulate);
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
 
             return retVal;
@@ -129,7 +146,7 @@ namespace ConfigSectionGroups
             if (tag.Attributes.TryGetValue("type", out tagValue))
             {
                 this.sectionGroup.Name = tagValue.GetValue<string>();
-                this.configHost.Commit(Context.ConnectionState);
+                this.configHost.CommitChanges(Context.ConnectionState);
             }
         }
     }

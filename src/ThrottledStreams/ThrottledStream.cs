@@ -26,7 +26,7 @@ namespace ThrottledStreams
             _pendingBytes = new LinkedList<byte>();
             _syncRoot = new object();
 
-            using (mp.IdentityProvider.RevertToSelf())
+            using (mp.IdentityProvider.Impersonate())
             {
                 _timer = new Timer(TickInterval / 2);
                 _timer.AutoReset = true;

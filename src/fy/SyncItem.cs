@@ -285,11 +285,12 @@ namespace fy
 
         /// <summary>
         /// Where a package keeps the content of an object that is not a file: below its kind, by
-        /// its full path.
+        /// its full path, or where it has none (a database's script), below its parent's place;
+        /// with forward slashes only, as the package reads it back.
         /// </summary>
         public string StreamPath
         {
-            get { return Name + "/" + ProviderPath; }
+            get { return (Name + "/" + (ProviderPath ?? (_parent != null ? _parent.StreamPath : string.Empty))).Replace('\\', '/'); }
         }
 
         public Stream GetStream()
@@ -466,6 +467,20 @@ namespace fy
         }
 
         /// <summary>
+        /// Syncs this item to a destination of the kind at the path, made with this item as its
+        /// source, and returns the changes made.
+        /// </summary>
+        public SyncReporting.SyncResults SyncTo(Limits.TimeoutLimit kind, string path, Deployment.Options.DeploymentOptions options, Deployment.Sync.SyncRuleSet ruleSet)
+        {
+            Deployment.Settings.ProviderSettings settings = new Deployment.Settings.ProviderSettings(kind);
+            settings.Path = path;
+            using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(settings), options, this))
+            {
+                return SyncTo(destination, ruleSet);
+            }
+        }
+
+        /// <summary>
         /// The object as XML: an element named after its kind, with its attributes and its
         /// children's elements.
         /// </summary>
@@ -475,14 +490,19 @@ namespace fy
         }
 
         /// <summary>
-        /// The object a sync starts from releases its provider (a remote agent's answer, an open
-        /// file); the other items leave theirs to their parents.
+        /// An object a sync starts from releases its provider (a remote agent's answer) and what
+        /// its objects kept in their context (a database's connection, temporary files).
         /// </summary>
         public void Dispose()
         {
             if (_ownsProvider)
             {
                 _provider.Dispose();
+            }
+            IDisposable context = _parent == null ? _provider.Context as kl.ExpansionContext : null;
+            if (context != null)
+            {
+                context.Dispose();
             }
         }
 

@@ -331,7 +331,7 @@ namespace ip
         }
 
 
-        static private fy.SyncItem GetObject(ProviderInfo providerInfo, DeploymentOptions baseOptions, fy.SyncItem parent)
+        static internal fy.SyncItem GetObject(ProviderInfo providerInfo, DeploymentOptions baseOptions, fy.SyncItem parent)
         {
             return GetObject(providerInfo, baseOptions, parent, null);
         }
@@ -372,6 +372,8 @@ namespace ip
                 }
             }
 
+            // The providers of a manifest go to the trace, database paths hidden.
+            Deployment.Logging.ConnectionStringLogger.LogConnectionStrings(providerObject.ProviderName, providerObject);
             fy.SyncItem aObj = fy.SyncItem.Create(providerObject, true);
 
             // When a package is involved, a failed item is returned as is rather than thrown.

@@ -67,6 +67,14 @@ namespace ks
         /// </summary>
         internal bool DeleteMode { get; set; }
 
+        /// <summary>
+        /// The entries of the manifest, each a provider's settings under its name.
+        /// </summary>
+        internal IEnumerable<ProviderEntry> Entries
+        {
+            get { return _entries; }
+        }
+
         public override IEnumerable<acp.ProviderBase> GetChildProviders()
         {
             if (_children == null)
@@ -140,11 +148,12 @@ namespace ks
         }
 
         /// <summary>
-        /// Loads the manifest file at the path and returns its root element.
+        /// Loads the manifest file at the path (or the manifest itself, given as XML) and returns
+        /// its root element.
         /// </summary>
         internal static XPathNavigator CreateNavigator(string path)
         {
-            using (StreamReader streamReader = new StreamReader(path))
+            using (TextReader streamReader = path.TrimStart().StartsWith("<") ? (TextReader)new StringReader(path) : new StreamReader(path))
             using (XmlReader reader = XmlReader.Create(streamReader, XmlHelper.CreateSafeReaderSettings()))
             {
                 XPathNavigator navigator = new XPathDocument(reader).CreateNavigator();

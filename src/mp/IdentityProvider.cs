@@ -1,29 +1,32 @@
 using System;
-using System.Security.Principal;
 
 namespace mp
 {
     /// <summary>
-    /// The identity work runs under.
+    /// Runs the caller's work under the process's own identity.
     /// </summary>
     internal static class IdentityProvider
     {
         /// <summary>
-        /// Runs what follows as the process itself rather than as the user the thread impersonates,
-        /// until the scope is disposed; where the thread impersonates no one, the scope is empty.
+        /// A thread that impersonates a user reverts to the process identity until the result is
+        /// disposed. Off Windows a thread never impersonates, so there is nothing to revert.
         /// </summary>
-        public static IDisposable RevertToSelf()
+        internal static IDisposable Impersonate()
         {
-            if (WindowsIdentityAvailable && WindowsIdentity.GetCurrent(true) != null)
+            if (jc.RuntimeContext.IsNonWindowsPlatform)
             {
-                return WindowsIdentity.Impersonate(IntPtr.Zero);
+                return System.IO.Stream.Null;
             }
-            return App.Disposal.EmptyDisposableHolder.EmptyDisposable;
+            return System.Security.Principal.WindowsIdentity.Impersonate(IntPtr.Zero);
         }
 
-        private static bool WindowsIdentityAvailable
+        /// <summary>
+        /// The identity the caller runs as, to run work under later; off Windows none (a thread
+        /// runs as the process).
+        /// </summary>
+        internal static System.Security.Principal.WindowsIdentity GetCurrentIdentity()
         {
-            get { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+            return jc.RuntimeContext.IsNonWindowsPlatform ? null : System.Security.Principal.WindowsIdentity.GetCurrent();
         }
     }
 }
