@@ -282,17 +282,36 @@ namespace fy
         }
 
         /// <summary>
-        /// The children of the object, less those an enabled skip directive of the sync's options
-        /// (built-in, settings file, registry) names.
+        /// The children of the object, then those each link extension of the sync's options that
+        /// is not disabled (-enableLink:, -disableLink:, its default) links to it, less those an
+        /// enabled skip directive of the sync's options (built-in, settings file, registry) names.
         /// </summary>
         public IEnumerable<SyncItem> GetChildren()
         {
-            foreach (acp.ProviderBase child in _provider.GetChildProviders())
+            foreach (acp.ProviderBase child in LinkedProviders(_provider.GetChildProviders()))
             {
                 SyncItem item = Create(child, this);
                 if (!item.Context.Manifest.ApplyDirectives(item))
                 {
                     yield return item;
+                }
+            }
+        }
+
+        private IEnumerable<acp.ProviderBase> LinkedProviders(IEnumerable<acp.ProviderBase> children)
+        {
+            foreach (acp.ProviderBase child in children)
+            {
+                yield return child;
+            }
+            foreach (SyncProviders.SyncProviderBase link in Context.ProviderList)
+            {
+                if (!link.DisableLink)
+                {
+                    foreach (acp.ProviderBase child in link.GetChildProviders(this, new up.ProviderOptions()))
+                    {
+                        yield return child;
+                    }
                 }
             }
         }
