@@ -1,4 +1,4 @@
-using so;
+using Model.KindCodes;
 
 namespace Rules
 {
