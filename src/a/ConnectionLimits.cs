@@ -209,6 +209,15 @@ namespace a
         }
 
         /// <summary>
+        /// Non-zero where sync events may be reported to the IDE's telemetry (registry
+        /// EnableTelemetry).
+        /// </summary>
+        internal static int TelemetryMode
+        {
+            get { return Settings.EnableTelemetry; }
+        }
+
+        /// <summary>
         /// Set for a test run of the agent that asks no request for credentials.
         /// </summary>
         internal static bool DisableAuthentication;

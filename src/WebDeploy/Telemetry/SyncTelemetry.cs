@@ -79,7 +79,7 @@ namespace WebDeploy.Telemetry
             // only the first caller sees 0. Outside the IDE host the flag still flips to 1, so
             // later Report calls pass the initialized check and then rely on IsOptedIn to stay
             // silent.
-            if (Interlocked.Exchange(ref initialized, 1) == 0 && TelemetryEnvironment.Host == Source.VisualStudio)
+            if (Interlocked.Exchange(ref initialized, 1) == 0 && TelemetryEnvironment.Host == zf.AppTypeCategory.DevEnv)
             {
                 // Wrap up any and all exceptions in telemetry...There is a design
                 // decision that was made to keep things safe
@@ -154,7 +154,7 @@ namespace WebDeploy.Telemetry
                 startEvent.Properties["VS.WebDeploy.Sync.Destination"] = ClassifyDestination(options.ProviderSettings.AgentServiceUrl);
                 startEvent.Properties["VS.WebDeploy.Sync.UseChecksum"] = ruleSet.UseChecksum;
                 startEvent.Properties["VS.WebDeploy.Sync.WhatIf"] = ruleSet.WhatIf;
-                TelemetryBridge.PostEvent(startEvent);
+                TelemetryBridge.PostTelemetryEvent(startEvent);
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace WebDeploy.Telemetry
                 endEvent.Properties["VS.WebDeploy.Sync.BytesCopied"] = results.BytesCopied;
                 endEvent.Properties["VS.WebDeploy.Sync.Duration_ms"] = durationMs;
 
-                TelemetryBridge.PostEvent(endEvent);
+                TelemetryBridge.PostTelemetryEvent(endEvent);
 
                 TraceForwarder.WriteVerbose(String.Format(CultureInfo.CurrentCulture, StringResources.TelemetrySyncSent, "Success"), options.UserName, options.LogFilePath);
             }
@@ -213,7 +213,7 @@ namespace WebDeploy.Telemetry
                 // Only the exception type name is sent, never its message or stack.
                 failureEvent.Properties["VS.WebDeploy.Sync.Exception"] = exception.GetType().FullName;
 
-                TelemetryBridge.PostEvent(failureEvent);
+                TelemetryBridge.PostTelemetryEvent(failureEvent);
 
                 TraceForwarder.WriteVerbose(String.Format(CultureInfo.CurrentCulture, StringResources.TelemetrySyncSent, "Failure"), options.UserName, options.LogFilePath);
             }
