@@ -27,11 +27,7 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(_root, "temp"));
             foreach (string file in Directory.GetFiles(program))
             {
-                string name = Path.GetFileName(file);
-                if (name.StartsWith("dorvodex.", StringComparison.Ordinal) || name.StartsWith("Microsoft.Web.", StringComparison.Ordinal) || name.EndsWith(".so", StringComparison.Ordinal))
-                {
-                    File.Copy(file, Path.Combine(_root, "bin", name));
-                }
+                File.Copy(file, Path.Combine(_root, "bin", Path.GetFileName(file)));
             }
             File.Copy(Path.Combine(program, "agent", "web.config"), Path.Combine(_root, "web.config"));
             int port = FreePort();
