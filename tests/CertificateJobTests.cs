@@ -17,7 +17,7 @@ namespace Tests
         /// A self-signed certificate (CN=dorvodex-test) with its private key, PKCS #12 with an
         /// empty password.
         /// </summary>
-        private const string Pfx =
+        internal const string Pfx =
             "MIIGCQIBAzCCBc8GCSqGSIb3DQEHAaCCBcAEggW8MIIFuDCCArcGCSqGSIb3DQEHBqCCAqgwggKkAgEAMIICnQYJKoZIhvcNAQcB" +
             "MBwGCiqGSIb3DQEMAQMwDgQIRx4ytmkDgmcCAggAgIICcDiFvkP/qQTOVA7GkmnQOoAa4UuM36hmuushsJnXF/DhSVTr66VXN35a" +
             "leGgSHjWNNUcHM3/BHAbksMfI5hHQwMr3H5ySTzFAMIvGnTKMpB6i1LbB4+pYGVpt1R86/ijpmGSqBuibzMLuTvQuTwckUh7aT67" +

@@ -45,6 +45,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCertificateLinkCarriesTheBindingsCertificate()
+        {
+            string my = Path.Combine(_root, "system32", "SystemCertificates", "MY");
+            Directory.CreateDirectory(my);
+            File.WriteAllBytes(Path.Combine(my, Hash + ".pfx"), Convert.FromBase64String(CertificateJobTests.Pfx));
+            string linked = Path.Combine(_root, "linked.zip");
+            string plain = Path.Combine(_root, "plain.zip");
+
+            EngineTests.Run(0, "-verb:sync", "-source:httpCert=0.0.0.0:443", "-dest:package=" + linked, "-enableLink:CertificateExtension");
+            EngineTests.Run(0, "-verb:sync", "-source:httpCert=0.0.0.0:443", "-dest:package=" + plain);
+
+            Assert.Contains("cert MY\\" + Hash, EngineTests.Run(0, "-verb:dump", "-source:package=" + linked));
+            Assert.DoesNotContain("cert MY", EngineTests.Run(0, "-verb:dump", "-source:package=" + plain));
+        }
+
+        [Fact]
         public void AnExistingBindingIsLeftAsItIs()
         {
             EngineTests.Run(0, "-verb:sync", "-source:httpCert=0.0.0.0:443", "-dest:httpCert=10.0.0.1:443");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using App.Markers;
 using Deployment.Resources;
 using SyncProviders;
@@ -15,6 +16,22 @@ namespace CertificateExtensions
         /// name.
         /// </summary>
         public CertificateExtensionProvider() : base(true) {}
+
+        /// <summary>
+        /// An object that names a certificate (its certificateHash and certificateStoreName, as an
+        /// SSL binding does) brings that certificate along.
+        /// </summary>
+        public override IEnumerable<acp.ProviderBase> GetChildProviders(fy.SyncItem item, up.ProviderOptions options)
+        {
+            ml.ConfigAttribute hash, store;
+            if (item.Attributes.TryGetValue("certificateHash", out hash) && item.Attributes.TryGetValue("certificateStoreName", out store)
+                && !string.IsNullOrEmpty(hash.GetValue<string>()))
+            {
+                Deployment.Settings.ProviderSettings settings = new Deployment.Settings.ProviderSettings(CertProviders.CertificateProvider.ProviderName);
+                settings.Path = store.GetValue<string>() + "\\" + hash.GetValue<string>();
+                yield return new zb.CertificateStoreProvider(new Providers4.ProviderInfo(settings), item.Context);
+            }
+        }
 
         public override string ProviderName
         {

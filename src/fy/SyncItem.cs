@@ -283,7 +283,8 @@ namespace fy
 
         /// <summary>
         /// The children of the object, then those each link extension of the sync's options that
-        /// is not disabled (-enableLink:, -disableLink:, its default) links to it, less those an
+        /// is not disabled (-enableLink:, -disableLink:, its default) links to it (outside a
+        /// package, whose objects hold their linked children already), less those an
         /// enabled skip directive of the sync's options (built-in, settings file, registry) names.
         /// </summary>
         public IEnumerable<SyncItem> GetChildren()
@@ -306,7 +307,7 @@ namespace fy
             }
             foreach (SyncProviders.SyncProviderBase link in Context.ProviderList)
             {
-                if (!link.DisableLink)
+                if (!link.DisableLink && Package == null)
                 {
                     foreach (acp.ProviderBase child in link.GetChildProviders(this, new up.ProviderOptions()))
                     {
