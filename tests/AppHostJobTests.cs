@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Microsoft.Win32;
 using Xunit;
@@ -136,6 +137,54 @@ namespace Tests
         public void AppHostSchemaListsTheSchemaFiles()
         {
             Assert.Contains("filePath AppHostAdmin_schema.xml", EngineTests.Run(0, "-verb:dump", "-source:appHostSchema"));
+        }
+
+        [Fact]
+        public void WebServerListsEachPartAndAPackageOfItHoldsTheSameObjects()
+        {
+            string dump = EngineTests.Run(0, "-verb:dump", "-source:webServer");
+            foreach (string part in new[] { "certStoreSettings ", "appHostSchema", "filePath AppHostAdmin_schema.xml", "appHostConfig", "site Site A", "serverRegSettings", "rootWebConfig32 /", "machineConfig32 /" })
+            {
+                Assert.Contains("\n" + part, dump);
+            }
+            EngineTests.Run(0, "-verb:sync", "-source:webServer", "-dest:package=" + P("ws.zip"));
+            string stored = EngineTests.Run(0, "-verb:dump", "-source:package=" + P("ws.zip"));
+            // A zip keeps a file's time to two seconds.
+            Assert.Equal(Regex.Replace(dump, "lastWriteTime=\"[^\"]*\"", ""), Regex.Replace(stored, "lastWriteTime=\"[^\"]*\"", ""));
+        }
+
+        [Fact]
+        public void CertStoreSettingsThroughAPackageRestoreItsSecretsEncrypted()
+        {
+            const string Key = @"SOFTWARE\Microsoft\IIS\CentralCertProvider";
+            bool hadKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Key) != null;
+            try
+            {
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
+                {
+                    key.SetValue("Password", Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt("p1")));
+                    key.SetValue("PrivateKeyPassword", Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt("p2")));
+                }
+                EngineTests.Run(0, "-verb:sync", "-source:certStoreSettings", "-dest:package=" + P("c.zip"));
+
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key);
+                Assert.Contains("CentralCertStoreNotSupportedError", EngineTests.Run(1, "-verb:sync", "-source:package=" + P("c.zip"), "-dest:certStoreSettings"));
+
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key).Dispose();
+                EngineTests.Run(0, "-verb:sync", "-source:package=" + P("c.zip"), "-dest:certStoreSettings");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Key))
+                {
+                    Assert.Equal("p1", CertificateProtection.CertificateKeyProtector.Decrypt(Convert.FromBase64String((string)key.GetValue("Password"))));
+                    Assert.Equal("p2", CertificateProtection.CertificateKeyProtector.Decrypt(Convert.FromBase64String((string)key.GetValue("PrivateKeyPassword"))));
+                }
+            }
+            finally
+            {
+                if (!hadKey)
+                {
+                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+                }
+            }
         }
 
         [Fact]

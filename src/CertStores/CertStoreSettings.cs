@@ -97,7 +97,7 @@ namespace CertStores
 
             if (features.Name == "regValue")
             {
-                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, mnu, (jw.RegistryHelper)null, features.Attributes["name"].GetValue<string>());
+                return new RegistryProviders.RegistryValueProvider((Providers4.ProviderInfo)null, Context, (jw.RegistryHelper)null, features.Attributes["name"].GetValue<string>());
             }
             return null;
         }
@@ -262,7 +262,7 @@ namespace CertStores
                 return centralCertProviderKey;
             }
         }
-        public override string Name
+        public override string ProviderName
         {
             get
             {
