@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
+using System.Xml.XPath;
 using Microsoft.Win32;
 using Xunit;
 
@@ -96,20 +98,66 @@ namespace Tests
         }
 
         [Fact]
-        public void TheWholeConfigurationThroughAPackageRestoresItsDeclarationsEntriesAndLocations()
+        public void TheWholeConfigurationThroughAPackageRestoresItsEntriesAndTheDeclarationsTheSchemaSectionRuleAllows()
         {
             string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
             EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=", "-dest:package=" + P("w.zip"));
-            File.WriteAllText(file, File.ReadAllText(file).Replace("<section name=\"defaultDocument\" />", "")
-                .Replace("DefaultAppPool\" />", "Other\" />").Replace("enabled=\"false\"", "enabled=\"true\""));
+            string original = File.ReadAllText(file);
+            string changed = original.Replace("<section name=\"defaultDocument\" />", "").Replace("DefaultAppPool\" />", "Other\" />");
+            File.WriteAllText(file, changed.Substring(0, changed.IndexOf("<location")) + "</configuration>");
 
+            // A declaration the rule's sectionList does not name is held back, and so is the
+            // content of a section the destination does not declare.
             EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig=");
             XmlDocument document = new XmlDocument();
             document.Load(file);
-            Assert.NotNull(document.SelectSingleNode("//sectionGroup[@name='system.webServer']/section[@name='defaultDocument']"));
+            Assert.Null(document.SelectSingleNode("//section[@name='defaultDocument']"));
             Assert.Equal("DefaultAppPool", document.SelectSingleNode("//applicationPools/add/@name").Value);
             Assert.Equal(1, document.SelectNodes("//applicationPools/add").Count);
+            Assert.NotNull(document.SelectSingleNode("//location[@path='Site A']"));
+            Assert.Null(document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument"));
+
+            // Named in sectionList, a declaration the schema defines comes back, and its content with it.
+            WithRules("<rule name='SchemaSection'><sectionList><add name='^system\\.webServer/'/></sectionList></rule>",
+                () => EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig="));
+            document.Load(file);
+            Assert.NotNull(document.SelectSingleNode("//sectionGroup[@name='system.webServer']/section[@name='defaultDocument']"));
             Assert.Equal("false", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        [Fact]
+        public void AppHostSchemaSyncCopiesOnlyTheSchemaFilesTheSchemaListNames()
+        {
+            string mine = P("win", "system32", "inetsrv", "config", "schema", "my_schema.xml");
+            File.WriteAllText(mine, "<configSchema><sectionSchema name=\"my.section\" /></configSchema>");
+            EngineTests.Run(0, "-verb:sync", "-source:appHostSchema", "-dest:package=" + P("s.zip"));
+            File.Delete(mine);
+
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostSchema");
+            Assert.False(File.Exists(mine));
+            WithRules("<rule name='SchemaSection'><schemaList><add name='my_schema'/></schemaList></rule>",
+                () => EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostSchema"));
+            Assert.True(File.Exists(mine));
+        }
+
+        /// <summary>
+        /// Runs the action with the settings file's rules section replaced by the given rules.
+        /// </summary>
+        internal static void WithRules(string rules, Action action)
+        {
+            FieldInfo field = typeof(ip.DeploymentProviderRegistry).GetField("_rules", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = field.GetValue(null);
+            XPathNavigator navigator = new XPathDocument(new StringReader("<rules>" + rules + "</rules>")).CreateNavigator();
+            navigator.MoveToFirstChild();
+            field.SetValue(null, navigator);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                field.SetValue(null, saved);
+            }
         }
 
         [Fact]

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using abn;
 using Deployment.Session;
 using Services.CommitOps;
@@ -56,6 +58,37 @@ namespace fz
         public IEnumerable<string> SectionPaths
         {
             get { return _manager.SectionPaths; }
+        }
+
+        /// <summary>
+        /// The sections the schema defines that the configuration does not declare: their
+        /// declarations may be added.
+        /// </summary>
+        public string[] BlockedSectionPaths
+        {
+            get { return _manager.SchemaSectionPaths.Except(_manager.SectionPaths, StringComparer.OrdinalIgnoreCase).ToArray(); }
+        }
+
+        /// <summary>
+        /// The path of a section or section group declaration (its name after those of the
+        /// section groups above it), or of a section itself (its name).
+        /// </summary>
+        internal static string GetConfigSectionPath(fy.SyncItem item)
+        {
+            string name = item.KeyAttribute.GetValue<string>();
+            if (item.Parent != null && item.Parent.Name == "sectionGroup")
+            {
+                return GetConfigSectionPath(item.Parent) + "/" + name;
+            }
+            return name;
+        }
+
+        /// <summary>
+        /// The declared section a section's content stands for: its name.
+        /// </summary>
+        internal static string GetDeclarativePathFromObject(fy.SyncItem item)
+        {
+            return item.KeyAttribute.GetValue<string>();
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace ww {
         /// empty schemas list, every such file is skipped.
         /// </summary>
         public override void Update(SyncContext syncContext, SyncItem sourceObject, ref SyncItem destObject, ref bool processChildren) {
-            if (sourceObject.WellKnownObject is SettingsBaseType) {
+            if (sourceObject.Provider is SettingsBaseType) {
                 return;
             }
 
@@ -115,7 +115,7 @@ namespace ww {
                     destObject.Name.Equals("filePath", StringComparison.Ordinal)) {
                     // Case-sensitive regex match. A pattern matches anywhere in the value unless
                     // it is anchored.
-                    if (!ValueMatchesRegexList(destObject.Value.GetValueTyped<string>(), schemas, /*caseInsensitive*/false)) {
+                    if (!ValueMatchesRegexList(destObject.KeyAttribute.GetValue<string>(), schemas, /*caseInsensitive*/false)) {
                         processChildren = false;
                         return;
                     }
@@ -131,13 +131,13 @@ namespace ww {
             bool found = false;
             FormattedTraceMessage error = null;
 
-            if (sourceObject.WellKnownObject is SettingsBaseType) {
+            if (sourceObject.Provider is SettingsBaseType) {
                 return;
             }
 
             if (sourceObject.Name.Equals("appHostSchema", StringComparison.Ordinal) && destObject.Name.Equals("filePath", StringComparison.Ordinal))
             {
-                if (!ValueMatchesRegexList(destObject.Value.GetValueTyped<string>(), schemas, /*caseInsensitive*/false))
+                if (!ValueMatchesRegexList(destObject.KeyAttribute.GetValue<string>(), schemas, /*caseInsensitive*/false))
                 {
                     processChildren = false;
                     return;
@@ -156,7 +156,7 @@ namespace ww {
                     // Under a section group provider, a new section declaration goes ahead only
                     // when its path is one of the host's blocked paths. Any other path is traced
                     // and its children are skipped.
-                    if (sourceObject.WellKnownObject is ConfigSectionGroupProvider && destObject.Name == "section") {
+                    if (sourceObject.Provider is ConfigSectionGroupProvider && destObject.Name == "section") {
                         string[] blockedSections = ConfigurationHost.GetInstance(sourceObject.Context).BlockedSectionPaths;
                         foreach (string blockedSection in blockedSections) {
                             if (sectionPath.Equals(blockedSection, StringComparison.OrdinalIgnoreCase)) {
@@ -180,7 +180,7 @@ namespace ww {
                     ConfigurationHost dpObj = ConfigurationHost.GetInstance(sourceObject.Context);
                     string targetPath = ConfigurationHost.GetConfigSectionPath(destObject);
 
-                    string[] sectionPaths = dpObj.ConfigSectionPaths;
+                    IEnumerable<string> sectionPaths = dpObj.SectionPaths;
 
                     foreach (string compPath in sectionPaths) {
                         if (targetPath.Equals(compPath, StringComparison.OrdinalIgnoreCase)) {

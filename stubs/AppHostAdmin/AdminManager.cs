@@ -74,6 +74,14 @@ namespace AppHostAdmin
             }
         }
 
+        /// <summary>
+        /// The sections the schema files define.
+        /// </summary>
+        internal IEnumerable<string> SchemaSectionPaths
+        {
+            get { return _schema.Keys; }
+        }
+
         internal SchemaNode GetSchema(string sectionPath)
         {
             SchemaNode schema;
