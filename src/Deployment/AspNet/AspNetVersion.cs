@@ -6,6 +6,8 @@ using Keys;
 using PathUtilities;
 using Providers4;
 using an;
+using acp;
+using nb;
 
 namespace Deployment.AspNet
 {
