@@ -1,31 +1,23 @@
 using System;
-using Microsoft.Win32.SafeHandles;
+using System.Runtime.InteropServices;
 
 namespace Microsoft.Web.Deployment.COMActivationContext
 {
     /// <summary>
-    /// An activation context; closing it releases the context (ReleaseActCtx). CreateActCtxW gives
-    /// INVALID_HANDLE_VALUE (-1) on failure.
+    /// An activation context made by CreateActCtxW; released with ReleaseActCtx.
     /// </summary>
-    internal sealed class SafeActivationContextHandle : SafeHandleZeroOrMinusOneIsInvalid
+    internal class SafeActivationContextHandle : SafeHandle
     {
-        private SafeActivationContextHandle()
-            : base(true)
+        internal static readonly SafeActivationContextHandle InvalidHandle = new SafeActivationContextHandle();
+
+        public SafeActivationContextHandle()
+            : base(new IntPtr(-1), true)
         {
         }
 
-        private SafeActivationContextHandle(IntPtr handle)
-            : base(true)
+        public override bool IsInvalid
         {
-            SetHandle(handle);
-        }
-
-        /// <summary>
-        /// A handle that holds no context.
-        /// </summary>
-        internal static SafeActivationContextHandle InvalidHandle
-        {
-            get { return new SafeActivationContextHandle(new IntPtr(-1)); }
+            get { return handle == new IntPtr(-1); }
         }
 
         protected override bool ReleaseHandle()

@@ -1,15 +1,21 @@
-using Microsoft.Win32.SafeHandles;
+using System;
+using System.Runtime.InteropServices;
 
 namespace Microsoft.Web.Deployment.COMActivationContext
 {
     /// <summary>
-    /// The cookie of an activated context; closing it deactivates the context (DeactivateActCtx).
+    /// The cookie of an activated context (ActivateActCtx); closing it deactivates the context.
     /// </summary>
-    internal sealed class SafeActivationCookieHandle : SafeHandleZeroOrMinusOneIsInvalid
+    internal class SafeActivationCookieHandle : SafeHandle
     {
-        private SafeActivationCookieHandle()
-            : base(true)
+        public SafeActivationCookieHandle()
+            : base(IntPtr.Zero, true)
         {
+        }
+
+        public override bool IsInvalid
+        {
+            get { return handle == IntPtr.Zero; }
         }
 
         protected override bool ReleaseHandle()
