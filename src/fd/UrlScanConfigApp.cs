@@ -1,15 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
+using System.Diagnostics;
 using System.Xml;
-using acp;
-using AttributeSources;
 using Deployment.Resources;
 using Deployment.Session;
-using fy;
-using fz;
-using nb;
 using Providers4;
 
 namespace fd
@@ -17,32 +11,15 @@ namespace fd
     /// <summary>
     /// The urlScanConfig object: UrlScan's settings as the web server's request filtering. Its
     /// path "ini" reads them from urlscan.ini (%WINDIR%\system32\inetsrv\urlscan\urlscan.ini)
-    /// through UrlScan.UrlScanConfig; "apphost" is the requestFiltering section of the web
-    /// server's configuration, which a sync writes. Either way its one child is the
-    /// requestFiltering element.
+    /// through UrlScan.UrlScanConfig; "apphost" is the requestFiltering section.
     /// </summary>
-    internal class UrlScanConfigApp : ProviderBase
+    internal class UrlScanConfigApp : IniOrAppHostProvider
     {
         internal const string IniPath = @"%WINDIR%\system32\inetsrv\urlscan\urlscan.ini";
-        internal const string SectionName = "system.webServer/security/requestFiltering";
-        private const string AppHostPath = "MACHINE/WEBROOT/APPHOST";
-
-        private readonly string _path;
-        private ConfigurationHost _host;
 
         public UrlScanConfigApp(ProviderInfo info, DeploymentContext context, string path)
-            : base(info, context)
+            : base(info, context, path, StringResources.InvalidUrlScanConfigPath)
         {
-            if (!IsIni(path) && !string.Equals(path, "apphost", StringComparison.OrdinalIgnoreCase))
-            {
-                throw new Microsoft.Web.Deployment.DeploymentException(StringResources.InvalidUrlScanConfigPath, path);
-            }
-            _path = path;
-        }
-
-        private static bool IsIni(string path)
-        {
-            return string.Equals(path, "ini", StringComparison.OrdinalIgnoreCase);
         }
 
         public override string ProviderName
@@ -50,9 +27,9 @@ namespace fd
             get { return UrlScan2.UrlScanProvider.UrlScanSectionName; }
         }
 
-        public override AttributeData CreateKeyAttributeData()
+        protected override string SectionName
         {
-            return new AttributeData("path", _path);
+            get { return "system.webServer/security/requestFiltering"; }
         }
 
         /// <summary>
@@ -71,48 +48,14 @@ namespace fd
         }
 
         /// <summary>
-        /// The requestFiltering section of the web server's configuration, as an object.
+        /// The requestFiltering element of the translation.
         /// </summary>
-        private ElementProvider Section
+        protected override XmlElement ReadIni()
         {
-            get
-            {
-                if (_host == null)
-                {
-                    _host = ConfigurationHost.GetInstance(Context);
-                }
-                return new ElementProvider(Context, false, _host, null, _host.AdminManager.GetAdminSection(SectionName, AppHostPath));
-            }
-        }
-
-        public override IEnumerable<ProviderBase> GetChildProviders()
-        {
-            if (IsIni(_path))
-            {
-                string file = Environment.ExpandEnvironmentVariables(IniPath);
-                XmlDocument document = new XmlDocument();
-                document.LoadXml(new UrlScan.UrlScanConfig(file).ToXml(FilterVersion(file)));
-                XmlElement requestFiltering = (XmlElement)document.DocumentElement.FirstChild;
-                return new ProviderBase[] { new XmlAttributeSource(requestFiltering, Context, ProviderName, null) };
-            }
-            return new ProviderBase[] { Section };
-        }
-
-        /// <summary>
-        /// The requestFiltering section is written anew: the one there goes first. The ini file
-        /// is only read.
-        /// </summary>
-        public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
-        {
-            if (IsIni(_path))
-            {
-                return base.AddChild(source, position, whatIf);
-            }
-            if (!whatIf)
-            {
-                Section.Element.Clear();
-            }
-            return Section;
+            string file = Environment.ExpandEnvironmentVariables(IniPath);
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(new UrlScan.UrlScanConfig(file).ToXml(FilterVersion(file)));
+            return (XmlElement)document.DocumentElement.FirstChild;
         }
     }
 }
