@@ -45,16 +45,26 @@ namespace Tests
             {
                 key.SetValue("MajorVersion", 10, RegistryValueKind.DWord);
             }
+            ResetIisVersion();
         }
 
         public void Dispose()
         {
+            ResetIisVersion();
             Environment.SetEnvironmentVariable("WINDIR", _windir);
             if (!_hadInetStp)
             {
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(InetStp, false);
             }
             Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// The web server's version is read once a process; other tests set another.
+        /// </summary>
+        private static void ResetIisVersion()
+        {
+            typeof(App.IisVersions.IisVersionChecks).GetField("s_iisMajorVersion", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         private string P(params string[] parts)
@@ -205,7 +215,7 @@ namespace Tests
         public void CertStoreSettingsThroughAPackageRestoreItsSecretsEncrypted()
         {
             const string Key = @"SOFTWARE\Microsoft\IIS\CentralCertProvider";
-            bool hadKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Key) != null;
+            bool hadKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\IIS") != null;
             try
             {
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
@@ -230,8 +240,35 @@ namespace Tests
             {
                 if (!hadKey)
                 {
-                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\IIS", false);
                 }
+            }
+        }
+
+        [Fact]
+        public void TurningOnAComponentTheDestinationLacksIsWarnedAbout()
+        {
+            string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
+            File.WriteAllText(file, File.ReadAllText(file)
+                .Replace("<section name=\"defaultDocument\" />", "<section name=\"defaultDocument\" /><sectionGroup name=\"security\"><sectionGroup name=\"authentication\"><section name=\"windowsAuthentication\" /></sectionGroup></sectionGroup>")
+                .Replace("<defaultDocument enabled=\"false\" />", "<security><authentication><windowsAuthentication enabled=\"true\" /></authentication></security>"));
+            string[] sync = { "-verb:sync", "-source:configSection=[MACHINE/WEBROOT/APPHOST/Site A]system.webServer/security/authentication/windowsAuthentication", "-dest:configSection=system.webServer/security/authentication/windowsAuthentication" };
+            string original = File.ReadAllText(file);
+            Assert.Contains("DependencyCheckComponentInUse", EngineTests.Run(0, sync));
+
+            // The web server's setup records an installed component under InetStp\Components.
+            File.WriteAllText(file, original);
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(InetStp + @"\Components"))
+            {
+                key.SetValue("WindowsAuthentication", 1, RegistryValueKind.DWord);
+            }
+            try
+            {
+                Assert.DoesNotContain("DependencyCheckComponentInUse", EngineTests.Run(0, sync));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(InetStp + @"\Components", false);
             }
         }
 

@@ -18,7 +18,7 @@ using fy;
 using fz;
 using kc;
 using ml;
-using oe;
+using Interop.MetadataAccess;
 using yr;
 
 namespace IisDependencyChecks {
@@ -255,9 +255,9 @@ namespace IisDependencyChecks {
            {
               try
               {
-                 for (int i = 0; i < compressionSection.Collection.Count; i++)
+                 for (int i = 0; i < compressionSection.OwnerNode.Count; i++)
                  {
-                    ConfigurationElement2 scheme = compressionSection.Collection[i];
+                    ConfigurationElement2 scheme = compressionSection.OwnerNode[i];
                     if (scheme == null)
                     {
                        continue;
@@ -266,7 +266,7 @@ namespace IisDependencyChecks {
                     try
                     {
                        // alias for schemes/scheme
-                       if (scheme.Name == "scheme")
+                       if (scheme.NodeName == "scheme")
                        {
                           IComMetadata prop = scheme.GetPropertyByName(settingName);
                           if (prop != null)
@@ -283,20 +283,20 @@ namespace IisDependencyChecks {
                              }
                              finally
                              {
-                                Marshal.ReleaseComObject(prop);
+                                aag.ComObjects.Release(prop);
                              }
                           }
                        }
                     }
                     finally
                     {
-                       Marshal.ReleaseComObject(scheme);
+                       aag.ComObjects.Release(scheme);
                     }
                  }
               }
               finally
               {
-                 Marshal.ReleaseComObject(compressionSection);
+                 aag.ComObjects.Release(compressionSection);
               }
            }
 
@@ -324,7 +324,7 @@ namespace IisDependencyChecks {
               }
               finally
               {
-                 Marshal.ReleaseComObject(urlCompressionSection);
+                 aag.ComObjects.Release(urlCompressionSection);
               }
            }
 
@@ -337,15 +337,15 @@ namespace IisDependencyChecks {
         /// for updates.
         /// </summary>
         void ValidateComponent(SyncItem obj, SyncItem source) {
-            if (obj.ProviderName == "metaProperty") {
+            if (obj.Name == "metaProperty") {
                 ValidateMetaProperty(obj, source);
             }
 
-            if (obj.ProviderName == "metaKey") {
+            if (obj.Name == "metaKey") {
                 ValidateMetaKey(obj);
             }
 
-            if (obj.ProviderName == "add" && obj.Parent != null && obj.Parent.ProviderName == "handlers") {
+            if (obj.Name == "add" && obj.Parent != null && obj.Parent.Name == "handlers") {
                 ValidateHandlers(obj);
             }
 
@@ -356,20 +356,20 @@ namespace IisDependencyChecks {
             ValidateIsapiFilters(obj);
             ValidateCompression(obj, source);
 
-            if (obj.ProviderName == "add" && obj.Parent != null && obj.Parent.ProviderName == "globalModules") {
+            if (obj.Name == "add" && obj.Parent != null && obj.Parent.Name == "globalModules") {
                 ValidateGlobalModules(obj);
             }
         }
 
         void ValidateHttpCert(SyncItem obj) {
-            if (string.Equals(obj.ProviderName, "httpCert", StringComparison.OrdinalIgnoreCase)) {
+            if (string.Equals(obj.Name, "httpCert", StringComparison.OrdinalIgnoreCase)) {
                 ConfigAttribute prop;
                 // Bit 2 of sslFlags marks certificate use here. Any httpCert with that bit set, or
                 // any certStoreSettings item, marks the certificate component.
                 if (obj.Attributes.TryGetValue("sslFlags", out prop) && (prop.GetValue<long>() & 2) == 2) {
                     ComponentMap[CertificateIndex] = true;
                 }
-            } else if (string.Equals(obj.ProviderName, "certStoreSettings", StringComparison.OrdinalIgnoreCase)) {
+            } else if (string.Equals(obj.Name, "certStoreSettings", StringComparison.OrdinalIgnoreCase)) {
                 ComponentMap[CertificateIndex] = true;
             }
         }
@@ -421,7 +421,7 @@ namespace IisDependencyChecks {
                         if (version.Equals("v2.0", StringComparison.OrdinalIgnoreCase)) {
                             ComponentMap[AspNet20ModuleIndex] = true;
                         }
-                        DotNetFrameworkMinorVersions.Include(version);
+                        DotNetFrameworkMinorVersions.Add(version);
                         return;
                     }
 
@@ -431,7 +431,7 @@ namespace IisDependencyChecks {
 
                         // Dependencies only added for 4.0 and later.
                         if (int.Parse(version.Substring(1, 1), CultureInfo.InvariantCulture) >= 4) {
-                            DotNetFrameworkMinorVersions.Include(version);
+                            DotNetFrameworkMinorVersions.Add(version);
                         }
                         return;
                     }
@@ -490,7 +490,7 @@ namespace IisDependencyChecks {
                 if (php.AspNetVersion.Equals("v2.0", StringComparison.OrdinalIgnoreCase)) {
                     ComponentMap[AspNet20IsapiIndex] = true;
                 }
-                DotNetFrameworkMinorVersions.Include(php.AspNetVersion);
+                DotNetFrameworkMinorVersions.Add(php.AspNetVersion);
             }
         }
 
@@ -505,43 +505,43 @@ namespace IisDependencyChecks {
                 }
                 uint flags = uint.Parse(e.Value.ToString(), CultureInfo.InvariantCulture);
 
-                if (AuthFlagMasks.HasBasic(flags) && (source == null || !AuthFlagMasks.HasBasic(sourceFlags))) {
+                if (AuthFlagMasks.IsBasicAuthenticationEnabled(flags) && (source == null || !AuthFlagMasks.IsBasicAuthenticationEnabled(sourceFlags))) {
                     ComponentMap[BasicAuthIndex] = true;
                 }
-                if (AuthFlagMasks.HasNtlm(flags) && (source == null || !AuthFlagMasks.HasNtlm(sourceFlags))) {
+                if (AuthFlagMasks.IsNTAuthenticationEnabled(flags) && (source == null || !AuthFlagMasks.IsNTAuthenticationEnabled(sourceFlags))) {
                     ComponentMap[WindowsAuthIndex] = true;
                 }
-                if (AuthFlagMasks.HasDigest(flags) && (source == null || !AuthFlagMasks.HasDigest(sourceFlags))) {
+                if (AuthFlagMasks.IsMD5AuthenticationEnabled(flags) && (source == null || !AuthFlagMasks.IsMD5AuthenticationEnabled(sourceFlags))) {
                     ComponentMap[DigestAuthIndex] = true;
                 }
-                if (AuthFlagMasks.HasPassport(flags) && (source == null || !AuthFlagMasks.HasPassport(sourceFlags))) {
+                if (AuthFlagMasks.IsPassportAuthenticationEnabled(flags) && (source == null || !AuthFlagMasks.IsPassportAuthenticationEnabled(sourceFlags))) {
                     ComponentMap[PassportAuthIndex] = true;
                 }
             }
         }
 
         void ValidateAuthentication(SyncItem obj) {
-            if (obj.ProviderName == "windowsAuthentication" && ValidateIsEnabled(obj)) {
+            if (obj.Name == "windowsAuthentication" && ValidateIsEnabled(obj)) {
                 ComponentMap[WindowsAuthIndex] = true;
             }
 
-            if (obj.ProviderName == "basicAuthentication" && ValidateIsEnabled(obj)) {
+            if (obj.Name == "basicAuthentication" && ValidateIsEnabled(obj)) {
                 ComponentMap[BasicAuthIndex] = true;
             }
 
-            if (obj.ProviderName == "digestAuthentication" && ValidateIsEnabled(obj)) {
+            if (obj.Name == "digestAuthentication" && ValidateIsEnabled(obj)) {
                 ComponentMap[DigestAuthIndex] = true;
             }
         }
 
         void ValidateRedirect(SyncItem obj) {
-            if (obj.ProviderName == "httpRedirect" && ValidateIsEnabled(obj)) {
+            if (obj.Name == "httpRedirect" && ValidateIsEnabled(obj)) {
                 ComponentMap[HttpRedirectIndex] = true;
             }
         }
 
         void ValidateCompression(SyncItem obj, SyncItem src) {
-            if (obj.ProviderName == "scheme" && obj.Parent != null && obj.Parent.ProviderName == "httpCompression") {
+            if (obj.Name == "scheme" && obj.Parent != null && obj.Parent.Name == "httpCompression") {
                 if (!doStaticCompressionSet) {
                     doStaticCompressionSet = checkCompressionSetting(obj, src, "doStaticCompression");
                 }
@@ -551,7 +551,7 @@ namespace IisDependencyChecks {
                 }
             }
 
-            if (obj.ProviderName == "urlCompression") {
+            if (obj.Name == "urlCompression") {
                 if (!doUrlStaticCompressionSet) {
                     doUrlStaticCompressionSet = checkCompressionSetting(obj, src, "doStaticCompression");
                 }
@@ -591,7 +591,7 @@ namespace IisDependencyChecks {
         }
 
         void ValidateIsapiFilters(SyncItem obj) {
-            if (obj.ProviderName == "filter" && obj.Parent != null && obj.Parent.ProviderName == "isapiFilters") {
+            if (obj.Name == "filter" && obj.Parent != null && obj.Parent.Name == "isapiFilters") {
                 ComponentMap[IsapiFilterIndex] = true;
             }
         }

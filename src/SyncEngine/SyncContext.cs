@@ -75,6 +75,7 @@ namespace SyncEngine
                         xmlProvider.DeleteMode = true;
                     }
                 }
+                destination.IsDelete = true;
                 if (!destination.Exists) {
                     Keys.KeyCode errorCode = Keys.KeyCode.DeleteObjectDoesNotExist;
                     if (destination.Error is Deployment2.DeploymentErrorException) {

@@ -179,6 +179,11 @@ namespace fy
             get { return _error; }
         }
 
+        /// <summary>
+        /// True for the object a deleting sync removes.
+        /// </summary>
+        public bool IsDelete { get; internal set; }
+
         public bool IsVirtual
         {
             get { return _provider.IsVirtual; }
