@@ -273,6 +273,27 @@ namespace Tests
         }
 
         [Fact]
+        public void GetDependenciesNamesTheSitesApplicationPoolAndTheComponentsItUses()
+        {
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(InetStp + @"\Components"))
+            {
+                key.SetValue("DefaultDocument", 1, RegistryValueKind.DWord);
+            }
+            try
+            {
+                XmlDocument dependencies = new XmlDocument();
+                dependencies.LoadXml(EngineTests.Run(0, "-verb:getDependencies", "-source:appHostConfig=Site A"));
+                Assert.Equal("false", dependencies.SelectSingleNode("/dependencyInfo/appPool[@name='DefaultAppPool']/@defined").Value);
+                Assert.NotNull(dependencies.SelectSingleNode("/dependencyInfo/component[@name='DefaultDocument']"));
+                Assert.Null(dependencies.SelectSingleNode("/dependencyInfo/component[@name='WindowsAuthentication']"));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(InetStp + @"\Components", false);
+            }
+        }
+
+        [Fact]
         public void FrameworkConfigProvidersDumpTheirFileWithItsVersion()
         {
             foreach (string provider in new[] { "machineConfig32", "rootWebConfig32", "machineConfig64", "rootWebConfig64" })

@@ -40,7 +40,7 @@ namespace IisDependencies {
             }
             // The cache is keyed only by "DependencyInfo" and not by the arguments, so a second
             // call with different exclusions gets the first call's result.
-            XPathNavigator dependencyDocumentNavigator = (XPathNavigator)sourceObject.GetCache("DependencyInfo");
+            XPathNavigator dependencyDocumentNavigator = (XPathNavigator)sourceObject.GetCachedValue("DependencyInfo");
             if (dependencyDocumentNavigator != null) {
                 return dependencyDocumentNavigator.Clone();
             }
@@ -73,7 +73,7 @@ namespace IisDependencies {
 
 
             XPathNavigator dependencyDocumentCreator = dependenciesRoot.CreateNavigator();
-            sourceObject.SetCache("DependencyInfo", dependencyDocumentCreator);
+            sourceObject.SetCachedValue("DependencyInfo", dependencyDocumentCreator);
             return dependencyDocumentCreator;
         }
 
@@ -96,14 +96,14 @@ namespace IisDependencies {
                                        DependencyInfoBuilder dependenciesRoot) {
             // Only objects with no provider name or the "AppPoolExtension" provider are visited.
             // Any other provider stops the walk at that node, and its children are skipped too.
-            if (iisObject.ProviderName != null
-                && !iisObject.ProviderName.Equals("AppPoolExtension",
+            if (iisObject.LinkName != null
+                && !iisObject.LinkName.Equals("AppPoolExtension",
                                   StringComparison.OrdinalIgnoreCase)) {
                 return;
             }
             // File system objects are skipped with their whole subtree, so content folders are
             // never walked.
-            if (iisObject.ObjectName == "dirPath" || iisObject.ObjectName ==
+            if (iisObject.Name == "dirPath" || iisObject.Name ==
                  "filePath") {
                 return;
             }
@@ -124,44 +124,44 @@ namespace IisDependencies {
         /// </summary>
         private void AddDependencyForIISObject(SyncItem iisObject,
                                        DependencyInfoBuilder dependenciesRoot) {
-            if (!m_metaKeyExists && (iisObject.ObjectName == "metaKey"
-                || iisObject.ObjectName == "appHostConfig"
-                || iisObject.ObjectName == "appPoolConfig"
-                || iisObject.ObjectName == "mergedSection")) {
+            if (!m_metaKeyExists && (iisObject.Name == "metaKey"
+                || iisObject.Name == "appHostConfig"
+                || iisObject.Name == "appPoolConfig"
+                || iisObject.Name == "mergedSection")) {
                 m_metaKeyExists = true;
             }
 
-            if (iisObject.ObjectName == "metaProperty") {
+            if (iisObject.Name == "metaProperty") {
                 AddMetaProperty(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "metaKey") {
+            if (iisObject.Name == "metaKey") {
                 AddMetaKey(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "application" 
-                || iisObject.ObjectName == "applicationDefaults") {
+            if (iisObject.Name == "application" 
+                || iisObject.Name == "applicationDefaults") {
                 AddApplication(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "applicationPools"
-                || iisObject.ObjectName == "appPoolConfig") {
+            if (iisObject.Name == "applicationPools"
+                || iisObject.Name == "appPoolConfig") {
                 AddApplicationPools(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "handlers") {
+            if (iisObject.Name == "handlers") {
                 AddHandlers(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "modules") {
+            if (iisObject.Name == "modules") {
                 AddModules(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "isapiCgiRestriction") {
+            if (iisObject.Name == "isapiCgiRestriction") {
                 AddIsapiCgiRestriction(iisObject, dependenciesRoot);
             }
 
-            if (iisObject.ObjectName == "globalModules") {
+            if (iisObject.Name == "globalModules") {
                 AddModuleImages(iisObject, dependenciesRoot);
             }
         }
@@ -175,8 +175,8 @@ namespace IisDependencies {
             ConfigAttribute appPoolProperty;
             // An empty pool name is skipped. The dependency is recorded as not defining the pool
             // (false), with this application's path as its source.
-            if (iisObject.Properties.TryGet(xmlProperty:"applicationPool", 
-                                            value:out appPoolProperty)
+            if (iisObject.Attributes.TryGetValue("applicationPool", 
+                                            out appPoolProperty)
                 && appPoolProperty.GetValue<string>().Length > 0
                 && dependenciesRoot.IsNodeIncluded(StepKind.ApplicationPool, 
                                                   appPoolProperty.GetValue<string>())) {
@@ -188,7 +188,7 @@ namespace IisDependencies {
 
         private static void AddApplicationPools(SyncItem iisObject,
                                      DependencyInfoBuilder dependenciesRoot) {
-            XPathNavigator appPoolsCollection = iisObject.GetChildContainer();
+            XPathNavigator appPoolsCollection = iisObject.CreateNavigator();
             if (appPoolsCollection == null) {
                 return;
             }
@@ -199,9 +199,9 @@ namespace IisDependencies {
                 do {
                     var addNode = (SyncItem)appPoolsCollection.UnderlyingObject;
                     ConfigAttribute nameProperty;
-                    if (addNode.ObjectName == "add"
-                        && addNode.Properties.TryGet(xmlProperty: "name", 
-                                                     value:out nameProperty)
+                    if (addNode.Name == "add"
+                        && addNode.Attributes.TryGetValue("name", 
+                                                     out nameProperty)
                         && nameProperty.GetValue<string>().Length > 0 
                         && dependenciesRoot.IsNodeIncluded(StepKind.ApplicationPool,
                                                   nameProperty.GetValue<string>())) {
@@ -397,7 +397,7 @@ namespace IisDependencies {
 
         private static void AddModuleImages(SyncItem iisObject, 
                                      DependencyInfoBuilder dependenciesRoot) {
-            XPathNavigator globalModulesCollection = iisObject.GetChildContainer();
+            XPathNavigator globalModulesCollection = iisObject.CreateNavigator();
             if (globalModulesCollection == null) {
                 return;
             }
@@ -407,12 +407,12 @@ namespace IisDependencies {
                 do {
                     var addNode = (SyncItem)globalModulesCollection.UnderlyingObject;
                     ConfigAttribute name, image;
-                    if (addNode.ObjectName == "add"
-                        && addNode.Properties.TryGet(xmlProperty: "name", 
-                                                    value: out name)
+                    if (addNode.Name == "add"
+                        && addNode.Attributes.TryGetValue("name", 
+                                                    out name)
                         && name.GetValue<string>().Length > 0
-                        && addNode.Properties.TryGet(xmlProperty:"image", 
-                                                    value:out image)
+                        && addNode.Attributes.TryGetValue("image", 
+                                                    out image)
                         && image.GetValue<string>().Length > 0) {
                         dependenciesRoot.AddModuleImageToModuleMappings(
                             name.GetValue<string>(), image.GetValue<string>()
@@ -426,7 +426,7 @@ namespace IisDependencies {
         private static void AddHandlers(SyncItem iisObject, 
                                         DependencyInfoBuilder dependenciesRoot) {
             ConfigAttribute handlerName, moduleName, platformName;
-            XPathNavigator handlersCollection = iisObject.GetChildContainer();
+            XPathNavigator handlersCollection = iisObject.CreateNavigator();
             if (handlersCollection == null) {
                 return;
             }
@@ -434,15 +434,15 @@ namespace IisDependencies {
             if (handlersCollection.MoveToFirstChild() && handlersCollection.MoveToFirstChild()) {
                 do {
                     SyncItem addNode = (SyncItem)handlersCollection.UnderlyingObject;
-                    if (addNode.ObjectName == "add") {
+                    if (addNode.Name == "add") {
                         // A handler with a scriptProcessor is recorded only when its module is
                         // IsapiModule or CgiModule. Other script processors are dropped.
-                        if (addNode.Properties.TryGet(xmlProperty:"scriptProcessor", 
-                                                      value:out handlerName)
+                        if (addNode.Attributes.TryGetValue("scriptProcessor", 
+                                                      out handlerName)
                             && handlerName.GetValue<string>().Length > 0) {
                                 ScriptEngineKind moduleKind = ScriptEngineKind.Unspecified;
-                                if (addNode.Properties.TryGet(xmlProperty:"modules", 
-                                                              value:out moduleName)
+                                if (addNode.Attributes.TryGetValue("modules", 
+                                                              out moduleName)
                                     && moduleName.GetValue<string>().Length > 0) {
                                     if (moduleName.GetValue<string>().Equals(
                                             "IsapiModule",
@@ -462,15 +462,13 @@ namespace IisDependencies {
                                                                      kind: moduleKind);
                                 }
                         }                        
-                        else if (addNode.Properties.TryGet(
-                                       xmlProperty:"modules", 
-                                       value:out handlerName) 
+                        else if (addNode.Attributes.TryGetValue("modules", 
+                                       out handlerName) 
                                     && handlerName.GetValue<string>().Length > 0
                                     && handlerName.GetValue<string>().Equals(
                                                 "ManagedPipelineHandler", 
                                                 StringComparison.OrdinalIgnoreCase)
-                                    && addNode.Properties.TryGet(
-                                                "type", value:out platformName)
+                                    && addNode.Attributes.TryGetValue("type", out platformName)
                                     && platformName.GetValue<string>().Length > 0) {
                             dependenciesRoot.AddTypeDependency(platformName.GetValue<string>(), 
                                                            addNode.ProviderPath);
@@ -482,7 +480,7 @@ namespace IisDependencies {
 
         private static void AddModules(SyncItem iisObject,
                                      DependencyInfoBuilder dependenciesRoot) {
-            XPathNavigator modulesCollection = iisObject.GetChildContainer();
+            XPathNavigator modulesCollection = iisObject.CreateNavigator();
             if (modulesCollection == null) {
                 return;
             }
@@ -491,9 +489,9 @@ namespace IisDependencies {
             if (modulesCollection.MoveToFirstChild() && modulesCollection.MoveToFirstChild()) {
                 do {
                     var addNode = (SyncItem)modulesCollection.UnderlyingObject;
-                    if (addNode.ObjectName == "add" 
-                        && addNode.Properties.TryGet(xmlProperty: "type", 
-                                                     value:out nativeModuleType)
+                    if (addNode.Name == "add" 
+                        && addNode.Attributes.TryGetValue("type", 
+                                                     out nativeModuleType)
                         && nativeModuleType.GetValue<string>().Length > 0) {
                         dependenciesRoot.AddTypeDependency(nativeModuleType.GetValue<string>(),
                                                      addNode.ProviderPath);
@@ -506,23 +504,23 @@ namespace IisDependencies {
         private static void AddIsapiCgiRestriction(SyncItem iisObject,
                                             DependencyInfoBuilder dependenciesRoot) {
             ConfigAttribute notListedIsapiAllowedProperty, notListedCgiAllowedProperty;
-            if (iisObject.Properties.TryGet(xmlProperty:"notListedIsapisAllowed",
-                                            value: out notListedIsapiAllowedProperty)) {
+            if (iisObject.Attributes.TryGetValue("notListedIsapisAllowed",
+                                            out notListedIsapiAllowedProperty)) {
                 // Boolean.Parse accepts only "True" or "False" (any case, padded). Any other text
                 // throws and aborts the walk.
                 dependenciesRoot.SetIsapiCgiRestrictionMode(
                     isIsapi:true,
                     isAllowed:Boolean.Parse(notListedIsapiAllowedProperty.GetValue<string>()));
             }
-            if (iisObject.Properties.TryGet(xmlProperty:"notListedCgisAllowed", 
-                                            value:out notListedCgiAllowedProperty)) {
+            if (iisObject.Attributes.TryGetValue("notListedCgisAllowed", 
+                                            out notListedCgiAllowedProperty)) {
                 dependenciesRoot.SetIsapiCgiRestrictionMode(
                     isIsapi:false,
                     isAllowed:Boolean.Parse(notListedCgiAllowedProperty.GetValue<string>()));
             }
 
             ConfigAttribute path, allowed;
-            XPathNavigator restrictionsCollection = iisObject.GetChildContainer();
+            XPathNavigator restrictionsCollection = iisObject.CreateNavigator();
             if (restrictionsCollection == null) {
                 return;
             }
@@ -532,13 +530,12 @@ namespace IisDependencies {
                 do {
                     SyncItem addNode = (SyncItem)restrictionsCollection.
                                                                    UnderlyingObject;
-                    if (addNode.ObjectName == "add" 
-                        && addNode.Properties.TryGet(xmlProperty: "path", 
-                                                      value:out path)
+                    if (addNode.Name == "add" 
+                        && addNode.Attributes.TryGetValue("path", 
+                                                      out path)
                         && path.GetValue<string>().Length > 0
-                        && addNode.Properties.TryGet(
-                                    xmlProperty:"allowed", 
-                                    value:out allowed)
+                        && addNode.Attributes.TryGetValue("allowed", 
+                                    out allowed)
                         && allowed.GetValue<string>().Length > 0) {
                         // Entries with an empty "allowed" are skipped earlier. A non-boolean value
                         // throws here.

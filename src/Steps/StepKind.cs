@@ -37,5 +37,9 @@ namespace Steps
         Fifth = 5,
         
         Sixth = 6,
+
+        ApplicationPool = 7,
+
+        Role = 8,
     }
 }
