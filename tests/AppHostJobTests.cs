@@ -294,6 +294,35 @@ namespace Tests
         }
 
         [Fact]
+        public void APoolFromA32BitSourceRuns32BitCodeOnThis64BitMachine()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=", "-dest:package=" + P("p32.zip"));
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.Open(P("p32.zip"), FileMode.Open), System.IO.Compression.ZipArchiveMode.Update))
+            {
+                System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("systemInfo.xml");
+                string info;
+                using (StreamReader reader = new StreamReader(entry.Open()))
+                {
+                    info = reader.ReadToEnd();
+                }
+                entry.Delete();
+                using (StreamWriter writer = new StreamWriter(zip.CreateEntry("systemInfo.xml").Open()))
+                {
+                    writer.Write(Regex.Replace(info, "processorArchitecture=\"[^\"]*\"", "processorArchitecture=\"x86\""));
+                }
+            }
+            string pool = "//applicationPools/add[@name='DefaultAppPool']/@enable32BitAppOnWin64";
+            XmlDocument document = new XmlDocument();
+
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p32.zip"), "-dest:appHostConfig=", "-disableRule:CrossPlatformRule");
+            document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));
+            Assert.Null(document.SelectSingleNode(pool));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p32.zip"), "-dest:appHostConfig=");
+            document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));
+            Assert.Equal("true", document.SelectSingleNode(pool).Value);
+        }
+
+        [Fact]
         public void FrameworkConfigProvidersDumpTheirFileWithItsVersion()
         {
             foreach (string provider in new[] { "machineConfig32", "rootWebConfig32", "machineConfig64", "rootWebConfig64" })

@@ -19,7 +19,7 @@ using Microsoft.Web.Deployment.CrossPlatformRuleHandler;
 using ml;
 using nb;
 using nl;
-using oe;
+using Interop.MetadataAccess;
 using States;
 using SyncEngine;
 using TargetAttributes;
@@ -85,7 +85,7 @@ namespace CrossPlatformRules
             CrossPlatformData data = (CrossPlatformData)traceContext.GetState("CrossPlatformData");
             // An empty destination object gets no data, so PrepareContext returns null and the
             // rule does nothing.
-            if (data == null && !traceContext.DestinationObject.IsEmpty)
+            if (data == null && !traceContext.DestinationObject.IsVirtual)
             {
                 SystemInfoCache2.GetOrLoadSystemInfo(traceContext, ToggleState.Source);
                 if (IisVersionChecks.CheckIis7OrNewer(SystemInfoCache2.GetOrLoadSystemInfo(traceContext, ToggleState.Destination)))
@@ -372,7 +372,7 @@ namespace CrossPlatformRules
                 return;
             }
 
-            ConfigurationHost provider8 = ConfigurationHost.GetInstance(traceContext.DestinationObject.ProviderContext);
+            ConfigurationHost provider8 = ConfigurationHost.GetInstance(traceContext.DestinationObject.Context);
 
             if (provider8 == null || !provider8.IsAvailable)
             {
@@ -461,7 +461,7 @@ namespace CrossPlatformRules
                         for (int j = 0; j < location.Count; j++)
                         {
                             ConfigurationElement2 section = location[j];
-                            if (section.ElementTagName.Equals("system.webServer/isapiFilters"))
+                            if (section.NodeName.Equals("system.webServer/isapiFilters"))
                             {
                                 UpdateIsapiFilters(section);
                                 break;
@@ -474,7 +474,7 @@ namespace CrossPlatformRules
             {
                 // The COM document is released in finally so it is freed even when processing a
                 // location throws.
-                Marshal.ReleaseComObject(document);
+                aag.ComObjects.Release(document);
             }
         }
 
@@ -562,7 +562,7 @@ namespace CrossPlatformRules
             }
             finally
             {
-                Marshal.ReleaseComObject(document);
+                aag.ComObjects.Release(document);
             }
         }
         
@@ -574,7 +574,7 @@ namespace CrossPlatformRules
                 foreach (SectionEntries item in locEntry.SectionEntriesList)
                 {
                     // Child elements of location elements
-                    if (item.Name.Equals(node.ElementTagName, StringComparison.OrdinalIgnoreCase))
+                    if (item.Name.Equals(node.NodeName, StringComparison.OrdinalIgnoreCase))
                     {
                         UpdateIsapiMappings(node, item);
                     }
@@ -588,9 +588,9 @@ namespace CrossPlatformRules
         private static void UpdateIsapiMappings(ConfigurationElement2 node, SectionEntries item)
         {             
             // Child elements of sections
-            for (int i = 0; i < node.ChildElements.Count; i++)
+            for (int i = 0; i < node.OwnerNode.Count; i++)
             {
-                ConfigurationElement2 locationsSelectNode = node.ChildElements[i];
+                ConfigurationElement2 locationsSelectNode = node.OwnerNode[i];
                 IComMetadata name = locationsSelectNode.GetPropertyByName("name");
 
                 foreach (NativeModule nodeName in item.EntriesList)
@@ -642,7 +642,7 @@ namespace CrossPlatformRules
                         for (int j = 0; j < location.Count; j++)
                         {
                             ConfigurationElement2 section = location[j];
-                            if (section.ElementTagName.Equals("system.webServer/handlers"))
+                            if (section.NodeName.Equals("system.webServer/handlers"))
                             {
                                 UpdateHandlers(provider8, section, location.Name, isMarked);
                                 break;
@@ -653,7 +653,7 @@ namespace CrossPlatformRules
             }
             finally
             {
-                Marshal.ReleaseComObject(document);
+                aag.ComObjects.Release(document);
             }
         }
         
@@ -661,10 +661,10 @@ namespace CrossPlatformRules
         {
             // Reset per handlers section so each location can mark its own application pool once.
             crossPlatformContext.CurrentPoolHasBeenMarked = false;
-            for (int i = 0; i < root.ChildElements.Count; i++)
+            for (int i = 0; i < root.OwnerNode.Count; i++)
             {
-                ConfigurationElement2 node = root.ChildElements[i];
-                if (node.ElementTagName == "add")
+                ConfigurationElement2 node = root.OwnerNode[i];
+                if (node.NodeName == "add")
                 {
                     IComMetadata scriptProcessor = node.GetPropertyByName("scriptProcessor");
                     IComMetadata modules = node.GetPropertyByName("modules");
@@ -680,10 +680,10 @@ namespace CrossPlatformRules
         private void UpdateIsapiFilters(ConfigurationElement2 node)
         {
             // Child elements of sections
-            for (int i = 0; i < node.ChildElements.Count; i++)
+            for (int i = 0; i < node.OwnerNode.Count; i++)
             {
-                ConfigurationElement2 locationsSelectNode = node.ChildElements[i];
-                if (locationsSelectNode.ElementTagName == "filter")
+                ConfigurationElement2 locationsSelectNode = node.OwnerNode[i];
+                if (locationsSelectNode.NodeName == "filter")
                 {
                     IComMetadata path = locationsSelectNode.GetPropertyByName("path");
                     IComMetadata precondition = locationsSelectNode.GetPropertyByName("preCondition");
@@ -853,16 +853,16 @@ namespace CrossPlatformRules
                 // server level.
                 crossPlatformContext.GlobalDefaultAppPool = defaultAppPool.GetPropertyByName("applicationPool").Kind;
 
-                for (int i = 0; i < sites.ChildElements.Count; i++)
+                for (int i = 0; i < sites.OwnerNode.Count; i++)
                 {
-                    ConfigurationElement2 site = sites.ChildElements[i];
-                    string siteName = site.Attributes["name"].Kind;
+                    ConfigurationElement2 site = sites.OwnerNode[i];
+                    string siteName = site.Properties["name"].Kind;
                     Dictionary<string, string> appSet = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    for (int j = 0; j < site.ChildElements.Count; j++)
+                    for (int j = 0; j < site.OwnerNode.Count; j++)
                     {
-                        ConfigurationElement2 app = site.ChildElements[j];
-                        string value = app.Attributes["path"].Kind;
-                        string appPool = app.Attributes["applicationPool"].Kind;
+                        ConfigurationElement2 app = site.OwnerNode[j];
+                        string value = app.Properties["path"].Kind;
+                        string appPool = app.Properties["applicationPool"].Kind;
                         // Add throws when two applications in a site share a path.
                         appSet.Add(value, appPool);
                     }
@@ -880,14 +880,14 @@ namespace CrossPlatformRules
                 crossPlatformContext.BitData.GlobalModules = new Dictionary<string, CrossPlatformPathInfo>(StringComparer.OrdinalIgnoreCase);
 
                 ConfigurationElement2 modulesSection = provider8.AdminManager.GetAdminSection("system.webServer/globalModules", "MACHINE/WEBROOT/APPHOST");
-                for (int j = 0; j < modulesSection.ChildElements.Count; j++)
+                for (int j = 0; j < modulesSection.OwnerNode.Count; j++)
                 {
-                    if (modulesSection.ChildElements[j].ElementTagName == "add")
+                    if (modulesSection.OwnerNode[j].NodeName == "add")
                     {
                         IComMetadata nameValue = null;
                         IComMetadata imageValue = null;
-                        nameValue = modulesSection.ChildElements[j].GetPropertyByName("name");
-                        imageValue = modulesSection.ChildElements[j].GetPropertyByName("image");
+                        nameValue = modulesSection.OwnerNode[j].GetPropertyByName("name");
+                        imageValue = modulesSection.OwnerNode[j].GetPropertyByName("image");
 
                         if (nameValue != null && imageValue != null) {
                             // Dictionary.Add throws on a duplicate module name.
@@ -1024,10 +1024,10 @@ namespace CrossPlatformRules
                 {
                     return;
                 }
-                for (int i = 0; i < sites.ChildElements.Count; i++)
+                for (int i = 0; i < sites.OwnerNode.Count; i++)
                 {
-                    ConfigurationElement2 site = sites.ChildElements[i];
-                    string pool = site.Attributes["name"].Kind;
+                    ConfigurationElement2 site = sites.OwnerNode[i];
+                    string pool = site.Properties["name"].Kind;
                     if (String.IsNullOrEmpty(pool) == false && context.BitData.AppPools.TryGetValue(pool, out value))
                     {
                         // Every recorded pool is set to run 32-bit code only in a 32-to-64 sync;
@@ -1070,7 +1070,7 @@ namespace CrossPlatformRules
                 {
                     crossPlatformContext.BitData.ScripMapLocations = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 }
-                ((Dictionary<string, object>)crossPlatformContext.BitData.ScripMapLocations)[source.Path] = null;
+                ((Dictionary<string, object>)crossPlatformContext.BitData.ScripMapLocations)[source.ProviderPath] = null;
             }
         }
         
@@ -1085,7 +1085,7 @@ namespace CrossPlatformRules
                 // A filter path such as "/LM/W3SVC/1/FILTERS/name" has at least five parts with
                 // "FILTERS" second to last; the parts between the leading "" and "FILTERS" are
                 // rebuilt as "/LM/W3SVC/1", the form ConvertLocation expects.
-                string[] parentObjectLocationCollection = source.Path.Split('/');
+                string[] parentObjectLocationCollection = source.ProviderPath.Split('/');
                 StringBuilder locationListElement = new StringBuilder();
                 if (parentObjectLocationCollection.Length >= 5 && parentObjectLocationCollection[parentObjectLocationCollection.Length - 2].Equals("FILTERS", StringComparison.OrdinalIgnoreCase))
                 {
@@ -1151,11 +1151,11 @@ namespace CrossPlatformRules
                 return;
             }
 
-            for (int i = 0; i < section.ChildElements.Count; i++)
+            for (int i = 0; i < section.OwnerNode.Count; i++)
             {
-                ConfigurationElement2 site = section.ChildElements[i];
-                string siteName = site.Attributes["name"].Kind;
-                string siteId = site.Attributes["id"].Kind;
+                ConfigurationElement2 site = section.OwnerNode[i];
+                string siteName = site.Properties["name"].Kind;
+                string siteId = site.Properties["id"].Kind;
                 // Add throws on a duplicate site id.
                 crossPlatformContext.SiteIdLookUp.Add(siteId, siteName);
             }
@@ -1168,9 +1168,9 @@ namespace CrossPlatformRules
         {
             // Only direct children of the pools key count: "/LM/W3SVC/APPPOOLS/Pool" splits into
             // five parts, so deeper keys are ignored.
-            if (source.Path.StartsWith("/LM/W3SVC/APPPOOLS/", StringComparison.OrdinalIgnoreCase))
+            if (source.ProviderPath.StartsWith("/LM/W3SVC/APPPOOLS/", StringComparison.OrdinalIgnoreCase))
             {
-                string[] appPath = source.Path.Split('/');
+                string[] appPath = source.ProviderPath.Split('/');
                 string name = null;
                 if (appPath.Length == 5)
                 {

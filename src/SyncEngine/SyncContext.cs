@@ -731,6 +731,32 @@ namespace SyncEngine
             }
         }
 
+        /// <summary>
+        /// The children of an item that the rules let through: each enabled rule's SyncSource
+        /// (for an item of the source) or SyncDestination (of the destination) may leave one out.
+        /// </summary>
+        internal System.Collections.Generic.IEnumerable<fy.SyncItem> Admit(System.Collections.Generic.IEnumerable<fy.SyncItem> children, fy.SyncItem parent) {
+            fy.SyncItem root = parent;
+            while (root.Parent != null) {
+                root = root.Parent;
+            }
+            foreach (fy.SyncItem child in children) {
+                bool include = true;
+                foreach (WebDeployment.HandlerProvider provider in Providers) {
+                    if (root == _sourceObject) {
+                        provider.Handler.SyncSource(this, child, ref include);
+                    } else {
+                        provider.Handler.SyncDestination(this, child, ref include);
+                    }
+                }
+                if (include) {
+                    yield return child;
+                } else {
+                    child.Dispose();
+                }
+            }
+        }
+
         public bool IsForced {
             get {
                 return _ruleSet.UseChecksum;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using abn;
 using Deployment.Session;
@@ -15,11 +16,41 @@ namespace fz
     internal class ConfigurationHost : ArchiveSessionBase
     {
         private const string ContextKey = "fz.ConfigurationHost";
-        private readonly AppHostAdmin.AdminManager _manager;
+        private readonly ServerConfiguration.ConfigurationPaths _paths;
+        private AppHostAdmin.AdminManager _admin;
 
-        private ConfigurationHost(AppHostAdmin.AdminManager manager)
+        private ConfigurationHost(ServerConfiguration.ConfigurationPaths paths)
         {
-            _manager = manager;
+            _paths = paths;
+        }
+
+        private bool _changed;
+
+        /// <summary>
+        /// The admin manager over the file, made on first use; any change to its document is
+        /// written by the next commit.
+        /// </summary>
+        private AppHostAdmin.AdminManager Manager
+        {
+            get
+            {
+                if (_admin == null)
+                {
+                    _admin = new AppHostAdmin.AdminManager(_paths.ApplicationHostConfigPath, _paths.SchemaPath);
+                    _admin.Document.NodeInserted += (sender, e) => _changed = true;
+                    _admin.Document.NodeChanged += (sender, e) => _changed = true;
+                    _admin.Document.NodeRemoved += (sender, e) => _changed = true;
+                }
+                return _admin;
+            }
+        }
+
+        /// <summary>
+        /// Whether the web server's configuration file is there.
+        /// </summary>
+        public bool IsAvailable
+        {
+            get { return File.Exists(_paths.ApplicationHostConfigPath); }
         }
 
         /// <summary>
@@ -31,8 +62,9 @@ namespace fz
             ConfigurationHost host = (ConfigurationHost)context.GetValue(ContextKey);
             if (host == null)
             {
-                ServerConfiguration.ConfigurationPaths paths = context.Credentials;
-                host = new ConfigurationHost(new AppHostAdmin.AdminManager(paths.ApplicationHostConfigPath, paths.SchemaPath));
+                host = new ConfigurationHost(context.Credentials);
+                // The sync's end commits what its objects and rules changed.
+                context.ConnectionState.Add(host);
                 context.SetValue(ContextKey, host);
             }
             return host;
@@ -40,7 +72,7 @@ namespace fz
 
         public aac.aok AdminManager
         {
-            get { return _manager; }
+            get { return Manager; }
         }
 
         /// <summary>
@@ -49,7 +81,7 @@ namespace fz
         /// </summary>
         public ConfigurationDocument OpenDocument(string path)
         {
-            return new ConfigurationDocument(_manager);
+            return new ConfigurationDocument(Manager);
         }
 
         /// <summary>
@@ -57,7 +89,7 @@ namespace fz
         /// </summary>
         public IEnumerable<string> SectionPaths
         {
-            get { return _manager.SectionPaths; }
+            get { return Manager.SectionPaths; }
         }
 
         /// <summary>
@@ -66,7 +98,7 @@ namespace fz
         /// </summary>
         public string[] BlockedSectionPaths
         {
-            get { return _manager.SchemaSectionPaths.Except(_manager.SectionPaths, StringComparer.OrdinalIgnoreCase).ToArray(); }
+            get { return Manager.SchemaSectionPaths.Except(Manager.SectionPaths, StringComparer.OrdinalIgnoreCase).ToArray(); }
         }
 
         /// <summary>
@@ -96,7 +128,11 @@ namespace fz
         /// </summary>
         public void CommitChanges(ArchiveOptions options)
         {
-            _manager.Save();
+            if (_changed)
+            {
+                Manager.Save();
+                _changed = false;
+            }
         }
 
         public void Dispose()

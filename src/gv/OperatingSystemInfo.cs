@@ -59,5 +59,15 @@ namespace gv
                 return version == null ? 0 : version.ValueAsInt;
             }
         }
+    
+        /// <summary>
+        /// Whether the machine is 64-bit (its processorArchitecture attribute names a 64-bit
+        /// one: x64, AMD64, IA64, ARM64).
+        /// </summary>
+        public bool Is64Bit()
+        {
+            XPathNavigator architecture = _systemInfo.SelectSingleNode("//@processorArchitecture");
+            return architecture != null && architecture.Value.EndsWith("64", StringComparison.Ordinal);
+        }
     }
 }

@@ -23,5 +23,15 @@ namespace hm
             }
             return null;
         }
+    
+        /// <summary>
+        /// The name on a newer web server of an application pool an IIS 6 metabase names by its
+        /// key (the key's name); false for an empty key.
+        /// </summary>
+        internal static bool Resolve(string keyName, out string appPoolName)
+        {
+            appPoolName = keyName;
+            return !string.IsNullOrEmpty(keyName);
+        }
     }
 }

@@ -6,8 +6,8 @@ using SyncEngine;
 namespace ik
 {
     /// <summary>
-    /// The children of a sync object, in the order their provider gives them, held for one
-    /// comparison and released with it.
+    /// The children of a sync object that the rules let through (SyncContext.Admit), in the
+    /// order their provider gives them, held for one comparison and released with it.
     /// </summary>
     internal class SyncItemList : List<SyncItem>, IDisposable
     {
@@ -18,7 +18,7 @@ namespace ik
 
         internal static SyncItemList Create(SyncItem item, SyncContext context)
         {
-            return new SyncItemList(item.GetChildren());
+            return new SyncItemList(context.Admit(item.GetChildren(), item));
         }
 
         public void Dispose()

@@ -6,14 +6,15 @@ using SyncEngine;
 namespace kh
 {
     /// <summary>
-    /// The children of a sync object in the order the directory merge of SyncContext walks them:
-    /// by path, ignoring case, where they have one, otherwise by key.
+    /// The children of a sync object that the rules let through (SyncContext.Admit), in the order
+    /// the directory merge of SyncContext walks them: by path, ignoring case, where they have one,
+    /// otherwise by key.
     /// </summary>
     internal static class ChildItemSource
     {
         internal static IEnumerable<SyncItem> GetChildren(SyncItem item, SyncContext context)
         {
-            List<SyncItem> children = new List<SyncItem>(item.GetChildren());
+            List<SyncItem> children = new List<SyncItem>(context.Admit(item.GetChildren(), item));
             children.Sort(CompareChildren);
             return children;
         }
