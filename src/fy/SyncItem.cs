@@ -24,6 +24,7 @@ namespace fy
         private bool _succeeded = true;
         private Dictionary<string, object> _cache;
         private qk.AccessControlList _parameters;
+        private bool _ownsProvider;
 
         private SyncItem(acp.ProviderBase provider, SyncItem parent)
         {
@@ -47,6 +48,13 @@ namespace fy
         /// starts from.
         /// </summary>
         public static SyncItem Create(acp.ProviderBase provider, bool isRoot)
+        {
+            SyncItem item = Create(provider, (SyncItem)null);
+            item._ownsProvider = isRoot;
+            return item;
+        }
+
+        public static SyncItem Create(acp.ProviderBase provider)
         {
             return Create(provider, (SyncItem)null);
         }
@@ -234,6 +242,15 @@ namespace fy
         }
 
         /// <summary>
+        /// True for an object a package stream numbers as a content root, whose children the
+        /// reader may already hold; no provider here marks one.
+        /// </summary>
+        public bool IsIndexed
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// The place of the object among its siblings, for providers whose children are ordered.
         /// </summary>
         public int Position
@@ -287,17 +304,37 @@ namespace fy
         }
 
         /// <summary>
-        /// The children of the object, less those an enabled skip directive of the sync's options
-        /// (built-in, settings file, registry) names.
+        /// The children of the object, then those each link extension of the sync's options that
+        /// is not disabled (-enableLink:, -disableLink:, its default) links to it (outside a
+        /// package, whose objects hold their linked children already), less those an
+        /// enabled skip directive of the sync's options (built-in, settings file, registry) names.
         /// </summary>
         public IEnumerable<SyncItem> GetChildren()
         {
-            foreach (acp.ProviderBase child in _provider.GetChildProviders())
+            foreach (acp.ProviderBase child in LinkedProviders(_provider.GetChildProviders()))
             {
                 SyncItem item = Create(child, this);
                 if (!item.Context.Manifest.ApplyDirectives(item))
                 {
                     yield return item;
+                }
+            }
+        }
+
+        private IEnumerable<acp.ProviderBase> LinkedProviders(IEnumerable<acp.ProviderBase> children)
+        {
+            foreach (acp.ProviderBase child in children)
+            {
+                yield return child;
+            }
+            foreach (SyncProviders.SyncProviderBase link in Context.ProviderList)
+            {
+                if (!link.DisableLink && Package == null)
+                {
+                    foreach (acp.ProviderBase child in link.GetChildProviders(this, new up.ProviderOptions()))
+                    {
+                        yield return child;
+                    }
                 }
             }
         }
@@ -433,10 +470,39 @@ namespace fy
         /// </summary>
         public SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet)
         {
-            SyncContext context = new SyncContext(ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex());
+            ja.NestedProviderInfo remote = destination.Provider as ja.NestedProviderInfo;
+            if (remote != null)
+            {
+                return remote.SyncFrom(this, ruleSet);
+            }
+            return SyncTo(destination, ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex(), null, null);
+        }
+
+        /// <summary>
+        /// Syncs as the remote agent does for one pass of a client's sync (passId and sid number
+        /// it in the client's log): the objects whose content the pass lacked are added to
+        /// payloadTable, the content roots left empty to contentRootTable.
+        /// </summary>
+        internal SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet, OffsetTables.IntLongMap payloadTable, SerializedIndex.ObjectIndex contentRootTable, int? passId, string sid)
+        {
+            SyncContext context = new SyncContext(ruleSet, payloadTable, contentRootTable);
             SyncReporting.SyncResults results = context.SyncObject(destination, this);
             destination.Context.ConnectionState.Commit();
             return results;
+        }
+
+        /// <summary>
+        /// Syncs this item to a destination of the kind at the path, made with this item as its
+        /// source, and returns the changes made.
+        /// </summary>
+        public SyncReporting.SyncResults SyncTo(Limits.TimeoutLimit kind, string path, Deployment.Options.DeploymentOptions options, Deployment.Sync.SyncRuleSet ruleSet)
+        {
+            Deployment.Settings.ProviderSettings settings = new Deployment.Settings.ProviderSettings(kind);
+            settings.Path = path;
+            using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(settings), options, this))
+            {
+                return SyncTo(destination, ruleSet);
+            }
         }
 
         /// <summary>
@@ -449,11 +515,15 @@ namespace fy
         }
 
         /// <summary>
-        /// An object a sync starts from releases what its objects kept in their context (a
-        /// database's connection, temporary files).
+        /// An object a sync starts from releases its provider (a remote agent's answer) and what
+        /// its objects kept in their context (a database's connection, temporary files).
         /// </summary>
         public void Dispose()
         {
+            if (_ownsProvider)
+            {
+                _provider.Dispose();
+            }
             IDisposable context = _parent == null ? _provider.Context as kl.ExpansionContext : null;
             if (context != null)
             {

@@ -119,106 +119,6 @@ namespace App.Streams
     }
 }
 
-namespace App.Backup
-{
-    internal class ContinueOnBackupFailureSetting : ProviderSettingBase
-    {
-        internal const string SettingName = "continueSyncOnBackupFailure";
-
-        internal ContinueOnBackupFailureSetting(string providerName) : base(SettingName, providerName)
-        {
-        }
-
-        public override string DisplayName
-        {
-            get { return StringResources.ContinueSyncOnBackupFailureProviderSettingInfoDescription; }
-        }
-
-        public override string Description
-        {
-            get { return StringResources.ContinueSyncOnBackupFailureProviderSettingInfoFriendlyName; }
-        }
-    }
-}
-
-namespace App.Assemblies
-{
-    internal class AssemblyEnumerator : IDisposable
-    {
-        private string _assemblyName;
-        private IAssemblyEnum _enumerator;
-        private wb.IAssemblyName _currentName;
-
-        internal AssemblyEnumerator(string assemblyName)
-        {
-            _assemblyName = assemblyName;
-            // A negative HRESULT from either native call, or a null enumerator, becomes the
-            // matching managed exception.
-            int result = FusionNativeMethods.CreateAssemblyNameObject(out _currentName, _assemblyName, wi.AssemblyNameFlags.ParseDisplayName, IntPtr.Zero);
-            if (result >= 0)
-            {
-                result = FusionNativeMethods.CreateAssemblyEnum(out _enumerator, IntPtr.Zero, _currentName, rx.IFusionContext.GlobalCache, IntPtr.Zero);
-            }
-            if (result < 0 || _enumerator == null)
-            {
-                throw Marshal.GetExceptionForHR(result);
-            }
-        }
-
-        internal bool AdvanceAssembly()
-        {
-            // Any failure or a null name ends the enumeration; there is no distinction between the
-            // end of the list and an error.
-            if (_enumerator.GetNextAssembly(IntPtr.Zero, out _currentName, 0) < 0 || _currentName == null)
-            {
-                return false;
-            }
-            return true;
-        }
-
-        internal string DisplayName
-        {
-            get
-            {
-                // Display name buffer of 1024 characters; size is passed by reference for the
-                // native call.
-                StringBuilder builder = new StringBuilder(1024);
-                int size = 1024;
-                int result = _currentName.GetDisplayName(builder, ref size, 167);
-                if (result < 0)
-                {
-                    throw Marshal.GetExceptionForHR(result);
-                }
-                return builder.ToString();
-            }
-        }
-
-        internal wb.IAssemblyName CurrentName
-        {
-            get { return _currentName; }
-        }
-
-        /// <summary>
-        /// Fields are cleared before release so a second Dispose releases nothing twice.
-        /// </summary>
-        public void Dispose()
-        {
-            wb.IAssemblyName currentName = _currentName;
-            if (currentName != null)
-            {
-                _currentName = null;
-                Marshal.ReleaseComObject(currentName);
-            }
-            IAssemblyEnum enumerator = _enumerator;
-            if (enumerator != null)
-            {
-                _enumerator = null;
-                Marshal.ReleaseComObject(enumerator);
-            }
-        }
-    }
-}
-
 namespace App.Tracing2
 {
     internal abstract class TraceEventBase : TraceEvent
@@ -507,19 +407,6 @@ namespace App.FileSystem
         private long Length
         {
             get { return _length; }
-        }
-    }
-}
-
-namespace App.Disposal
-{
-    internal static class EmptyDisposableHolder
-    {
-        private static IDisposable _emptyDisposable = new Microsoft.Web.Deployment.DisposeHelper.DummyDispose();
-
-        public static IDisposable EmptyDisposable
-        {
-            get { return _emptyDisposable; }
         }
     }
 }
