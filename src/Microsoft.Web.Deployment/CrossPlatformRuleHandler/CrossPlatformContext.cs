@@ -4,22 +4,20 @@ using gv;
 namespace Microsoft.Web.Deployment.CrossPlatformRuleHandler
 {
     /// <summary>
-    /// What CrossPlatformRule knows of one sync: the data it gathers, the two machines' system
-    /// information, whether a 32-bit source goes to a 64-bit destination, and the destination's
-    /// sites (by id, and their applications' pools) as it reads them.
+    /// What CrossPlatformRule knows of one sync: the data it gathers, the source machine's system
+    /// information, whether a 32-bit source goes to a 64-bit destination (which the destination's
+    /// says), and the destination's sites (by id, and their applications' pools) as it reads them.
     /// </summary>
     internal class CrossPlatformContext
     {
         private readonly CrossPlatformData _data;
         private readonly OperatingSystemInfo _source;
-        private readonly OperatingSystemInfo _destination;
         private readonly bool _is32to64;
 
         public CrossPlatformContext(CrossPlatformData data, OperatingSystemInfo source, OperatingSystemInfo destination, bool is32to64)
         {
             _data = data;
             _source = source;
-            _destination = destination;
             _is32to64 = is32to64;
         }
 
@@ -36,11 +34,6 @@ namespace Microsoft.Web.Deployment.CrossPlatformRuleHandler
         public OperatingSystemInfo SourceSystemInfo
         {
             get { return _source; }
-        }
-
-        public OperatingSystemInfo DestinationSystemInfo
-        {
-            get { return _destination; }
         }
 
         /// <summary>
