@@ -225,7 +225,7 @@ namespace DatabaseDiscovery
                     String.Equals(p.ParamValue, ParamValue, StringComparison.OrdinalIgnoreCase))
                 {
                     // check the element ids
-                    if (!ParseHelpers.AreEqual(p.ElementId, ElementId))
+                    if (!ParseHelpers.ConnectionStringsEqual(p.ElementId, ElementId))
                         return false;
 
                     return true;
@@ -248,7 +248,7 @@ namespace DatabaseDiscovery
         {
             foreach (DatabaseSource param in Sources)
             {
-                if (String.Equals(param.Provider, pProvider, StringComparison.OrdinalIgnoreCase))
+                if (String.Equals(param.Name, pProvider, StringComparison.OrdinalIgnoreCase))
                 {
                     sourceParameters = param;
                     return true;
@@ -274,7 +274,7 @@ namespace DatabaseDiscovery
             paramList.Add(ParamName);
 
             foreach(DatabaseSource srcParam in Sources)
-                paramList.Add(srcParam.Provider);
+                paramList.Add(srcParam.Name);
 
             return paramList;
         }

@@ -232,7 +232,7 @@ namespace DeployUtilities
             string str = entry.ParamValue;
             string str2 = str;
             ConfigFileTransaction transaction;
-            if (!store.TryGetTransaction(key, out transaction))
+            if (!store.TryGetProvider(key, out transaction))
             {
                 transaction = null;
             }
@@ -244,7 +244,7 @@ namespace DeployUtilities
                     string str4 = string.Empty;
                     if ((transaction == null) || !transaction.TryGetWebValue(source.Name, out str4))
                     {
-                        str4 = source.DefaultValue;
+                        str4 = source.Value;
                     }
                     if (!string.IsNullOrEmpty(str4))
                     {
@@ -722,8 +722,8 @@ namespace DeployUtilities
         internal static string ExpandPathTemplate(string varString, string machineName, string applicationPath)
         {
             DeploymentOptions options = new DeploymentOptions();
-            options.ExtraParameters.ComputerName = machineName;
-            options.ExtraParameters.ApplicationPath = applicationPath;
+            options.ExtraParameters.ConfigurationPath = machineName;
+            options.ExtraParameters.WebServerDirectory = applicationPath;
             string result;
             using (ExpansionContext expansionContext = new ExpansionContext(options, null))
             {
@@ -790,6 +790,38 @@ namespace DeployUtilities
                 }
             }
             return value;
+        }
+
+        /// <summary>
+        /// The tags of a connection-string parameter of the provider (Sql, MySql), hidden when
+        /// asked.
+        /// </summary>
+        internal static string GetProviderTags(TimeoutLimit provider, bool hidden)
+        {
+            string tags = string.Empty;
+            if (provider == TimeoutLimit.DbFullSql)
+            {
+                tags = "Sql,SqlConnectionString";
+            }
+            else if (provider == TimeoutLimit.DbMySql)
+            {
+                tags = "MySql,MySqlConnectionString";
+            }
+            if (hidden)
+            {
+                tags = tags.Length == 0 ? "Hidden" : tags + ",Hidden";
+            }
+            return tags;
+        }
+
+        /// <summary>
+        /// The file a pattern names literally (its regular expression unescaped, without anchors),
+        /// when that file exists.
+        /// </summary>
+        internal static bool TryResolveFilePath(string pattern, out string filePath)
+        {
+            filePath = string.IsNullOrEmpty(pattern) ? string.Empty : RegexHelper.UnescapePattern(pattern).TrimStart('^').TrimEnd('$');
+            return File.Exists(filePath);
         }
     }
 }

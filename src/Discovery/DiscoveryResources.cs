@@ -327,8 +327,23 @@ namespace Discovery
                 // through the event publisher.
                 if (store.Components.TryGetItem(name, out attr))
                 {
-                    store.Components[name].jkr = value;
+                    store.Components[name].Value = value;
                     this.EventPublisher.ReplaceWebItem(new wp.ParameterEntry(extractIndex, store.Path, store));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The provider settings stored for the provider arguments, in order.
+        /// </summary>
+        internal IEnumerable<ProviderSettings> GetSettings()
+        {
+            foreach (DeploymentProviderArgument argument in this.ResourcesOf<DeploymentProviderArgument>())
+            {
+                ProviderSettings settings;
+                if (argument.TryGetParamValue(this.eventPublisher, out settings))
+                {
+                    yield return settings;
                 }
             }
         }

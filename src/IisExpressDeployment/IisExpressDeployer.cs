@@ -28,6 +28,13 @@ namespace IisExpressDeployment
     using Validation;
     using WebDeployment.Store;
     using XmlUtilities;
+    using fy;
+    using d;
+    using ip;
+    using kr;
+    using vr;
+    using wp;
+    using qk;
 
     /// <summary>
     /// Manages application definitions stored as directories under WebDeployPath, with loaded
@@ -100,7 +107,7 @@ namespace IisExpressDeployment
             _configurationPaths.WebServerDirectory = webServerDirectory;
 
             // SchemaPath is derived from webServerDirectory as webServerDirectory\config\schema.
-            if (!DirectoryAccess.DirectoryExists(_configurationPaths.SchemaPath))
+            if (!DirectoryAccess.Exists(_configurationPaths.SchemaPath))
             {
                 throw new DeploymentException(StringResources.DirectoryNotFoundException, _configurationPaths.SchemaPath);
             }
@@ -124,6 +131,14 @@ namespace IisExpressDeployment
             get
             {
                 return _configurationPaths.WebServerDirectory;
+            }
+        }
+
+        internal string AppHostConfigPath
+        {
+            get
+            {
+                return _configurationPaths.ApplicationHostConfigPath;
             }
         }
 
@@ -464,7 +479,7 @@ namespace IisExpressDeployment
                     // separate keys.
                     string fileName = ProviderUtilities.SanitizeFileName(applicationPath);
                     string fullPath = PathUtilities.PathHelper.CombinePaths(WebDeployPath, fileName).Trim();
-                    if (!DirectoryAccess.DirectoryExists(fullPath))
+                    if (!DirectoryAccess.Exists(fullPath))
                     {
                         return false;
                     }
@@ -512,14 +527,14 @@ namespace IisExpressDeployment
 
             string oldFileName = ProviderUtilities.SanitizeFileName(oldApplicationDefinition);
             string oldFullPath = PathUtilities.PathHelper.CombinePaths(WebDeployPath, oldFileName);
-            if (!DirectoryAccess.DirectoryExists(oldFullPath))
+            if (!DirectoryAccess.Exists(oldFullPath))
             {
                 throw new DeploymentException(StringResources.DeploymentStoreApplicationDefinitionDoesNotExist, oldApplicationDefinition);
             }
 
             string newFileName = ProviderUtilities.SanitizeFileName(newApplicationDefinition);
             string newFullPath = PathUtilities.PathHelper.CombinePaths(WebDeployPath, newFileName).Trim();
-            if (DirectoryAccess.DirectoryExists(newFullPath))
+            if (DirectoryAccess.Exists(newFullPath))
             {
                 throw new DeploymentException(StringResources.DeploymentStoreApplicationDefinitionAlreadyExist, newApplicationDefinition);
             }
@@ -558,9 +573,9 @@ namespace IisExpressDeployment
 
                 RemoveCachedApplication(applicationPath);
 
-                if (DirectoryAccess.DirectoryExists(fullPath))
+                if (DirectoryAccess.Exists(fullPath))
                 {
-                    DirectoryAccess.DeleteDirectory(fullPath, true, true);
+                    DirectoryAccess.Delete(fullPath, true);
                 }
             }
             catch (Exception e)
@@ -912,7 +927,7 @@ namespace IisExpressDeployment
             try
             {
                 FileOperations.DeleteFile(manifestPath);
-                DirectoryAccess.RemoveDirectory(PathUtilities.PathHelper.CombinePaths(applicationDirectory, "localhost"), true);
+                DirectoryAccess.Delete(PathUtilities.PathHelper.CombinePaths(applicationDirectory, "localhost"), true);
             }
             catch (IOException e)
             {
@@ -973,10 +988,10 @@ namespace IisExpressDeployment
             string applicationRoot = string.Empty;
             using (SyncItem package = DeploymentProviderRegistry.GetObjectByKind(TimeoutLimit.Package, pathToZipFile))
             {
-                parameters = FilterParameters(package.PackageInfo.Parameters, options);
+                parameters = FilterParameters(package.Parameters, options);
                 foreach (SyncItem child in package.GetChildren())
                 {
-                    string providerName = child.Provider.Name;
+                    string providerName = child.Provider.ProviderName;
                     string path = child.Path;
                     PathRule rule = new PathRule(child, applicationPath, applicationRoot);
                     if (string.Equals(providerName, "iisApp", StringComparison.OrdinalIgnoreCase))
@@ -1039,7 +1054,7 @@ namespace IisExpressDeployment
                 {
                     string fileName = ProviderUtilities.SanitizeFileName(applicationPath);
                     string fullPath = PathUtilities.PathHelper.CombinePaths(WebDeployPath, fileName).Trim();
-                    if (DirectoryAccess.DirectoryExists(fullPath))
+                    if (DirectoryAccess.Exists(fullPath))
                     {
                         application = new ParameterStore(this, applicationPath);
                         if (IsLegacyManifestPresent(fullPath))

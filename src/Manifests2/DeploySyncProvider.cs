@@ -904,8 +904,8 @@ namespace Archiving2
 		/// </summary>
 		private static void EnsureWithinDirectory(string baseDirectory, string path)
 		{
-			string root = Path.GetFullPath(string.IsNullOrEmpty(baseDirectory) ? "." : baseDirectory).TrimEnd('\\', '/') + "\\";
-			string fullPath = Path.GetFullPath(path).TrimEnd('\\', '/') + "\\";
+			string root = Path.GetFullPath(string.IsNullOrEmpty(baseDirectory) ? "." : baseDirectory).Replace('/', '\\').TrimEnd('\\') + "\\";
+			string fullPath = Path.GetFullPath(path).Replace('/', '\\').TrimEnd('\\') + "\\";
 			if (!fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase))
 			{
 				throw new DeploymentErrorException(KeyCode.CannotSavePackageFiles, StringResources.ErrorTyringToSaveUserFilesInPackageToStore);

@@ -7,6 +7,24 @@ namespace ParameterItems
     {
         private string itemValue;
 
+        /// <summary>
+        /// A parameter that stands for itself (tagged ParameterOnly), by its name.
+        /// </summary>
+        internal ParameterItem(string parameterName)
+            : base(parameterName, zs.ResourceType.File)
+        {
+            itemValue = parameterName;
+        }
+
+        /// <summary>
+        /// A File resource of discovery.xml: its id and the parameter it names.
+        /// </summary>
+        internal ParameterItem(System.Xml.XPath.XPathNavigator resource)
+            : this(resource.GetAttribute("parameterName", string.Empty))
+        {
+            Name = resource.GetAttribute("id", string.Empty);
+        }
+
         internal override List<string> GetParamList()
         {
             List<string> list = new List<string>();

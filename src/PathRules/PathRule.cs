@@ -31,9 +31,9 @@ namespace PathRules
             foreach (ComponentSetting customData in ruleAttributes)
             {
                 ComponentSetting data;
-                if (customData.jkr != null && _attributes.TryGetItem(customData.jkn, out data))
+                if (customData.Value != null && _attributes.TryGetItem(customData.Name, out data))
                 {
-                    data.jkr = customData.jkr;
+                    data.Value = customData.Value;
                 }
             }
         }
@@ -78,7 +78,7 @@ namespace PathRules
                     ComponentSetting customAttr;
                     if (_attributes.TryGetItem(node.Name, out customAttr))
                     {
-                        _attributes[node.Name].jkr = node.Value;
+                        _attributes[node.Name].Value = node.Value;
                     }
                 }
 

@@ -18,5 +18,14 @@ namespace SqlEscaping
             builder.ConnectionString = value;
             return builder.ConnectionString;
         }
+
+        /// <summary>
+        /// A full SQL connection string in SqlClient's own form (its keys' canonical names); one
+        /// SqlClient does not take throws ArgumentException.
+        /// </summary>
+        internal static string EscapeSql(string value)
+        {
+            return new System.Data.SqlClient.SqlConnectionStringBuilder(value).ConnectionString;
+        }
     }
 }

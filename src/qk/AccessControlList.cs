@@ -53,6 +53,19 @@ namespace qk
             return _parametersByName.ContainsKey(name);
         }
 
+        /// <summary>
+        /// The parameter of that name, or null.
+        /// </summary>
+        public SyncParameter this[string name]
+        {
+            get
+            {
+                SyncParameter parameter;
+                TryGetParameter(name, out parameter);
+                return parameter;
+            }
+        }
+
         public bool TryGetParameter(string name, out SyncParameter parameter)
         {
             return _parametersByName.TryGetValue(name, out parameter);

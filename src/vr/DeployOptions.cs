@@ -8,7 +8,7 @@ namespace vr
     /// provider.
     /// </summary>
     [Flags]
-    internal enum DeployOptions
+    public enum DeployOptions
     {
         None = 0,
         WebConfig = 1,

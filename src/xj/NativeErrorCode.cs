@@ -8,5 +8,6 @@ namespace xj
         FileNotFound = 0x80070002u,
         SharingViolation = 0x80070020u,
         AlreadyExists = 0x800700B7u,
+        InvalidData = 0x8007000Du,
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the web server's configuration system (applicationHost.config), compiled into the
 // program: the admin manager over the applicationHost.config XML file, typed by the schema
 // files of the schema folder. A section read at MACHINE/WEBROOT/APPHOST/<site>[/<app>] is merged
-// over the levels above it (<location path=...> elements); writes go to its own level.
+// over the levels above it (<location path=...> elements, and the web.config files of the site's
+// folders); writes go to its own level.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Interop.MetadataAccess;
 
@@ -96,10 +98,67 @@ namespace AppHostAdmin
                 {
                     inherited.Add(level);
                 }
+                AddWebConfigSection(string.Join("/", parts, 0, i), sectionName, inherited);
+            }
+            if (parts.Length > 0)
+            {
+                AddWebConfigSection(location, sectionName, inherited);
             }
             XmlElement own = FindLocation(location);
             own = own == null ? null : FindSection(own, sectionName);
             return new ConfigElement(this, sectionName, GetSchema(sectionName), inherited, own, () => EnsureSection(EnsureLocation(location), sectionName));
+        }
+
+        /// <summary>
+        /// The section of the web.config file in the physical folder of a site path ("Site A" or
+        /// "Site A/app"), when there is one: the configuration system reads it below the server's
+        /// levels.
+        /// </summary>
+        private void AddWebConfigSection(string path, string sectionName, List<XmlElement> levels)
+        {
+            string folder = path.Length == 0 ? null : PhysicalPathOf(path);
+            string file = folder == null ? null : Path.Combine(folder.Replace('\\', Path.DirectorySeparatorChar), "web.config");
+            if (file != null && File.Exists(file))
+            {
+                XmlDocument webConfig = new XmlDocument();
+                webConfig.XmlResolver = null;
+                webConfig.Load(file);
+                XmlElement section = FindSection(webConfig.DocumentElement, sectionName);
+                if (section != null)
+                {
+                    levels.Add(section);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The physical folder of "Site A/app/dir": the physical path of the virtual directory of the
+        /// application that holds it (the longest matching paths), environment variables expanded,
+        /// with the rest of the path below it; null when the site is not configured.
+        /// </summary>
+        private string PhysicalPathOf(string path)
+        {
+            string[] parts = path.Split(new[] { '/' }, 2);
+            string rest = parts.Length > 1 ? "/" + parts[1] : "/";
+            XmlElement sites = FindSection(_document.DocumentElement, "system.applicationHost/sites");
+            XmlElement site = sites == null ? null : sites.ChildNodes.OfType<XmlElement>().FirstOrDefault(e => e.Name == "site" && string.Equals(e.GetAttribute("name"), parts[0], StringComparison.OrdinalIgnoreCase));
+            XmlElement application = site == null ? null : LongestMatch(site, "application", rest);
+            string appPath = application == null ? null : application.GetAttribute("path").TrimEnd('/');
+            XmlElement directory = application == null ? null : LongestMatch(application, "virtualDirectory", rest.Substring(appPath.Length));
+            if (directory == null)
+            {
+                return null;
+            }
+            string below = rest.Substring(appPath.Length + directory.GetAttribute("path").TrimEnd('/').Length).Trim('/');
+            string physicalPath = Environment.ExpandEnvironmentVariables(directory.GetAttribute("physicalPath"));
+            return below.Length == 0 ? physicalPath : physicalPath.TrimEnd('\\', '/') + "/" + below;
+        }
+
+        private static XmlElement LongestMatch(XmlElement parent, string name, string path)
+        {
+            return parent.ChildNodes.OfType<XmlElement>()
+                .Where(e => e.Name == name && (path + "/").StartsWith(e.GetAttribute("path").TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(e => e.GetAttribute("path").Length).FirstOrDefault();
         }
 
         internal static string ToLocationPath(string configPath)

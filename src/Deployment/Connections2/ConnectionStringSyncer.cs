@@ -22,6 +22,7 @@ using Discovery;
 using Elements2;
 using Limits;
 using Markers2;
+using Model.KindCodes;
 using Options.Flags;
 using ParameterItems;
 using Phases;
@@ -31,6 +32,20 @@ using WebDeployment.Store;
 using XmlUtilities;
 using an;
 using kl;
+using aag;
+using fy;
+using fz;
+using hz;
+using Interop.MetadataAccess;
+using pb;
+using vr;
+using wp;
+using xj;
+using it;
+using g;
+using ip;
+using rk;
+using SqlEscaping;
 
 namespace Deployment.Connections2
 {
@@ -205,7 +220,7 @@ namespace Deployment.Connections2
         /// </summary>
         internal void EnsureAppDataAcl()
         {
-            if (Directory.Exists(DeployStore.AppDataPhysicalPath))
+            if (System.IO.Directory.Exists(DeployStore.AppDataPhysicalPath))
             {
                 DiscoveryResources resources = Store;
                 ProviderSettings settings;
@@ -278,10 +293,10 @@ namespace Deployment.Connections2
             List<DiscoveryEntry> destiObjects = new List<DiscoveryEntry>();
             try
             {
-                if (Directory.Exists(DeployStore.AppDataPhysicalPath))
+                if (System.IO.Directory.Exists(DeployStore.AppDataPhysicalPath))
                 {
                     // Get all file names under the App_Data folder
-                    string[] fileNames = Directory.GetFiles(DeployStore.AppDataPhysicalPath, SdfSearchPattern, SearchOption.AllDirectories);
+                    string[] fileNames = System.IO.Directory.GetFiles(DeployStore.AppDataPhysicalPath, SdfSearchPattern, SearchOption.AllDirectories);
                     string connStr = "Data source={0}";
                     foreach (string path in fileNames)
                     {
@@ -445,8 +460,8 @@ namespace Deployment.Connections2
                         // placeholders filled in is equivalent to the input; in every case the
                         // provider kind must also agree.
                         if (MatchesSource(filePattern, valueKind, match, template, bag.Sources, out matchingSource) ||
-                            ParseHelpers.AreEquivalent(webConfigObject.Value, inputString) ||
-                            ParseHelpers.AreEquivalent(webconfigCsName, inputString))
+                            ParseHelpers.ConnectionStringsEqual(webConfigObject.Value, inputString) ||
+                            ParseHelpers.ConnectionStringsEqual(webconfigCsName, inputString))
                         {
                             if (bag.ProviderKind == connectionForType)
                             {
@@ -546,7 +561,7 @@ namespace Deployment.Connections2
                     {
                         DeploymentOptions options = new DeploymentOptions();
                         options.ExtraParameters.ApplicationHostConfigPath = DeployStore.DefinitionManager.AppHostConfigPath;
-                        options.ExtraParameters.RootWebConfigPath = DeployStore.DefinitionManager.RootWebConfigPath;
+                        options.ExtraParameters.WebServerDirectory = DeployStore.DefinitionManager.WebServerDirectory;
                         using (ExpansionContext context = new ExpansionContext(options, null))
                         {
                             ConfigurationHost host = ConfigurationHost.GetInstance(context);
@@ -585,7 +600,7 @@ namespace Deployment.Connections2
                                         // instead of failing the whole section.
                                         filePattern = "\\\\web\\.config$";
                                     }
-                                    collection = section.Collection;
+                                    collection = section.OwnerNode;
                                     for (int i = 0; i < collection.Count; i++)
                                     {
                                         element = collection[i];
@@ -601,7 +616,7 @@ namespace Deployment.Connections2
                                     // configuration system cannot read directly, so it is reread
                                     // through the ASP.NET configuration API; other COM errors go
                                     // to the outer handler and are recorded.
-                                    if (ComErrorHelper.HasErrorCode(comException, NativeErrorCode.InvalidData))
+                                    if (ComErrorHelper.HResultEquals(comException, NativeErrorCode.InvalidData))
                                     {
                                         connectionStrings = ReadProtectedConnectionStrings();
                                     }
@@ -621,17 +636,17 @@ namespace Deployment.Connections2
                                 // earlier ones were overwritten in the loop.
                                 if (section != null)
                                 {
-                                    Marshal.ReleaseComObject(section);
+                                    ComObjects.Release(section);
                                     section = null;
                                 }
                                 if (collection != null)
                                 {
-                                    Marshal.ReleaseComObject(collection);
+                                    ComObjects.Release(collection);
                                     collection = null;
                                 }
                                 if (element != null)
                                 {
-                                    Marshal.ReleaseComObject(element);
+                                    ComObjects.Release(element);
                                     element = null;
                                 }
                             }
@@ -649,7 +664,7 @@ namespace Deployment.Connections2
                 // error was recorded instead of thrown.
                 if (document != null)
                 {
-                    Marshal.ReleaseComObject(document);
+                    ComObjects.Release(document);
                     document = null;
                 }
             }
@@ -1417,11 +1432,11 @@ namespace Deployment.Connections2
                                     resolved = true;
                                     // resolved was just set to true, so each extracted source is
                                     // created as resolved.
-                                    DatabaseSource source = new DatabaseSource(extracted.Key, matchedRule.Match, parameter.DefaultValue, valueKind, !resolved, matchedRule.Scope);
+                                    DatabaseSource source = new DatabaseSource(extracted.Name, matchedRule.Match, parameter.DefaultValue, valueKind, !resolved, matchedRule.Scope);
                                     source.Value = extracted.Value;
                                     // Names that were resolved are removed, so only the remaining
                                     // names get placeholder sources after the loop.
-                                    RemoveName(ref names, extracted.Key);
+                                    RemoveName(ref names, extracted.Name);
                                     sources.Add(source);
                                 }
                             }
@@ -1500,7 +1515,7 @@ namespace Deployment.Connections2
             {
                 if (property != null)
                 {
-                    Marshal.ReleaseComObject(property);
+                    ComObjects.Release(property);
                 }
             }
             return value;
@@ -1580,7 +1595,7 @@ namespace Deployment.Connections2
 
         private static List<string> CollectPaths(SyncItem item, List<string> paths)
         {
-            paths.Add(item.Path);
+            paths.Add(item.ProviderPath);
             foreach (SyncItem child in item.GetChildren())
             {
                 // Each child is disposed as soon as its subtree has been walked.
@@ -1611,7 +1626,7 @@ namespace Deployment.Connections2
                 {
                     foreach (string path in CollectPaths(root, paths))
                     {
-                        if (regex.IsMatch(path))
+                        if (path != null && regex.IsMatch(path.Replace('/', '\\')))
                         {
                             matchingFiles.Add(path);
                         }

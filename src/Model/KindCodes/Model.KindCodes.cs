@@ -7,6 +7,8 @@ namespace Model.KindCodes
     {
         File = 0,
         Directory = 1,
-        Link = 2
+        Link = 2,
+        XPath = 3,
+        Regex = 4
     }
 }

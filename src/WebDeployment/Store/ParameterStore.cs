@@ -7,7 +7,6 @@ namespace WebDeployment.Store
     using System.Text;
     using System.Xml;
     using aag;
-    using al;
     using an;
     using hf;
     using hz;
@@ -22,6 +21,7 @@ namespace WebDeployment.Store
     using vr;
     using wp;
     using xj;
+    using SqlEscaping;
     using App.Regex;
     using DatabaseDiscovery;
     using Deployment.Connections2;
@@ -194,7 +194,7 @@ namespace WebDeployment.Store
         public bool TryGetSetting(string providerName, string path, out ProviderSettings settings)
         {
             string ignored;
-            if (DeployContext.Store.TryGetSetting(providerName, path, out settings, out ignored))
+            if (DeployContext.Store.TryFindResource(providerName, path, out settings, out ignored))
             {
                 return true;
             }
@@ -267,7 +267,7 @@ namespace WebDeployment.Store
                 ConfigFileTransaction target;
                 if (TryGetProvider(path, out target))
                 {
-                    string parameterEntryKey = DeployContext.Store.ComposeKey(provider, key);
+                    string parameterEntryKey = DeployContext.Store.GetResourcePath(provider, key);
                     target.SetWebValue(parameterEntryKey, value);
                 }
             }
@@ -295,13 +295,13 @@ namespace WebDeployment.Store
                         }
                         else
                         {
-                            if (entry.ProviderSettings != null)
+                            if (entry.Settings != null)
                             {
-                                entry.ProviderSettings.Path = entryValue;
+                                entry.Settings.Path = entryValue;
                             }
                             entry.Value = entryValue;
                         }
-                        target.RemoveWebItem(entry);
+                        target.ReplaceWebItem(entry);
                     }
                     DeployContext.RefreshEntryValues(path);
                 }
@@ -330,7 +330,7 @@ namespace WebDeployment.Store
                     {
                         entry.Value = parameter.Value;
                     }
-                    target.RemoveWebItem(entry);
+                    target.ReplaceWebItem(entry);
                     DeployContext.RefreshEntryValues(path);
                 }
             }
@@ -359,12 +359,12 @@ namespace WebDeployment.Store
                         foreach (DatabaseSource source in database.Sources)
                         {
                             string parameterValue;
-                            if (ParseHelpers.TryMergeConnectionString(source.ParameterName, database.ParamValue, remoteConnectionString, out parameterValue))
+                            if (ParseHelpers.TryExtractValue(source.Name, database.ParamValue, remoteConnectionString, out parameterValue))
                             {
-                                target.SetWebValue(source.ParameterName, parameterValue);
+                                target.SetWebValue(source.Name, parameterValue);
 
                                 string pairedName;
-                                if (PairedNames.TryGetValue(source.ParameterName, out pairedName))
+                                if (PairedNames.TryGetValue(source.Name, out pairedName))
                                 {
                                     target.SetWebValue(pairedName, parameterValue);
                                 }
@@ -400,7 +400,7 @@ namespace WebDeployment.Store
 
                         if (database.Sources.Count == 1 && database.ElementId != null)
                         {
-                            target.SetWebValue(database.Sources[0].ParameterName, database.ElementId);
+                            target.SetWebValue(database.Sources[0].Name, database.ElementId);
                         }
                     }
                 }
@@ -424,7 +424,7 @@ namespace WebDeployment.Store
                 ConfigFileTransaction target;
                 if (TryGetProvider(path, out target))
                 {
-                    DeployContext.Store.SetDirective(provider, key, name, value);
+                    DeployContext.Store.SetResourceValue(provider, key, name, value);
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace WebDeployment.Store
                 ConfigFileTransaction target;
                 if (TryGetProvider(path, out target))
                 {
-                    foreach (ParameterItem item in DeployContext.Store.GetItems<ParameterItem>())
+                    foreach (ParameterItem item in DeployContext.Store.ResourcesOf<ParameterItem>())
                     {
                         target.SetWebValue(item.Value, appPath);
                     }
@@ -512,7 +512,7 @@ namespace WebDeployment.Store
                 }
                 catch (IOException exception)
                 {
-                    if (!ComErrorHelper.IsHResult(exception, NativeErrorCode.AlreadyExists))
+                    if (!ComErrorHelper.HResultEquals(exception, NativeErrorCode.AlreadyExists))
                     {
                         throw;
                     }
@@ -635,12 +635,12 @@ namespace WebDeployment.Store
                                 providerPath = match;
                                 if (DeploymentProviderRegistry.IsDatabaseProvider(providerName))
                                 {
-                                    match = SqlScriptEscaper.EscapeValue(match);
+                                    match = SqlScriptEscaper.Escape(match);
                                     if (providerName.Equals("dbFullSql", StringComparison.OrdinalIgnoreCase))
                                     {
                                         try
                                         {
-                                            match = SqlScriptEscaper.EscapeFullSql(match);
+                                            match = SqlScriptEscaper.EscapeSql(match);
                                         }
                                         catch (ArgumentException exception)
                                         {
@@ -724,10 +724,10 @@ namespace WebDeployment.Store
                     string sourceName = null;
                     foreach (DatabaseSource source in database.Sources)
                     {
-                        string sourceValue = parameters[source.ParameterName].Value;
+                        string sourceValue = parameters[source.Name].Value;
                         if (HasDataDirectory(sourceValue))
                         {
-                            sourceName = source.ParameterName;
+                            sourceName = source.Name;
                             break;
                         }
                     }

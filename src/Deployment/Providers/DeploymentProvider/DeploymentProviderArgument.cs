@@ -18,6 +18,25 @@ namespace Deployment.Providers.DeploymentProvider
         private string paramName;
         private string paramValue;
 
+        internal DeploymentProviderArgument(string name, string value, TimeoutLimit provider)
+            : base(name, zs.ResourceType.PackageFile)
+        {
+            paramName = name;
+            paramValue = value;
+            providerKind = provider;
+        }
+
+        /// <summary>
+        /// A PackageFile resource of discovery.xml: its id, parameterName, defaultValue and
+        /// deploymentProvider.
+        /// </summary>
+        internal DeploymentProviderArgument(System.Xml.XPath.XPathNavigator resource)
+            : this(resource.GetAttribute("parameterName", string.Empty), resource.GetAttribute(DefaultValueName, string.Empty),
+                   DeployUtilities.ProviderUtilities.ParseProviderKindOrDefault(resource.GetAttribute(DeploymentProviderName, string.Empty)))
+        {
+            Name = resource.GetAttribute("id", string.Empty);
+        }
+
         /// <summary>
         /// Succeeds only when a transaction is given, the parameter name is non-empty, and the
         /// matching entry has settings.
