@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml;
+using System.Xml.XPath;
 using Microsoft.Win32;
 using Xunit;
 
@@ -95,20 +98,66 @@ namespace Tests
         }
 
         [Fact]
-        public void TheWholeConfigurationThroughAPackageRestoresItsDeclarationsEntriesAndLocations()
+        public void TheWholeConfigurationThroughAPackageRestoresItsEntriesAndTheDeclarationsTheSchemaSectionRuleAllows()
         {
             string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
             EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=", "-dest:package=" + P("w.zip"));
-            File.WriteAllText(file, File.ReadAllText(file).Replace("<section name=\"defaultDocument\" />", "")
-                .Replace("DefaultAppPool\" />", "Other\" />").Replace("enabled=\"false\"", "enabled=\"true\""));
+            string original = File.ReadAllText(file);
+            string changed = original.Replace("<section name=\"defaultDocument\" />", "").Replace("DefaultAppPool\" />", "Other\" />");
+            File.WriteAllText(file, changed.Substring(0, changed.IndexOf("<location")) + "</configuration>");
 
+            // A declaration the rule's sectionList does not name is held back, and so is the
+            // content of a section the destination does not declare.
             EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig=");
             XmlDocument document = new XmlDocument();
             document.Load(file);
-            Assert.NotNull(document.SelectSingleNode("//sectionGroup[@name='system.webServer']/section[@name='defaultDocument']"));
+            Assert.Null(document.SelectSingleNode("//section[@name='defaultDocument']"));
             Assert.Equal("DefaultAppPool", document.SelectSingleNode("//applicationPools/add/@name").Value);
             Assert.Equal(1, document.SelectNodes("//applicationPools/add").Count);
+            Assert.NotNull(document.SelectSingleNode("//location[@path='Site A']"));
+            Assert.Null(document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument"));
+
+            // Named in sectionList, a declaration the schema defines comes back, and its content with it.
+            WithRules("<rule name='SchemaSection'><sectionList><add name='^system\\.webServer/'/></sectionList></rule>",
+                () => EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig="));
+            document.Load(file);
+            Assert.NotNull(document.SelectSingleNode("//sectionGroup[@name='system.webServer']/section[@name='defaultDocument']"));
             Assert.Equal("false", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        [Fact]
+        public void AppHostSchemaSyncCopiesOnlyTheSchemaFilesTheSchemaListNames()
+        {
+            string mine = P("win", "system32", "inetsrv", "config", "schema", "my_schema.xml");
+            File.WriteAllText(mine, "<configSchema><sectionSchema name=\"my.section\" /></configSchema>");
+            EngineTests.Run(0, "-verb:sync", "-source:appHostSchema", "-dest:package=" + P("s.zip"));
+            File.Delete(mine);
+
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostSchema");
+            Assert.False(File.Exists(mine));
+            WithRules("<rule name='SchemaSection'><schemaList><add name='my_schema'/></schemaList></rule>",
+                () => EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostSchema"));
+            Assert.True(File.Exists(mine));
+        }
+
+        /// <summary>
+        /// Runs the action with the settings file's rules section replaced by the given rules.
+        /// </summary>
+        internal static void WithRules(string rules, Action action)
+        {
+            FieldInfo field = typeof(ip.DeploymentProviderRegistry).GetField("_rules", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = field.GetValue(null);
+            XPathNavigator navigator = new XPathDocument(new StringReader("<rules>" + rules + "</rules>")).CreateNavigator();
+            navigator.MoveToFirstChild();
+            field.SetValue(null, navigator);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                field.SetValue(null, saved);
+            }
         }
 
         [Fact]
@@ -136,6 +185,54 @@ namespace Tests
         public void AppHostSchemaListsTheSchemaFiles()
         {
             Assert.Contains("filePath AppHostAdmin_schema.xml", EngineTests.Run(0, "-verb:dump", "-source:appHostSchema"));
+        }
+
+        [Fact]
+        public void WebServerListsEachPartAndAPackageOfItHoldsTheSameObjects()
+        {
+            string dump = EngineTests.Run(0, "-verb:dump", "-source:webServer");
+            foreach (string part in new[] { "certStoreSettings ", "appHostSchema", "filePath AppHostAdmin_schema.xml", "appHostConfig", "site Site A", "serverRegSettings", "rootWebConfig32 /", "machineConfig32 /" })
+            {
+                Assert.Contains("\n" + part, dump);
+            }
+            EngineTests.Run(0, "-verb:sync", "-source:webServer", "-dest:package=" + P("ws.zip"));
+            string stored = EngineTests.Run(0, "-verb:dump", "-source:package=" + P("ws.zip"));
+            // A zip keeps a file's time to two seconds.
+            Assert.Equal(Regex.Replace(dump, "lastWriteTime=\"[^\"]*\"", ""), Regex.Replace(stored, "lastWriteTime=\"[^\"]*\"", ""));
+        }
+
+        [Fact]
+        public void CertStoreSettingsThroughAPackageRestoreItsSecretsEncrypted()
+        {
+            const string Key = @"SOFTWARE\Microsoft\IIS\CentralCertProvider";
+            bool hadKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Key) != null;
+            try
+            {
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
+                {
+                    key.SetValue("Password", Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt("p1")));
+                    key.SetValue("PrivateKeyPassword", Convert.ToBase64String(CertificateProtection.CertificateKeyProtector.Encrypt("p2")));
+                }
+                EngineTests.Run(0, "-verb:sync", "-source:certStoreSettings", "-dest:package=" + P("c.zip"));
+
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key);
+                Assert.Contains("CentralCertStoreNotSupportedError", EngineTests.Run(1, "-verb:sync", "-source:package=" + P("c.zip"), "-dest:certStoreSettings"));
+
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key).Dispose();
+                EngineTests.Run(0, "-verb:sync", "-source:package=" + P("c.zip"), "-dest:certStoreSettings");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Key))
+                {
+                    Assert.Equal("p1", CertificateProtection.CertificateKeyProtector.Decrypt(Convert.FromBase64String((string)key.GetValue("Password"))));
+                    Assert.Equal("p2", CertificateProtection.CertificateKeyProtector.Decrypt(Convert.FromBase64String((string)key.GetValue("PrivateKeyPassword"))));
+                }
+            }
+            finally
+            {
+                if (!hadKey)
+                {
+                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+                }
+            }
         }
 
         [Fact]

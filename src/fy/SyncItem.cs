@@ -24,6 +24,7 @@ namespace fy
         private bool _succeeded = true;
         private Dictionary<string, object> _cache;
         private qk.AccessControlList _parameters;
+        private bool _ownsProvider;
 
         private SyncItem(acp.ProviderBase provider, SyncItem parent)
         {
@@ -47,6 +48,13 @@ namespace fy
         /// starts from.
         /// </summary>
         public static SyncItem Create(acp.ProviderBase provider, bool isRoot)
+        {
+            SyncItem item = Create(provider, (SyncItem)null);
+            item._ownsProvider = isRoot;
+            return item;
+        }
+
+        public static SyncItem Create(acp.ProviderBase provider)
         {
             return Create(provider, (SyncItem)null);
         }
@@ -229,6 +237,15 @@ namespace fy
         }
 
         /// <summary>
+        /// True for an object a package stream numbers as a content root, whose children the
+        /// reader may already hold; no provider here marks one.
+        /// </summary>
+        public bool IsIndexed
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// The place of the object among its siblings, for providers whose children are ordered.
         /// </summary>
         public int Position
@@ -283,7 +300,8 @@ namespace fy
 
         /// <summary>
         /// The children of the object, then those each link extension of the sync's options that
-        /// is not disabled (-enableLink:, -disableLink:, its default) links to it, less those an
+        /// is not disabled (-enableLink:, -disableLink:, its default) links to it (outside a
+        /// package, whose objects hold their linked children already), less those an
         /// enabled skip directive of the sync's options (built-in, settings file, registry) names.
         /// </summary>
         public IEnumerable<SyncItem> GetChildren()
@@ -306,7 +324,7 @@ namespace fy
             }
             foreach (SyncProviders.SyncProviderBase link in Context.ProviderList)
             {
-                if (!link.DisableLink)
+                if (!link.DisableLink && Package == null)
                 {
                     foreach (acp.ProviderBase child in link.GetChildProviders(this, new up.ProviderOptions()))
                     {
@@ -447,7 +465,22 @@ namespace fy
         /// </summary>
         public SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet)
         {
-            SyncContext context = new SyncContext(ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex());
+            ja.NestedProviderInfo remote = destination.Provider as ja.NestedProviderInfo;
+            if (remote != null)
+            {
+                return remote.SyncFrom(this, ruleSet);
+            }
+            return SyncTo(destination, ruleSet, new OffsetTables.IntLongMap(), new SerializedIndex.ObjectIndex(), null, null);
+        }
+
+        /// <summary>
+        /// Syncs as the remote agent does for one pass of a client's sync (passId and sid number
+        /// it in the client's log): the objects whose content the pass lacked are added to
+        /// payloadTable, the content roots left empty to contentRootTable.
+        /// </summary>
+        internal SyncReporting.SyncResults SyncTo(SyncItem destination, Deployment.Sync.SyncRuleSet ruleSet, OffsetTables.IntLongMap payloadTable, SerializedIndex.ObjectIndex contentRootTable, int? passId, string sid)
+        {
+            SyncContext context = new SyncContext(ruleSet, payloadTable, contentRootTable);
             SyncReporting.SyncResults results = context.SyncObject(destination, this);
             destination.Context.ConnectionState.Commit();
             return results;
@@ -477,11 +510,15 @@ namespace fy
         }
 
         /// <summary>
-        /// An object a sync starts from releases what its objects kept in their context (a
-        /// database's connection, temporary files).
+        /// An object a sync starts from releases its provider (a remote agent's answer) and what
+        /// its objects kept in their context (a database's connection, temporary files).
         /// </summary>
         public void Dispose()
         {
+            if (_ownsProvider)
+            {
+                _provider.Dispose();
+            }
             IDisposable context = _parent == null ? _provider.Context as kl.ExpansionContext : null;
             if (context != null)
             {

@@ -17,12 +17,13 @@ namespace hh
 
         /// <summary>
         /// Whether the caller may run the operation of the provider on the path. The command-line
-        /// tool works as its own user and may; under the agent the delegation rules would decide,
-        /// and they are not in the build, so nothing is allowed there.
+        /// tool works as its own user and may; under the agent the delegation rules would decide
+        /// for a remote user, and they are not in the build, so there only a local request (which
+        /// the agent trusts, asking it for no credentials) is allowed.
         /// </summary>
         internal static bool IsOperationAllowed(string providerName, string operation, string path)
         {
-            return !IsEnabled();
+            return !IsEnabled() || (System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Request.IsLocal);
         }
     }
 }

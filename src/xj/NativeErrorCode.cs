@@ -9,5 +9,6 @@ namespace xj
         SharingViolation = 0x80070020u,
         AlreadyExists = 0x800700B7u,
         InvalidData = 0x8007000Du,
+        BadFormat = 0x8007000Bu,
     }
 }
