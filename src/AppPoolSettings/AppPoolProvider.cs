@@ -7,7 +7,7 @@ namespace AppPoolSettings
     /// Remote application-pool provider where recycling, creating, deleting and setting properties
     /// always throw instead of acting.
     /// </summary>
-    internal class AppPoolProvider : i.anj
+    internal class AppPoolProvider : zl.AppPoolManager
     {
         internal AppPoolProvider(string machineName, fz.ConfigurationHost host)
             : base(machineName, host)
@@ -17,7 +17,7 @@ namespace AppPoolSettings
         /// <summary>
         /// The timeout is ignored because the call always fails.
         /// </summary>
-        internal override void RecycleAppPool(lm.Shape appPool, int timeoutMilliseconds)
+        internal override void RecycleAppPool(Shapes.Shape appPool, int timeoutMilliseconds)
         {
             throw new zg.DeployException(
                 Keys.KeyCode.FeatureStoreException,

@@ -30,7 +30,7 @@ namespace AppPools
                 }
                 if (Name.Equals(ManagedPipelineModeKey, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    return typeof(ManagedPipelineMode);
+                    return typeof(PipelineMode);
                 }
                 return typeof(string);
             }

@@ -12,9 +12,9 @@ namespace ApplicationPools
 	/// <summary>
 	/// Resolves and creates metabase-style IIS applications and their pools.
 	/// </summary>
-	internal class AppPoolResolver : ct.arf
+	internal class AppPoolResolver : ct.RuleApplicationHandler
 	{
-		private uj.azo _iisApp;
+		private uj.MetaKeyProvider _iisApp;
 		private string _appPath;
 
 		public AppPoolResolver(SettingsCollection settings, string relativePath, DeploymentContext context)
@@ -24,14 +24,14 @@ namespace ApplicationPools
 
 		protected override string GetClosestApplicationPoolName(out bool isNetVersionEmptyOrNotDefault)
 		{
-			string modifiedRelativePath = this.IISApp.mdy;
+			string modifiedRelativePath = this.IISApp.KeyPath;
 			isNetVersionEmptyOrNotDefault = false;
 
 			// A pool set on the application itself wins. AppIsolated without AppPoolId only marks
 			// the flag and the search goes on upward.
-			if (this.IISApp.ggb())
+			if (this.IISApp.Exists())
 			{
-				foreach (var property in this.IISApp.ggh(false))
+				foreach (var property in this.IISApp.GetAttributes(false))
 				{
 					if (property.Name.Equals("AppPoolId", StringComparison.OrdinalIgnoreCase))
 					{
@@ -56,12 +56,12 @@ namespace ApplicationPools
 			for (int level = pathComponents.Length - 1; level >= 3; --level)
 			{
 				string pathToTest = string.Join("/", pathComponents, 0, level);
-				var iisApp = new uj.azo(mnu, mnv, pathToTest, true);
+				var iisApp = new uj.MetaKeyProvider(Context, Info, pathToTest, true);
 				try
 				{
-					if (iisApp.ggb())
+					if (iisApp.Exists())
 					{
-						foreach (var property in iisApp.ggh(true))
+						foreach (var property in iisApp.GetAttributes(true))
 						{
 							if (property.Name.Equals("AppPoolId", StringComparison.OrdinalIgnoreCase))
 							{
@@ -83,10 +83,10 @@ namespace ApplicationPools
 				}
 			}
 
-			throw CreateAppNotFoundException(this.jtt);
+			throw CreateAppNotFoundException(this.ApplicationPath);
 		}
 
-		private static SyncAttribute CreateMetaProperty(uint id, string name, sk.bgt type, uint range, PermissionFlags userDataType, object value)
+		private static SyncAttribute CreateMetaProperty(uint id, string name, sk.MetadataType type, uint range, PermissionFlags userDataType, object value)
 		{
 			return new SyncAttribute(id, type, range, userDataType, value);
 		}
@@ -98,22 +98,22 @@ namespace ApplicationPools
 		{
 			SyncAttribute[] metaProperties = new SyncAttribute[]
                 {
-                    CreateMetaProperty(1002u, "KeyType",     sk.bgt.String, 1u,   PermissionFlags.None,    "IIsWebVirtualDir"),
-                    CreateMetaProperty(2103u, "AppRoot",     sk.bgt.String, 2u,   PermissionFlags.Inherit, this.IISApp.mdy),
-                    CreateMetaProperty(2104u, "AppIsolated", sk.bgt.Dword,  100u, PermissionFlags.Inherit, "2"),
-                    CreateMetaProperty(3001u, "Path",        sk.bgt.String, 2u,   PermissionFlags.Inherit, this.AppPath),
+                    CreateMetaProperty(1002u, "KeyType",     sk.MetadataType.String, 1u,   PermissionFlags.None,    "IIsWebVirtualDir"),
+                    CreateMetaProperty(2103u, "AppRoot",     sk.MetadataType.String, 2u,   PermissionFlags.Inherit, this.IISApp.KeyPath),
+                    CreateMetaProperty(2104u, "AppIsolated", sk.MetadataType.DWord,  100u, PermissionFlags.Inherit, "2"),
+                    CreateMetaProperty(3001u, "Path",        sk.MetadataType.String, 2u,   PermissionFlags.Inherit, this.AppPath),
                 };
 
 			// The sequence runs gfz, then the metadata writes, then ggd, in that order.
-			this.IISApp.gfz();
+			this.IISApp.Add(null, false);
 
 			// Adding every of above 4 properties/keys into IIS
 			foreach (SyncAttribute metaProperty in metaProperties)
 			{
-				this.IISApp.mec.ehz(this.IISApp.mdy, metaProperty);
+				this.IISApp.WriteProperty(metaProperty, false);
 			}
 
-			this.IISApp.ggd();
+			this.IISApp.Save();
 		}
 
 		/// <summary>
@@ -121,9 +121,9 @@ namespace ApplicationPools
 		/// </summary>
 		protected override void DeleteApplication()
 		{
-			if (this.IISApp.ggb())
+			if (this.IISApp.Exists())
 			{
-				foreach (SyncAttribute prop in this.IISApp.ggh(false))
+				foreach (SyncAttribute prop in this.IISApp.GetAttributes(false))
 				{
 					if (prop.Name.Equals("AppPoolId", StringComparison.OrdinalIgnoreCase) ||
 						prop.Name.Equals("AppIsolated", StringComparison.OrdinalIgnoreCase))
@@ -147,13 +147,13 @@ namespace ApplicationPools
 			{
 				if (string.IsNullOrEmpty(this._appPath))
 				{
-					this._appPath = iw.azp.ggs(this.jtt, this.mnu);
+					this._appPath = iw.azp.ggs(this.ApplicationPath, this.Context);
 				}
 				return this._appPath;
 			}
 		}
 
-		private uj.azo IISApp
+		private uj.MetaKeyProvider IISApp
 		{
 			get
 			{
@@ -161,20 +161,20 @@ namespace ApplicationPools
 				{
 					// Paths that start with "/" are taken as metabase paths; any other path is
 					// resolved first and throws when it cannot be resolved.
-					if (this.jtt.StartsWith("/", StringComparison.OrdinalIgnoreCase))
+					if (this.ApplicationPath.StartsWith("/", StringComparison.OrdinalIgnoreCase))
 					{
-						this._iisApp = new uj.azo(this.mnu, this.mnv, this.jtt, false);
+						this._iisApp = new uj.MetaKeyProvider(this.Context, this.Info, this.ApplicationPath, false);
 					}
 					else
 					{
 						string resolvedPath;
-						if (uj.azo.gge(string.Join("/", iw.azp.ggp(this.jtt)), this.mnu, this.mnv, out resolvedPath))
+						if (uj.MetaKeyProvider.TryResolveSitePath(string.Join("/", iw.azp.ggp(this.ApplicationPath)), this.Context, this.Info, out resolvedPath))
 						{
-							this._iisApp = new uj.azo(this.mnu, this.mnv, resolvedPath, false);
+							this._iisApp = new uj.MetaKeyProvider(this.Context, this.Info, resolvedPath, false);
 						}
 						else
 						{
-							throw CreateAppNotFoundException(this.jtt);
+							throw CreateAppNotFoundException(this.ApplicationPath);
 						}
 					}
 				}

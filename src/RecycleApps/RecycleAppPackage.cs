@@ -28,7 +28,7 @@ namespace RecycleApps
         public dd.IManifestObject CreateManifestObject(ProviderInfo settings, ProviderContext source)
         {
             dd.IManifestObject mo = new dd.IManifestObject(settings, RecycleAppPackage.RecycleAppName);
-            mo.iwe = new nb.AttributeData("path", settings.Name);
+            mo.KeyAttribute = new nb.AttributeData("path", settings.Name);
             return mo;
         }
 

@@ -39,7 +39,7 @@ namespace RecycleProviders
         // path (key)
         public override nb.AttributeData CreateKeyAttributeData()
         {
-            return new nb.AttributeData(RecycleAppProvider.PathAttributeName, this.mnv.Name, pe.AttributeKind.Key);
+            return new nb.AttributeData(RecycleAppProvider.PathAttributeName, this.Info.Name, pe.AttributeKind.Key);
         }
 
         /// <summary>
@@ -50,9 +50,9 @@ namespace RecycleProviders
         {
             // When there is a package, only isDest and recycleMode are written; the pool is still
             // resolved, so lookup failures surface here.
-            elements.Add(new nb.AttributeData("isDest", this.mnu.HasPackage));
+            elements.Add(new nb.AttributeData("isDest", this.Context.HasPackage));
             elements.Add(new nb.AttributeData(RecycleAppProvider.RecycleModeAttributeName, this.RecycleMode.ToString(), pe.AttributeKind.DoNotDelete));
-            if (this.mnu.HasPackage)
+            if (this.Context.HasPackage)
             {
                 // Recycling needs the toggle checked here; without it a package target fails with
                 // NeedIIS7ForRecycleApp.
@@ -64,7 +64,7 @@ namespace RecycleProviders
                 return;
             }
 
-            if (!string.IsNullOrEmpty(this.mnv.Name) && rf.FeatureToggles.IsWebServerInstalled)
+            if (!string.IsNullOrEmpty(this.Info.Name) && rf.FeatureToggles.IsWebServerInstalled)
             {
                 string str = this.AppPool;
                 elements.Add(new nb.AttributeData(RecycleAppProvider.AppPoolAttributeName, str, pe.AttributeKind.DoNotDelete));
@@ -94,13 +94,13 @@ namespace RecycleProviders
 
         private Shapes.Shape RecycleMode
         {
-            get { return this.mnv.Target.GetSettingValue<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
+            get { return this.Info.Target.GetSettingValue<Shapes.Shape>(RecycleAppProvider.RecycleModeAttributeName, Shapes.Shape.Default); }
         }
 
         private int Timeout
         {
             // -1 is used when no timeout is set.
-            get { return this.mnv.Target.GetSettingValue<int>("timeout", -1); }
+            get { return this.Info.Target.GetSettingValue<int>("timeout", -1); }
         }
 
         private string AppPool
@@ -117,7 +117,7 @@ namespace RecycleProviders
             {
                 if (this.recyclePool == null)
                 {
-                    this.recyclePool = zl.AppPoolManager.gnk(this.mnv.Name, this.mnu);
+                    this.recyclePool = zl.AppPoolManager.gnk(this.Info.Name, this.Context);
                 }
                 return this.recyclePool;
             }

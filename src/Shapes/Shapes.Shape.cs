@@ -7,5 +7,7 @@ namespace Shapes {
         Round = 1,
         Oval = 2,
         Rectangle = 3,
+        Default = 4,
+        AppPool = 5,
     }
 }

@@ -14,5 +14,15 @@ namespace hh
         {
             return System.Web.Hosting.HostingEnvironment.IsHosted;
         }
+
+        /// <summary>
+        /// The delegated scope a web server change runs in when the program is hosted; the
+        /// command-line tool is never hosted, so there is no scope to enter: null, which a using
+        /// block ends as nothing.
+        /// </summary>
+        internal static System.IDisposable BeginScope(bool silent, string operation, string path, App.Delegation.DelegationContextCache tracer)
+        {
+            return null;
+        }
     }
 }

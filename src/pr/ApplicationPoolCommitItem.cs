@@ -11,7 +11,7 @@ namespace pr
     /// Gathers application and app-pool changes for one deployment context and applies them
     /// together when the archive commits.
     /// </summary>
-    internal class ApplicationPoolCommitItem : zu.ArchiveSessionBase, IDisposable
+    internal class ApplicationPoolCommitItem : Services.CommitOps.ArchiveSessionBase, IDisposable
     {
         private string siteName;
         private Dictionary<string, rm.PersistableWrapper> wrappers;
@@ -42,7 +42,7 @@ namespace pr
             if (commitItem == null)
             {
                 commitItem = new ApplicationPoolCommitItem(context);
-                archive.AddItem(commitItem);
+                archive.Add(commitItem);
                 context.SetValue("ApplicationWrapperCommitItem", commitItem);
             }
 

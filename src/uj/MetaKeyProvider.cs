@@ -75,6 +75,24 @@ namespace uj
         }
 
         /// <summary>
+        /// The key's full path.
+        /// </summary>
+        public string KeyPath
+        {
+            get { return _keyPath; }
+        }
+
+        public bool Exists()
+        {
+            return Store.KeyExists(_keyPath);
+        }
+
+        public void Save()
+        {
+            Store.Save();
+        }
+
+        /// <summary>
         /// Reads the key; a key the metabase does not hold is an error.
         /// </summary>
         public void Load()

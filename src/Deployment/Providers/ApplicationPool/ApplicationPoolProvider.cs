@@ -8,7 +8,6 @@ using Deployment.Session;
 using fy;
 using Keys;
 using ml;
-using mq;
 using ServerConfiguration;
 using zg;
 using zl;
@@ -27,7 +26,7 @@ namespace Deployment.Providers.ApplicationPool
         /// <param name="destination"></param>
         internal static void ApplyApplicationPool(SyncItem changeSet, SyncItem destination)
         {
-            if (changeSet.ProviderName == "createApp")
+            if (changeSet.Name == "createApp")
             {
                 string appPoolName;
                 ConfigurationPaths credentials = changeSet.Context.Credentials;
@@ -37,7 +36,7 @@ namespace Deployment.Providers.ApplicationPool
                     // compared.
                     if (TryGetDestPackageAppPool(changeSet.Attributes, out appPoolName))
                     {
-                        VerifyAppPoolSettings(appPoolName, destination.Attributes, changeSet.Context, changeSet.Path);
+                        VerifyAppPoolSettings(appPoolName, destination.Attributes, changeSet.Context, changeSet.ProviderPath);
                     }
                 }
             }
@@ -48,7 +47,7 @@ namespace Deployment.Providers.ApplicationPool
         /// application pool value, ignoring case; the first mismatch throws and stops further
         /// checks.
         /// </summary>
-        private static void VerifyAppPoolSettings(string appPoolName, AttributeSet destinationAttributes, DeploymentContext context, string appPath)
+        private static void VerifyAppPoolSettings(string appPoolName, AttributeCollection destinationAttributes, DeploymentContext context, string appPath)
         {
             List<ConfigAttribute> settings = GetAppPoolSettings(destinationAttributes);
             if (settings.Count > 0)
@@ -70,10 +69,10 @@ namespace Deployment.Providers.ApplicationPool
             }
         }
 
-        private static bool TryGetDestPackageAppPool(AttributeSet attributes, out string appPoolName)
+        private static bool TryGetDestPackageAppPool(AttributeCollection attributes, out string appPoolName)
         {
             ConfigAttribute appPool;
-            if (attributes.TryGetAttribute("applicationPool", out appPool) && !string.IsNullOrEmpty(appPool.GetValue<string>()))
+            if (attributes.TryGetValue("applicationPool", out appPool) && !string.IsNullOrEmpty(appPool.GetValue<string>()))
             {
                 appPoolName = appPool.GetValue<string>();
                 return true;
@@ -86,13 +85,13 @@ namespace Deployment.Providers.ApplicationPool
         /// Walks the known pool setting names in their fixed order and keeps those present with a
         /// non-empty value, so empty values never cause a mismatch.
         /// </summary>
-        private static List<ConfigAttribute> GetAppPoolSettings(AttributeSet attributes)
+        private static List<ConfigAttribute> GetAppPoolSettings(AttributeCollection attributes)
         {
             List<ConfigAttribute> settings = new List<ConfigAttribute>();
             foreach (string settingName in AppPoolSetting.SettingNames)
             {
                 ConfigAttribute setting;
-                if (attributes.TryGetAttribute(settingName, out setting) && !string.IsNullOrEmpty(setting.GetValue<string>()))
+                if (attributes.TryGetValue(settingName, out setting) && !string.IsNullOrEmpty(setting.GetValue<string>()))
                 {
                     settings.Add(setting);
                 }

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Xml;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The application and pool jobs of dorvodex, run through Main over an applicationHost.config
+    /// (web server 10) or a MetaBase.xml (web server 6) in a folder WINDIR points at.
+    /// </summary>
+    [Collection("Registry")]
+    public class AppPoolJobTests : IDisposable
+    {
+        private const string InetStp = @"SOFTWARE\Microsoft\InetStp";
+        private const string AppHostConfig =
+            "<configuration><configSections><sectionGroup name=\"system.applicationHost\"><section name=\"sites\" /><section name=\"applicationPools\" /></sectionGroup></configSections>"
+            + "<system.applicationHost><applicationPools><add name=\"DefaultAppPool\" managedRuntimeVersion=\"v4.0\" /></applicationPools>"
+            + "<sites><site name=\"Site A\" id=\"1\"><application path=\"/\" applicationPool=\"DefaultAppPool\">"
+            + "<virtualDirectory path=\"/\" physicalPath=\"{0}\" /></application></site></sites></system.applicationHost></configuration>";
+
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+        private readonly string _windir = Environment.GetEnvironmentVariable("WINDIR");
+
+        public AppPoolJobTests()
+        {
+            string config = P("win", "system32", "inetsrv", "config");
+            Directory.CreateDirectory(Path.Combine(config, "schema"));
+            Directory.CreateDirectory(P("www"));
+            File.WriteAllText(P("www", "index.html"), "hello");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppHostAdmin_schema.xml"), Path.Combine(config, "schema", "AppHostAdmin_schema.xml"));
+            File.WriteAllText(ConfigFile, string.Format(AppHostConfig, P("www")));
+            Environment.SetEnvironmentVariable("WINDIR", P("win"));
+            SetWebServerVersion(10);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("WINDIR", _windir);
+            SetWebServerVersion(0);
+            Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// Writes the web server's version into its setup key (0: none) and drops the values the
+        /// program keeps of it for the run.
+        /// </summary>
+        private static void SetWebServerVersion(int majorVersion)
+        {
+            if (majorVersion == 0)
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(InetStp, false);
+            }
+            else
+            {
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(InetStp))
+                {
+                    key.SetValue("MajorVersion", majorVersion, RegistryValueKind.DWord);
+                }
+            }
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            typeof(App.IisVersions.IisVersionChecks).GetField("s_iisMajorVersion", flags).SetValue(null, null);
+            typeof(rf.FeatureToggles).GetField("_isWebServerInstalled", flags).SetValue(null, null);
+        }
+
+        private string P(params string[] parts)
+        {
+            return Path.Combine(_root, Path.Combine(parts));
+        }
+
+        private string ConfigFile
+        {
+            get { return P("win", "system32", "inetsrv", "config", "applicationHost.config"); }
+        }
+
+        private XmlDocument Config()
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(ConfigFile);
+            return document;
+        }
+
+        [Fact]
+        public void CreateAppAddsTheApplicationWithItsParentsPoolOnce()
+        {
+            Assert.Contains("objectsUpdated=\"1\"", EngineTests.Run(0, "-verb:sync", "-source:createApp", "-dest:createApp=Site A/app"));
+            XmlElement application = (XmlElement)Config().SelectSingleNode("//site[@name='Site A']/application[@path='/app']");
+            Assert.Equal("DefaultAppPool", application.GetAttribute("applicationPool"));
+            Assert.Equal(P("www") + "\\app", application.SelectSingleNode("virtualDirectory[@path='/']/@physicalPath").Value);
+
+            Assert.Contains("appExists=\"True\"", EngineTests.Run(0, "-verb:dump", "-source:createApp=Site A/app"));
+            Assert.Contains("objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:createApp", "-dest:createApp=Site A/app"));
+            Assert.Equal(2, Config().SelectNodes("//application").Count);
+        }
+
+        [Fact]
+        public void CreateAppRefusesPoolSettingsThatDifferFromTheClosestPools()
+        {
+            EngineTests.Run(1, "-verb:sync", "-source:createApp,managedRuntimeVersion=v9.9", "-dest:createApp=Site A/app");
+            Assert.Null(Config().SelectSingleNode("//application[@path='/app']"));
+            EngineTests.Run(0, "-verb:sync", "-source:createApp,managedRuntimeVersion=v4.0", "-dest:createApp=Site A/app");
+            Assert.NotNull(Config().SelectSingleNode("//application[@path='/app']"));
+        }
+
+        [Fact]
+        public void CreateAppUnderWebServer6AddsTheMetabaseKey()
+        {
+            SetWebServerVersion(6);
+            string metabase = P("win", "system32", "inetsrv", "MetaBase.xml");
+            File.WriteAllText(metabase, "<metabase><key path='/LM/W3SVC'><property id='9101' ut='1' attr='1' dt='2' data='DefaultAppPool'/></key>"
+                + "<key path='/LM/W3SVC/1'><property id='1015' ut='1' attr='0' dt='2' data='Default Web Site'/></key>"
+                + "<key path='/LM/W3SVC/1/ROOT'><property id='3001' ut='2' attr='1' dt='2' data='/srv/a'/></key></metabase>");
+
+            EngineTests.Run(0, "-verb:sync", "-source:createApp", "-dest:createApp=Default Web Site/app");
+            XmlDocument document = new XmlDocument();
+            document.Load(metabase);
+            XmlNode key = document.SelectSingleNode("//key[@path='/LM/W3SVC/1/ROOT/app']");
+            Assert.Equal("/LM/W3SVC/1/ROOT/app", key.SelectSingleNode("property[@id='2103']/@data").Value);
+            Assert.Equal("/srv/a\\app", key.SelectSingleNode("property[@id='3001']/@data").Value);
+            Assert.Contains("applicationPool=\"DefaultAppPool\" appExists=\"True\"", EngineTests.Run(0, "-verb:dump", "-source:createApp=Default Web Site/app"));
+        }
+
+        [Fact]
+        public void RecycleAppShowsThePoolAndRecyclesIt()
+        {
+            Assert.Contains("appPool=\"DefaultAppPool\" appPoolState=\"Started\" workerProcesses=\"1\"", EngineTests.Run(0, "-verb:dump", "-source:recycleApp=Site A"));
+            EngineTests.Run(0, "-verb:sync", "-source:recycleApp", "-dest:recycleApp=Site A,recycleMode=AppPool");
+            EngineTests.Run(0, "-verb:sync", "-source:recycleApp=Site A", "-dest:auto");
+            XmlDocument state = new XmlDocument();
+            state.Load(P("win", "system32", "inetsrv", "config", "appPoolState.xml"));
+            Assert.Equal("2", state.SelectSingleNode("//pool[@name='DefaultAppPool']/@recycles").Value);
+        }
+
+        [Fact]
+        public void RecycleAppFailsOnAStoppedOrUnknownPool()
+        {
+            string stateFile = P("win", "system32", "inetsrv", "config", "appPoolState.xml");
+            File.WriteAllText(stateFile, "<appPools><pool name='DefaultAppPool' state='Stopped'/></appPools>");
+            EngineTests.Run(1, "-verb:sync", "-source:recycleApp", "-dest:recycleApp=Site A");
+            Assert.DoesNotContain("recycles", File.ReadAllText(stateFile));
+
+            File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("applicationPool=\"DefaultAppPool\"", "applicationPool=\"Missing\""));
+            EngineTests.Run(1, "-verb:dump", "-source:recycleApp=Site A");
+        }
+    }
+}
