@@ -143,5 +143,23 @@ namespace Tests
             File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("applicationPool=\"DefaultAppPool\"", "applicationPool=\"Missing\""));
             EngineTests.Run(1, "-verb:dump", "-source:recycleApp=Site A");
         }
+
+        [Fact]
+        public void AppPoolConfigAddsThePoolWithTheSameAttributesAndThePoolAttributeProvidersSetOne()
+        {
+            File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("managedRuntimeVersion=\"v4.0\"", "managedRuntimeVersion=\"v2.0\""));
+            EngineTests.Run(0, "-verb:sync", "-source:appPoolConfig=DefaultAppPool", "-dest:appPoolConfig=PoolB");
+            XmlElement pool = (XmlElement)Config().SelectSingleNode("//applicationPools/add[@name='PoolB']");
+            Assert.Equal("v2.0", pool.GetAttribute("managedRuntimeVersion"));
+            Assert.Equal("Integrated", pool.GetAttribute("managedPipelineMode"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:appPoolPipeline", "-dest:appPoolPipeline=PoolB,PipelineMode=classic");
+            EngineTests.Run(0, "-verb:sync", "-source:appPoolNetFx=PoolB,NetFxVersion=V3.5", "-dest:auto");
+            pool = (XmlElement)Config().SelectSingleNode("//applicationPools/add[@name='PoolB']");
+            Assert.Equal("Classic", pool.GetAttribute("managedPipelineMode"));
+            Assert.Equal("v3.5", pool.GetAttribute("managedRuntimeVersion"));
+            EngineTests.Run(1, "-verb:sync", "-source:appPoolNetFx", "-dest:appPoolNetFx=PoolB,NetFxVersion=v9.9");
+            EngineTests.Run(1, "-verb:sync", "-source:appPoolPipeline", "-dest:appPoolPipeline=NoPool,PipelineMode=Classic");
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Deployment.Session;
 using lb;
-using mnv;
 using Providers4;
 using qv;
 
@@ -22,7 +21,7 @@ namespace AppPoolSettings2
         {
         }
 
-        public override string SettingName
+        public override string ProviderName
         {
             get
             {
@@ -42,12 +41,12 @@ namespace AppPoolSettings2
         {
             get
             {
-                PipelineMode pipelineMode = ProviderConfig.GetSettingValue<PipelineMode>("PipelineMode", PipelineMode.Integrated);
+                PipelineMode pipelineMode = Info.Target.GetSettingValue<PipelineMode>("PipelineMode", PipelineMode.Integrated);
                 return pipelineMode.ToString();
             }
         }
 
-        protected override Dictionary<string, string> ValueMappings
+        protected override Dictionary<string, string> AllowedValues
         {
             get
             {

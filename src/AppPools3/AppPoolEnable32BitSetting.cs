@@ -19,12 +19,12 @@ namespace AppPools3
 
         }
 
-        public override string SettingName
+        public override string ProviderName
         {
             get { return AppPoolEnable32BitKey; }
         }
 
-        protected override string Enable32BitKey
+        protected override string ConfigAttributeName
         {
             get { return "enable32BitAppOnWin64"; }
         }
@@ -33,7 +33,7 @@ namespace AppPools3
         {
             get
             {
-                bool bEnable = mnv.ProviderConfig.GetSettingValue<bool>("Enable32Bit", false);
+                bool bEnable = Info.Target.GetSettingValue<bool>("Enable32Bit", false);
 
                 return bEnable.ToString();
             }

@@ -13,13 +13,13 @@ namespace Deployment.AppPools {
                 return "appPoolNetFx";
             }
         }
-        protected override string DefaultFrameworkVersion {
+        protected override string CurrentValue {
             get {
                 // The configured NetFxVersion setting wins; "v2.0" is used only when it is absent.
-                return mnv.ProviderConfig.GetSettingValue<string>("NetFxVersion", "v2.0");
+                return Info.Target.GetSettingValue<string>("NetFxVersion", "v2.0");
             }
         }
-        protected override string RuntimeVersionKey {
+        protected override string ConfigAttributeName {
             get {
                 return "managedRuntimeVersion";
             }
@@ -28,7 +28,7 @@ namespace Deployment.AppPools {
         /// Built once per instance and then cached. Each known version name maps to itself under a
         /// case-insensitive comparer, so a lookup with any casing returns the canonical spelling.
         /// </summary>
-        protected override System.Collections.Generic.Dictionary<string, string> KnownValues {
+        protected override System.Collections.Generic.Dictionary<string, string> AllowedValues {
             get {
                 if ((this.knownValues == null)) {
                     this.knownValues = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
