@@ -161,5 +161,19 @@ namespace Tests
             EngineTests.Run(1, "-verb:sync", "-source:appPoolNetFx", "-dest:appPoolNetFx=PoolB,NetFxVersion=v9.9");
             EngineTests.Run(1, "-verb:sync", "-source:appPoolPipeline", "-dest:appPoolPipeline=NoPool,PipelineMode=Classic");
         }
+
+        [Fact]
+        public void IisAppCreatesTheApplicationAndCopiesItsFiles()
+        {
+            Directory.CreateDirectory(P("www", "app1", "sub"));
+            File.WriteAllText(P("www", "app1", "sub", "b.txt"), "two");
+            File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("</application>",
+                "</application><application path=\"/app1\" applicationPool=\"DefaultAppPool\"><virtualDirectory path=\"/\" physicalPath=\"" + P("www", "app1") + "\" /></application>"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app2");
+            Assert.Equal("two", File.ReadAllText(P("www", "app2", "sub", "b.txt")));
+            Assert.NotNull(Config().SelectSingleNode("//application[@path='/app2']"));
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app2"));
+        }
     }
 }

@@ -35,33 +35,33 @@ namespace IisProviders2
             // The path is the key attribute on both the outer manifest and createApp, so both
             // match by application path.
             dd.IManifestObject manifest = new dd.IManifestObject(info, IisAppName);
-            manifest.iwe = new nb.AttributeData("path", info.Name, pe.AttributeKind.Key);
+            manifest.KeyAttribute = new nb.AttributeData("path", info.Name, pe.AttributeKind.Key);
             dd.IManifestObject createApp = new dd.IManifestObject("createApp");
-            createApp.iwe = new nb.AttributeData("path", info.Name, pe.AttributeKind.Key);
-            createApp.iwd = "createApp";
+            createApp.KeyAttribute = new nb.AttributeData("path", info.Name, pe.AttributeKind.Key);
+            createApp.TypeName = "createApp";
 
             foreach(string keyName in AppPoolSetting.SettingNames)
             {
                 mf.ComponentSetting appSettings = info.Target[keyName];
                 // Only app pool settings given a value on the target are copied onto createApp;
                 // unset ones are left out.
-                if(appSettings.jkr != null)
+                if(appSettings.Value != null)
                 {
-                    string value = appSettings.jkr.ToString();
-                    createApp.iwf.Add(new nb.AttributeData(keyName, value));
+                    string value = appSettings.Value.ToString();
+                    createApp.Attributes.Add(new nb.AttributeData(keyName, value));
                 }
             }
 
-            createApp.iwh = new ApplicationProvider();
-            manifest.iwg.Add(createApp);
+            createApp.Resolver = new ApplicationProvider();
+            manifest.Children.Add(createApp);
 
             // Content is described by the contentPath provider at the same path, built through the
             // context.
             ProviderSettings ap = new ProviderSettings("contentPath");
             ap.Path = info.Name;
             dd.IManifestObject contentPath = context.CreateManifest(ap);
-            contentPath.iwd = "contentPath";
-            manifest.iwg.Add(contentPath);
+            contentPath.TypeName = "contentPath";
+            manifest.Children.Add(contentPath);
 
             return manifest;
         }

@@ -29,6 +29,14 @@ namespace ct
             get { return "createApp"; }
         }
 
+        /// <summary>
+        /// An application lies at the path of the object it is part of (iisApp).
+        /// </summary>
+        public override string Path
+        {
+            get { return string.Empty; }
+        }
+
         public string ApplicationPath
         {
             get { return _applicationPath; }
