@@ -175,5 +175,21 @@ namespace Tests
             Assert.NotNull(Config().SelectSingleNode("//application[@path='/app2']"));
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app2"));
         }
+
+        [Fact]
+        public void AppHostAuthOverrideWritesTheOverrideAndRefusesAMalformedValue()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Site A;windowsAuthentication=Deny");
+            EngineTests.Run(0, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Site A\\app;anonymousAuthentication=disable");
+            XmlDocument document = Config();
+            Assert.Equal("Deny", document.SelectSingleNode("//location[@path='Site A'][.//windowsAuthentication]/@overrideMode").Value);
+            Assert.Equal("false", document.SelectSingleNode("//location[@path='Site A/app']//anonymousAuthentication/@enabled").Value);
+
+            string before = File.ReadAllText(ConfigFile);
+            Assert.Contains("ApphostAuthOverridePathError", EngineTests.Run(1, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Site A;a;b"));
+            Assert.Contains("ApphostAuthOverrideModes", EngineTests.Run(1, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Site A;windowsAuthentication=Foo"));
+            EngineTests.Run(1, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Nowhere;windowsAuthentication=Deny");
+            Assert.Equal(before, File.ReadAllText(ConfigFile));
+        }
     }
 }

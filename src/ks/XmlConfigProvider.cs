@@ -79,12 +79,14 @@ namespace ks
         {
             if (_children == null)
             {
-                _children = new List<acp.ProviderBase>();
+                // Kept only when every entry's object could be made, so a failure is met again.
+                List<acp.ProviderBase> children = new List<acp.ProviderBase>();
                 foreach (ProviderEntry entry in _entries)
                 {
                     ProviderInfo info = new ProviderInfo(entry.Provider);
-                    _children.Add(info.Application.CreateProvider(info, Context));
+                    children.Add(info.Application.CreateProvider(info, Context));
                 }
+                _children = children;
             }
             return _children;
         }
