@@ -191,5 +191,25 @@ namespace Tests
             EngineTests.Run(1, "-verb:sync", "-source:appHostAuthOverride", "-dest:appHostAuthOverride=Nowhere;windowsAuthentication=Deny");
             Assert.Equal(before, File.ReadAllText(ConfigFile));
         }
+
+        [Fact]
+        public void AppPoolExtensionBringsTheApplicationsPoolAlongUnlessTurnedOff()
+        {
+            string withPool = File.ReadAllText(ConfigFile).Replace("</applicationPools>", "<add name=\"PoolB\" managedRuntimeVersion=\"v4.0\" managedPipelineMode=\"Classic\" /></applicationPools>")
+                .Replace("</application>", "</application><application path=\"/app1\" applicationPool=\"PoolB\"><virtualDirectory path=\"/\" physicalPath=\"" + P("www") + "\" /></application>");
+            File.WriteAllText(ConfigFile, withPool);
+            Assert.Contains("appPoolConfig PoolB managedRuntimeVersion=\"v4.0\" managedPipelineMode=\"Classic\"", EngineTests.Run(0, "-verb:dump", "-source:createApp=Site A/app1"));
+            EngineTests.Run(0, "-verb:sync", "-source:createApp=Site A/app1", "-dest:package=" + P("linked.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:createApp=Site A/app1", "-dest:package=" + P("alone.zip"), "-disableLink:AppPoolExtension");
+            string withoutPool = string.Format(AppHostConfig, P("www"));
+
+            File.WriteAllText(ConfigFile, withoutPool);
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("alone.zip"), "-dest:createApp=Site A/app1");
+            Assert.Null(Config().SelectSingleNode("//applicationPools/add[@name='PoolB']"));
+            File.WriteAllText(ConfigFile, withoutPool);
+
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("linked.zip"), "-dest:createApp=Site A/app1");
+            Assert.Equal("Classic", Config().SelectSingleNode("//applicationPools/add[@name='PoolB']/@managedPipelineMode").Value);
+        }
     }
 }

@@ -91,6 +91,19 @@ namespace ct
             }
         }
 
+        /// <summary>
+        /// An object a link brought along with the source's application (its pool), made here
+        /// unless the destination has it already.
+        /// </summary>
+        public override acp.ProviderBase AddChild(fy.SyncItem source, int position, bool whatIf)
+        {
+            Deployment.Settings.ProviderSettings settings = new Deployment.Settings.ProviderSettings(source.Name);
+            settings.Path = source.KeyAttribute.GetValue<string>();
+            Providers4.ProviderInfo info = new Providers4.ProviderInfo(settings);
+            acp.ProviderBase child = info.Application.CreateProvider(info, Context);
+            return fy.SyncItem.Create(child, (fy.SyncItem)null).Exists ? null : child;
+        }
+
         public override void Delete(bool whatIf)
         {
             if (!whatIf)
