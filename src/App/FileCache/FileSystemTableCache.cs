@@ -40,7 +40,7 @@ namespace App.FileCache
                     System.IO.Directory.CreateDirectory(CacheFolder);
                 }
 
-                Streams.StreamHelper.SaveCompressedObject(this.CacheFilePath, table);
+                global::Streams.StreamHelper.SaveCompressedObject(this.CacheFilePath, table);
             }
         }
 
@@ -53,7 +53,7 @@ namespace App.FileCache
                 {
                     try
                     {
-                        table = (abg.aop<ulong, SettingsModel.SettingsEntry>)Streams.StreamHelper.LoadCompressedObject(CacheFilePath);
+                        table = (abg.aop<ulong, SettingsModel.SettingsEntry>)global::Streams.StreamHelper.LoadCompressedObject(CacheFilePath);
                     }
                     catch (System.Runtime.Serialization.SerializationException)
                     {

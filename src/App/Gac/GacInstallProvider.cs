@@ -166,7 +166,7 @@ namespace App.Gac
                         // file.
                         using (Stream sourceStream = sourceExtendedAttributes.GetStream())
                         {
-                            Streams.StreamHelper.CopyStreamWithBuffer(sourceStream, tempFileStream, this.Context.CopyBuffer);
+                            global::Streams.StreamHelper.CopyStreamWithBuffer(sourceStream, tempFileStream, this.Context.CopyBuffer);
                         }
                     }
 
