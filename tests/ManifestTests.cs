@@ -83,6 +83,7 @@ namespace Tests
                 {
                     key.SetValue("objectName", "filePath");
                     key.SetValue("absPath", System.Text.RegularExpressions.Regex.Escape(P("A", "a.txt")));
+                    key.SetValue("enabled", "true");
                 }
                 EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"));
                 Assert.False(File.Exists(P("E", "a.txt")));

@@ -48,9 +48,9 @@ namespace Tests
 
             string dump = EngineTests.Run(0, "-verb:dump", "-source:metaKey=/LM/W3SVC/1/ROOT");
             Assert.Contains("metaKey /LM/W3SVC/1/ROOT", dump);
-            Assert.Contains("metaProperty Path propertyId=\"3001\" userType=\"2\" attributes=\"Inherit\" dataType=\"String\" value=\"/srv/a\"", dump);
+            Assert.Contains("metaProperty /LM/W3SVC/1/ROOT/Path propertyId=\"3001\" userType=\"2\" attributes=\"Inherit\" dataType=\"String\" value=\"/srv/a\"", dump);
             Assert.Contains("metaKey /LM/W3SVC/1/ROOT/app", dump);
-            Assert.Contains("metaProperty AccessFlags propertyId=\"6016\"", dump);
+            Assert.Contains("metaProperty /LM/W3SVC/1/ROOT/app/AccessFlags propertyId=\"6016\"", dump);
 
             string bySiteName = EngineTests.Run(0, "-verb:dump", "-source:readOnlyMetaKey=Default Web Site/app,MetadataGetInherited=true");
             Assert.Contains("metaKey /LM/W3SVC/1/ROOT/app", bySiteName);
@@ -66,7 +66,7 @@ namespace Tests
 
             Assert.Contains("objectsDeleted=\"1\"", EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/1/ROOT", "-dest:metaKey=/LM/W3SVC/2/ROOT"));
             string dump = EngineTests.Run(0, "-verb:dump", "-source:metaKey=/LM/W3SVC/2/ROOT");
-            Assert.Contains("metaProperty Path propertyId=\"3001\" userType=\"2\" attributes=\"Inherit\" dataType=\"String\" value=\"/srv/a\"", dump);
+            Assert.Contains("metaProperty /LM/W3SVC/2/ROOT/Path propertyId=\"3001\" userType=\"2\" attributes=\"Inherit\" dataType=\"String\" value=\"/srv/a\"", dump);
             Assert.Contains("metaKey /LM/W3SVC/2/ROOT/app", dump);
             Assert.DoesNotContain("old", dump);
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/1/ROOT", "-dest:metaKey=/LM/W3SVC/2/ROOT"));

@@ -376,13 +376,13 @@ namespace IisDependencyChecks {
 
         void ValidateMetaKey(SyncItem obj) {
             // Metabase keys under the FTP service path mean the FTP server is in use.
-            if (obj.Path.StartsWith("/LM/MSFTPSVC", StringComparison.OrdinalIgnoreCase)) {
+            if (obj.ProviderPath.StartsWith("/LM/MSFTPSVC", StringComparison.OrdinalIgnoreCase)) {
                 ComponentMap[FtpServerIndex] = true;
             }
         }
 
         void ValidateMetaProperty(SyncItem obj, SyncItem source) {
-            string objPath = obj.Path;
+            string objPath = obj.ProviderPath;
             // Only W3SVC properties are examined, and the INFO subtree is excluded.
             if (!objPath.StartsWith("/LM/W3SVC", StringComparison.OrdinalIgnoreCase) || objPath.StartsWith("/LM/W3SVC/INFO", StringComparison.OrdinalIgnoreCase)) {
                 return;

@@ -194,10 +194,10 @@ namespace SkipDirectives2
                             using (RegistryKey skipObjectIdKey = rootKey.OpenSubKey(skipObjectId, false))
                             {
                                 StringBuilder regBuilder = new StringBuilder();
-                                // A missing "enabled" value counts as enabled. A value stored with
-                                // a type other than bool, or a non-string value under the string
-                                // names, makes the cast throw.
-                                bool enabled = (bool)skipObjectIdKey.GetValue("enabled", true);
+                                // A missing "enabled" value counts as enabled; the registry holds
+                                // it as a string ("true"/"false") or a number (0 is off). A
+                                // non-string value under the string names makes the cast throw.
+                                bool enabled = Convert.ToBoolean(skipObjectIdKey.GetValue("enabled", true), System.Globalization.CultureInfo.InvariantCulture);
                                 string objectName = (string)skipObjectIdKey.GetValue("objectName", String.Empty);
                                 string absPath = (string)skipObjectIdKey.GetValue("absPath", string.Empty);
                                 string xPath = (string)skipObjectIdKey.GetValue("xPath", string.Empty);

@@ -32,6 +32,14 @@ namespace uj
             return new nb.AttributeData("name", _property.Name);
         }
 
+        /// <summary>
+        /// Its full path is its key's path followed by its name.
+        /// </summary>
+        public override dk.ObjectResolver GetObjectResolver()
+        {
+            return new Deployment.Paths.AbsolutePathProvider();
+        }
+
         public override void GetAttributes(aab.AttributeWriter writer)
         {
             writer.Add(new nb.AttributeData("propertyId", _property.PropertyId.ToString(CultureInfo.InvariantCulture)));
