@@ -211,5 +211,12 @@ namespace Tests
             EngineTests.Run(0, "-verb:sync", "-source:package=" + P("linked.zip"), "-dest:createApp=Site A/app1");
             Assert.Equal("Classic", Config().SelectSingleNode("//applicationPools/add[@name='PoolB']/@managedPipelineMode").Value);
         }
+
+        [Fact]
+        public void ContentExtensionTurnedOnGivesAVirtualDirectoryItsFolder()
+        {
+            Assert.DoesNotContain("index.html", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A"));
+            Assert.Contains("filePath " + P("www", "index.html") + " size=\"5\"", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A", "-enableLink:ContentExtension"));
+        }
     }
 }
