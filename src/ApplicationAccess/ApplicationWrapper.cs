@@ -1,5 +1,5 @@
 using Microsoft.Web.Hosting;
-using yp;
+using Model.NamedSetting;
 
 namespace ApplicationAccess
 {
@@ -18,12 +18,12 @@ namespace ApplicationAccess
             _application = application;
         }
 
-        public string ApplicationName
+        public string Key
         {
             get {return _application.ApplicationName;}
         }
         
-        public string PhysicalPath
+        public string Value
         {
             get { return _application.PhysicalPath; }
             set { _application.PhysicalPath = value; }

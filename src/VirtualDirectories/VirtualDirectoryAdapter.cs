@@ -1,5 +1,5 @@
 using Microsoft.Web.Hosting;
-using ue;
+using Model.PathInfo;
 
 namespace VirtualDirectories
 {
@@ -12,18 +12,18 @@ namespace VirtualDirectories
             _vDir = vDir;
         }
 
-        public string ApplicationName
+        public string SourcePath
         {
             get { return _vDir.ApplicationName; }
         }
 
-        public string PhysicalPath
+        public string TargetPath
         {
             get { return _vDir.PhysicalPath; }
             set { _vDir.PhysicalPath = value; }
         }
 
-        public string VirtualPath
+        public string DisplayPath
         {
             get { return _vDir.VirtualPath; }
         }

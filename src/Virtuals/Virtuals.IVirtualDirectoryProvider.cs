@@ -3,7 +3,7 @@ namespace Virtuals {
     /// This combines the config item collection with enumeration and adds a lookup of the
     /// applications' virtual directories.
     /// </summary>
-    internal interface IVirtualDirectoryProvider : yy.IConfigItemCollection<yp.ConfigItem>, System.Collections.Generic.IEnumerable<yp.ConfigItem>, System.Collections.IEnumerable {
-        System.Collections.Generic.IEnumerable<ue.IVirtualDirectory> GetApplicationsVirtualDirectories();
+    internal interface IVirtualDirectoryProvider : yy.IConfigItemCollection<Model.NamedSetting.ConfigItem>, System.Collections.Generic.IEnumerable<Model.NamedSetting.ConfigItem>, System.Collections.IEnumerable {
+        System.Collections.Generic.IEnumerable<Model.PathInfo.IVirtualDirectory> GetApplicationsVirtualDirectories();
     }
 }

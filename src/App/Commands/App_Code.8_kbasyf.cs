@@ -410,33 +410,3 @@ namespace App.FileSystem
         }
     }
 }
-
-namespace App.Hosting
-{
-    internal class ApplicationCollectionWrapper : IVirtualDirectoryProvider, IConfigItemCollection<ConfigItem>, IEnumerable<ConfigItem>, IEnumerable
-    {
-        private Microsoft.Web.Hosting.ApplicationCollection _applications;
-
-        public ApplicationCollectionWrapper(Microsoft.Web.Hosting.ApplicationCollection applications)
-        {
-            _applications = applications;
-        }
-
-        public IEnumerator<ConfigItem> GetEnumerator()
-        {
-            // Items are copied into a list so the returned enumerator does not read the live
-            // collection.
-            List<ConfigItem> items = new List<ConfigItem>();
-            foreach (Microsoft.Web.Hosting.Application application in _applications)
-            {
-                items.Add(new ApplicationWrapper(application));
-            }
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-    }
-}

@@ -10,14 +10,14 @@ namespace Web.Sites
 		{
 			this.site = site;
 		}
-		public Virtuals.IVirtualDirectoryProvider Applications
+		public Virtuals.IVirtualDirectoryProvider Target
 		{
 			get
 			{
 				return new App.Hosting.ApplicationCollectionWrapper(this.site.Applications);
 			}
 		}
-		public string SiteName
+		public string Label
 		{
 			get
 			{
