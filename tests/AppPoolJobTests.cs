@@ -218,5 +218,18 @@ namespace Tests
             Assert.DoesNotContain("index.html", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A"));
             Assert.Contains("filePath " + P("www", "index.html") + " size=\"5\"", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A", "-enableLink:ContentExtension"));
         }
+
+        [Fact]
+        public void ContentPathLibPutsTheFilesInTheApprootFolderBesideTheSitesFolder()
+        {
+            // The web server keeps its folders in Windows form.
+            File.WriteAllText(ConfigFile, string.Format(AppHostConfig, P("www").Replace('/', '\\')));
+            Directory.CreateDirectory(P("app", "sub"));
+            File.WriteAllText(P("app", "sub", "f.txt"), "content");
+
+            EngineTests.Run(0, "-verb:sync", "-source:contentPathLib=" + P("app"), "-dest:contentPathLib=Site A/lib");
+            Assert.Equal("content", File.ReadAllText(P("approot", "lib", "sub", "f.txt")));
+            EngineTests.Run(1, "-verb:sync", "-source:contentPathLib=" + P("app"), "-dest:contentPathLib=Nowhere");
+        }
     }
 }

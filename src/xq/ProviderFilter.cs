@@ -130,10 +130,16 @@ namespace xq
         /// <summary>
         /// The sub-folders, then the files, each by name; none for a folder that is not there.
         /// </summary>
+        /// <summary>
+        /// Whether the folder's sub-folders and files are its children (they are unless it is
+        /// turned off).
+        /// </summary>
+        internal bool Traverse { get; set; } = true;
+
         public override IEnumerable<acp.ProviderBase> GetChildProviders()
         {
             List<acp.ProviderBase> children = new List<acp.ProviderBase>();
-            if (!kr.DirectoryAccess.Exists(FullPath))
+            if (!Traverse || !kr.DirectoryAccess.Exists(FullPath))
             {
                 return children;
             }

@@ -79,6 +79,16 @@ namespace Deployment.Directory
             EnsureNodeExists(appHostPath, out needEnsureNodeExistsUsingDirOrParentDir);
         }
 
+        /// <summary>
+        /// The object of a node below this one, made from its settings (the name and rule context
+        /// label it).
+        /// </summary>
+        protected ProviderBase AddNode(Deployment.Settings.ProviderSettings settings, string name, RuleContexts.RuleContext ruleContext)
+        {
+            ProviderInfo info = new ProviderInfo(settings);
+            return info.Application.CreateProvider(info, Context);
+        }
+
         protected virtual void EnsureNodeExists(string appHostPath, out bool needEnsureNodeExistsUsingDirOrParentDir)
         {
             needEnsureNodeExistsUsingDirOrParentDir = false;

@@ -153,13 +153,22 @@ namespace Deployment.Providers.ContentPath
         }
 
         /// <summary>
+        /// The approot folder the path maps to (a fully qualified path: that folder) is the
+        /// object's child.
+        /// </summary>
+        public override System.Collections.Generic.IEnumerable<ProviderBase> GetChildProviders()
+        {
+            yield return AddAppRootNode();
+        }
+
+        /// <summary>
         /// Only records whether the incoming item has a dirPath child; no content is written here.
         /// </summary>
         public override void Add(SyncItem listNode, bool continueOnError)
         {
             foreach (var child in listNode.GetChildren())
             {
-                if (child.ProviderName == "dirPath")
+                if (child.Name == "dirPath")
                 {
                     _isContentPath = true;
                 }
@@ -172,7 +181,7 @@ namespace Deployment.Providers.ContentPath
         /// </summary>
         public override ProviderBase AddChild(SyncItem childNode, int childActionMode, bool continueOnError)
         {
-            if (childNode.ProviderName == "dirPath")
+            if (childNode.Name == "dirPath")
                 return AddAppRootNode();
             else
                 return null;
