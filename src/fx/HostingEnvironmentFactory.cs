@@ -21,6 +21,15 @@ namespace fx
                 applySlotOnRoot = false;
                 return path;
             }
+
+            /// <summary>
+            /// A site slot's pool is the agent's to know: the objects that ask for it run on the
+            /// agent's side, where the sites are.
+            /// </summary>
+            public System.Security.Principal.IdentityReference GetAppPoolIdentity(string siteSlotId)
+            {
+                throw new System.NotSupportedException();
+            }
         }
     }
 }

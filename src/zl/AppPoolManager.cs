@@ -1,4 +1,5 @@
 using System;
+using System.Security.Principal;
 using ComMetadata;
 using Deployment.Resources;
 using Deployment.Session;
@@ -15,7 +16,7 @@ namespace zl
     /// properties, a pool name. The running pools are the worker processes' stand-in
     /// (WorkerProcesses.PoolStateStore, a file beside applicationHost.config).
     /// </summary>
-    internal class AppPoolManager : IDisposable
+    internal partial class AppPoolManager : IDisposable
     {
         private readonly string _machineName;
         private readonly fz.ConfigurationHost _host;
@@ -41,6 +42,40 @@ namespace zl
         internal static AppPoolManager Get(string path, DeploymentContext context, bool readOnly)
         {
             return Open(path, context);
+        }
+
+        /// <summary>
+        /// The manager of the path for setAcl; an unknown site is an error (UnknownSiteName).
+        /// </summary>
+        internal static AppPoolManager Create(string path, DeploymentContext context, bool readOnly)
+        {
+            AppPoolManager manager = Open(path.Trim('/'), context);
+            manager.ClosestApplicationPoolName.ToString();
+            return manager;
+        }
+
+        /// <summary>
+        /// The userName of anonymous authentication at the path; empty when requests run as the
+        /// application's own identity.
+        /// </summary>
+        internal string AnonymousUserName
+        {
+            get
+            {
+                ConfigurationElement2 section = AdminManager.GetAdminSection("system.webServer/security/authentication/anonymousAuthentication", "MACHINE/WEBROOT/APPHOST/" + _path);
+                return IisPathResolver.GetPropertyValue(section, "userName");
+            }
+        }
+
+        /// <summary>
+        /// The account the pool runs as: its processModel's identityType (and userName for a
+        /// specific user).
+        /// </summary>
+        internal IdentityReference GetClosestApplicationIdentity()
+        {
+            ConfigurationElement2 processModel = AppPool.GetElementByName("processModel");
+            va.AppPoolIdentityType identityType = (va.AppPoolIdentityType)Enum.Parse(typeof(va.AppPoolIdentityType), IisPathResolver.GetPropertyValue(processModel, "identityType"), true);
+            return df.IdentityResolver.GetAppPoolIdentity(identityType, IisPathResolver.GetPropertyValue(processModel, "userName"), "/LM/W3SVC/APPPOOLS/" + ClosestApplicationPoolName);
         }
 
         internal static AppPoolManager OpenForApplication(string appPath, DeploymentContext context)
