@@ -213,10 +213,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ContentExtensionTurnedOnGivesAVirtualDirectoryItsFolder()
+        public void ContentExtensionTurnedOnCarriesAVirtualDirectorysFolder()
         {
             Assert.DoesNotContain("index.html", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A"));
             Assert.Contains("filePath " + P("www", "index.html") + " size=\"5\"", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A", "-enableLink:ContentExtension"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:package=" + P("site.zip"), "-enableLink:ContentExtension");
+            File.Delete(P("www", "index.html"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("site.zip"), "-dest:appHostConfig=Site A", "-enableLink:ContentExtension");
+            Assert.Equal("hello", File.ReadAllText(P("www", "index.html")));
         }
 
         [Fact]

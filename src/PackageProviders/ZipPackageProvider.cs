@@ -178,6 +178,9 @@ namespace PackageProviders
                         {
                             PathNode entry = _zipPackage.RootItem.FindNode(_zipPackage.ToEntryPath(entryPath));
                             child = CreatePathProvider(childMap.ProviderOptions, childMap, entry, entryPath, childMap.LinkName);
+                            // A stored folder below another object is the root of its own tree, as
+                            // the folder it was read from is.
+                            ((ZipPackageProvider)child)._entryName = string.Empty;
                         }
                         else
                         {
