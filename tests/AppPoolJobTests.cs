@@ -174,6 +174,11 @@ namespace Tests
             Assert.Equal("two", File.ReadAllText(P("www", "app2", "sub", "b.txt")));
             Assert.NotNull(Config().SelectSingleNode("//application[@path='/app2']"));
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app2"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app2", "-dest:package=" + P("app.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("app.zip"), "-dest:iisApp=Site A/app3");
+            Assert.Equal("two", File.ReadAllText(P("www", "app3", "sub", "b.txt")));
+            Assert.NotNull(Config().SelectSingleNode("//application[@path='/app3']"));
         }
 
         [Fact]

@@ -30,12 +30,10 @@ namespace ct
         }
 
         /// <summary>
-        /// An application lies at the path of the object it is part of (iisApp).
+        /// The source's application that this one stands for within an iisApp, whose key it then
+        /// reports, so that the two are matched.
         /// </summary>
-        public override string Path
-        {
-            get { return string.Empty; }
-        }
+        internal fy.SyncItem Counterpart { get; set; }
 
         public string ApplicationPath
         {
@@ -60,7 +58,7 @@ namespace ct
 
         public override nb.AttributeData CreateKeyAttributeData()
         {
-            return new nb.AttributeData("path", _applicationPath ?? string.Empty, pe.AttributeKind.Key);
+            return new nb.AttributeData("path", Counterpart != null ? Counterpart.KeyAttribute.GetValue<string>() : _applicationPath ?? string.Empty, pe.AttributeKind.Key);
         }
 
         public override void GetAttributes(aab.AttributeWriter writer)

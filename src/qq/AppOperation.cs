@@ -15,6 +15,7 @@ namespace qq
     {
         private readonly string _path;
         private List<acp.ProviderBase> _children;
+        private fy.SyncItem _sourceApplication;
 
         internal AppOperation(ProviderInfo info, DeploymentContext context, string path)
             : base(info, context)
@@ -43,7 +44,28 @@ namespace qq
                 }
                 _children.Add(new xq.ProviderFilter(Info, Context, null, PhysicalPath, new hf.ProviderFolder(PhysicalPath)));
             }
+            foreach (acp.ProviderBase child in _children)
+            {
+                if (child is ct.RuleApplicationHandler)
+                {
+                    ((ct.RuleApplicationHandler)child).Counterpart = _sourceApplication;
+                }
+            }
             return _children;
+        }
+
+        /// <summary>
+        /// The source's application stands for this one's, whatever its path.
+        /// </summary>
+        public override void PreSync(fy.SyncItem source, bool whatIf)
+        {
+            foreach (fy.SyncItem child in source.GetChildren())
+            {
+                if (child.Name == "createApp" && child.KeyAttribute != null)
+                {
+                    _sourceApplication = child;
+                }
+            }
         }
 
         /// <summary>
