@@ -179,6 +179,12 @@ namespace Tests
             EngineTests.Run(0, "-verb:sync", "-source:package=" + P("app.zip"), "-dest:iisApp=Site A/app3");
             Assert.Equal("two", File.ReadAllText(P("www", "app3", "sub", "b.txt")));
             Assert.NotNull(Config().SelectSingleNode("//application[@path='/app3']"));
+
+            // The pool settings are checked against the pool of the destination's application.
+            File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("<add name=\"DefaultAppPool\"", "<add name=\"Old\" managedRuntimeVersion=\"v2.0\" /><add name=\"DefaultAppPool\"")
+                .Replace("path=\"/app1\" applicationPool=\"DefaultAppPool\"", "path=\"/app1\" applicationPool=\"Old\""));
+            EngineTests.Run(1, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app4");
+            Assert.Null(Config().SelectSingleNode("//application[@path='/app4']"));
         }
 
         [Fact]

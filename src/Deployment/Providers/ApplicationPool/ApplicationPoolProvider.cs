@@ -36,7 +36,9 @@ namespace Deployment.Providers.ApplicationPool
                     // compared.
                     if (TryGetDestPackageAppPool(changeSet.Attributes, out appPoolName))
                     {
-                        VerifyAppPoolSettings(appPoolName, destination.Attributes, changeSet.Context, changeSet.ProviderPath);
+                        // The application's own path: within an iisApp its key is the source's.
+                        ct.RuleApplicationHandler application = changeSet.Provider as ct.RuleApplicationHandler;
+                        VerifyAppPoolSettings(appPoolName, destination.Attributes, changeSet.Context, application != null ? application.ApplicationPath : changeSet.ProviderPath);
                     }
                 }
             }
