@@ -174,6 +174,17 @@ namespace Tests
             Assert.Equal("two", File.ReadAllText(P("www", "app2", "sub", "b.txt")));
             Assert.NotNull(Config().SelectSingleNode("//application[@path='/app2']"));
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app2"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A/app2", "-dest:package=" + P("app.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("app.zip"), "-dest:iisApp=Site A/app3");
+            Assert.Equal("two", File.ReadAllText(P("www", "app3", "sub", "b.txt")));
+            Assert.NotNull(Config().SelectSingleNode("//application[@path='/app3']"));
+
+            // The pool settings are checked against the pool of the destination's application.
+            File.WriteAllText(ConfigFile, File.ReadAllText(ConfigFile).Replace("<add name=\"DefaultAppPool\"", "<add name=\"Old\" managedRuntimeVersion=\"v2.0\" /><add name=\"DefaultAppPool\"")
+                .Replace("path=\"/app1\" applicationPool=\"DefaultAppPool\"", "path=\"/app1\" applicationPool=\"Old\""));
+            EngineTests.Run(1, "-verb:sync", "-source:iisApp=Site A/app1", "-dest:iisApp=Site A/app4");
+            Assert.Null(Config().SelectSingleNode("//application[@path='/app4']"));
         }
 
         [Fact]
@@ -210,6 +221,31 @@ namespace Tests
 
             EngineTests.Run(0, "-verb:sync", "-source:package=" + P("linked.zip"), "-dest:createApp=Site A/app1");
             Assert.Equal("Classic", Config().SelectSingleNode("//applicationPools/add[@name='PoolB']/@managedPipelineMode").Value);
+        }
+
+        [Fact]
+        public void ContentExtensionTurnedOnCarriesAVirtualDirectorysFolder()
+        {
+            Assert.DoesNotContain("index.html", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A"));
+            Assert.Contains("filePath " + P("www", "index.html") + " size=\"5\"", EngineTests.Run(0, "-verb:dump", "-source:appHostConfig=Site A", "-enableLink:ContentExtension"));
+
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:package=" + P("site.zip"), "-enableLink:ContentExtension");
+            File.Delete(P("www", "index.html"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("site.zip"), "-dest:appHostConfig=Site A", "-enableLink:ContentExtension");
+            Assert.Equal("hello", File.ReadAllText(P("www", "index.html")));
+        }
+
+        [Fact]
+        public void ContentPathLibPutsTheFilesInTheApprootFolderBesideTheSitesFolder()
+        {
+            // The web server keeps its folders in Windows form.
+            File.WriteAllText(ConfigFile, string.Format(AppHostConfig, P("www").Replace('/', '\\')));
+            Directory.CreateDirectory(P("app", "sub"));
+            File.WriteAllText(P("app", "sub", "f.txt"), "content");
+
+            EngineTests.Run(0, "-verb:sync", "-source:contentPathLib=" + P("app"), "-dest:contentPathLib=Site A/lib");
+            Assert.Equal("content", File.ReadAllText(P("approot", "lib", "sub", "f.txt")));
+            EngineTests.Run(1, "-verb:sync", "-source:contentPathLib=" + P("app"), "-dest:contentPathLib=Nowhere");
         }
     }
 }
