@@ -6,5 +6,8 @@ namespace Kinds {
         Default = 0,
         Custom = 1,
         Extended = 2,
+        None = 3,
+        GenerateDeployReport = 4,
+        GenerateDeployScript = 5,
     }
 }

@@ -24,5 +24,9 @@ namespace Operations
         /// </summary>
         WaitForExit = 0x10 | RedirectStreams,
         RetryOnNonZeroExitCode = 0x20,
+        /// <summary>
+        /// The child is the program itself, run out of process; its output is read.
+        /// </summary>
+        UseChildProcess = 0x40 | RedirectStreams,
     }
 }

@@ -22,7 +22,7 @@ namespace Scripting
 			}
             catch (Exception e)
             {
-                throw yx.EnvironmentInfo.elt(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
+                throw yx.EnvironmentInfo.CreateLoadException(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
             }
 		}
 		internal ScriptingOptionsWrapper(ScriptingOptionsWrapper obj)
@@ -33,7 +33,7 @@ namespace Scripting
 			}
             catch (Exception e)
             {
-                throw yx.EnvironmentInfo.elt(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
+                throw yx.EnvironmentInfo.CreateLoadException(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
             }
 		}
 		
@@ -41,16 +41,16 @@ namespace Scripting
 		{
 			foreach (KeyValuePair<string, string> kvp in options)
 			{
-				if (settings[kvp.Key].jkr != null)
+				if (settings[kvp.Key].Value != null)
 				{
-                    yx.EnvironmentInfo.eln(yx.EnvironmentInfo.juf, kvp.Key, ref this.scriptingOptions, settings[kvp.Key].jkr);
+                    yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.juf, kvp.Key, ref this.scriptingOptions, settings[kvp.Key].Value);
 				}
 			}
 		}
 
 		internal void SetOption(string property, bool value)
 		{
-            yx.EnvironmentInfo.eln(yx.EnvironmentInfo.juf, property, ref this.scriptingOptions, value);
+            yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.juf, property, ref this.scriptingOptions, value);
         }
 
 		internal object ScriptingOptionsObject

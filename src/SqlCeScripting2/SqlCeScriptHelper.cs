@@ -38,13 +38,13 @@ namespace SqlCeScripting2
             }
             catch (Exception e)
             {
-                throw yx.EnvironmentInfo.WrapException(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
+                throw yx.EnvironmentInfo.CreateLoadException(e, "Microsoft.SqlServer.Management.Smo.ScriptingOptions");
             }
 
             object destList = yx.EnvironmentInfo.CallStatic(yx.EnvironmentInfo.ScriptSourceFactoryType, "CreateOfflineDestination", new object[] { type });
             // The field is passed by ref, so it holds whatever object SetPropertyValue leaves
             // there.
-            yx.EnvironmentInfo.SetPropertyValue(yx.EnvironmentInfo.ScriptPublishModelType, "Destination", ref scriptingObject, destList);
+            yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.ScriptPublishModelType, "Destination", ref scriptingObject, destList);
         }
 
         /// <summary>
@@ -55,11 +55,11 @@ namespace SqlCeScripting2
         /// <returns></returns>
         internal StringCollection GenerateScript(App.SqlCeScripting.ScriptingOptionsHolder scriptOptions)
         {
-            yx.EnvironmentInfo.SetPropertyValue(yx.EnvironmentInfo.ScriptPublishModelType, "Options", ref scriptingObject, scriptOptions.ScriptOptions);
+            yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.ScriptPublishModelType, "Options", ref scriptingObject, scriptOptions.ScriptOptions);
 
             // A null or non-StringCollection result from Script is turned into
             // ScriptGenerationFailed.
-            StringCollection collection = yx.EnvironmentInfo.CallInstance(ScriptingObject, "Script", null) as StringCollection;
+            StringCollection collection = yx.EnvironmentInfo.InvokeMethod(ScriptingObject, "Script", null) as StringCollection;
 
             if (collection == null)
             {

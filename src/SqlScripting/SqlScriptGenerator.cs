@@ -151,9 +151,9 @@ namespace SqlScripting
 
 				if (scriptFilterDependency != null)
 				{
-					create.gcn(sharedService.GenerateScript(scriptFilterDependency));
+					create.AddLines(sharedService.GenerateScript(scriptFilterDependency));
 				}
-				create.gcn(sharedService.GenerateScript(scriptFilter));
+				create.AddLines(sharedService.GenerateScript(scriptFilter));
 
 				return new wd.ScriptResult(destObj, (IEnumerable<string>)create, App.Sql.CommandDelimiterSetting.GoBatchSeparator);
 			}
@@ -195,7 +195,7 @@ namespace SqlScripting
 		{
 			if (dc.AzureDetector.hyw())
 			{
-				object platformType = provider["targetDatabaseEngineType"].jkr;
+				object platformType = provider["targetDatabaseEngineType"].Value;
 				if (platformType != null && platformType.ToString().Equals("SQLAzureDatabase", StringComparison.OrdinalIgnoreCase))
 				{
 					return true;

@@ -43,7 +43,7 @@ namespace SqlServerAccess
                     {
                         // Any creation failure is turned into a type-load error naming the server
                         // type.
-                        throw EnvironmentInfo.CreateReflectionTypeLoadException(exception, "Microsoft.SqlServer.Management.Smo.Server");
+                        throw EnvironmentInfo.CreateLoadException(exception, "Microsoft.SqlServer.Management.Smo.Server");
                     }
                 }
                 return _smoServerObject;

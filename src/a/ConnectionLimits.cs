@@ -276,6 +276,24 @@ namespace a
         }
 
         /// <summary>
+        /// The memory (MB) a DacFx run out of process may take (registry MaxDacFxMemoryLimitInMB);
+        /// 0 for no limit.
+        /// </summary>
+        internal static uint MaxConnections
+        {
+            get { return Settings.MaxDacFxMemoryLimit; }
+        }
+
+        /// <summary>
+        /// The CPU rate (percent) a DacFx run out of process may take (registry
+        /// MaxDacFxCpuPercentLimit); 0 for no limit.
+        /// </summary>
+        internal static uint MaxRequests
+        {
+            get { return Settings.MaxDacFxCpuPercentLimit; }
+        }
+
+        /// <summary>
         /// The database dump tools (registry SqliteDumpPath, MySqlDumpPath); empty when unset.
         /// </summary>
         internal static string SqliteDumpPath

@@ -40,6 +40,14 @@ namespace mf
             }
         }
 
+        /// <summary>
+        /// The type of the setting's values.
+        /// </summary>
+        internal System.Type ProviderOption
+        {
+            get { return _setting.ValueType; }
+        }
+
         internal bool IsModified
         {
             get { return _isModified; }

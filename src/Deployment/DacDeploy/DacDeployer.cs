@@ -70,7 +70,7 @@ namespace Deployment.DacDeploy
             }
             catch (Exception e)
             {
-                throw EnvironmentInfo.GetReflectionError(e, "Microsot.SqlServer.Dac.DacServices");
+                throw EnvironmentInfo.CreateLoadException(e, "Microsot.SqlServer.Dac.DacServices");
             }
         }
 
@@ -262,8 +262,8 @@ namespace Deployment.DacDeploy
 
             // These two options are set on before the configured settings, so configuration can
             // still override them.
-            EnvironmentInfo.SetPublicInstanceProperty(EnvironmentInfo.PublishOptionsType, AllowIncompatiblePlatformOption, ref _deployOptions, true);
-            EnvironmentInfo.SetPublicInstanceProperty(EnvironmentInfo.PublishOptionsType, IncludeTransactionalScriptsOption, ref _deployOptions, true);
+            EnvironmentInfo.SetProperty(EnvironmentInfo.PublishOptionsType, AllowIncompatiblePlatformOption, ref _deployOptions, true);
+            EnvironmentInfo.SetProperty(EnvironmentInfo.PublishOptionsType, IncludeTransactionalScriptsOption, ref _deployOptions, true);
 
             foreach (ComponentSetting property in configuration)
             {
@@ -273,7 +273,7 @@ namespace Deployment.DacDeploy
                 {
                     if (ScriptingOptionSets.PublishMethodParameters.ContainsKey(property.Name))
                     {
-                        EnvironmentInfo.SetPublicInstanceProperty(EnvironmentInfo.PublishOptionsType, property.Name, ref _deployOptions, property.Value);
+                        EnvironmentInfo.SetProperty(EnvironmentInfo.PublishOptionsType, property.Name, ref _deployOptions, property.Value);
                     }
                     else if (string.Equals(property.Name, "includeData", StringComparison.OrdinalIgnoreCase))
                     {

@@ -1,6 +1,10 @@
 namespace Deployment.Database
 {
+    using aab;
+    using acp;
     using an;
+    using fy;
+    using nb;
     using System;
     using System.Diagnostics;
     using System.Xml;
@@ -21,15 +25,24 @@ namespace Deployment.Database
     using FileStreams;
     using Keys;
     using Kinds;
-    using Operations;
+    using global::Operations;
     using Providers4;
     using SqlDatabases;
     using SqlServerAccess;
     using Streams;
     using SyncReporting;
-    using Tracing;
+    using global::Tracing;
     using Tracing3;
     using XmlUtilities;
+    using a;
+    using cr;
+    using d;
+    using ip;
+    using pe;
+    using mp;
+    using rk;
+    using ur;
+    using zg;
 
     /// <summary>
     /// Database provider that either copies a package file to or from a local path or deploys it
@@ -79,7 +92,7 @@ namespace Deployment.Database
             {
                 // The value is read on every access and is not cached, unlike the other
                 // option-backed properties.
-                return Provider.Target.GetSettingValue<int>("commandTimeout", DefaultCommandTimeout);
+                return Info.Target.GetSettingValue<int>("commandTimeout", DefaultCommandTimeout);
             }
         }
 
@@ -125,16 +138,16 @@ namespace Deployment.Database
                 {
                     if (rep is TraceMessage)
                     {
-                        Deployer.Trace(rep as TraceMessage);
+                        Context.Trace(rep as TraceMessage);
                     }
-                    else if (rep is DeploymentLogEntry)
+                    else if (rep is Tracing4.TraceMessage)
                     {
-                        Deployer.Trace(rep as DeploymentLogEntry);
+                        Context.Trace(rep as Tracing4.TraceMessage);
                     }
                 }
                 else if (rep is SyncResults)
                 {
-                    Deployer.Summary.Merge(rep as SyncResults);
+                    Context.Summary.Merge(rep as SyncResults);
                 }
                 rep = null;
             }
@@ -163,7 +176,7 @@ namespace Deployment.Database
                 timeout,
                 HandleExecuteEvent);
             OperationFlags dstate = OperationFlags.UseChildProcess;
-            Deployer.Trace(new TraceMessage(TraceLevel.Verbose, StringResources.DACPACProcessInProgress, CommandTimeout));
+            Context.Trace(new TraceMessage(TraceLevel.Verbose, StringResources.DACPACProcessInProgress, CommandTimeout));
             dcmd.Run(dstate);
             // Parsing runs only after the child process has finished, so all output is buffered in
             // memory first.
@@ -189,7 +202,7 @@ namespace Deployment.Database
                 timeout,
                 HandleExecuteEvent);
             OperationFlags dstate = OperationFlags.UseChildProcess;
-            Deployer.Trace(new TraceMessage(TraceLevel.Verbose, StringResources.DACPACProcessInProgress, CommandTimeout));
+            Context.Trace(new TraceMessage(TraceLevel.Verbose, StringResources.DACPACProcessInProgress, CommandTimeout));
             // Same as RunDorvoDex except that the connection and request limits are passed through
             // to the runner.
             dcmd.RunCommand(dstate, ConnectionLimits.MaxConnections, ConnectionLimits.MaxRequests);
@@ -215,13 +228,13 @@ namespace Deployment.Database
         /// </summary>
         private void HandleExecuteEvent(TraceEvent entry)
         {
-            if (entry is DeploymentOutputEntry)
+            if (entry is Commands.OutputTraceEvent)
             {
                 CommandOutput.Append(entry.Message);
             }
             if (entry is App.Tracing.Messages.TraceMessage)
             {
-                Deployer.Trace(entry);
+                Context.Trace(entry);
             }
         }
 
@@ -237,18 +250,18 @@ namespace Deployment.Database
 
             if (this.IsLocalFile)
             {
-                if (Deployer.HasPackage)
+                if (Context.HasPackage)
                 {
                     if (DacpacAction != Kind2.None)
                     {
-                        Deployer.Trace(new TraceMessage(TraceLevel.Warning, StringResources.ActionIgnoredWhenDestinationIsDacPacFile));
+                        Context.Trace(new TraceMessage(TraceLevel.Warning, StringResources.ActionIgnoredWhenDestinationIsDacPacFile));
                     }
 
                     // The overwrite warning applies only when a package is present and the target
                     // file already exists.
                     if (FileOperations.FileExists(_connectionString))
                     {
-                        Deployer.Trace(new TraceMessage(TraceLevel.Warning, StringResources.DacpacFileWillBeOverwritten));
+                        Context.Trace(new TraceMessage(TraceLevel.Warning, StringResources.DacpacFileWillBeOverwritten));
                     }
                 }
 
@@ -280,7 +293,7 @@ namespace Deployment.Database
                     throw new DeployException(e, KeyCode.DatabaseNotAccessible, report, report);
                 }
             }
-            if (Deployer.HasPackage)
+            if (Context.HasPackage)
             {
                 // With a package present this always throws, after the warnings and attributes
                 // above have been produced.
@@ -366,9 +379,9 @@ namespace Deployment.Database
         private string GenerateProviderOptions()
         {
             string retVal = string.Empty;
-            foreach (var dopt in Provider.Target)
+            foreach (var dopt in Info.Target)
             {
-                if (dopt.DefaultValue != null)
+                if (dopt.Value != null)
                 {
                     if (dopt.ProviderOption == typeof(bool) || dopt.ProviderOption.IsSubclassOf(typeof(Enum)))
                     {
@@ -378,7 +391,7 @@ namespace Deployment.Database
                             CultureInfo.CurrentCulture,
                             DorvoDexDatabaseProvider.AttributeFormat,
                             dopt.Name,
-                            dopt.DefaultValue);
+                            dopt.Value);
                     }
                 }
             }
@@ -405,7 +418,7 @@ namespace Deployment.Database
                 {
                     // On a legacy runtime the work goes out of process: the child writes the
                     // package to a temp file, which is then opened for reading.
-                    string tmpFile = TempFile.Create(".dacpac", Deployer).FullName;
+                    string tmpFile = TempFile.Create(".dacpac", Context).FilePath;
                     string options = GenerateProviderOptions();
                     string arguments = string.Format(
                         CultureInfo.CurrentCulture,
@@ -459,7 +472,7 @@ namespace Deployment.Database
             {
                 if (!this._dropDestinationDacpac.HasValue)
                 {
-                    this._dropDestinationDacpac = Provider.Target.GetSettingValue<bool>(
+                    this._dropDestinationDacpac = Info.Target.GetSettingValue<bool>(
                         "dropDestinationDatabase",
                         false);
                 }
@@ -482,7 +495,7 @@ namespace Deployment.Database
                     {
                         conn.Open();
 
-                        Deployer.Trace(new TraceMessage(
+                        Context.Trace(new TraceMessage(
                             TraceLevel.Verbose,
                             StringResources.DroppingDatabase,
                             this.DatabaseName));
@@ -548,7 +561,7 @@ namespace Deployment.Database
                         // even when limits are present.
                         if ((DorvoDexExecutor.IsLegacyRuntime || useDAC) && !DeploymentProviderRegistry.SkipConfigSettings)
                         {
-                            string tmpFile = TempFile.Create(".dacpac", Deployer).FullName;
+                            string tmpFile = TempFile.Create(".dacpac", Context).FilePath;
 
                             using (Stream fs = FileStreamFactory.OpenFileStream(tmpFile, FileMode.Create, FileAccess.Write))
                             {
@@ -610,8 +623,8 @@ namespace Deployment.Database
                             if (DacpacAction != Kind2.None &&
                                 !string.IsNullOrEmpty(outputString))
                             {
-                                Deployer.Trace(
-                                    new DeploymentLogEntry(
+                                Context.Trace(
+                                    new Tracing4.TraceMessage(
                                         TraceLevel.Info,
                                         outputString));
                             }
@@ -628,7 +641,7 @@ namespace Deployment.Database
                 // Integer division runs first: 120 / 30 * 1000 = 4000. If TimeoutSeconds is larger
                 // than CommandTimeout the result is 0, and if it is zero the division throws
                 // DivideByZeroException.
-                return CommandTimeout / Deployer.TimeoutSeconds * 1000;
+                return CommandTimeout / Context.TimeoutSeconds * 1000;
             }
         }
 
@@ -637,7 +650,7 @@ namespace Deployment.Database
             get
             {
                 // Passed to the runner as its progress interval.
-                return Deployer.TimeoutSeconds;
+                return Context.TimeoutSeconds;
             }
         }
 
@@ -649,11 +662,16 @@ namespace Deployment.Database
                 {
                     _dacUtilities = new DacDeployer(
                         Database.ConnectionString,
-                        Provider.Target,
-                        Deployer);
+                        Info.Target,
+                        Context);
                 }
                 return _dacUtilities;
             }
+        }
+
+        public override string ProviderName
+        {
+            get { return DacFxProvider.ProviderName; }
         }
 
         /// <summary>
@@ -670,7 +688,7 @@ namespace Deployment.Database
         /// <summary>
         /// The kind of this provider.
         /// </summary>
-        public override AccessFlags Kind
+        public override AccessFlags EntryFlags
         {
             get
             {
@@ -701,8 +719,8 @@ namespace Deployment.Database
             string retVal;
             try
             {
-                string temp = ParseHelpers.ResolvePassword(this._connectionString, "password");
-                Provider.Native.ProtectedValue = temp;
+                string temp = ParseHelpers.DecryptValue(this._connectionString, "password");
+                Info.Native.ProtectedValue = temp;
                 retVal = temp;
             }
             catch (Microsoft.Web.Deployment.DeploymentException)
@@ -779,7 +797,7 @@ namespace Deployment.Database
                 {
                     // The value is read once and cached. The default is None, which skips action
                     // output logging.
-                    _dacpacAction = Provider.Target.GetSettingValue<Kind2>("dacpacAction", Kind2.None);
+                    _dacpacAction = Info.Target.GetSettingValue<Kind2>("dacpacAction", Kind2.None);
                 }
                 return _dacpacAction.Value;
             }

@@ -17,6 +17,7 @@ namespace Deployment.DorvoDex
     using SetCollections;
     using Streams;
     using XmlUtilities;
+    using yx;
 
     /// <summary>
     /// Runs dorvodex.exe out of process and checks its prerequisites.
@@ -87,7 +88,7 @@ namespace Deployment.DorvoDex
             {
                 // The framework must report Install = 1 in the registry, whatever runtime is
                 // hosting the process.
-                int installNetFX40 = RegistryReader.GetIntValue(
+                int installNetFX40 = sv.RegistryReader.ReadInt(
                     Microsoft.Win32.Registry.LocalMachine,
                     "SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v4\\Full",
                     "Install");

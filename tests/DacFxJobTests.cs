@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// dbDacFx through Main: a .dacpac (the DacFx stand-in's form: a zip of model.sql and
+    /// objects.txt) deployed into a database of the SQL Server stand-in (a SQLite file under
+    /// SQLSERVER_STANDIN_ROOT), its deploy script, and a .dacpac copied onto another.
+    /// </summary>
+    public class DacFxJobTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+        private readonly string _dacpac;
+
+        public DacFxJobTests()
+        {
+            Directory.CreateDirectory(_root);
+            Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_ROOT", _root);
+            // Mono's registry lacks the framework's install value that dbDacFx checks.
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full"))
+            {
+                key.SetValue("Install", 1);
+            }
+            _dacpac = Path.Combine(_root, "a.dacpac");
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.Create(_dacpac), ZipArchiveMode.Create))
+            {
+                Write(zip, "model.sql", "CREATE TABLE t(id integer primary key, n text);\nGO\nINSERT INTO \"t\" VALUES(1,'it''s');\nGO\n");
+                Write(zip, "objects.txt", "table\tt\n");
+            }
+        }
+
+        private static void Write(System.IO.Compression.ZipArchive zip, string name, string text)
+        {
+            using (StreamWriter writer = new StreamWriter(zip.CreateEntry(name).Open()))
+            {
+                writer.Write(text);
+            }
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_ROOT", null);
+            Directory.Delete(_root, true);
+        }
+
+        private string Database(string name)
+        {
+            return Path.Combine(_root, "local", name + ".db");
+        }
+
+        [Fact]
+        public void DbDacFxDeploysADacpacIntoADatabase()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbDacFx=" + _dacpac, "-dest:dbDacFx=Data Source=local;Initial Catalog=b;Connect Timeout=1");
+            Assert.Equal("1|it's\n", DatabaseJobTests.Sqlite(Database("b"), "select * from t"));
+        }
+
+        [Fact]
+        public void GenerateDeployScriptTracesTheScriptAndLeavesTheDatabase()
+        {
+            string output = EngineTests.Run(0, "-verb:sync", "-source:dbDacFx=" + _dacpac, "-dest:dbDacFx=Data Source=local;Initial Catalog=c;Connect Timeout=1,dacpacAction=GenerateDeployScript");
+            Assert.Contains("CREATE TABLE t(id integer primary key, n text);", output);
+            Assert.False(File.Exists(Database("c")));
+        }
+
+        [Fact]
+        public void ADacpacTargetIsOverwritten()
+        {
+            string target = Path.Combine(_root, "b.dacpac");
+            File.WriteAllText(target, "old");
+            EngineTests.Run(0, "-verb:sync", "-source:dbDacFx=" + _dacpac, "-dest:dbDacFx=" + target);
+            Assert.Equal(File.ReadAllBytes(_dacpac), File.ReadAllBytes(target));
+        }
+    }
+}
