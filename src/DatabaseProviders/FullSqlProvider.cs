@@ -44,6 +44,23 @@ namespace DatabaseProviders
         {
             List<ach.DeploymentSetting> settings = new List<ach.DeploymentSetting>(base.GetSupportedSettings());
             settings.Add(new oo.ProviderSettingBase("dropDestinationDatabase", Name, false));
+            // What a server database's script takes (SqlScripting.SqlScriptGenerator), then SMO's
+            // scripting options, each bool or enum option a setting of its name.
+            settings.Add(new si.StringSetting("objectList", Name));
+            settings.Add(new oo.ProviderSettingBase("scriptDropsFirst", Name, false));
+            settings.Add(new oo.ProviderSettingBase("scriptDrops", Name, false));
+            settings.Add(new oo.ProviderSettingBase("copyAllObjects", Name, false));
+            settings.Add(new si.StringSetting("targetDatabaseEngineType", Name));
+            SetCollections.SetCollection<string> added = new SetCollections.SetCollection<string>(System.StringComparer.OrdinalIgnoreCase);
+            settings.ForEach(s => added.Add(s.Name));
+            try
+            {
+                Deployment.DorvoDex.DorvoDexExecutor.CollectProperties(yx.EnvironmentInfo.juf, tv.ScriptingOptionSets.jle, settings, added, Name, false);
+            }
+            catch (Deployment2.DeploymentErrorException)
+            {
+                // Without SMO only the settings above: a server database's script then fails.
+            }
             return settings.ToArray();
         }
 

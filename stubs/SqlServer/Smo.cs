@@ -198,12 +198,6 @@ namespace Microsoft.SqlServer.Management.Smo
             get { return Read(_file, "view"); }
         }
 
-        /// <summary>The triggers of the database's tables.</summary>
-        public List<SchemaObject> Triggers
-        {
-            get { return Read(_file, "trigger"); }
-        }
-
         internal static List<SchemaObject> Read(string file, string type)
         {
             return SqliteStore.Objects(file, type).ConvertAll(o => new SchemaObject(file, type, o.Key, o.Value));

@@ -20,16 +20,20 @@ namespace Deploy.DatabaseProviders
         }
 
         /// <summary>
-        /// A destination has no script of its own; a source's script is SMO's, which is not
-        /// brought in.
+        /// A source's child is its script, which SMO makes; a destination has none of its own.
         /// </summary>
         protected override IEnumerable<SqlScriptProviderBase> GetActualChildObjects()
         {
-            if (!Context.HasPackage)
+            if (Context.HasPackage)
             {
-                throw new Microsoft.Web.Deployment.DeploymentException(StringResources.SMONeededForSQLProvider);
+                return new SqlScriptProviderBase[0];
             }
-            return new SqlScriptProviderBase[0];
+            wd.ScriptResult script = SqlScripting.SqlScriptGenerator.GenerateDatabaseScript(Info, Context, ConnectionStringBuilder, DatabaseName);
+            if (script.Error != null)
+            {
+                throw script.Error;
+            }
+            return new SqlScriptProviderBase[] { script };
         }
 
         public override void Add(SyncItem item, bool whatIf)

@@ -7,16 +7,17 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// dbDacFx through Main: a .dacpac (the DacFx stand-in's form: a zip of model.sql and
-    /// objects.txt) deployed into a database of the SQL Server stand-in (a SQLite file under
-    /// SQLSERVER_STANDIN_ROOT), its deploy script, and a .dacpac copied onto another.
+    /// The SQL Server jobs through Main, over the SQL Server stand-in (a database is a SQLite file
+    /// under SQLSERVER_STANDIN_ROOT): dbDacFx's .dacpac (the DacFx stand-in's form: a zip of
+    /// model.sql and objects.txt) deployed into a database, its deploy script, a .dacpac copied onto
+    /// another; dbFullSql's server database scripted through SMO.
     /// </summary>
-    public class DacFxJobTests : IDisposable
+    public class SqlServerJobTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
         private readonly string _dacpac;
 
-        public DacFxJobTests()
+        public SqlServerJobTests()
         {
             Directory.CreateDirectory(_root);
             Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_ROOT", _root);
@@ -74,6 +75,28 @@ namespace Tests
             File.WriteAllText(target, "old");
             EngineTests.Run(0, "-verb:sync", "-source:dbDacFx=" + _dacpac, "-dest:dbDacFx=" + target);
             Assert.Equal(File.ReadAllBytes(_dacpac), File.ReadAllBytes(target));
+        }
+
+        [Fact]
+        public void DbFullSqlScriptsAServerDatabaseThroughSmo()
+        {
+            Directory.CreateDirectory(Path.Combine(_root, "local"));
+            DatabaseJobTests.Sqlite(Database("a"), "create table t(id integer primary key, n text); insert into t(n) values('it''s'); create view v as select n from t;");
+            string script = Path.Combine(_root, "a.sql");
+            EngineTests.Run(0, "-verb:sync", "-source:dbFullSql=Data Source=local;Initial Catalog=a", "-dest:dbFullSql=" + script);
+            Assert.Equal("CREATE TABLE t(id integer primary key, n text);\nGO\nINSERT INTO \"t\" VALUES(1,'it''s');\nGO\nCREATE VIEW v as select n from t;\nGO\n",
+                File.ReadAllText(script).Replace(Environment.NewLine, "\n"));
+        }
+
+        [Fact]
+        public void ObjectListScriptsTheObjectsNamedAndRefusesAnUnknownOne()
+        {
+            Directory.CreateDirectory(Path.Combine(_root, "local"));
+            DatabaseJobTests.Sqlite(Database("a"), "create table t(n text); create view v as select n from t;");
+            string script = Path.Combine(_root, "v.sql");
+            EngineTests.Run(0, "-verb:sync", "-source:dbFullSql=Data Source=local;Initial Catalog=a,objectList=[dbo].[v]", "-dest:dbFullSql=" + script);
+            Assert.Equal("CREATE VIEW v as select n from t;\nGO\n", File.ReadAllText(script).Replace(Environment.NewLine, "\n"));
+            EngineTests.Run(1, "-verb:sync", "-source:dbFullSql=Data Source=local;Initial Catalog=a,objectList=w", "-dest:dbFullSql=" + Path.Combine(_root, "w.sql"));
         }
     }
 }
