@@ -1,9 +1,9 @@
-using adn;
 using AssemblyLoading;
 using Reflection;
 using Registry;
 using rj;
 using Services2;
+using Services.DeployContext;
 
 namespace Services
 {

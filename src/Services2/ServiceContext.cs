@@ -2,7 +2,8 @@ using Files;
 using FileSystem3;
 using LocalFileSystem;
 using rj;
-using uw;
+using IO.DirectoryQuery;
+using Services.DeployContext;
 
 namespace Services2
 {
@@ -13,12 +14,12 @@ namespace Services2
         /// </summary>
         public ServiceContext()
         {
-            Store = new LocalFileChecker();
-            Handler = new FileSystemAdapter();
+            SourceProvider = new LocalFileChecker();
+            FileSystem = new FileSystemAdapter();
         }
 
-        public IFileChecker Store { get; private set; }
+        public IFileChecker SourceProvider { get; private set; }
 
-        public Handler Handler { get; private set; }
+        public Handler FileSystem { get; private set; }
     }
 }

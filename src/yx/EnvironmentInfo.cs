@@ -205,6 +205,14 @@ namespace yx
             info.AddEventHandler(instance, Delegate.CreateDelegate(info.EventHandlerType, handler, method));
         }
 
+        /// <summary>
+        /// A verbose line of the program's trace.
+        /// </summary>
+        internal static void TraceVerbose(string format, params object[] args)
+        {
+            System.Diagnostics.Trace.WriteLine(an.StringFormatter.FormatInvariant(format, args));
+        }
+
         internal static PropertyInfo[] GetDeclaredProperties(Type type)
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);

@@ -9,7 +9,7 @@ using yx;
 
 namespace App.Vs
 {
-    internal class DacResolver : pp.DacResolverBase
+    internal class DacResolver : Tooling.VsInstall.DacResolverBase
     {
         /// <summary>
         /// Collects InstallDir values from HKLM subkeys whose names parse as a Version.
@@ -51,12 +51,12 @@ namespace App.Vs
                 EnvironmentInfo.TraceVerbose("[Start] DacResolver.FindHighestSqlAssemblyFromFileSystem(basePath={0});", basePath);
                 List<string> pathsForSearch = new List<string>();
                 pathsForSearch.Add(basePath);
-                pathsForSearch.AddRange(ServiceLocator.FirstService.Directories.GetDirectories(basePath));
+                pathsForSearch.AddRange(ServiceLocator.FirstService.FileSystem.GetDirectories(basePath));
 
                 foreach (string dir in pathsForSearch)
                 {
                     string assemblyPath = Path.Combine(dir, version, assemblyName);
-                    if (ServiceLocator.FirstService.Files.Exists(assemblyPath))
+                    if (ServiceLocator.FirstService.SourceProvider.Exists(assemblyPath))
                     {
                         FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assemblyPath);
                         EnvironmentInfo.TraceVerbose("Found {0}: Version={1};", assemblyPath, fileVersionInfo.FileVersion);
