@@ -22,6 +22,7 @@ namespace Tests
 
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
         private readonly string _windir = Environment.GetEnvironmentVariable("WINDIR");
+        private readonly bool _hadInetStp = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(InetStp) != null;
 
         public AppPoolJobTests()
         {
@@ -38,7 +39,7 @@ namespace Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("WINDIR", _windir);
-            SetWebServerVersion(0);
+            SetWebServerVersion(_hadInetStp ? 10 : 0);
             Directory.Delete(_root, true);
         }
 
