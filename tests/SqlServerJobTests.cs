@@ -12,6 +12,7 @@ namespace Tests
     /// model.sql and objects.txt) deployed into a database, its deploy script, a .dacpac copied onto
     /// another; dbFullSql's server database scripted through SMO.
     /// </summary>
+    [Collection("Registry")]
     public class SqlServerJobTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
@@ -66,6 +67,41 @@ namespace Tests
             string output = EngineTests.Run(0, "-verb:sync", "-source:dbDacFx=" + _dacpac, "-dest:dbDacFx=Data Source=local;Initial Catalog=c;Connect Timeout=1,dacpacAction=GenerateDeployScript");
             Assert.Contains("CREATE TABLE t(id integer primary key, n text);", output);
             Assert.False(File.Exists(Database("c")));
+        }
+
+        /// <summary>
+        /// With a DacFx limit in the registry the deploy runs in dorvodex itself, out of process
+        /// (under Mono), whose serialized output the parent reads; the registry is read once a run,
+        /// so the run is a process of its own too.
+        /// </summary>
+        [Fact]
+        public void WithADacFxLimitTheDeployRunsOutOfProcess()
+        {
+            string program = typeof(DorvoDex.Program).Assembly.Location;
+            const string KeyPath = @"Software\Microsoft\IIS Extensions\DorvoDex\3";
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(KeyPath))
+            {
+                key.SetValue("InstallPath", Path.GetDirectoryName(program));
+                key.SetValue("MaxDacFxCpuPercentLimit", 50);
+                key.Flush();
+                try
+                {
+                    System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + program + "\" -verb:sync \"-source:dbDacFx=" + _dacpac + "\" \"-dest:dbDacFx=Data Source=local;Initial Catalog=o;Connect Timeout=1\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                    using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+                    {
+                        string output = process.StandardOutput.ReadToEnd();
+                        process.WaitForExit();
+                        Assert.Equal(0, process.ExitCode);
+                        // The parent's three adds and the child's, merged.
+                        Assert.Contains("objectsAdded=\"12\"", output);
+                    }
+                }
+                finally
+                {
+                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
+                }
+            }
+            Assert.Equal("1|it's\n", DatabaseJobTests.Sqlite(Database("o"), "select * from t"));
         }
 
         [Fact]

@@ -15,7 +15,9 @@ namespace DorvoDex
     /// Runs a parsed command line through the engine: dump lists the objects of the source, sync
     /// makes the destination match the source under the rules, links and skip directives given,
     /// and prints the change summary; any other verb names a method, run on the source and its
-    /// result printed as XML.
+    /// result printed as XML. With -serialize (as a database provider runs dorvodex out of
+    /// process) the trace messages, the summary or the error are serialized result elements of
+    /// one output element, and the run itself stays in process.
     /// </summary>
     internal static class Engine
     {
@@ -26,6 +28,31 @@ namespace DorvoDex
                 WriteHelp(commandLine, output);
                 return;
             }
+            if (!commandLine.Serialize)
+            {
+                Sync(commandLine, output);
+                return;
+            }
+            ip.DeploymentProviderRegistry.SkipConfigSettings = true;
+            output.WriteLine("<output>");
+            try
+            {
+                Sync(commandLine, output);
+            }
+            catch (Exception e)
+            {
+                WriteResult(output, e);
+            }
+            output.WriteLine("</output>");
+        }
+
+        private static void WriteResult(TextWriter output, object value)
+        {
+            output.WriteLine("<result data=\"" + Streams.StreamHelper.FormatObject(value) + "\"/>");
+        }
+
+        private static void Sync(CommandLine commandLine, TextWriter output)
+        {
 
             DeploymentOptions sourceOptions = CreateOptions(commandLine, commandLine.Source, output);
             using (SyncItem source = ip.DeploymentProviderRegistry.GetObjectFromProviderOptions(CreateSettings(commandLine.Source), sourceOptions))
@@ -50,6 +77,11 @@ namespace DorvoDex
                 using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(CreateSettings(commandLine.Dest)), destinationOptions, source))
                 {
                     SyncReporting.SyncResults results = source.SyncTo(destination, CreateRuleSet(commandLine));
+                    if (commandLine.Serialize)
+                    {
+                        WriteResult(output, results);
+                        return;
+                    }
                     output.WriteLine(results.CreateNavigator().OuterXml);
                 }
             }
@@ -111,9 +143,13 @@ namespace DorvoDex
             }
             options.TraceMessage += (sender, traceEvent) =>
             {
-                if (traceEvent.Level <= TraceLevel.Info)
+                if (traceEvent.Level <= TraceLevel.Info && !commandLine.Serialize)
                 {
                     output.WriteLine(traceEvent.Message);
+                }
+                else if (traceEvent.Level <= TraceLevel.Info && (traceEvent is Tracing.TraceMessage || traceEvent is Tracing4.TraceMessage))
+                {
+                    WriteResult(output, traceEvent);
                 }
             };
             foreach (SyncProviders.SyncProviderBase link in options.LinkExtensions)

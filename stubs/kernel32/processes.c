@@ -5,6 +5,7 @@
  *
  *   CreateProcess       fork; the child waits on a pipe until ResumeThread (CREATE_SUSPENDED),
  *                       then takes its standard handles, its job's memory limit and execs
+ *                       (a .exe under mono)
  *   ResumeThread        lets the suspended child go on
  *   CreatePipe          a pipe, opened through Mono's own file layer (System.IO.MonoIO) so that
  *                       FileStream takes its ends
@@ -318,6 +319,13 @@ static char **split_command_line(const char *line)
 }
 
 /* The program to run: the given path, or the first argument looked up on PATH. */
+/* A .NET program (a path ending in .exe): it runs under Mono. */
+static int is_assembly(const char *path)
+{
+    size_t n = strlen(path);
+    return n > 4 && strcasecmp(path + n - 4, ".exe") == 0;
+}
+
 static char *find_program(const char *application, const char *first)
 {
     const char *path = getenv("PATH");
@@ -328,7 +336,7 @@ static char *find_program(const char *application, const char *first)
     if (first == NULL)
         return NULL;
     if (strchr(first, '/') != NULL)
-        return access(first, X_OK) == 0 ? strdup(first) : NULL;
+        return access(first, X_OK) == 0 || (is_assembly(first) && access(first, R_OK) == 0) ? strdup(first) : NULL;
     while (path != NULL && *path) {
         size_t n = strcspn(path, ":");
         if (n > 0 && snprintf(candidate, sizeof candidate, "%.*s/%s", (int)n, path, first) < (int)sizeof candidate
@@ -363,6 +371,18 @@ static void run_child(int resume_fd, const STARTUPINFO *startup, const char *pro
     }
     if (directory != NULL && chdir(directory) != 0)
         _exit(127);
+    if (is_assembly(program)) {
+        size_t n = 0;
+        char **mono_argv;
+        while (argv[n] != NULL)
+            n++;
+        mono_argv = calloc(n + 2, sizeof *mono_argv);
+        mono_argv[0] = "mono";
+        mono_argv[1] = (char *)program;
+        memcpy(mono_argv + 2, argv + 1, n * sizeof *argv);
+        execvp("mono", mono_argv);
+        _exit(127);
+    }
     execv(program, argv);
     _exit(127);
 }
@@ -372,7 +392,12 @@ int CreateProcess(const char *application, const char *command_line, void *proce
                   const char *directory, const STARTUPINFO *startup, PROCESS_INFORMATION *information)
 {
     char **argv = split_command_line(command_line != NULL ? command_line : "");
-    char *program = argv != NULL ? find_program(application, argv[0]) : NULL;
+    char *program, *c;
+    /* The program's Windows path: its backslashes are slashes here. */
+    for (c = argv != NULL ? argv[0] : NULL; c != NULL && *c; c++)
+        if (*c == '\\')
+            *c = '/';
+    program = argv != NULL ? find_program(application, argv[0]) : NULL;
     struct stat st;
     struct child *child;
     int resume[2];

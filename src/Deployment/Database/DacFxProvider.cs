@@ -20,11 +20,11 @@ namespace Deployment.Database
         /// <summary>
         /// The command lines of dorvodex run out of process: an extract ({0} the connection
         /// string, {1} the source's settings, {2} the .dacpac written), and a deploy ({0} the
-        /// .dacpac, {1} the connection string, the destination's settings after it); -xml makes
-        /// dorvodex write its trace and results as serialized result elements.
+        /// .dacpac, {1} the connection string, the destination's settings after it); -serialize
+        /// makes dorvodex write its trace and results as serialized result elements.
         /// </summary>
-        internal const string DacpacArgsTemplate = "-verb:sync -source:dbDacFx=\"{0}\"{1} -dest:dbDacFx=\"{2}\" -xml";
-        internal const string DorvodexArgsTemplate = "-verb:sync -source:dbDacFx=\"{0}\" -dest:dbDacFx=\"{1}\"";
+        internal const string DacpacArgsTemplate = "-serialize -verb:sync -source:dbDacFx=\"{0}\"{1} -dest:dbDacFx=\"{2}\"";
+        internal const string DorvodexArgsTemplate = "-serialize -verb:sync -source:dbDacFx=\"{0}\" -dest:dbDacFx=\"{1}\"";
 
         public override string Name
         {
