@@ -16,6 +16,16 @@ namespace hh
         }
 
         /// <summary>
+        /// The delegated scope a web server change runs in when the program is hosted; the
+        /// command-line tool is never hosted, so there is no scope to enter: null, which a using
+        /// block ends as nothing.
+        /// </summary>
+        internal static System.IDisposable BeginScope(bool silent, string operation, string path, App.Delegation.DelegationContextCache tracer)
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Whether the caller may run the operation of the provider on the path. The command-line
         /// tool works as its own user and may; under the agent the delegation rules would decide
         /// for a remote user, and they are not in the build, so there only a local request (which
