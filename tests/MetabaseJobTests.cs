@@ -94,6 +94,30 @@ namespace Tests
         }
 
         [Fact]
+        public void KeysGoIntoAPackageUnderAWebServerOfVersion7()
+        {
+            const string inetStp = @"SOFTWARE\Microsoft\InetStp";
+            System.Reflection.FieldInfo cached = typeof(App.IisVersions.IisVersionChecks).GetField("s_iisMajorVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            string package = Path.Combine(_root, "keys.zip");
+            Metabase("w", Site);
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(inetStp))
+            {
+                key.SetValue("MajorVersion", 10, RegistryValueKind.DWord);
+            }
+            cached.SetValue(null, null);
+            try
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/1/ROOT", "-dest:package=" + package);
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(inetStp, false);
+                cached.SetValue(null, null);
+            }
+            Assert.Contains("metaKey /LM/W3SVC/1/ROOT/app", EngineTests.Run(0, "-verb:dump", "-source:package=" + package));
+        }
+
+        [Fact]
         public void TheWamUserIsSyncedOnlyForAPoolOfASpecificUser()
         {
             const string inetStp = @"SOFTWARE\Microsoft\InetStp";
