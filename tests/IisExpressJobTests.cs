@@ -93,6 +93,10 @@ namespace Tests
                 ParameterStore application;
                 Assert.True(deployer.TryGetApplication("WebSite1", out application));
                 Assert.Equal("Data Source=other;Initial Catalog=shop2", application.GetParameters("").Single(p => p.Name == name).Value);
+                using (fy.SyncItem source = deployer.OpenProvider("WebSite1", "localhost"))
+                {
+                    Assert.Contains(source.GetChildren(), c => c.Name == "dbFullSql" && c.ProviderPath == "Data Source=other;Initial Catalog=shop2");
+                }
             }
         }
 

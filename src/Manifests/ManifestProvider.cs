@@ -31,6 +31,15 @@ namespace Manifests
             get { return "c:\\manifest.xml"; }
         }
 
+        /// <summary>
+        /// skipInvalid: entries that cannot be read are left out (the SkipInvalidSource rule)
+        /// instead of failing the sync.
+        /// </summary>
+        public override ach.DeploymentSetting[] GetSupportedSettings()
+        {
+            return new ach.DeploymentSetting[] { new SkipManifest.SkipInvalidManifestSetting() };
+        }
+
         protected override acp.ProviderBase Create(ProviderInfo info, DeploymentContext context)
         {
             return new ks.XmlConfigProvider(info, context, ks.XmlConfigProvider.CreateNavigator(info.Name), Name);
