@@ -327,9 +327,13 @@ namespace fy
             {
                 yield return child;
             }
+            if (Package != null)
+            {
+                yield break;
+            }
             foreach (SyncProviders.SyncProviderBase link in Context.ProviderList)
             {
-                if (!link.DisableLink && Package == null)
+                if (!link.DisableLink)
                 {
                     foreach (acp.ProviderBase child in link.GetChildProviders(this, new up.ProviderOptions()))
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Net;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace Microsoft.Web.Deployment.AxNative
 {
@@ -213,7 +212,7 @@ namespace Microsoft.Web.Deployment.AxNative
                 {
                     return null;
                 }
-                Call(delegate { return error; });
+                ThrowOnError(error);
                 SslParam param = byHost
                     ? ((SniSet)Marshal.PtrToStructure(output, typeof(SniSet))).Param
                     : ((SslSet)Marshal.PtrToStructure(output, typeof(SslSet))).Param;
@@ -260,15 +259,19 @@ namespace Microsoft.Web.Deployment.AxNative
             HttpInitialize(new HttpApiVersion { Major = 1, Minor = 0 }, InitializeConfig, IntPtr.Zero);
             try
             {
-                int error = call();
-                if (error != 0)
-                {
-                    throw new COMException(new System.ComponentModel.Win32Exception(error).Message, unchecked((int)0x80070000) | error);
-                }
+                ThrowOnError(call());
             }
             finally
             {
                 HttpTerminate(InitializeConfig, IntPtr.Zero);
+            }
+        }
+
+        private static void ThrowOnError(int error)
+        {
+            if (error != 0)
+            {
+                throw new COMException(new System.ComponentModel.Win32Exception(error).Message, unchecked((int)0x80070000) | error);
             }
         }
 
