@@ -132,6 +132,7 @@ namespace Tests
             {
                 EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/AppPools/Pool", "-dest:metaKey=/LM/W3SVC/AppPools/Copy");
                 EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/AppPools/UserPool", "-dest:metaKey=/LM/W3SVC/AppPools/UserCopy");
+                EngineTests.Run(0, "-verb:sync", "-source:metaKey=/LM/W3SVC/AppPools", "-dest:package=" + Path.Combine(_root, "pools.zip"));
             }
             finally
             {
@@ -139,6 +140,9 @@ namespace Tests
             }
             Assert.DoesNotContain("WAMUserName", EngineTests.Run(0, "-verb:dump", "-source:metaKey=/LM/W3SVC/AppPools/Copy"));
             Assert.Contains("WAMUserName", EngineTests.Run(0, "-verb:dump", "-source:metaKey=/LM/W3SVC/AppPools/UserCopy"));
+            string pools = EngineTests.Run(0, "-verb:dump", "-source:package=" + Path.Combine(_root, "pools.zip"));
+            Assert.DoesNotContain("Pool/WAMUserName", pools.Replace("UserPool/", ""));
+            Assert.Contains("UserPool/WAMUserName", pools);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace AppPoolIdentity
 
         private static bool IsIdentityCompatible(SyncItem metaKey)
         {
-            if (metaKey.KeyAttribute.GetValue<string>().StartsWith("/LM/W3SVC/APPPOOLS", StringComparison.OrdinalIgnoreCase))
+            if (metaKey.ProviderPath.StartsWith("/LM/W3SVC/APPPOOLS", StringComparison.OrdinalIgnoreCase))
             {
                 SyncItem identityItem = AppPoolNameResolver.FindChild(metaKey, "metaProperty", "AppPoolIdentityType");
                 if (identityItem == null)
@@ -178,7 +178,7 @@ namespace AppPoolIdentity
             }
 
             ConfigAttribute identityAttribute;
-            if (metaKey.KeyAttribute.GetValue<string>().Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase)
+            if (metaKey.ProviderPath.Equals("/LM/W3SVC", StringComparison.OrdinalIgnoreCase)
                 && metaKey.Attributes.TryGetValue("AppPoolIdentityType", out identityAttribute)
                 && (AppPoolIdentityType)Enum.Parse(typeof(AppPoolIdentityType), identityAttribute.GetValue<string>()) != AppPoolIdentityType.SpecificUser)
             {
