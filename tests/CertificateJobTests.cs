@@ -76,5 +76,15 @@ namespace Tests
 
             Assert.Contains("hasPrivateKey=\"True\"", EngineTests.Run(0, "-verb:dump", "-source:cert=Other\\" + Thumbprint));
         }
+
+        [Fact]
+        public void ACertificateWhoseKeyMonoCannotReexportSyncsWithItsPrivateKey()
+        {
+            const string shortDq = "7EAD580480B5D05BC776168AA94DCC5AC9EDD723";
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ShortKeyParameter.pfx"), Path.Combine(_root, "system32", "SystemCertificates", "MY", shortDq + ".pfx"));
+            EngineTests.Run(0, "-verb:sync", "-source:cert=MY\\" + shortDq, "-dest:cert=WebHosting\\" + shortDq);
+
+            Assert.Contains("hasPrivateKey=\"True\"", EngineTests.Run(0, "-verb:dump", "-source:cert=WebHosting\\" + shortDq));
+        }
     }
 }

@@ -52,8 +52,8 @@ namespace zb
 
         public override Stream GetStream()
         {
-            X509Certificate2 certificate = Find();
-            return new MemoryStream(certificate.HasPrivateKey ? certificate.Export(X509ContentType.Pkcs12, string.Empty) : certificate.Export(X509ContentType.Cert));
+            Find();
+            return new MemoryStream(Store.Read(_thumbprint));
         }
 
         public override void Add(fy.SyncItem source, bool whatIf)
@@ -65,7 +65,7 @@ namespace zb
                 X509Certificate2 certificate = new X509Certificate2(content.ToArray(), string.Empty, X509KeyStorageFlags.Exportable);
                 if (!whatIf)
                 {
-                    Store.Add(certificate);
+                    Store.Add(certificate.Thumbprint, content.ToArray());
                 }
             }
         }

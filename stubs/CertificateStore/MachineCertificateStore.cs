@@ -24,29 +24,36 @@ namespace CertificateStore
         /// </summary>
         public X509Certificate2 Find(string thumbprint)
         {
+            byte[] content = Read(thumbprint);
+            return content == null ? null : new X509Certificate2(content, string.Empty, X509KeyStorageFlags.Exportable);
+        }
+
+        /// <summary>
+        /// The stored file of the certificate with the thumbprint as it is; null when the store
+        /// does not hold it.
+        /// </summary>
+        public byte[] Read(string thumbprint)
+        {
             foreach (string extension in new string[] { ".pfx", ".cer" })
             {
                 string file = FilePath(thumbprint, extension);
                 if (File.Exists(file))
                 {
-                    return new X509Certificate2(File.ReadAllBytes(file), string.Empty, X509KeyStorageFlags.Exportable);
+                    return File.ReadAllBytes(file);
                 }
             }
             return null;
         }
 
-        public void Add(X509Certificate2 certificate)
+        /// <summary>
+        /// Stores the content (PKCS #12 or the certificate alone) as it is: Mono's PKCS #12 export
+        /// writes some keys in a form that Mono cannot read back.
+        /// </summary>
+        public void Add(string thumbprint, byte[] content)
         {
             Directory.CreateDirectory(_folder);
-            Remove(certificate.Thumbprint);
-            if (certificate.HasPrivateKey)
-            {
-                File.WriteAllBytes(FilePath(certificate.Thumbprint, ".pfx"), certificate.Export(X509ContentType.Pkcs12, string.Empty));
-            }
-            else
-            {
-                File.WriteAllBytes(FilePath(certificate.Thumbprint, ".cer"), certificate.Export(X509ContentType.Cert));
-            }
+            Remove(thumbprint);
+            File.WriteAllBytes(FilePath(thumbprint, X509Certificate2.GetCertContentType(content) == X509ContentType.Pkcs12 ? ".pfx" : ".cer"), content);
         }
 
         public void Remove(string thumbprint)
