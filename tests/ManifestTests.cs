@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Xml.XPath;
 using DorvoDex;
 using Microsoft.Win32;
 using Xunit;
@@ -92,6 +94,29 @@ namespace Tests
             finally
             {
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(KeyPath, false);
+            }
+        }
+
+        [Fact]
+        public void ADeclaredProviderIntoAPackageAndBackOutRestoresADeletedFile()
+        {
+            XPathNavigator section = new XPathDocument(new StringReader("<providerFactories><provider name=\"siteFiles\"><dirPath path=\"" + P("A") + "\"/></provider></providerFactories>")).CreateNavigator();
+            section.MoveToFirstChild();
+            var factories = new jb.ProviderFactoryCollection();
+            factories.Initialize(section, "dorvodex.exe.configSettings");
+            FieldInfo field = typeof(ip.DeploymentProviderRegistry).GetField("_providerFactories", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = field.GetValue(null);
+            field.SetValue(null, factories);
+            try
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:siteFiles", "-dest:package=" + P("p.zip"));
+                File.Delete(P("A", "sub", "b.txt"));
+                EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:siteFiles");
+                Assert.Equal("world", File.ReadAllText(P("A", "sub", "b.txt")));
+            }
+            finally
+            {
+                field.SetValue(null, saved);
             }
         }
     }

@@ -142,7 +142,8 @@ namespace PackageProviders
         /// <summary>
         /// The name of an object directly under the package: "Child" and its place in the
         /// manifest ("Child1", "Child2" ...), as the registry names the entries of the manifest it
-        /// wraps a provider in, so that a package synced back out matches its destination. Below
+        /// wraps a provider in, so that a package synced back out matches its destination; so are
+        /// the entries of a declared provider (a manifest of the settings file) it holds. Below
         /// such an object, the path of a stored file or folder under it, joined with backslashes
         /// as a folder's files are ("web.config", "sub\\b.txt").
         /// </summary>
@@ -186,7 +187,7 @@ namespace PackageProviders
                         {
                             child = CreateElementProvider(childMap.ProviderOptions, childMap, childMap.LinkName);
                         }
-                        if (_initializedWithInvalidPath)
+                        if (_initializedWithInvalidPath || (Info != null && Info.Application is sm.ProviderXmlDefinition))
                         {
                             ((ZipPackageProvider)child)._entryName = "Child" + (_children.Count + 1);
                         }
