@@ -61,6 +61,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ABindingIsAddedWithTheSameCtlStore()
+        {
+            File.AppendAllText(_bindings, "10.0.0.2:443\tAABB\t00112233445566778899aabbccddeeff\tMY\t0\t0\t0\tctl\tCA\t0\n");
+            EngineTests.Run(0, "-verb:sync", "-source:httpCert=10.0.0.2:443", "-dest:httpCert=10.0.0.3:443");
+
+            Assert.Contains("sslCtlStoreName=\"CA\"", EngineTests.Run(0, "-verb:dump", "-source:httpCert=10.0.0.3:443"));
+        }
+
+        [Fact]
         public void AnExistingBindingIsLeftAsItIs()
         {
             EngineTests.Run(0, "-verb:sync", "-source:httpCert=0.0.0.0:443", "-dest:httpCert=10.0.0.1:443");

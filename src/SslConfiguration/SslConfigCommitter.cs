@@ -29,12 +29,13 @@ namespace SslConfiguration
         private string _extendedCachePolicy;
         private string _defaultCertCheck;
         private int _defaultRevocationUrlRetrievalTimeout;
+        private string _ctlStoreName;
         private WindowsIdentity _windowsIdentity;
         private string _hostName = string.Empty;
 
         public SslConfigCommitter(string ipPort, string hostName, Phase type, string hash, string appId, 
             string storeName, int revocationFreshness, int urlRetrievalTimeout, int flags, string extendedCachePolicy, 
-            string defaultCertCheck, int defaultRevocationUrlRetrievalTimeout)
+            string defaultCertCheck, int defaultRevocationUrlRetrievalTimeout, string ctlStoreName)
         {
             this._hostName = hostName;
             _ipPortType = type;
@@ -48,6 +49,7 @@ namespace SslConfiguration
             this._extendedCachePolicy = extendedCachePolicy;
             this._defaultCertCheck = defaultCertCheck;
             this._defaultRevocationUrlRetrievalTimeout = defaultRevocationUrlRetrievalTimeout;
+            this._ctlStoreName = ctlStoreName;
             // The caller's identity is captured at construction so the commit can run under it
             // later, even from another thread.
             this._windowsIdentity = IdentityProvider.GetCurrentIdentity();
@@ -77,7 +79,7 @@ namespace SslConfiguration
             {
                 try
                 {
-                    NativeMethods.HttpSetSslConfiguration(this._ipPort, this._certHash, this._appId, this._certStoreName, this._revocationFreshnessTime, this._urlRetrievalTimeout, this._flags, this._extendedCachePolicy, this._defaultCertCheck, this._defaultRevocationUrlRetrievalTimeout);
+                    NativeMethods.HttpSetSslConfiguration(this._ipPort, this._certHash, this._appId, this._certStoreName, this._revocationFreshnessTime, this._urlRetrievalTimeout, this._flags, this._extendedCachePolicy, this._defaultCertCheck, this._defaultRevocationUrlRetrievalTimeout, this._ctlStoreName);
                 }
                 catch (COMException ex)
                 {

@@ -59,6 +59,7 @@ namespace cl
                 writer.Add(new nb.AttributeData("revocationFreshnessTime", Text(binding.RevocationFreshnessTime)));
                 writer.Add(new nb.AttributeData("urlRetrievalTimeout", Text(binding.UrlRetrievalTimeout)));
                 writer.Add(new nb.AttributeData("sslCtlIdentifier", binding.SslCtlIdentifier ?? string.Empty));
+                writer.Add(new nb.AttributeData("sslCtlStoreName", binding.SslCtlStoreName ?? string.Empty));
                 writer.Add(new nb.AttributeData("flags", Text(binding.Flags)));
             }
         }
@@ -73,7 +74,7 @@ namespace cl
                 _ipPort, _hostName, _hostName == null ? Phase.IPOnly : Phase.SNIPort,
                 Value(source, "certificateHash"), Value(source, "appId"), Value(source, "certificateStoreName"),
                 Number(source, "revocationFreshnessTime"), Number(source, "urlRetrievalTimeout"), Number(source, "flags"),
-                Value(source, "sslCtlIdentifier"), Value(source, "certCheckMode"), Number(source, "urlRetrievalTimeout")))
+                Value(source, "sslCtlIdentifier"), Value(source, "certCheckMode"), Number(source, "urlRetrievalTimeout"), Value(source, "sslCtlStoreName")))
             {
                 committer.CommitChanges(Context.ConnectionState);
             }

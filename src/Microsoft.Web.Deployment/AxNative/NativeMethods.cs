@@ -111,10 +111,11 @@ namespace Microsoft.Web.Deployment.AxNative
             public int RevocationFreshnessTime;
             public int UrlRetrievalTimeout;
             public string SslCtlIdentifier;
+            public string SslCtlStoreName;
             public int Flags;
         }
 
-        internal static void HttpSetSslConfiguration(string ipPort, string hash, string appId, string storeName, int revocationFreshness, int urlRetrievalTimeout, int flags, string extendedCachePolicy, string defaultCertCheck, int defaultRevocationUrlRetrievalTimeout)
+        internal static void HttpSetSslConfiguration(string ipPort, string hash, string appId, string storeName, int revocationFreshness, int urlRetrievalTimeout, int flags, string extendedCachePolicy, string defaultCertCheck, int defaultRevocationUrlRetrievalTimeout, string ctlStoreName)
         {
             IntPtr address = AllocateAddress(ipPort);
             byte[] hashBytes = FromHex(hash);
@@ -123,7 +124,7 @@ namespace Microsoft.Web.Deployment.AxNative
             {
                 SslSet set = new SslSet();
                 set.IpPort = address;
-                set.Param = Param(pinned.AddrOfPinnedObject(), hashBytes.Length, appId, storeName, defaultCertCheck, revocationFreshness, urlRetrievalTimeout, extendedCachePolicy, flags);
+                set.Param = Param(pinned.AddrOfPinnedObject(), hashBytes.Length, appId, storeName, defaultCertCheck, revocationFreshness, urlRetrievalTimeout, extendedCachePolicy, ctlStoreName, flags);
                 Call(delegate { return HttpSetServiceConfiguration(IntPtr.Zero, SslCertInfo, ref set, Marshal.SizeOf(set), IntPtr.Zero); });
             }
             finally
@@ -142,7 +143,7 @@ namespace Microsoft.Web.Deployment.AxNative
                 SniSet set = new SniSet();
                 set.IpPort = Address(ipPort);
                 set.Host = hostName;
-                set.Param = Param(pinned.AddrOfPinnedObject(), hashBytes.Length, null, storeName, null, 0, 0, null, 0);
+                set.Param = Param(pinned.AddrOfPinnedObject(), hashBytes.Length, null, storeName, null, 0, 0, null, null, 0);
                 Call(delegate { return HttpSetServiceConfiguration(IntPtr.Zero, SslSniCertInfo, ref set, Marshal.SizeOf(set), IntPtr.Zero); });
             }
             finally
@@ -226,6 +227,7 @@ namespace Microsoft.Web.Deployment.AxNative
                 binding.RevocationFreshnessTime = param.DefaultRevocationFreshnessTime;
                 binding.UrlRetrievalTimeout = param.DefaultRevocationUrlRetrievalTimeout;
                 binding.SslCtlIdentifier = param.DefaultSslCtlIdentifier;
+                binding.SslCtlStoreName = param.DefaultSslCtlStoreName;
                 binding.Flags = param.DefaultFlags;
                 return binding;
             }
@@ -239,7 +241,7 @@ namespace Microsoft.Web.Deployment.AxNative
             }
         }
 
-        private static SslParam Param(IntPtr hash, int hashLength, string appId, string storeName, string certCheck, int freshness, int urlRetrievalTimeout, string ctlIdentifier, int flags)
+        private static SslParam Param(IntPtr hash, int hashLength, string appId, string storeName, string certCheck, int freshness, int urlRetrievalTimeout, string ctlIdentifier, string ctlStoreName, int flags)
         {
             SslParam param = new SslParam();
             param.SslHash = hash;
@@ -250,6 +252,7 @@ namespace Microsoft.Web.Deployment.AxNative
             param.DefaultRevocationFreshnessTime = freshness;
             param.DefaultRevocationUrlRetrievalTimeout = urlRetrievalTimeout;
             param.DefaultSslCtlIdentifier = ctlIdentifier;
+            param.DefaultSslCtlStoreName = ctlStoreName;
             param.DefaultFlags = flags;
             return param;
         }
