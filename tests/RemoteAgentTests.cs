@@ -154,6 +154,13 @@ namespace Tests
         }
 
         [Fact]
+        public void APullOfAMissingSourceFailsAndLeavesTheDestination()
+        {
+            EngineTests.Run(1, "-verb:sync", "-source:dirPath=" + P("none") + ",computerName=" + _agent.Url, "-dest:dirPath=" + P("A"));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(P("A"), "a.txt")));
+        }
+
+        [Fact]
         public void TheAgentAnswersItsVersionsAndWhetherItHasAProvider()
         {
             Deployment.Options.DeploymentOptions options = new Deployment.Options.DeploymentOptions { ServerUrl = _agent.Url };

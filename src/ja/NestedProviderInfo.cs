@@ -49,6 +49,11 @@ namespace ja
             return PackageEntry.GetChildProviders();
         }
 
+        public override void GetAttributes(aab.AttributeWriter writer)
+        {
+            PackageEntry.GetAttributes(writer);
+        }
+
         /// <summary>
         /// The SDK and engine versions of the agent (the newest and oldest versions it speaks).
         /// </summary>
