@@ -173,7 +173,7 @@ namespace Tests
         [Fact]
         public void ASiteThatIsNotInTheFileFails()
         {
-            EngineTests.Run(1, "-verb:dump", "-source:appHostConfig=Nowhere");
+            Assert.Equal(EngineTests.Run(1, "-verb:dump", "-source:appHostConfig=Nowhere"), EngineTests.Run(1, "-verb:getDependencies", "-source:appHostConfig=Nowhere"));
         }
 
         [Fact]
@@ -189,6 +189,44 @@ namespace Tests
             XmlDocument document = new XmlDocument();
             document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));
             Assert.Equal("true", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        /// <summary>
+        /// The server's default documents are index.html, default.htm and home.aspx; "Site A"
+        /// removes default.htm and adds start.html; "Site A/app1" clears them and adds only.html.
+        /// </summary>
+        private void WriteDefaultDocuments()
+        {
+            string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<add value=\"index.html\" />", "<add value=\"index.html\" /><add value=\"default.htm\" /><add value=\"home.aspx\" />")
+                .Replace("<defaultDocument enabled=\"false\" />", "<defaultDocument><files><remove value=\"default.htm\" /><add value=\"start.html\" /></files></defaultDocument>")
+                .Replace("</configuration>", "<location path=\"Site A/app1\"><system.webServer><defaultDocument><files><clear /><add value=\"only.html\" /></files></defaultDocument></system.webServer></location></configuration>"));
+        }
+
+        private static string DefaultDocuments(string path)
+        {
+            return EngineTests.Run(0, "-verb:dump", "-source:configSection=[MACHINE/WEBROOT/APPHOST/" + path + "]system.webServer/defaultDocument");
+        }
+
+        [Fact]
+        public void ASyncIntoALocationLeavesTheLevelsAboveItAsTheyAre()
+        {
+            WriteDefaultDocuments();
+            string other = DefaultDocuments("Other");
+            EngineTests.Run(0, "-verb:sync", "-source:configSection=[MACHINE/WEBROOT/APPHOST/Site A/app1]system.webServer/defaultDocument", "-dest:configSection=[MACHINE/WEBROOT/APPHOST/Site A]system.webServer/defaultDocument");
+            Assert.Equal(other, DefaultDocuments("Other"));
+            Assert.Equal(DefaultDocuments("Site A/app1").Replace("Site A/app1", "Site A"), DefaultDocuments("Site A"));
+        }
+
+        [Fact]
+        public void ACopiedSiteReadsAsItsSourceAtTheSiteAndTheApplication()
+        {
+            WriteDefaultDocuments();
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B");
+            foreach (string path in new[] { "", "/app1" })
+            {
+                Assert.Equal(DefaultDocuments("Site A" + path).Replace("Site A", "Site B"), DefaultDocuments("Site B" + path));
+            }
         }
 
         [Fact]

@@ -65,6 +65,10 @@ namespace DorvoDex
 
                 if (commandLine.Verb != "sync")
                 {
+                    if (!source.Exists)
+                    {
+                        throw new Microsoft.Web.Deployment.DeploymentException(source.Error, StringResources.InvalidSource);
+                    }
                     output.WriteLine(((System.Xml.XPath.XPathNavigator)source.Invoke(commandLine.Verb)).OuterXml);
                     return;
                 }

@@ -135,13 +135,13 @@ namespace fz
         }
 
         /// <summary>
-        /// A source with a key is a new entry of the collection, added with its unique keys set;
-        /// another source is the child element of its name.
+        /// A source with a key (or a clear) is a new entry of the collection, added with its unique
+        /// keys set; another source is the child element of its name.
         /// </summary>
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
         {
             ConfigurationElement2 child;
-            if (source.KeyAttribute == null)
+            if (source.KeyAttribute == null && source.Name != "clear")
             {
                 // A child element without a key is written anew: the one there goes first.
                 if (!whatIf)
@@ -225,7 +225,7 @@ namespace fz
                 string value = _element.GetPropertyByName(key).Kind;
                 for (int i = 0; i < entries.Count; i++)
                 {
-                    if (string.Equals(entries[i].GetPropertyByName(key).Kind, value, System.StringComparison.OrdinalIgnoreCase))
+                    if (entries[i].NodeName == _element.NodeName && string.Equals(entries[i].GetPropertyByName(key).Kind, value, System.StringComparison.OrdinalIgnoreCase))
                     {
                         entries.DeleteElement(i);
                         break;

@@ -19,6 +19,12 @@ namespace AppHostAdmin
         private XmlElement _own;
         private readonly Func<XmlElement> _create;
 
+        /// <summary>
+        /// Read at its own level alone (a location's section): its collections list their clear
+        /// and remove elements too.
+        /// </summary>
+        internal bool LevelAlone;
+
         internal ConfigElement(AdminManager manager, string name, SchemaNode schema, List<XmlElement> inherited, XmlElement own, Func<XmlElement> create)
         {
             Manager = manager;
@@ -134,7 +140,7 @@ namespace AppHostAdmin
                 Schema.Elements.TryGetValue(elementName, out schema);
             }
             return new ConfigElement(Manager, elementName, schema, inherited, _own == null ? null : _own[elementName],
-                () => Own[elementName] ?? (XmlElement)Own.AppendChild(Own.OwnerDocument.CreateElement(elementName)));
+                () => Own[elementName] ?? (XmlElement)Own.AppendChild(Own.OwnerDocument.CreateElement(elementName))) { LevelAlone = LevelAlone };
         }
 
         public ComMetadata.IComMetadata GetPropertyByName(string propertyName)

@@ -1,7 +1,7 @@
 // Stand-in for the web server's configuration system (applicationHost.config), compiled into the
 // program: the entries of a collection element (the children named by the schema's addElement,
-// from each level in turn; <clear/> drops those above it, <remove key=.../> one of them) and the
-// other child elements of an element.
+// from each level in turn; <clear/> drops those above it, <remove key=.../> one of them; read at a
+// level alone, <clear/> and <remove> are entries too) and the other child elements of an element.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +35,11 @@ namespace AppHostAdmin
                     foreach (XmlElement child in level.ChildNodes.OfType<XmlElement>())
                     {
                         SchemaNode schema;
-                        if (child.Name == "clear")
+                        if (_owner.LevelAlone && (child.Name == "clear" || child.Name == "remove"))
+                        {
+                            entries.Add(new ConfigElement(_owner.Manager, child.Name, SchemaOf(child.Name), new List<XmlElement>(), child, null));
+                        }
+                        else if (child.Name == "clear")
                         {
                             entries.Clear();
                         }
@@ -51,6 +55,16 @@ namespace AppHostAdmin
                 }
                 return entries;
             }
+        }
+
+        /// <summary>
+        /// The schema of an entry of that name: a remove element is keyed as the entries are, clear has none.
+        /// </summary>
+        private SchemaNode SchemaOf(string name)
+        {
+            SchemaNode schema;
+            _owner.Schema.Items.TryGetValue(name == "remove" ? _owner.Schema.Items.Keys.First() : name, out schema);
+            return schema;
         }
 
         private static bool Matches(ConfigElement entry, string key, string value)
@@ -76,10 +90,10 @@ namespace AppHostAdmin
         public void AddElement(ConfigurationElement2 element, int position)
         {
             ConfigElement entry = (ConfigElement)element;
-            foreach (string key in entry.Schema.UniqueKeys)
+            foreach (string key in _owner.Schema.Items.ContainsKey(entry.NodeName) ? entry.Schema.UniqueKeys : Enumerable.Empty<string>())
             {
                 string value = new Property(entry, key).Kind;
-                if (value.Length > 0 && Entries.Any(existing => Matches(existing, key, value)))
+                if (value.Length > 0 && Entries.Any(existing => _owner.Schema.Items.ContainsKey(existing.NodeName) && Matches(existing, key, value)))
                 {
                     throw new COMException("Cannot add duplicate collection entry of type '" + entry.NodeName + "' with unique key attribute '" + key + "' set to '" + value + "'", AlreadyExists);
                 }
@@ -96,10 +110,23 @@ namespace AppHostAdmin
             }
         }
 
+        /// <summary>
+        /// An entry of the owner's own level leaves it; an inherited one is removed at that level
+        /// by a remove element of its key, the levels above staying as they are.
+        /// </summary>
         public void DeleteElement(object index)
         {
-            XmlElement entry = Entries[Convert.ToInt32(index)].Own;
-            entry.ParentNode.RemoveChild(entry);
+            ConfigElement entry = Entries[Convert.ToInt32(index)];
+            if (entry.Own.ParentNode == _owner.OwnIfAny)
+            {
+                entry.Own.ParentNode.RemoveChild(entry.Own);
+                return;
+            }
+            XmlElement remove = (XmlElement)_owner.Own.AppendChild(_owner.Manager.Document.CreateElement("remove"));
+            foreach (string key in entry.Schema.UniqueKeys)
+            {
+                remove.SetAttribute(key, new Property(entry, key).Kind);
+            }
         }
 
         public void Clear()
@@ -115,7 +142,7 @@ namespace AppHostAdmin
         {
             string name = string.IsNullOrEmpty(elementName) ? _owner.Schema.Items.Keys.First() : elementName;
             XmlElement element = _owner.Manager.Document.CreateElement(name);
-            return new ConfigElement(_owner.Manager, name, _owner.Schema.Items[name], new List<XmlElement>(), element, null);
+            return new ConfigElement(_owner.Manager, name, SchemaOf(name), new List<XmlElement>(), element, null);
         }
 
         public ElementSchemas.IElementSchema Schema

@@ -51,7 +51,7 @@ namespace AppHostAdmin
             {
                 string section = index as string ?? Sections[Convert.ToInt32(index)];
                 return new ConfigElement(_manager, section, _manager.GetSchema(section), new List<XmlElement>(),
-                    AdminManager.FindSection(_manager.FindLocation(_path), section), () => _manager.EnsureSection(_manager.EnsureLocation(_path), section));
+                    AdminManager.FindSection(_manager.FindLocation(_path), section), () => _manager.EnsureSection(_manager.EnsureLocation(_path), section)) { LevelAlone = true };
             }
         }
 
