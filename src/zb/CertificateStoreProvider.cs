@@ -52,8 +52,7 @@ namespace zb
 
         public override Stream GetStream()
         {
-            Find();
-            return new MemoryStream(Store.Read(_thumbprint));
+            return new MemoryStream(Read());
         }
 
         public override void Add(fy.SyncItem source, bool whatIf)
@@ -79,16 +78,25 @@ namespace zb
         }
 
         /// <summary>
-        /// The certificate the path names; one the store does not hold is an error.
+        /// The certificate the path names, with its private key when the store holds one.
         /// </summary>
         private X509Certificate2 Find()
         {
-            X509Certificate2 certificate = Store.Find(_thumbprint);
-            if (certificate == null)
+            return new X509Certificate2(Read(), string.Empty, X509KeyStorageFlags.Exportable);
+        }
+
+        /// <summary>
+        /// The stored file of the certificate the path names, as it is; one the store does not
+        /// hold is an error.
+        /// </summary>
+        private byte[] Read()
+        {
+            byte[] content = Store.Read(_thumbprint);
+            if (content == null)
             {
                 throw new Microsoft.Web.Deployment.DeploymentException(StringResources.CertificateNotFound, _thumbprint, _storeName);
             }
-            return certificate;
+            return content;
         }
 
         private CertificateStore.MachineCertificateStore Store

@@ -19,16 +19,6 @@ namespace CertificateStore
         }
 
         /// <summary>
-        /// The certificate with the thumbprint, with its private key when the store holds one;
-        /// null when the store does not hold it.
-        /// </summary>
-        public X509Certificate2 Find(string thumbprint)
-        {
-            byte[] content = Read(thumbprint);
-            return content == null ? null : new X509Certificate2(content, string.Empty, X509KeyStorageFlags.Exportable);
-        }
-
-        /// <summary>
         /// The stored file of the certificate with the thumbprint as it is; null when the store
         /// does not hold it.
         /// </summary>
