@@ -250,6 +250,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AWebServersPackageSyncedBackIntoItRestoresARemovedPoolAndALocationsSetting()
+        {
+            string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
+            EngineTests.Run(0, "-verb:sync", "-source:webServer", "-dest:package=" + P("ws.zip"));
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<add name=\"DefaultAppPool\" />", "").Replace("<defaultDocument enabled=\"false\" />", "<defaultDocument enabled=\"true\" />"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("ws.zip"), "-dest:webServer");
+            XmlDocument document = new XmlDocument();
+            document.Load(file);
+            Assert.Equal("DefaultAppPool", document.SelectSingleNode("//applicationPools/add/@name").Value);
+            Assert.Equal("false", document.SelectSingleNode("//location[@path='Site A']/system.webServer/defaultDocument/@enabled").Value);
+        }
+
+        [Fact]
         public void CertStoreSettingsThroughAPackageRestoreItsSecretsEncrypted()
         {
             const string Key = @"SOFTWARE\Microsoft\IIS\CentralCertProvider";

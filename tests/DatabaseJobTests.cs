@@ -61,6 +61,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ADbSqlitePackageSyncedToAutoMakesItsDatabaseAgain()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db"), "-dest:package=" + P("p.zip"));
+            File.Delete(P("a.db"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:auto");
+            Assert.Equal("1|x\n2|it's\n", Sqlite(P("a.db"), "select * from t"));
+        }
+
+        [Fact]
         public void IncludeDataFalseCopiesTheSchemaAlone()
         {
             EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db") + ",includeData=false", "-dest:dbSqlite=Data Source=" + P("b.db"));

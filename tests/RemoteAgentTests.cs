@@ -154,6 +154,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ARegistryKeyPushedAgainMeetsItsValuesAndSubkeysAndChangesNothing()
+        {
+            string root = @"Software\DorvoDexAgent" + Guid.NewGuid().ToString("N");
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(root + @"\A\Sub"))
+            {
+                key.SetValue("v", "x");
+            }
+            try
+            {
+                string[] push = { "-verb:sync", @"-source:regKey=HKEY_CURRENT_USER\" + root + @"\A", @"-dest:regKey=HKEY_CURRENT_USER\" + root + @"\B,computerName=" + _agent.Url };
+                EngineTests.Run(0, push);
+                Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\"", EngineTests.Run(0, push));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            }
+        }
+
+        [Fact]
         public void APullOfAMissingSourceFailsAndLeavesTheDestination()
         {
             EngineTests.Run(1, "-verb:sync", "-source:dirPath=" + P("none") + ",computerName=" + _agent.Url, "-dest:dirPath=" + P("A"));

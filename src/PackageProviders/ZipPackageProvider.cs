@@ -143,7 +143,8 @@ namespace PackageProviders
         /// The name of an object directly under the package: "Child" and its place in the
         /// manifest ("Child1", "Child2" ...), as the registry names the entries of the manifest it
         /// wraps a provider in, so that a package synced back out matches its destination; so are
-        /// the entries of a declared provider (a manifest of the settings file) it holds. Below
+        /// the entries of a declared provider (a manifest of the settings file) or of a provider
+        /// built from a fixed manifest (webServer) it holds. Below
         /// such an object, the path of a stored file or folder under it, joined with backslashes
         /// as a folder's files are ("web.config", "sub\\b.txt").
         /// </summary>
@@ -187,7 +188,7 @@ namespace PackageProviders
                         {
                             child = CreateElementProvider(childMap.ProviderOptions, childMap, childMap.LinkName);
                         }
-                        if (_initializedWithInvalidPath || (Info != null && Info.Application is sm.ProviderXmlDefinition))
+                        if (_initializedWithInvalidPath || (Info != null && (Info.Application is sm.ProviderXmlDefinition || Info.Application is App.XmlProviders.XmlProviderBase)))
                         {
                             ((ZipPackageProvider)child)._entryName = "Child" + (_children.Count + 1);
                         }

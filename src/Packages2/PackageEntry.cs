@@ -314,8 +314,11 @@ namespace Packages2
 		/// <summary>
 		/// The object's path below the root of the sync, as its parent entry names it when it
 		/// hands it out: the root's children are the entries of the manifest the registry wraps
-		/// every provider in, named by their place ("Child1", "Child2" ...); below them an object
-		/// is named by its key below its parent's path (empty for an entry of the manifest).
+		/// every provider in, named by their place ("Child1", "Child2" ...), as are the entries of a
+		/// declared provider or of a provider built from a fixed manifest (webServer); below them a
+		/// folder, file or registry key is named by its key below its parent's path (empty for an
+		/// entry of the manifest), and other objects (configuration elements, registry values ...)
+		/// have no path, as their objects on this machine have none.
 		/// </summary>
 		public override string Path
 		{
@@ -343,12 +346,12 @@ namespace Packages2
 			int entryNumber = 0;
 			foreach (PackageEntry child in children)
 			{
-				if (sourceVersion == -1)
+				if (sourceVersion == -1 || (Info != null && (Info.Application is sm.ProviderXmlDefinition || Info.Application is App.XmlProviders.XmlProviderBase)))
 				{
 					child.path = "Child" + (++entryNumber).ToString(System.Globalization.CultureInfo.InvariantCulture);
 					child.basePath = String.Empty;
 				}
-				else if (child.keyAttribute != null)
+				else if (child.keyAttribute != null && (child.objectName == "dirPath" || child.objectName == "filePath" || child.objectName == "regKey"))
 				{
 					string name = child.keyAttribute.Value.ValueText;
 					child.path = String.IsNullOrEmpty(basePath) ? name : basePath + "\\" + name;

@@ -100,5 +100,12 @@ namespace un
         {
             return string.Empty;
         }
+
+        /// <summary>
+        /// Opening the connection made the file, so no statement runs (an empty one is refused).
+        /// </summary>
+        protected override void CreateDatabase(DbCommand command)
+        {
+        }
     }
 }
