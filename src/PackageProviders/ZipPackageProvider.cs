@@ -188,7 +188,7 @@ namespace PackageProviders
                         {
                             child = CreateElementProvider(childMap.ProviderOptions, childMap, childMap.LinkName);
                         }
-                        if (_initializedWithInvalidPath || (Info != null && (Info.Application is sm.ProviderXmlDefinition || Info.Application is App.XmlProviders.XmlProviderBase)))
+                        if (_initializedWithInvalidPath || ks.XmlConfigProvider.IsManifest(Info))
                         {
                             ((ZipPackageProvider)child)._entryName = "Child" + (_children.Count + 1);
                         }

@@ -346,7 +346,7 @@ namespace Packages2
 			int entryNumber = 0;
 			foreach (PackageEntry child in children)
 			{
-				if (sourceVersion == -1 || (Info != null && (Info.Application is sm.ProviderXmlDefinition || Info.Application is App.XmlProviders.XmlProviderBase)))
+				if (sourceVersion == -1 || ks.XmlConfigProvider.IsManifest(Info))
 				{
 					child.path = "Child" + (++entryNumber).ToString(System.Globalization.CultureInfo.InvariantCulture);
 					child.basePath = String.Empty;

@@ -116,6 +116,16 @@ namespace ks
         }
 
         /// <summary>
+        /// Whether the provider makes a manifest of its own inside the registry's wrapper (a
+        /// declared provider, or one built from a fixed manifest such as webServer), whose stored
+        /// entries a reader names by their place as GetEntryPath does.
+        /// </summary>
+        internal static bool IsManifest(ProviderInfo info)
+        {
+            return info != null && (info.Application is sm.ProviderXmlDefinition || info.Application is App.XmlProviders.XmlProviderBase);
+        }
+
+        /// <summary>
         /// Reports the first entry that cannot be read, which makes the manifest not exist.
         /// </summary>
         public override void GetAttributes(aab.AttributeWriter writer)
