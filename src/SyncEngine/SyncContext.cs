@@ -107,6 +107,9 @@ namespace SyncEngine
             }
             _sourceObject = source;
             _destinationObject = destination;
+            // The destination's objects reach the sync from their context (auto, for the paths
+            // its parameters give).
+            destination.Context.SetValue(typeof(SyncContext).FullName, this);
             foreach (WebDeployment.HandlerProvider provider in Providers) {
                 provider.Handler.PreSync(this);
             }

@@ -479,7 +479,9 @@ namespace SyncRules
             }
             else if (_kind == RuleKind.DeploymentObjectAttribute)
             {
-                if (IsScopeMatch(sourceObject.Path))
+                // An object matched by its key alone (a configuration element) has no path below
+                // its sync's root: the scope reads its path in its store.
+                if (IsScopeMatch(sourceObject.Path ?? sourceObject.ProviderPath))
                 {
                     // The item is exposed as XML, and only attribute nodes that belong to this
                     // item itself are taken. Matches inside child items are ignored.

@@ -98,11 +98,17 @@ namespace App.Resolution
         }
 
         /// <summary>
-        /// Returns LocationFilter as the new location when the rule's scope matches and its Match
-        /// pattern is absent or matches; otherwise null and false.
+        /// Returns LocationFilter as the new location when the rule is a ProviderPath entry whose
+        /// scope matches the object's kind (sourceLocation) and whose Match pattern is absent or
+        /// matches its path; otherwise null and false.
         /// </summary>
         public bool TryResolvePath(DeploymentContext context, string sourceLocation, string azureFilterLocation, out string newLocation)
         {
+            newLocation = null;
+            if (OriginalFilter.Kind != Phase.ProviderPath)
+            {
+                return false;
+            }
             if (OriginalFilter.IsScopeMatch(sourceLocation))
             {
                 bool match = false;

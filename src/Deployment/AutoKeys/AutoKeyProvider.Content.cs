@@ -23,12 +23,36 @@ namespace Deployment.AutoKeys
         /// factory of the source's provider creates it from the source's settings in this
         /// destination's context. The sync then adds it from the source, so the source kind's own
         /// Add runs here (for runCommand, the command runs). An object a package stores has no
-        /// settings of its own: it is made from its kind and full path.
+        /// settings of its own: it is made from its kind and full path. The sync's ProviderPath
+        /// parameter entries give the object the parameter's value for its path.
         /// </summary>
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
         {
             Providers4.ProviderInfo info = source.ProviderInfo ?? new Providers4.ProviderInfo(new Deployment.Settings.ProviderSettings(source.Name) { Path = source.ProviderPath });
+            string path = ResolvePath(source.Name, info.Name);
+            if (path != info.Name)
+            {
+                info = new Providers4.ProviderInfo(info.Native);
+                info.Native.Path = path;
+            }
             return info.Application.CreateProvider(info, Context);
+        }
+
+        /// <summary>
+        /// The path as the sync's parameter resolvers give it, each on the previous one's result.
+        /// </summary>
+        private string ResolvePath(string kind, string path)
+        {
+            SyncEngine.SyncContext sync = (SyncEngine.SyncContext)Context.GetValue(typeof(SyncEngine.SyncContext).FullName);
+            foreach (App.Resolution.PathResolver resolver in sync.ExtraRules)
+            {
+                string resolved;
+                if (resolver.TryResolvePath(Context, kind, path, out resolved))
+                {
+                    path = resolved;
+                }
+            }
+            return path;
         }
 
         /// <summary>
