@@ -67,12 +67,12 @@ namespace Tests
             typeof(App.IisVersions.IisVersionChecks).GetField("s_iisMajorVersion", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
-        private string P(params string[] parts)
+        internal string P(params string[] parts)
         {
             return Path.Combine(_root, Path.Combine(parts));
         }
 
-        private XmlElement Site(string name)
+        internal XmlElement Site(string name)
         {
             XmlDocument document = new XmlDocument();
             document.Load(P("win", "system32", "inetsrv", "config", "applicationHost.config"));

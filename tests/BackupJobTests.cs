@@ -93,6 +93,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ABackupsDatabaseIsRestoredWhereTheConnectionStringSays()
+        {
+            DatabaseJobTests.Sqlite(P("a.db"), "create table t(n text); insert into t values('x');");
+            File.WriteAllText(P("m.xml"), "<m><dirPath path=\"" + P("site") + "\" /><dbSqlite path=\"Data Source=" + P("a.db") + "\" /></m>");
+            Backup(0);
+            Directory.Delete(P("site"), true);
+            EngineTests.Run(0, "-verb:sync", "-source:backupManager=Site A/dorvodex_1.zip", "-dest:backupManager=Site A/dorvodex_1.zip,connectionString=Data Source=" + P("other.db"));
+            Assert.Equal("x\n", DatabaseJobTests.Sqlite(P("other.db"), "select * from t"));
+            Assert.Equal("hello", File.ReadAllText(P("site", "a.txt")));
+        }
+
+        [Fact]
         public void BackupIsRefusedWhenBackupsAreTurnedOff()
         {
             Configure(false);

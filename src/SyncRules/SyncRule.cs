@@ -480,8 +480,9 @@ namespace SyncRules
             else if (_kind == RuleKind.DeploymentObjectAttribute)
             {
                 // An object matched by its key alone (a configuration element) has no path below
-                // its sync's root: the scope reads its path in its store.
-                if (IsScopeMatch(sourceObject.Path ?? sourceObject.ProviderPath))
+                // its sync's root: the scope reads its path in its store, its key (empty for an
+                // element that has none).
+                if (IsScopeMatch(sourceObject.Path ?? sourceObject.ProviderPath ?? string.Empty))
                 {
                     // The item is exposed as XML, and only attribute nodes that belong to this
                     // item itself are taken. Matches inside child items are ignored.
