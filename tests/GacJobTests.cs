@@ -70,6 +70,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAssemblysPackageSyncedToGacAssemblyInstallsIt()
+        {
+            string package = Path.Combine(_root, "a.zip");
+            EngineTests.Run(0, "-verb:sync", "-source:gacAssembly=" + Library(true), "-dest:package=" + package);
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + package, "-dest:gacAssembly=" + _name);
+            Assert.Single(Directory.GetFiles(Path.Combine(_root, "gac", "lib", "mono", "gac", _name), _name + ".dll", SearchOption.AllDirectories));
+        }
+
+        [Fact]
         public void AnUnsignedFileOrANameThatMatchesNoneIsRefused()
         {
             Assert.Contains("InvalidSource", EngineTests.Run(1, "-verb:sync", "-source:gacAssembly=" + Library(false), "-dest:gacAssembly=" + _name));

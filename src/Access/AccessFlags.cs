@@ -45,6 +45,6 @@ namespace Access
         Mergeable = 4096,
         ReadOnly = 8192,
         SkipChildMatching = 16384,
-        Stream = 32768,
+        Stream = File | HasStream,
     }
 }

@@ -302,7 +302,7 @@ namespace Sync2
         /// </summary>
         private void TryDispatchArchiveStreamFromObject(SyncItem item, int objectNumber)
         {
-            if (!item.Provider.HasContent || !item.HasStream)
+            if (!item.Provider.HasContent || !item.HasStream || !item.Exists)
             {
                 return;
             }

@@ -26,6 +26,10 @@ namespace App.Gac
         // but the source still named an assembly.
         private bool resolvedFromName;
 
+        // True once this destination has installed its source: it never reads as existing, so one
+        // sync adds it again (the manifest, then the engine), from a stream already read.
+        private bool installed;
+
         #region IAttributeEntryPoint Members
 
         /// <summary>
@@ -132,6 +136,11 @@ namespace App.Gac
         /// </summary>
         private void InstallFrom(fy.SyncItem sourceExtendedAttributes)
         {
+            if (this.installed)
+            {
+                return;
+            }
+            this.installed = true;
             bool isSourcePathAbsolute = false;
             ml.ConfigAttribute attributeData;
             // When the attribute is missing, the source is treated as not absolute.
@@ -155,9 +164,9 @@ namespace App.Gac
             else
             {
                 string fileName = System.IO.Path.GetFileNameWithoutExtension(this.AssemblyPath);
-                string extension = System.IO.Path.GetExtension(this.AssemblyPath);
-                // The temp file keeps the assembly's name and extension, and the using block
-                // removes it afterwards.
+                string extension = System.IO.Path.GetExtension(sourceExtendedAttributes.KeyAttribute.GetValue<string>());
+                // The temp file keeps the assembly's name and the extension of the source's file
+                // (a name has none), and the using block removes it afterwards.
                 using (App.Temp.TempFileWriter tempFile = new App.Temp.TempFileWriter(fileName, extension))
                 {
                     using (Stream tempFileStream = tempFile.GetWriteStream())
