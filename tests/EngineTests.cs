@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DorvoDex;
 using Xunit;
 
@@ -94,6 +95,59 @@ namespace Tests
             Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"), "-skip:objectName=filePath,absolutePath=a\\.txt$");
             Assert.False(File.Exists(P("E", "a.txt")));
             Assert.True(File.Exists(P("E", "sub", "b.txt")));
+        }
+
+        [Fact]
+        public void DeleteRemovesTheDestinationAndFailsOnAMissingOne()
+        {
+            Run(0, "-verb:delete", "-dest:dirPath=" + P("A"));
+            Assert.False(Directory.Exists(P("A")));
+            Assert.Contains("DeleteObjectDoesNotExist", Run(1, "-verb:delete", "-dest:dirPath=" + P("A")));
+        }
+
+        [Fact]
+        public void WhatIfPrintsTheChangesOfTheSyncAndWritesNothing()
+        {
+            string[] sync = { "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip") };
+            Run(0, sync.Concat(new[] { "-whatif" }).ToArray());
+            Assert.False(File.Exists(P("p.zip")));
+            Run(0, sync);
+            File.WriteAllText(P("A", "new.txt"), "x");
+            byte[] stored = File.ReadAllBytes(P("p.zip"));
+            string[] changes = sync.Concat(new[] { "-declareParam:name=P,kind=TextFile,scope=a\\.txt$,match=hello" }).ToArray();
+            string preview = Run(0, changes.Concat(new[] { "-whatif" }).ToArray());
+            Assert.Equal(stored, File.ReadAllBytes(P("p.zip")));
+            Assert.EndsWith(preview.Substring(preview.IndexOf("<syncResults")), Run(0, changes));
+        }
+
+        [Fact]
+        public void UseChecksumUpdatesAFileOfOtherContentButNotOneOfOtherTime()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B"));
+            File.WriteAllText(P("B", "a.txt"), "jello");
+            File.SetLastWriteTimeUtc(P("B", "a.txt"), File.GetLastWriteTimeUtc(P("A", "a.txt")));
+            DateTime other = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(P("B", "sub", "b.txt"), other);
+
+            Assert.Contains("objectsUpdated=\"1\"", Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B"), "-useChecksum"));
+            Assert.Equal("hello", File.ReadAllText(P("B", "a.txt")));
+            Assert.Equal(other, File.GetLastWriteTimeUtc(P("B", "sub", "b.txt")));
+        }
+
+        [Fact]
+        public void DeclareParamPutsTheParameterIntoAPackage()
+        {
+            Assert.Contains("parameterChanges=\"1\"", Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"), "-declareParam:name=P,kind=TextFile,scope=a\\.txt$,match=hello"));
+            Assert.Contains("<parameter name=\"P\">", Run(0, "-verb:getParameters", "-source:package=" + P("p.zip")));
+        }
+
+        [Fact]
+        public void SetParamGivesTheSourcePackagesParameterItsValue()
+        {
+            Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"), "-declareParam:name=P,kind=TextFile,scope=a\\.txt$,match=hello");
+            Assert.Contains("MissingSourceParameter", Run(1, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C")));
+            Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("C"), "-setParam:name=P,value=NEWVALUE");
+            Assert.Equal("NEWVALUE", File.ReadAllText(P("C", "a.txt")));
         }
 
         [Fact]

@@ -6,12 +6,13 @@ using Deployment.Resources;
 namespace DorvoDex
 {
     /// <summary>
-    /// The arguments of dorvodex.exe: -verb: (sync, dump or a method's name), -source:, -dest:, -enableRule:, -disableRule:,
-    /// -enableLink:, -disableLink:, -skip:, -help and -serialize.
+    /// The arguments of dorvodex.exe: -verb: (sync, delete, dump or a method's name), -source: (auto
+    /// for delete), -dest:, -enableRule:, -disableRule:, -enableLink:, -disableLink:, -skip:, -whatif,
+    /// -useChecksum, -declareParam:, -setParam:, -help and -serialize.
     /// </summary>
     internal class CommandLine
     {
-        internal static readonly List<string> Verbs = new List<string> { "sync", "dump" };
+        internal static readonly List<string> Verbs = new List<string> { "sync", "delete", "dump" };
 
         internal string Verb { get; private set; }
 
@@ -28,6 +29,14 @@ namespace DorvoDex
         internal List<string> DisabledLinks { get; } = new List<string>();
 
         internal List<ProviderArgument> Skips { get; } = new List<ProviderArgument>();
+
+        internal bool WhatIf { get; private set; }
+
+        internal bool UseChecksum { get; private set; }
+
+        internal List<Dictionary<string, string>> DeclaredParameters { get; } = new List<Dictionary<string, string>>();
+
+        internal List<Dictionary<string, string>> SetParameters { get; } = new List<Dictionary<string, string>>();
 
         internal bool Help { get; private set; }
 
@@ -67,6 +76,18 @@ namespace DorvoDex
                     case "skip":
                         commandLine.Skips.Add(ProviderArgument.Parse(value));
                         break;
+                    case "whatif":
+                        commandLine.WhatIf = true;
+                        break;
+                    case "usechecksum":
+                        commandLine.UseChecksum = true;
+                        break;
+                    case "declareparam":
+                        commandLine.DeclaredParameters.Add(ProviderArgument.ParsePairs(value));
+                        break;
+                    case "setparam":
+                        commandLine.SetParameters.Add(ProviderArgument.ParsePairs(value));
+                        break;
                     case "help":
                         commandLine.Help = true;
                         break;
@@ -81,6 +102,11 @@ namespace DorvoDex
             if (commandLine.Verb == null && !commandLine.Help)
             {
                 throw new ArgumentException(String.Format(CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "verb"), "verb");
+            }
+
+            if (commandLine.Source == null && commandLine.Verb == "delete")
+            {
+                commandLine.Source = ProviderArgument.Parse("auto");
             }
 
             if (commandLine.Source == null)

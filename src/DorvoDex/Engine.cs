@@ -63,7 +63,7 @@ namespace DorvoDex
                     return;
                 }
 
-                if (commandLine.Verb != "sync")
+                if (commandLine.Verb != "sync" && commandLine.Verb != "delete")
                 {
                     if (!source.Exists)
                     {
@@ -76,6 +76,11 @@ namespace DorvoDex
                 if (commandLine.Dest == null)
                 {
                     throw new ArgumentException(String.Format(System.Globalization.CultureInfo.CurrentCulture, StringResources.MissingRequiredArgument, "dest"), "dest");
+                }
+                foreach (Dictionary<string, string> pairs in commandLine.SetParameters)
+                {
+                    Deployment.SyncParameters.SyncParameter parameter = source.Parameters[Value(pairs, "name")] ?? throw new Microsoft.Web.Deployment.DeploymentException(StringResources.UnknownDeclaredParameter, Value(pairs, "name"));
+                    parameter.Value = Value(pairs, "value");
                 }
                 DeploymentOptions destinationOptions = CreateOptions(commandLine, commandLine.Dest, output);
                 using (SyncItem destination = ip.DeploymentProviderRegistry.GetObject(new Providers4.ProviderInfo(CreateSettings(commandLine.Dest)), destinationOptions, source))
@@ -182,12 +187,31 @@ namespace DorvoDex
         }
 
         /// <summary>
+        /// The value of a -declareParam: or -setParam: pair, null when it is not given.
+        /// </summary>
+        private static string Value(Dictionary<string, string> pairs, string name)
+        {
+            string value;
+            return pairs.TryGetValue(name, out value) ? value : null;
+        }
+
+        /// <summary>
         /// The default rules, with those named by -enableRule: added and those named by
-        /// -disableRule: taken out, and one skip rule for each -skip:.
+        /// -disableRule: taken out, one skip rule for each -skip:, the parameters of -declareParam:,
+        /// and -verb:delete, -whatif and -useChecksum.
         /// </summary>
         private static SyncRuleSet CreateRuleSet(CommandLine commandLine)
         {
             SyncRuleSet ruleSet = new SyncRuleSet();
+            ruleSet.DeleteDestination = commandLine.Verb == "delete";
+            ruleSet.WhatIf = commandLine.WhatIf;
+            ruleSet.UseChecksum = commandLine.UseChecksum;
+            foreach (Dictionary<string, string> pairs in commandLine.DeclaredParameters)
+            {
+                Deployment.SyncParameters.SyncParameter parameter = new Deployment.SyncParameters.SyncParameter(Value(pairs, "name"), string.Empty, Value(pairs, "defaultValue"), string.Empty);
+                parameter.AddEntry(new SyncRules.SyncRule(Value(pairs, "kind"), Value(pairs, "scope"), Value(pairs, "match"), string.Empty));
+                ruleSet.DeclaredParameters.Add(parameter);
+            }
             ou.ProviderCollection defaultRules = SyncRuleSet.LoadDefaultRules();
             foreach (string name in commandLine.EnabledRules)
             {

@@ -33,6 +33,14 @@ namespace DorvoDex
         }
 
         /// <summary>
+        /// All the name=value pairs of an argument, as -declareParam: and -setParam: give them.
+        /// </summary>
+        internal static Dictionary<string, string> ParsePairs(string value)
+        {
+            return new Parser().ParseKeyValues(value);
+        }
+
+        /// <summary>
         /// Splits name=value pairs with the shared argument rules and keeps the first name.
         /// </summary>
         private class Parser : ArgumentParser<string>

@@ -331,7 +331,7 @@ namespace PackageProviders
 
         public override void Add(SyncItem childNode, bool isPathUniquenessSufficient)
         {
-            if (!_zipPackage.IsReadOnly)
+            if (!_zipPackage.IsReadOnly && !isPathUniquenessSufficient)
             {
                 Context.ConnectionState.Add(_zipPackage);
                 _zipPackage.IsReadOnly = true;
@@ -347,7 +347,7 @@ namespace PackageProviders
             }
             else if (_parsedRootNode != null)
             {
-                if (_parsedRootNode.ManifestItem != null)
+                if (_parsedRootNode.ManifestItem != null && !isPathUniquenessSufficient)
                 {
                     throw ZipErrors.Create(_parsedRootNode.ManifestItem.EntryName, "EntryAlreadyExists");
                 }

@@ -154,8 +154,9 @@ namespace SyncEngine
                         }
                     }
                     // This checks the summary's running total, not just the changes counted in
-                    // this call. Any earlier parameter change therefore also triggers the rewrite.
-                    if (destination.Context.Summary.ParameterChanges > 0) {
+                    // this call. Any earlier parameter change therefore also triggers the rewrite,
+                    // unless the sync is a preview.
+                    if (destination.Context.Summary.ParameterChanges > 0 && !IsPreview) {
                         destination.Package.UpdateDeclaredParameters(_ruleSet.DeclaredParameters);
                     }
                 }

@@ -77,7 +77,18 @@ namespace acp
         /// </summary>
         public virtual string ContentHash
         {
-            get { return null; }
+            get
+            {
+                if ((EntryFlags & AccessFlags.HasStream) == 0)
+                {
+                    return null;
+                }
+                using (Stream stream = GetStream())
+                using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+                {
+                    return Convert.ToBase64String(sha.ComputeHash(stream));
+                }
+            }
         }
 
         public virtual AccessFlags EntryFlags
