@@ -12,6 +12,7 @@ namespace Tests
     /// The auto destination: a virtual object, and the entry the registry puts in its place for a
     /// source item.
     /// </summary>
+    [Collection("Registry")]
     public class AutoTests
     {
         /// <summary>
@@ -75,6 +76,32 @@ namespace Tests
             using (StreamReader reader = new StreamReader(entry.GetStream()))
             {
                 Assert.Equal("net start MyService", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void APoolsPackageThroughAutoOntoTheExistingPoolUndoesAChangedSetting()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N"));
+            string config = Path.Combine(root, "system32", "inetsrv", "config");
+            string file = Path.Combine(config, "applicationHost.config");
+            Directory.CreateDirectory(Path.Combine(config, "schema"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppHostAdmin_schema.xml"), Path.Combine(config, "schema", "AppHostAdmin_schema.xml"));
+            File.WriteAllText(file, "<configuration><configSections><sectionGroup name=\"system.applicationHost\"><section name=\"applicationPools\" /></sectionGroup></configSections>"
+                + "<system.applicationHost><applicationPools><add name=\"DefaultAppPool\" managedPipelineMode=\"Integrated\" /></applicationPools></system.applicationHost></configuration>");
+            string windir = Environment.GetEnvironmentVariable("WINDIR");
+            Environment.SetEnvironmentVariable("WINDIR", root);
+            try
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:appPoolConfig=DefaultAppPool", "-dest:package=" + Path.Combine(root, "p.zip"));
+                File.WriteAllText(file, File.ReadAllText(file).Replace("Integrated", "Classic"));
+                EngineTests.Run(0, "-verb:sync", "-source:package=" + Path.Combine(root, "p.zip"), "-dest:auto");
+                Assert.Contains("managedPipelineMode=\"Integrated\"", File.ReadAllText(file));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WINDIR", windir);
+                Directory.Delete(root, true);
             }
         }
     }

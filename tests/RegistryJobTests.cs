@@ -77,6 +77,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AKeysPackageSyncedOntoTheKeyTwiceKeepsItsSubkeys()
+        {
+            string package = Path.Combine(Path.GetTempPath(), "dorvodex-" + Guid.NewGuid().ToString("N") + ".zip");
+            EngineTests.Run(0, "-verb:sync", @"-source:regKey=" + Hkcu + @"\A", "-dest:package=" + package);
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:package=" + package, @"-dest:regKey=" + Hkcu + @"\A"));
+                }
+                Assert.Equal("deep", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Root + @"\A\Sub").GetValue("Inner"));
+            }
+            finally
+            {
+                File.Delete(package);
+            }
+        }
+
+        [Fact]
         public void AKeyThatDoesNotExistFails()
         {
             EngineTests.Run(1, "-verb:dump", @"-source:regKey=" + Hkcu + @"\Missing");

@@ -38,6 +38,7 @@ namespace PackageProviders
         private SettingsElement _objMap;
         private System.Collections.Generic.List<ProviderBase> _children;
         private string _entryName;
+        private string _basePath;
 
         public ZipPackageProvider(ProviderInfo info, DeploymentContext context, string path) : base(info, context)
         {
@@ -146,7 +147,8 @@ namespace PackageProviders
         /// the entries of a declared provider (a manifest of the settings file) or of a provider
         /// built from a fixed manifest (webServer) it holds. Below
         /// such an object, the path of a stored file or folder under it, joined with backslashes
-        /// as a folder's files are ("web.config", "sub\\b.txt").
+        /// as a folder's files are ("web.config", "sub\\b.txt"), or of a stored registry key, as
+        /// PackageEntry names it; other objects have none.
         /// </summary>
         public override string Path
         {
@@ -191,6 +193,10 @@ namespace PackageProviders
                         if (_initializedWithInvalidPath || ks.XmlConfigProvider.IsManifest(Info))
                         {
                             ((ZipPackageProvider)child)._entryName = "Child" + (_children.Count + 1);
+                        }
+                        else if (entryPath == null)
+                        {
+                            ((ZipPackageProvider)child)._entryName = ((ZipPackageProvider)child)._basePath = Packages2.PackageEntry.GetChildPath(_basePath, childMap.ElementName, childMap.KeyAttribute);
                         }
                         _children.Add(child);
                     }

@@ -351,14 +351,27 @@ namespace Packages2
 					child.path = "Child" + (++entryNumber).ToString(System.Globalization.CultureInfo.InvariantCulture);
 					child.basePath = String.Empty;
 				}
-				else if (child.keyAttribute != null && (child.objectName == "dirPath" || child.objectName == "filePath" || child.objectName == "regKey"))
+				else
 				{
-					string name = child.keyAttribute.Value.ValueText;
-					child.path = String.IsNullOrEmpty(basePath) ? name : basePath + "\\" + name;
+					child.path = GetChildPath(basePath, child.objectName, child.keyAttribute);
 					child.basePath = child.path;
 				}
 			}
 			return children;
+		}
+
+		/// <summary>
+		/// The path of a stored child of that kind and key below an object whose children are named
+		/// below basePath: a folder, file or registry key by its key, as its object on this machine
+		/// is; null for other objects.
+		/// </summary>
+		internal static string GetChildPath(string basePath, string objectName, nb.AttributeData key)
+		{
+			if (key == null || (objectName != "dirPath" && objectName != "filePath" && objectName != "regKey"))
+			{
+				return null;
+			}
+			return String.IsNullOrEmpty(basePath) ? key.Value.ValueText : basePath + "\\" + key.Value.ValueText;
 		}
 
 #region add from sync only

@@ -8,9 +8,9 @@ namespace ct
     /// The createApp object: the web server application at a path (the site's name with the path
     /// below it), keyed by that path. It reports the pool of the application the path lies in
     /// (applicationPool), whether the path is an application itself (appExists) and the pool
-    /// settings: those given on the provider, else the ones the application's pool has. Added or
-    /// updated, it creates the application; deleted, it removes it. Without a path (the source
-    /// of a sync) it reports only the given settings.
+    /// settings: those given on the provider, else the ones the application's pool has. Added, or
+    /// updated where the path is no application yet, it creates the application; deleted, it
+    /// removes it. Without a path (the source of a sync) it reports only the given settings.
     /// </summary>
     internal abstract class RuleApplicationHandler : acp.ProviderBase
     {
@@ -86,6 +86,16 @@ namespace ct
             if (!whatIf)
             {
                 CreateApplication();
+            }
+        }
+
+        public override void Update(fy.SyncItem source, bool whatIf)
+        {
+            bool exists;
+            GetClosestApplicationPoolName(out exists);
+            if (!exists)
+            {
+                Add(source, whatIf);
             }
         }
 

@@ -432,7 +432,8 @@ namespace fy
 
         /// <summary>
         /// Creates a child of this (destination) object from the source item and returns it, or
-        /// null when the provider takes no such child.
+        /// null when the provider takes no such child. auto makes the child at the source's path:
+        /// one that exists there already is updated from the source instead of added again.
         /// </summary>
         internal SyncItem AddChild(SyncItem source, int position, SyncContext context)
         {
@@ -442,6 +443,11 @@ namespace fy
                 return null;
             }
             SyncItem child = Create(childProvider, this);
+            if (child.Exists && _provider is Deployment.AutoKeys.AutoKeyProvider)
+            {
+                child.UpdateFrom(source, context);
+                return child;
+            }
             Context.Trace(new Tracing2.OperationTraceEvent(SequenceKind.AddDir, source, child));
             childProvider.Add(source, context.IsPreview);
             Context.Summary.IncrementObjectsAdded();

@@ -21,8 +21,8 @@ namespace Deployment.AutoKeys
         /// <summary>
         /// Makes, on this machine, an object of the source's own kind at the source's path: the
         /// factory of the source's provider creates it from the source's settings in this
-        /// destination's context. The sync then adds it from the source, so the source kind's own
-        /// Add runs here (for runCommand, the command runs). An object a package stores has no
+        /// destination's context. The sync then adds it from the source, or updates it where it
+        /// exists, by its kind's own Add or Update (runCommand's runs the command). An object a package stores has no
         /// settings of its own: it is made from its kind and full path.
         /// </summary>
         public override ProviderBase AddChild(SyncItem source, int position, bool whatIf)
