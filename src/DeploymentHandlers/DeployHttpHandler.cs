@@ -9,6 +9,18 @@ namespace DeploymentHandlers
     /// </summary>
     public class DeployHttpHandler : IHttpAsyncHandler
     {
+        /// <summary>
+        /// As dorvodex.exe's Main does: where the environment names no command interpreter (off
+        /// Windows), runCommand's %COMSPEC% is the stand-in beside the program (stubs/cmd).
+        /// </summary>
+        static DeployHttpHandler()
+        {
+            if (Environment.GetEnvironmentVariable("COMSPEC") == null)
+            {
+                Environment.SetEnvironmentVariable("COMSPEC", System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(DeployHttpHandler).Assembly.Location), "cmd"));
+            }
+        }
+
         public bool IsReusable
         {
             get { return true; }

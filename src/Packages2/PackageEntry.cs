@@ -211,7 +211,23 @@ namespace Packages2
 				{
 					change |= Access.AccessFlags.Read;
 				}
+				// A file is a file with a stream, as on disk, which parameter entries may rewrite.
+				if (objectName == "filePath")
+				{
+					change |= Access.AccessFlags.AllowSameKind;
+				}
 				return change;
+			}
+		}
+		/// <summary>
+		/// A file's content may be rewritten by the parameter entries that name it, as a file on
+		/// disk may.
+		/// </summary>
+		public override bool IsParameterizable
+		{
+			get
+			{
+				return objectName == "filePath";
 			}
 		}
 		/// <summary>
@@ -317,8 +333,10 @@ namespace Packages2
 		/// every provider in, named by their place ("Child1", "Child2" ...), as are the entries of a
 		/// declared provider or of a provider built from a fixed manifest (webServer); below them a
 		/// folder, file or registry key is named by its key below its parent's path (empty for an
-		/// entry of the manifest), and other objects (configuration elements, registry values ...)
-		/// have no path, as their objects on this machine have none.
+		/// entry of the manifest, and for a folder below an object of another kind, an application's
+		/// or a virtual directory's, which is the root of its own tree, as on this machine), and
+		/// other objects (configuration elements, registry values ...) have no path, as their
+		/// objects on this machine have none.
 		/// </summary>
 		public override string Path
 		{
@@ -353,7 +371,7 @@ namespace Packages2
 				}
 				else if (child.keyAttribute != null && (child.objectName == "dirPath" || child.objectName == "filePath" || child.objectName == "regKey"))
 				{
-					string name = child.keyAttribute.Value.ValueText;
+					string name = child.objectName == "dirPath" && objectName != "dirPath" ? String.Empty : child.keyAttribute.Value.ValueText;
 					child.path = String.IsNullOrEmpty(basePath) ? name : basePath + "\\" + name;
 					child.basePath = child.path;
 				}

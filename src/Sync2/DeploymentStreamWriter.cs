@@ -298,11 +298,12 @@ namespace Sync2
 
         /// <summary>
         /// Content is written as a tag-5 record carrying the object number, then tag-6 chunks of
-        /// length plus bytes. The last chunk has length 0 and marks the end.
+        /// length plus bytes. The last chunk has length 0 and marks the end. An object that does
+        /// not exist (a destination not made yet) has no content to write.
         /// </summary>
         private void TryDispatchArchiveStreamFromObject(SyncItem item, int objectNumber)
         {
-            if (!item.Provider.HasContent || !item.HasStream)
+            if (!item.Provider.HasContent || !item.HasStream || !item.Exists)
             {
                 return;
             }

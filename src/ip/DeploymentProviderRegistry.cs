@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.XPath;
 using App.Extensions.Links;
 using ConnectionStrings2;
-using Deployment.AutoKeys;
 using Deployment.Options;
 using Deployment.Resources;
 using Deployment.Session;
@@ -322,12 +321,7 @@ namespace ip
 
         static internal fy.SyncItem GetObjectWithSourcePath(ProviderSettings providerOptions, DeploymentOptions baseOptions, fy.SyncItem parent, string path)
         {
-            fy.SyncItem ret = GetObject(new ProviderInfo(providerOptions), baseOptions, parent, path);
-            // Auto-key providers are replaced by the entry that BuildEntry derives from the
-            // created object and its parent.
-            if (ret.Provider is AutoKeyProvider)
-                return AutoKeyProvider.BuildEntry(ret, parent);
-            return ret;
+            return GetObject(new ProviderInfo(providerOptions), baseOptions, parent, path);
         }
 
 

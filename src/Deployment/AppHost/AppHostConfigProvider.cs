@@ -254,15 +254,16 @@ namespace Deployment.AppHost
         }
 
         /// <summary>
-        /// The whole configuration's locations; or the site (or application) element, then the
-        /// locations at and below it, each by its path relative to it.
+        /// The whole configuration's locations; or the site (or application) element (none before a
+        /// destination that lacks it is added), then the locations at and below it, each by its
+        /// path relative to it.
         /// </summary>
         public override System.Collections.Generic.IEnumerable<ProviderBase> GetChildProviders()
         {
             System.Collections.Generic.List<ProviderBase> children = new System.Collections.Generic.List<ProviderBase>();
-            if (!String.IsNullOrEmpty(_appPath))
+            ElementProvider element = _vdirPath == null ? _appHostSiteElement : _appHostAppElement;
+            if (!String.IsNullOrEmpty(_appPath) && element != null)
             {
-                ElementProvider element = _vdirPath == null ? _appHostSiteElement : _appHostAppElement;
                 element.Counterpart = _sourceElement;
                 children.Add(element);
             }
