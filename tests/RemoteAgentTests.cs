@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,6 +17,13 @@ namespace Tests
     /// </summary>
     public sealed class AgentHost : IDisposable
     {
+        private const string AppHostConfig =
+            "<configuration><configSections><sectionGroup name=\"system.applicationHost\"><section name=\"sites\" /><section name=\"applicationPools\" /></sectionGroup></configSections>"
+            + "<system.applicationHost><applicationPools><add name=\"DefaultAppPool\" managedRuntimeVersion=\"v4.0\" /></applicationPools><sites>"
+            + "<site name=\"Site A\" id=\"1\"><application path=\"/\" applicationPool=\"DefaultAppPool\"><virtualDirectory path=\"/\" physicalPath=\"{0}/A\" /></application></site>"
+            + "<site name=\"Site B\" id=\"2\"><application path=\"/\" applicationPool=\"DefaultAppPool\"><virtualDirectory path=\"/\" physicalPath=\"{0}/B\" /></application></site>"
+            + "</sites></system.applicationHost></configuration>";
+
         private readonly string _root = Path.Combine(Path.GetTempPath(), "dorvodex-agent-" + Guid.NewGuid().ToString("N"));
         private readonly Process _fastCgi;
         private readonly Process _nginx;
@@ -30,6 +38,18 @@ namespace Tests
                 File.Copy(file, Path.Combine(_root, "bin", Path.GetFileName(file)));
             }
             File.Copy(Path.Combine(program, "agent", "web.config"), Path.Combine(_root, "web.config"));
+            // The agent's own web server (version 10, in a machine registry of its own): Site A,
+            // whose folder holds a.txt and sub/b.txt, and Site B, in the folders under WebServer.
+            WebServer = Path.Combine(_root, "sites");
+            Directory.CreateDirectory(Path.Combine(WebServer, "A", "sub"));
+            Directory.CreateDirectory(Path.Combine(WebServer, "B"));
+            File.WriteAllText(Path.Combine(WebServer, "A", "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(WebServer, "A", "sub", "b.txt"), "world");
+            Directory.CreateDirectory(Path.Combine(_root, "win", "system32", "inetsrv", "config", "schema"));
+            File.Copy(Path.Combine(program, "AppHostAdmin_schema.xml"), Path.Combine(_root, "win", "system32", "inetsrv", "config", "schema", "AppHostAdmin_schema.xml"));
+            File.WriteAllText(ConfigFile, string.Format(AppHostConfig, WebServer));
+            Directory.CreateDirectory(Path.Combine(_root, "registry", "LocalMachine", "software", "microsoft", "inetstp"));
+            File.WriteAllText(Path.Combine(_root, "registry", "LocalMachine", "software", "microsoft", "inetstp", "values.xml"), "<values><value name=\"MajorVersion\" type=\"int\">10</value></values>");
             int port = FreePort();
             int fastCgiPort = FreePort();
             File.WriteAllText(Path.Combine(_root, "nginx.conf"), File.ReadAllText(Path.Combine(program, "agent", "nginx.conf"))
@@ -59,6 +79,19 @@ namespace Tests
         public string Url { get; private set; }
 
         /// <summary>
+        /// The folder of the agent's sites' folders (A, B).
+        /// </summary>
+        public string WebServer { get; private set; }
+
+        /// <summary>
+        /// The agent's applicationHost.config.
+        /// </summary>
+        public string ConfigFile
+        {
+            get { return Path.Combine(_root, "win", "system32", "inetsrv", "config", "applicationHost.config"); }
+        }
+
+        /// <summary>
         /// A HEAD request to the agent, with the Version header when one is given.
         /// </summary>
         public HttpWebRequest Head(string version)
@@ -85,10 +118,13 @@ namespace Tests
             Directory.Delete(_root, true);
         }
 
-        private static Process Start(string program, string arguments)
+        private Process Start(string program, string arguments)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments) { UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["WINDIR"] = Path.Combine(_root, "win");
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(_root, "registry");
+            start.EnvironmentVariables.Remove("COMSPEC");
             return Process.Start(start);
         }
 
@@ -171,6 +207,64 @@ namespace Tests
             {
                 Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(root, false);
             }
+        }
+
+        [Fact]
+        public void AFileTheAgentLacksIsMadeWithTheSourcesContent()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:filePath=" + Path.Combine(P("A"), "a.txt"), "-dest:filePath=" + P("new.txt") + ",computerName=" + _agent.Url);
+            Assert.Equal("hello", File.ReadAllText(P("new.txt")));
+        }
+
+        [Fact]
+        public void APackagesParametersApplyOnTheAgent()
+        {
+            File.WriteAllText(Path.Combine(P("A"), "web.config"), "value=OLDVALUE");
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(File.Open(P("p.zip"), FileMode.Open), ZipArchiveMode.Update))
+            using (StreamWriter writer = new StreamWriter(zip.CreateEntry("parameters.xml").Open()))
+            {
+                writer.Write("<parameters><parameter name=\"p\" defaultValue=\"NEWVALUE\"><parameterEntry kind=\"TextFile\" scope=\"web\\.config$\" match=\"OLDVALUE\" /></parameter></parameters>");
+            }
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("p.zip"), "-dest:dirPath=" + P("S") + ",computerName=" + _agent.Url);
+            Assert.Equal("value=NEWVALUE", File.ReadAllText(Path.Combine(P("S"), "web.config")));
+        }
+
+        [Fact]
+        public void ACommandRunsOnTheAgentThroughAuto()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:runCommand=touch " + P("ran"), "-dest:auto,computerName=" + _agent.Url);
+            Assert.True(File.Exists(P("ran")));
+        }
+
+        [Fact]
+        public void AnIisAppPackagePushedToTheAgentMakesTheAppWithItsFilesAndAgainChangesNothing()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A,computerName=" + _agent.Url, "-dest:package=" + P("i.zip"));
+            string[] push = { "-verb:sync", "-source:package=" + P("i.zip"), "-dest:iisApp=Site B/app5,computerName=" + _agent.Url };
+            EngineTests.Run(0, push);
+            Assert.Equal("world", File.ReadAllText(Path.Combine(_agent.WebServer, "B", "app5", "sub", "b.txt")));
+            Assert.Contains("path=\"/app5\"", File.ReadAllText(_agent.ConfigFile));
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, push));
+        }
+
+        [Fact]
+        public void ASiteTheAgentLacksIsAdded()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A,computerName=" + _agent.Url, "-dest:package=" + P("s.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("s.zip"), "-dest:appHostConfig=Site C,computerName=" + _agent.Url);
+            Assert.Contains("name=\"Site C\"", File.ReadAllText(_agent.ConfigFile));
+        }
+
+        [Fact]
+        public void ASiteWithItsFolderPushedToTheAgentRestoresItsFileAndAgainChangesNothing()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A,computerName=" + _agent.Url, "-dest:package=" + P("c.zip"), "-enableLink:ContentExtension");
+            File.WriteAllText(Path.Combine(_agent.WebServer, "A", "a.txt"), "changed");
+            string[] push = { "-verb:sync", "-source:package=" + P("c.zip"), "-dest:appHostConfig=Site A,computerName=" + _agent.Url, "-enableLink:ContentExtension" };
+            EngineTests.Run(0, push);
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(_agent.WebServer, "A", "a.txt")));
+            Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, push));
         }
 
         [Fact]
