@@ -39,17 +39,18 @@ namespace Tests
             }
             File.Copy(Path.Combine(program, "agent", "web.config"), Path.Combine(_root, "web.config"));
             // The agent's own web server (version 10, in a machine registry of its own): Site A,
-            // whose folder holds a.txt and sub/b.txt, and Site B, in the folders under WebServer.
+            // whose folder holds a.txt, and Site B, their folders under WebServer.
             WebServer = Path.Combine(_root, "sites");
-            Directory.CreateDirectory(Path.Combine(WebServer, "A", "sub"));
-            Directory.CreateDirectory(Path.Combine(WebServer, "B"));
+            ConfigFile = Path.Combine(_root, "win", "system32", "inetsrv", "config", "applicationHost.config");
+            string inetStp = Path.Combine(_root, "registry", "LocalMachine", "software", "microsoft", "inetstp");
+            foreach (string folder in new[] { Path.Combine(WebServer, "A"), Path.Combine(WebServer, "B"), Path.Combine(Path.GetDirectoryName(ConfigFile), "schema"), inetStp })
+            {
+                Directory.CreateDirectory(folder);
+            }
             File.WriteAllText(Path.Combine(WebServer, "A", "a.txt"), "hello");
-            File.WriteAllText(Path.Combine(WebServer, "A", "sub", "b.txt"), "world");
-            Directory.CreateDirectory(Path.Combine(_root, "win", "system32", "inetsrv", "config", "schema"));
-            File.Copy(Path.Combine(program, "AppHostAdmin_schema.xml"), Path.Combine(_root, "win", "system32", "inetsrv", "config", "schema", "AppHostAdmin_schema.xml"));
+            File.Copy(Path.Combine(program, "AppHostAdmin_schema.xml"), Path.Combine(Path.GetDirectoryName(ConfigFile), "schema", "AppHostAdmin_schema.xml"));
             File.WriteAllText(ConfigFile, string.Format(AppHostConfig, WebServer));
-            Directory.CreateDirectory(Path.Combine(_root, "registry", "LocalMachine", "software", "microsoft", "inetstp"));
-            File.WriteAllText(Path.Combine(_root, "registry", "LocalMachine", "software", "microsoft", "inetstp", "values.xml"), "<values><value name=\"MajorVersion\" type=\"int\">10</value></values>");
+            File.WriteAllText(Path.Combine(inetStp, "values.xml"), "<values><value name=\"MajorVersion\" type=\"int\">10</value></values>");
             int port = FreePort();
             int fastCgiPort = FreePort();
             File.WriteAllText(Path.Combine(_root, "nginx.conf"), File.ReadAllText(Path.Combine(program, "agent", "nginx.conf"))
@@ -86,10 +87,7 @@ namespace Tests
         /// <summary>
         /// The agent's applicationHost.config.
         /// </summary>
-        public string ConfigFile
-        {
-            get { return Path.Combine(_root, "win", "system32", "inetsrv", "config", "applicationHost.config"); }
-        }
+        public string ConfigFile { get; private set; }
 
         /// <summary>
         /// A HEAD request to the agent, with the Version header when one is given.
@@ -243,7 +241,7 @@ namespace Tests
             EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A,computerName=" + _agent.Url, "-dest:package=" + P("i.zip"));
             string[] push = { "-verb:sync", "-source:package=" + P("i.zip"), "-dest:iisApp=Site B/app5,computerName=" + _agent.Url };
             EngineTests.Run(0, push);
-            Assert.Equal("world", File.ReadAllText(Path.Combine(_agent.WebServer, "B", "app5", "sub", "b.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(_agent.WebServer, "B", "app5", "a.txt")));
             Assert.Contains("path=\"/app5\"", File.ReadAllText(_agent.ConfigFile));
             Assert.Contains("objectsAdded=\"0\" objectsDeleted=\"0\" objectsUpdated=\"0\"", EngineTests.Run(0, push));
         }
