@@ -65,7 +65,7 @@ namespace Tests
             typeof(rf.FeatureToggles).GetField("_isWebServerInstalled", flags).SetValue(null, null);
         }
 
-        private string P(params string[] parts)
+        internal string P(params string[] parts)
         {
             return Path.Combine(_root, Path.Combine(parts));
         }
@@ -75,7 +75,7 @@ namespace Tests
             get { return P("win", "system32", "inetsrv", "config", "applicationHost.config"); }
         }
 
-        private XmlDocument Config()
+        internal XmlDocument Config()
         {
             XmlDocument document = new XmlDocument();
             document.Load(ConfigFile);

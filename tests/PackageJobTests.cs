@@ -106,6 +106,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ASitesIisAppToArchiveDirAndBackGivesAnotherApplicationItsFiles()
+        {
+            using (AppPoolJobTests web = new AppPoolJobTests())
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:iisApp=Site A", "-dest:archiveDir=" + P("D"));
+                EngineTests.Run(0, "-verb:sync", "-source:archiveDir=" + P("D"), "-dest:iisApp=Site A/app9");
+                Assert.Equal("hello", File.ReadAllText(web.P("www", "app9", "index.html")));
+                Assert.NotNull(web.Config().SelectSingleNode("//site[@name='Site A']/application[@path='/app9']"));
+            }
+        }
+
+        [Fact]
         public void ASecondSyncIntoAPackageStoresTheChangedFile()
         {
             EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:package=" + P("p.zip"));

@@ -179,6 +179,11 @@ namespace Archiving2
 		private bool _legacyManifest;
 
 		/// <summary>
+		/// Set for a package kept as a folder (an archive folder) rather than as a zip file.
+		/// </summary>
+		private bool _isFolder;
+
+		/// <summary>
 		/// Package bookkeeping files, which ExtractTo never writes out as content.
 		/// </summary>
 		private static string[] _timestampExcludePaths = new string[] { "manifest.xml", "manifest_v2.xml", "parameters.xml", "systemInfo.xml" };
@@ -315,6 +320,15 @@ namespace Archiving2
 		}
 
 		/// <summary>
+		/// A package kept as a folder (an archive folder): its entries are the folder's files and
+		/// folders under the same names.
+		/// </summary>
+		public DeploymentPackage(string containerLoc, string endpointLocation, bool isFolder) : this(containerLoc, endpointLocation)
+		{
+			_isFolder = isFolder;
+		}
+
+		/// <summary>
 		/// Closes the writer before disposing its temp backing file, then releases the input
 		/// reader.
 		/// </summary>
@@ -419,6 +433,11 @@ namespace Archiving2
 			{
 				_fileSystemAccess.Children.Remove("parameters.xml");
 			}
+			if (_isFolder)
+			{
+				WriteFolder();
+				return;
+			}
 			// Security is applied after the move because the move replaces the file at the package
 			// path.
 			WriteArchive(_containerLoc, options.Context);
@@ -457,11 +476,17 @@ namespace Archiving2
 		}
 
 		/// <summary>
-		/// Reads the zip central directory into the path tree, then loads the manifest, system info
-		/// and parameters. Packages without archive.xml are treated as the legacy layout.
+		/// Reads the zip central directory (or a package folder's files) into the path tree, then
+		/// loads the manifest, system info and parameters. Packages without archive.xml are treated
+		/// as the legacy layout.
 		/// </summary>
 		public void Load2()
 		{
+			if (_isFolder)
+			{
+				LoadFolder();
+				return;
+			}
 			_zipInputFile = new BinaryReader(OpenReadStream(_containerLoc));
 			// The file must begin with a local file header signature, otherwise it is rejected as
 			// not a zip.
@@ -495,6 +520,65 @@ namespace Archiving2
 			{
 				throw new Microsoft.Web.Deployment.DeploymentException(StringResources.UnsupportedZipFileFormat, new object[] { _containerLoc });
 			}
+			LoadManifest();
+		}
+
+		/// <summary>
+		/// Reads a package kept as a folder, which must hold archive.xml: the manifest, system info
+		/// and parameters, then the entries the manifest's objects name (a stored folder or file
+		/// under its entry path, an object's stream under its stored path), each entry reading its
+		/// file in the folder.
+		/// </summary>
+		private void LoadFolder()
+		{
+			if (!File.Exists(Path.Combine(_containerLoc, "archive.xml")))
+			{
+				throw new Microsoft.Web.Deployment.DeploymentException(StringResources.CannotLoadXmlFile, new object[] { "archive.xml" });
+			}
+			foreach (string name in new string[] { "archive.xml", "systemInfo.xml", "parameters.xml" })
+			{
+				AddFolderEntry(name);
+			}
+			LoadManifest();
+			foreach (XmlElement element in _doc.DocumentElement.SelectNodes(".//*"))
+			{
+				if (element.Name.StartsWith(SettingsElement.Prefix, StringComparison.Ordinal))
+				{
+					AddFolderEntry(ToEntryPath(element.GetAttribute("path")));
+				}
+				if (element.HasAttribute(SettingsElement.StreamRelativeFilePathAttribute))
+				{
+					AddFolderEntry(element.GetAttribute(SettingsElement.StreamRelativeFilePathAttribute).Replace('\\', '/'));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds the file or folder at the entry path of a package kept as a folder, and what such a
+		/// folder holds, when it is there.
+		/// </summary>
+		private void AddFolderEntry(string entryPath)
+		{
+			string path = PathHelper.CombineWindowsPath(_containerLoc, entryPath);
+			bool isDirectory = Directory.Exists(path);
+			if (isDirectory || File.Exists(path))
+			{
+				_fileSystemAccess.EnsureNode(entryPath, isDirectory ? "dirPath" : "filePath", false).ManifestItem = new ZipEntryRecord(entryPath, path);
+			}
+			if (isDirectory)
+			{
+				foreach (string child in Directory.GetFileSystemEntries(path))
+				{
+					AddFolderEntry(entryPath + "/" + Path.GetFileName(child));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads the manifest, system info and parameters from the entries.
+		/// </summary>
+		private void LoadManifest()
+		{
 			PathNode directoryAccess = _fileSystemAccess.FindNode("archive.xml");
 			if (directoryAccess != null)
 			{
@@ -854,6 +938,16 @@ namespace Archiving2
 			{
 				string directoryPath = Path.Combine(destinationDirectory, sourceDirectory.FullPath);
 				EnsureWithinDirectory(destinationDirectory, directoryPath);
+				// A package kept as a folder loses a folder deleted from a stored one (left without
+				// its record), with what it holds.
+				if (_isFolder && sourceDirectory.ManifestItem == null && sourceDirectory.Parent != _fileSystemAccess && sourceDirectory.Parent.ManifestItem != null)
+				{
+					if (DirectoryAccess.Exists(directoryPath))
+					{
+						DirectoryAccess.Delete(directoryPath, true);
+					}
+					return;
+				}
 				DirectoryAccess.Create(directoryPath);
 				foreach (KeyValuePair<string, PathNode> child in sourceDirectory.Children)
 				{
@@ -862,6 +956,16 @@ namespace Archiving2
 				return;
 			}
 			if (!string.Equals(sourceDirectory.Source, "filePath", StringComparison.OrdinalIgnoreCase))
+			{
+				return;
+			}
+			// A package kept as a folder loses the files deleted from it and keeps those it holds.
+			if (_isFolder && sourceDirectory.ManifestItem == null)
+			{
+				FileOperations.DeleteFile(PathHelper.CombineWindowsPath(destinationDirectory, sourceDirectory.FullPath));
+				return;
+			}
+			if (sourceDirectory.ManifestItem.StoredPath != null)
 			{
 				return;
 			}
@@ -895,6 +999,21 @@ namespace Archiving2
 					FileOperations.SetLastWriteTime(physicalPath, modifiedTime);
 					FileOperations.SetAttributes(physicalPath, attributes);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Writes a package kept as a folder into the folder (made when missing): the entries stored
+		/// or changed in this session, without a parameters.xml when it holds no parameters.
+		/// </summary>
+		private void WriteFolder()
+		{
+			uint used = 0u;
+			DirectoryAccess.Create(_containerLoc);
+			FileOperations.DeleteFile(Path.Combine(_containerLoc, "parameters.xml"));
+			foreach (PathNode child in _fileSystemAccess.Children.Values)
+			{
+				WriteItem(child, _containerLoc, ref used, ConnectionLimits.MaxBufferSize, ConnectionLimits.MaxBufferSize == 0);
 			}
 		}
 

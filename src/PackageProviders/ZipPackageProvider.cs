@@ -51,7 +51,21 @@ namespace PackageProviders
                 throw new Microsoft.Web.Deployment.DeploymentException(StringResources.PackageMustBeZipFile, new object[] { path });
             }
 
-            _zipPackage = new DeploymentPackage(path, Context.ServerName);
+            Open(new DeploymentPackage(path, Context.ServerName));
+        }
+
+        /// <summary>
+        /// A package kept in another form than a zip file (an archive folder), read and written as
+        /// a package file is.
+        /// </summary>
+        protected ZipPackageProvider(ProviderInfo info, DeploymentContext context, DeploymentPackage package) : base(info, context)
+        {
+            Open(package);
+        }
+
+        private void Open(DeploymentPackage package)
+        {
+            _zipPackage = package;
             _initializedWithInvalidPath = true;
             try
             {

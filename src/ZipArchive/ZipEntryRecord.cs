@@ -36,6 +36,7 @@ namespace ZipArchive
 		private uint checksum;
 		private uint crc32;
 		private byte[] extraField;
+		private string storedPath;
 
 		/// <summary>
 		/// Reads a central directory header; the reader must be positioned just after its
@@ -143,6 +144,27 @@ namespace ZipArchive
 				return;
 			}
 			throw et.ZipErrors.Create(name, "InvalidZipEntrySource");
+		}
+
+		/// <summary>
+		/// The record of a file or folder in a package kept as a folder, read from that file as it
+		/// is stored (no descriptor).
+		/// </summary>
+		public ZipEntryRecord(string name, string path)
+		{
+			FileSystemInfo info = Directory.Exists(path) ? (FileSystemInfo)new DirectoryInfo(path) : new FileInfo(path);
+			entryName = name;
+			storedPath = path;
+			attributes = info.Attributes;
+			if (!IsDirectory)
+			{
+				uncompressedSize = compressedSize = (uint)((FileInfo)info).Length;
+			}
+			long fileTime = info.LastWriteTimeUtc.ToFileTimeUtc();
+			long localFileTime;
+			Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToLocalFileTime(ref fileTime, out localFileTime);
+			Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToDosDateTime(ref localFileTime, out lastModDate, out lastModTime);
+			extraField = new byte[0];
 		}
 
 		public ZipEntryRecord(string name, Stream source, DeploymentPackage package)
@@ -374,13 +396,18 @@ namespace ZipArchive
 		}
 
 		/// <summary>
-		/// Reads from the writer's stream when this entry was written in this session, or from the
-		/// reader's stream otherwise. Directories return null.
+		/// Reads the stored file in a package kept as a folder, from the writer's stream when this
+		/// entry was written in this session, or from the reader's stream otherwise. Directories
+		/// return null.
 		/// </summary>
 		public Stream OpenRawStream()
 		{
 			if (!IsDirectory)
 			{
+				if (storedPath != null)
+				{
+					return File.OpenRead(storedPath);
+				}
 				if (writer != null)
 				{
 					return new SubStream(dataOffset, compressedSize, writer.BaseStream);
@@ -409,6 +436,14 @@ namespace ZipArchive
 				return raw;
 			}
 			throw new Microsoft.Web.Deployment.DeploymentException(StringResources.UnsupportedCompressionMethod, new object[] { entryName, compressionMethod });
+		}
+
+		/// <summary>
+		/// The file of a package kept as a folder that the record reads; null in a zip.
+		/// </summary>
+		public string StoredPath
+		{
+			get { return storedPath; }
 		}
 
 		public ushort CompressionMethod
