@@ -476,9 +476,9 @@ namespace Archiving2
 		}
 
 		/// <summary>
-		/// Reads the zip central directory (or a package folder's files) into the path tree, then
-		/// loads the manifest, system info and parameters. Packages without archive.xml are treated
-		/// as the legacy layout.
+		/// Reads the zip central directory into the path tree (a package kept as a folder reads its
+		/// files), then loads the manifest, system info and parameters. Zip packages without
+		/// archive.xml are treated as the legacy layout.
 		/// </summary>
 		public void Load2()
 		{
