@@ -110,6 +110,7 @@ namespace Archiving2
 	using acd;
 	using an;
 	using App.Temp;
+	using Archiving;
 	using bt;
 	using d;
 	using Deployment.Resources;
@@ -368,10 +369,24 @@ namespace Archiving2
 		/// Writes archive.xml and systemInfo.xml, plus parameters.xml only when parameters exist,
 		/// into the path tree, then rewrites the package file and restricts its access. When there
 		/// are no parameters, any stale parameters.xml entry is removed so it is not carried into
-		/// the new archive.
+		/// the new archive. A package kept as a folder writes there the entries stored or changed in
+		/// this session, and an archive session the three files (making the folder when missing).
 		/// </summary>
 		public void CommitChanges(ArchiveOptions options)
 		{
+			if (_isFolder)
+			{
+				kd.DeploymentContext archive = new kd.DeploymentContext(_containerLoc, options.Context, _contentTypes, _parameters);
+				archive.ManagedSystemInfo = (_systemInfoParameters != null) ? _systemInfoParameters : _systemInfo;
+				ArchiveSession session = new ArchiveSession(archive, _doc, true, true);
+				uint used = 0u;
+				foreach (PathNode child in _fileSystemAccess.Children.Values)
+				{
+					WriteItem(child, _containerLoc, ref used, ConnectionLimits.MaxBufferSize, ConnectionLimits.MaxBufferSize == 0);
+				}
+				session.CommitChanges(options);
+				return;
+			}
 			SettingsElement.WriteResolverAttributes(_doc, _contentTypes);
 			using (TempFileWriter archiveFile = new TempFileWriter("archive.xml"))
 			{
@@ -432,11 +447,6 @@ namespace Archiving2
 			else
 			{
 				_fileSystemAccess.Children.Remove("parameters.xml");
-			}
-			if (_isFolder)
-			{
-				WriteFolder();
-				return;
 			}
 			// Security is applied after the move because the move replaces the file at the package
 			// path.
@@ -999,21 +1009,6 @@ namespace Archiving2
 					FileOperations.SetLastWriteTime(physicalPath, modifiedTime);
 					FileOperations.SetAttributes(physicalPath, attributes);
 				}
-			}
-		}
-
-		/// <summary>
-		/// Writes a package kept as a folder into the folder (made when missing): the entries stored
-		/// or changed in this session, without a parameters.xml when it holds no parameters.
-		/// </summary>
-		private void WriteFolder()
-		{
-			uint used = 0u;
-			DirectoryAccess.Create(_containerLoc);
-			FileOperations.DeleteFile(Path.Combine(_containerLoc, "parameters.xml"));
-			foreach (PathNode child in _fileSystemAccess.Children.Values)
-			{
-				WriteItem(child, _containerLoc, ref used, ConnectionLimits.MaxBufferSize, ConnectionLimits.MaxBufferSize == 0);
 			}
 		}
 

@@ -13,11 +13,12 @@ namespace kd
         private readonly string _path;
         private readonly ArchiveLog _logSource;
         private readonly dk.ObjectResolverCollection _resolver;
-        private readonly qk.AccessControlList _managedParameters = new qk.AccessControlList();
+        private readonly qk.AccessControlList _managedParameters;
 
-        internal DeploymentContext(string path, Deployment.Session.DeploymentContext context, dk.ObjectResolverCollection resolver)
+        internal DeploymentContext(string path, Deployment.Session.DeploymentContext context, dk.ObjectResolverCollection resolver, qk.AccessControlList parameters)
         {
             _path = path;
+            _managedParameters = parameters;
             _logSource = new ArchiveLog(context);
             _resolver = resolver;
         }
