@@ -188,6 +188,16 @@ namespace Tests
         }
 
         [Fact]
+        public void UseChecksumThroughTheAgentUpdatesAFileOfOtherContent()
+        {
+            EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B"));
+            File.WriteAllText(Path.Combine(P("B"), "a.txt"), "jello");
+            File.SetLastWriteTimeUtc(Path.Combine(P("B"), "a.txt"), File.GetLastWriteTimeUtc(Path.Combine(P("A"), "a.txt")));
+            Assert.Contains("objectsUpdated=\"1\"", EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("B") + ",computerName=" + _agent.Url, "-useChecksum"));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(P("B"), "a.txt")));
+        }
+
+        [Fact]
         public void ARegistryKeyPushedAgainMeetsItsValuesAndSubkeysAndChangesNothing()
         {
             string root = @"Software\DorvoDexAgent" + Guid.NewGuid().ToString("N");

@@ -303,6 +303,30 @@ namespace Packages2
 			}
 			return ret;
 		}
+		/// <summary>
+		/// The stream is read once: its content is kept in a temporary file, whose hash this is and
+		/// which the entry's content then reads.
+		/// </summary>
+		public override string ContentHash
+		{
+			get
+			{
+				if (!HasContent)
+				{
+					return base.ContentHash;
+				}
+				ur.TempFile content = ur.TempFile.Create(".payload", Context);
+				using (Stream stream = GetStream())
+				using (Stream copy = content.GetWriteStream())
+				{
+					stream.CopyTo(copy);
+				}
+				SetContentStream(content.GetFileReadStream());
+				string hash = base.ContentHash;
+				SetContentStream(content.GetFileReadStream());
+				return hash;
+			}
+		}
 		public override long Size
 		{
 			get
