@@ -106,6 +106,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AnArchiveDirNamedByARelativePathIsSyncedAgainAndReadBack()
+        {
+            string relative = "arc-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:archiveDir=" + relative);
+                File.Delete(P("A", "a.txt"));
+                EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:archiveDir=" + relative);
+                EngineTests.Run(0, "-verb:sync", "-source:archiveDir=" + relative, "-dest:dirPath=" + P("C"));
+                Assert.Equal(new string('x', 1000), File.ReadAllText(P("C", "sub", "b.txt")));
+                Assert.Single(Directory.GetFiles(P("C"), "*", SearchOption.AllDirectories));
+            }
+            finally
+            {
+                Directory.Delete(relative, true);
+            }
+        }
+
+        [Fact]
         public void ASitesIisAppToArchiveDirAndBackGivesAnotherApplicationItsFiles()
         {
             using (AppPoolJobTests web = new AppPoolJobTests())

@@ -569,7 +569,7 @@ namespace Archiving2
 		/// </summary>
 		private void AddFolderEntry(string entryPath)
 		{
-			string path = PathHelper.CombineWindowsPath(_containerLoc, entryPath);
+			string path = Path.Combine(_containerLoc, entryPath);
 			bool isDirectory = Directory.Exists(path);
 			if (isDirectory || File.Exists(path))
 			{
@@ -972,7 +972,7 @@ namespace Archiving2
 			// A package kept as a folder loses the files deleted from it and keeps those it holds.
 			if (_isFolder && sourceDirectory.ManifestItem == null)
 			{
-				FileOperations.DeleteFile(PathHelper.CombineWindowsPath(destinationDirectory, sourceDirectory.FullPath));
+				FileOperations.DeleteFile(Path.Combine(destinationDirectory, sourceDirectory.FullPath));
 				return;
 			}
 			if (sourceDirectory.ManifestItem.StoredPath != null)
