@@ -198,6 +198,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ADatabaseReadFromTheAgentIntoAPackageRestores()
+        {
+            DatabaseJobTests.Sqlite(P("a.db"), "create table t(id integer primary key, n text); insert into t(n) values('x');");
+            EngineTests.Run(0, "-verb:sync", "-source:dbSqlite=Data Source=" + P("a.db") + ",computerName=" + _agent.Url, "-dest:package=" + P("d.zip"));
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("d.zip"), "-dest:dbSqlite=Data Source=" + P("e.db"));
+            Assert.Equal("1|x\n", DatabaseJobTests.Sqlite(P("e.db"), "select * from t"));
+        }
+
+        [Fact]
         public void ARegistryKeyPushedAgainMeetsItsValuesAndSubkeysAndChangesNothing()
         {
             string root = @"Software\DorvoDexAgent" + Guid.NewGuid().ToString("N");

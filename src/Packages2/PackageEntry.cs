@@ -211,8 +211,10 @@ namespace Packages2
 				{
 					change |= Access.AccessFlags.Read;
 				}
-				// A file is a file with a stream, as on disk, which parameter entries may rewrite.
-				if (objectName == "filePath")
+				// A file is a file with a stream, as on disk, which parameter entries may rewrite; so is
+				// an object whose header says it carries content (a database's script, a certificate,
+				// an assembly), whose content a package then stores.
+				if (objectName == "filePath" || HasContent)
 				{
 					change |= Access.AccessFlags.AllowSameKind;
 				}
