@@ -216,8 +216,8 @@ namespace App.Sync.Diff
 
             //// Finally, add the common suffix items to the end of the differences,
             //// to insure they properly show up at the end.
-            foreach (gq.SyncChange dif in suffixChanges)
-                ret.Add(dif);
+            for (int i = suffixChanges.Count - 1; i >= 0; i--)
+                ret.Add(suffixChanges[i]);
 
             return ret;
         }
