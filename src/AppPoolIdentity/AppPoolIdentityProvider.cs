@@ -64,7 +64,7 @@ namespace AppPoolIdentity
                 if (parent.KeyAttribute.GetValue<string>().Equals("WAMUserName") ||
                     parent.KeyAttribute.GetValue<string>().Equals("WAMUserPass"))
                 {
-                    if (!ShouldDeleteValues(txn, child))
+                    if (parent.Parent != null && !ShouldDeleteValues(txn, parent.Parent))
                     {
                         performOperation = false;
                     }
