@@ -28,7 +28,7 @@ namespace AssemblyCache
                 hr = ac.QueryAssemblyInfo(0, nameToSearch, ref assemblyInfo);
 
             if (hr != 0)
-                Marshal.GetExceptionForHR(hr);
+                Marshal.ThrowExceptionForHR(hr);
 
             // The buffer text is used as it stands, NUL padding included.
             filePath = assemblyInfo.DisplayText;
