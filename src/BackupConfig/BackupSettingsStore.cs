@@ -165,6 +165,7 @@ namespace BackupConfig
                     try
                     {
                         _serverManager.CommitChanges();
+                        _backupSettingsCache = null;
                     }
                     catch (COMException ex)
                     {
@@ -216,6 +217,11 @@ namespace BackupConfig
         {
             lock (_sharedLock)
             {
+                if (_configuration == null || _backupSettingsProvider == null)
+                {
+                    InitializeConfiguration();
+                }
+
                 ConfigurationSection section = _configuration.GetSection("system.webServer/wdeploy/backup", siteName);
                 bool changesMade = false;
                 foreach (ConfigurationAttribute attribute in section.Attributes)
@@ -256,6 +262,7 @@ namespace BackupConfig
                 if (changesMade)
                 {
                     _serverManager.CommitChanges();
+                    _backupSettingsCache = null;
                 }
             }
         }
@@ -264,11 +271,17 @@ namespace BackupConfig
         {
             lock (_sharedLock)
             {
+                if (_configuration == null || _backupSettingsProvider == null)
+                {
+                    InitializeConfiguration();
+                }
+
                 ConfigurationSection section = _configuration.GetSection("system.webServer/wdeploy/backup", siteName);
                 if (_backupSettingsProvider[BackupSettingKey.ExcludedProviders])
                 {
                     GetChildConfigurationSection(section).Delete();
                     _serverManager.CommitChanges();
+                    _backupSettingsCache = null;
                 }
             }
         }
