@@ -34,7 +34,7 @@ namespace Constants.ConnectionStrings
         internal const string ProviderKey = "provider";
         internal const string ProviderConnectionStringKey = "provider connection string";
         internal const string UserInstanceKey = "User Instance";
-        internal const string MultipleActiveResultSetsKey = "MultipleActiveResultSets ";
+        internal const string MultipleActiveResultSetsKey = "MultipleActiveResultSets";
         internal const string PoolingKey = "Pooling";
     }
 }
