@@ -631,12 +631,9 @@ namespace CrossPlatformRules
                 for (int i = 0; i < document.Locations.Count; i++)
                 {
                     IConfigManager location = document.Locations[i];
-                    // isMarked is not reset between locations, so once one listed location is
-                    // found every later location is also handled with forceUpdateNode true.
-                    if (locationList != null && locationList.TryGetValue(location.Name, out value))
-                    {
-                        isMarked = true;
-                    }
+                    // isMarked is set for each location, so only listed locations are handled
+                    // with forceUpdateNode true.
+                    isMarked = locationList != null && locationList.TryGetValue(location.Name, out value);
                     if (UpdateAllApplicationPools || isMarked)
                     {
                         for (int j = 0; j < location.Count; j++)
