@@ -481,15 +481,15 @@ namespace DeployUtilities
             {
                 if (!string.IsNullOrEmpty(store.AppDataFolder) && rootedPath.StartsWith(store.AppDataFolder, StringComparison.OrdinalIgnoreCase))
                 {
-                    return rootedPath.Replace(store.AppDataFolder, "|AppData|");
+                    return Regex.Replace(rootedPath, Regex.Escape(store.AppDataFolder), "|AppData|", RegexOptions.IgnoreCase);
                 }
                 if (!string.IsNullOrEmpty(store.RelativePath) && rootedPath.StartsWith(store.RelativePath, StringComparison.OrdinalIgnoreCase))
                 {
-                    return rootedPath.Replace(store.RelativePath, "|AppPath|");
+                    return Regex.Replace(rootedPath, Regex.Escape(store.RelativePath), "|AppPath|", RegexOptions.IgnoreCase);
                 }
                 if (!string.IsNullOrEmpty(store.ContentFolder) && rootedPath.StartsWith(store.ContentFolder, StringComparison.OrdinalIgnoreCase))
                 {
-                    return rootedPath.Replace(store.ContentFolder, "|AppName|");
+                    return Regex.Replace(rootedPath, Regex.Escape(store.ContentFolder), "|AppName|", RegexOptions.IgnoreCase);
                 }
             }
             return rootedPath;
