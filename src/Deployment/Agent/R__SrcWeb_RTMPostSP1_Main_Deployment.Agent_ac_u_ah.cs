@@ -61,6 +61,11 @@ namespace Deployment.Agent
                     if (match.Success)
                     {
                         host = host.Remove(0, match.Value.Length);
+                        int slash = host.IndexOf('/');
+                        if (slash >= 0)
+                        {
+                            host = host.Substring(0, slash);
+                        }
                     }
 
                     // Anything after the first colon is dropped, for example "srv:8080" gives
