@@ -232,10 +232,11 @@ namespace Deployment.DorvoDex
             using (var op = exeProcess.StandardOutput)
             using (var er = exeProcess.StandardError)
             {
-                // Both streams are drained. Standard error is read to the end only after standard
-                // output finishes, so a child that fills the error pipe first could stall.
+                // Both streams are drained. Standard error is read asynchronously while standard
+                // output is read here, so neither pipe can fill and stall the child.
+                var errorRead = er.ReadToEndAsync();
                 raw = op.ReadToEnd();
-                er.ReadToEnd();
+                errorRead.Wait();
             }
 
             return raw;
