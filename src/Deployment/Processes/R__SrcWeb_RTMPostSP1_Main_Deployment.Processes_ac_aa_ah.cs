@@ -232,6 +232,7 @@ namespace Deployment.Processes
                         }
                         else
                         {
+                            target.WaitForExit(Timeout.Infinite);
                             code = new int?( target.ExitCode );
                         }
                     }
@@ -350,10 +351,10 @@ namespace Deployment.Processes
                     ref NativeMethods.LimitFlags flags = ref limits.BasicLimitInformation.LimitFlags;
                     flags = flags | NativeMethods.LimitFlags.JobObjectLimitProcessMemory;
                     // The limit is given in megabytes and stored in bytes, for example 512 becomes
-                    // 536870912. The multiplication is done in 32 bits, so values of 4096 or more
-                    // wrap around.
-                    limits.JobMemoryLimit = new IntPtr((long) (memoryLimitMb*1048576u));
-                    limits.ProcessMemoryLimit = new IntPtr((long) (memoryLimitMb*1048576u));
+                    // 536870912. The multiplication is done in 64 bits, so values of 4096 or more
+                    // do not wrap around.
+                    limits.JobMemoryLimit = new IntPtr((long) memoryLimitMb*1048576L);
+                    limits.ProcessMemoryLimit = new IntPtr((long) memoryLimitMb*1048576L);
                 }
 
                 if (cpuRatePercent > 0 && rf.FeatureToggles.IsCpuRateControlEnabled)
