@@ -161,7 +161,7 @@ namespace Deployment.Security
                 OwnerModified = false;
 
                 SecurityDescriptorBase newAcl;
-                if (directory)
+                if (!directory)
                 {
                     newAcl = d.FileOperations.GetAccessControl(file, System.Security.AccessControl.AccessControlSections.Access);
                 }

@@ -148,7 +148,7 @@ namespace Deployment.Providers.Acl
                 security.AddRule( rule );
             }
 
-            security.SaveSecurity( path, IsFile );
+            security.SaveSecurity( path, !IsFile );
         }
 
         /// <summary>
