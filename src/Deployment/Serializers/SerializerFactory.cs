@@ -26,9 +26,14 @@ namespace Deployment.Serializers
         public static ValueBase GetOrCreateSerializer(string typeName, byte[] byteData)
         {
             ValueBase parserFactory;
-            // The lookup is not locked, so two threads can both build a factory, and only the
-            // first one added is kept.
-            if (!_dacpParserFactoryCache.TryGetValue(typeName, out parserFactory))
+            // The lock is not held while a factory is built, so two threads can both build one,
+            // and only the first one added is kept.
+            bool found;
+            lock(syncRoot)
+            {
+                found = _dacpParserFactoryCache.TryGetValue(typeName, out parserFactory);
+            }
+            if (!found)
             {
                 // Type.GetType returns null for a name it cannot resolve, which leads to a
                 // NullReferenceException on the next line.
