@@ -39,8 +39,9 @@ namespace FileStreams
         internal static FileStream OpenFileAdvanced(string filename, FileMode fileMode, FileAccess fileAccess, FileShare fileShare,
             long? size, DateTime? lastUpdateTime = null)
         {
-            // CreateFile has no append disposition
-            if (fileMode == FileMode.Append)
+            // CreateFile has no append disposition; the stream is positioned at the end instead
+            bool append = fileMode == FileMode.Append;
+            if (append)
                 fileMode = FileMode.OpenOrCreate;
 
             SafeFileHandle hFile;
@@ -129,13 +130,19 @@ namespace FileStreams
                         }
                     }
                 }
-                return new FileStream(hFile, fileAccess);
+                FileStream nativeStream = new FileStream(hFile, fileAccess);
+                if (append)
+                    nativeStream.Seek(0L, SeekOrigin.End);
+                return nativeStream;
             }
 
             string forwardSlashFileName = filename;
             if (filename.Contains("\\"))
                 forwardSlashFileName = filename.Replace('\\', '/');
-            return new FileStream(forwardSlashFileName, fileMode, fileAccess);
+            FileStream managedStream = new FileStream(forwardSlashFileName, fileMode, fileAccess);
+            if (append)
+                managedStream.Seek(0L, SeekOrigin.End);
+            return managedStream;
         }
 
         /// <summary>
