@@ -73,7 +73,7 @@ namespace FileSystem2 {
 
         public string DisplayPath {
             get {
-                return PathHelper.GetExtension(_path);
+                return _path;
             }
         }
 
