@@ -164,8 +164,8 @@ namespace FtpTransport
                     }
                 }
             }
-            // Only the first listing line is parsed. The date uses the current culture, so a
-            // listing format that differs can throw.
+            // Only the first listing line is parsed. The date is parsed with the invariant
+            // culture, matching the month-first listing format.
             if ((folderContent.Count > 0) && UnixFormatExpression.IsMatch(folderContent[0]))
             {
                 Match match = UnixFormatExpression.Match(folderContent[0]);
@@ -178,7 +178,7 @@ namespace FtpTransport
                         num = 0;
                     }
                     // A size that is missing or not a number becomes 0.
-                    return new FileEntry(url + "/" + match.Groups[4].Value.Trim(), DateTime.Parse(date, CultureInfo.CurrentCulture), num);
+                    return new FileEntry(url + "/" + match.Groups[4].Value.Trim(), DateTime.Parse(date, CultureInfo.InvariantCulture), num);
                 }
             }
             return null;
