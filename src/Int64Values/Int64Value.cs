@@ -10,9 +10,9 @@ namespace Int64Values
     {
         public override ValueBase CreateInstance(string dataAsString)
         {
-            // NumberStyles.None accepts digits only, so a sign, whitespace or separators throw a
-            // FormatException; "-5" fails.
-            return new Int64Value(long.Parse(dataAsString, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture));
+            // NumberStyles.AllowLeadingSign accepts digits with an optional leading sign, so
+            // whitespace or separators throw a FormatException; "-5" is accepted.
+            return new Int64Value(long.Parse(dataAsString, System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public override ValueBase CreateInstance(byte[] data)
