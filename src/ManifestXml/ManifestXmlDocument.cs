@@ -121,7 +121,7 @@ namespace ManifestXml
                             throw new ConfigFormatException((XPathNavigator)null, "manifest.xml", StringResources.ExpectingAttribute, "alias/@from");
                         }
                         string to = manifestElement.GetAttribute("to", string.Empty);
-                        if (string.IsNullOrEmpty(from))
+                        if (string.IsNullOrEmpty(to))
                         {
                             throw new ConfigFormatException((XPathNavigator)null, "manifest.xml", StringResources.ExpectingAttribute, "alias/@to");
                         }
