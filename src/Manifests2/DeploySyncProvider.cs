@@ -187,7 +187,7 @@ namespace Archiving2
 		/// <summary>
 		/// Package bookkeeping files, which ExtractTo never writes out as content.
 		/// </summary>
-		private static string[] _timestampExcludePaths = new string[] { "manifest.xml", "manifest_v2.xml", "parameters.xml", "systemInfo.xml" };
+		private static string[] _timestampExcludePaths = new string[] { "archive.xml", "manifest.xml", "manifest_v2.xml", "parameters.xml", "systemInfo.xml" };
 
 		public string PackagePath
 		{
