@@ -61,13 +61,13 @@ namespace MySqlProviders2
             {
                 if (MySqlProviderLoader.InvariantNames.Length > 0)
                 {
-                    // No break: every name is tried and the last success is kept. A later failure
-                    // leaves an earlier success in place.
+                    // Names are tried in order and the first success is kept.
                     foreach (string name in MySqlProviderLoader.InvariantNames)
                     {
                         try
                         {
                             MySqlProviderLoader.providerFactory = LoadFactoryFromAssemblyName(name);
+                            break;
                         }
                         catch (Exception ex)
                         {
