@@ -450,7 +450,8 @@ namespace PackageProviders
                 }
                 else
                 {
-                    ZipArchive.ZipEntryRecord content = new ZipArchive.ZipEntryRecord(_parsedRootNode.ManifestItem.EntryName, childNode, _zipPackage);
+                    string entryName = _parsedRootNode.ManifestItem != null ? _parsedRootNode.ManifestItem.EntryName : _parsedRootNode.FullPath;
+                    ZipArchive.ZipEntryRecord content = new ZipArchive.ZipEntryRecord(entryName, childNode, _zipPackage);
                     _parsedRootNode.ManifestItem = content;
                 }
             }
