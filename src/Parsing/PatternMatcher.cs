@@ -64,6 +64,12 @@ namespace Parsing
                     _lexemeIndex++;
                     _align += _potentialIndex;
                     _potentialIndex = 0;
+                    if (_lexemeIndex == _lexemeLower.Length)
+                    {
+                        stringOffset = _align;
+                        Reset();
+                        return true;
+                    }
                 }
             }
 
