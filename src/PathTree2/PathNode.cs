@@ -30,9 +30,9 @@ namespace PathTree2
 
         public PathNode FindOrCreate(string path, bool allowAdd)
         {
-            // This exact, case-sensitive check on the whole path is what ends the recursion when a
-            // path repeats the node's own name.
-            if (_entryName == path)
+            // This exact, case-sensitive check on the whole path returns the root itself when the
+            // path is the root's own name.
+            if (_parent == null && _entryName == path)
             {
                 return this;
             }
