@@ -58,6 +58,10 @@ namespace PathUtilities
     public static bool IsExtendedDrivePath(string path)
     {
       string extendedPath = NormalizeLongPath(path);
+      if (!extendedPath.StartsWith(@"\\", StringComparison.Ordinal))
+      {
+        extendedPath = @"\\?\" + extendedPath.Replace('/', '\\');
+      }
 
       // Local path with root
       if (extendedPath.Length == @"\\?\C:\".Length && extendedPath.StartsWith(@"\\?\", StringComparison.OrdinalIgnoreCase) && extendedPath[5] == ':' && extendedPath[6] == '\\')
@@ -73,6 +77,10 @@ namespace PathUtilities
     public static string GetDrivePrefix(string path)
     {
       string extendedPath = NormalizeLongPath(path);
+      if (!extendedPath.StartsWith(@"\\", StringComparison.Ordinal))
+      {
+        extendedPath = @"\\?\" + extendedPath.Replace('/', '\\');
+      }
 
       // Local path with root
       if (extendedPath.StartsWith(@"\\?\", StringComparison.OrdinalIgnoreCase) && extendedPath[5] == ':' && extendedPath[6] == '\\')
