@@ -28,6 +28,7 @@ namespace Tests
                 a.SetValue("Text", "hello", RegistryValueKind.String);
                 a.SetValue("Expandable", "%HOME%/bin", RegistryValueKind.ExpandString);
                 a.SetValue("Lines", new[] { "one", "", "three" }, RegistryValueKind.MultiString);
+                a.SetValue("LeadingEmpty", new[] { "", "two" }, RegistryValueKind.MultiString);
                 a.SetValue("Number", 42, RegistryValueKind.DWord);
                 a.SetValue("Large", 1L << 40, RegistryValueKind.QWord);
                 a.SetValue("Bytes", new byte[] { 1, 2, 3 }, RegistryValueKind.Binary);
@@ -63,6 +64,7 @@ namespace Tests
                 Assert.Equal(RegistryValueKind.MultiString, b.GetValueKind("Lines"));
                 Assert.Equal(new[] { "one", "three" }, Array.FindAll((string[])b.GetValue("Lines"), s => !string.IsNullOrEmpty(s)));
                 Assert.Equal(3, ((string[])b.GetValue("Lines")).Length);
+                Assert.Equal("two", ((string[])b.GetValue("LeadingEmpty"))[1]);
                 Assert.Equal(42, b.GetValue("Number"));
                 Assert.Equal(1L << 40, b.GetValue("Large"));
                 Assert.Equal(new byte[] { 1, 2, 3 }, b.GetValue("Bytes"));

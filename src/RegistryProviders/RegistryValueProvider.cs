@@ -179,10 +179,11 @@ namespace RegistryProviders
                         char[] data = new char[(byteCount - 2) / 2];
 
                         // Copies char by char the array entries into a new char array, separating them by termination char.
+                        int entryCounter = 0;
                         foreach (string value in values)
                         {
                             // Need to insert the separator?
-                            if (byteCounter > 0)
+                            if (entryCounter++ > 0)
                             {
                                 data[byteCounter++] = '\0';
                             }
