@@ -27,7 +27,10 @@ namespace RuleContexts
 
     public void Dispose()
     {
-      _recorder.Dispose();
+      if (_recorder != null)
+      {
+        _recorder.Dispose();
+      }
     }
 
     internal static ArchiveSession CreateWriter(DeploymentContext recorder, XmlDocument xmlDocument, bool includeSystem)
