@@ -139,6 +139,7 @@ namespace SettingsCollections
                     return;
                 }
 
+                m_hasChanges = value;
                 foreach (ComponentSetting setting in m_settings)
                 {
                     setting.IsModified = value;
