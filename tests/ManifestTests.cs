@@ -98,6 +98,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ASettingsFileSkipDirectiveWithACommentLeavesOutTheFilesOfTheNamedAttribute()
+        {
+            File.WriteAllText(P("A", "c.txt"), "hi");
+            XPathNavigator section = new XPathDocument(new StringReader("<skipDirectives><skipDirective name=\"noFiveBytes\"><!-- hello and world -->"
+                + "<skip objectName=\"filePath\" attributeName=\"size\" attributeValue=\"^5$\"/></skipDirective></skipDirectives>")).CreateNavigator();
+            section.MoveToFirstChild();
+            FieldInfo field = typeof(ip.DeploymentProviderRegistry).GetField("_skipDirectives", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = field.GetValue(null);
+            field.SetValue(null, section);
+            try
+            {
+                EngineTests.Run(0, "-verb:sync", "-source:dirPath=" + P("A"), "-dest:dirPath=" + P("E"));
+                Assert.False(File.Exists(P("E", "a.txt")));
+                Assert.True(File.Exists(P("E", "c.txt")));
+            }
+            finally
+            {
+                field.SetValue(null, saved);
+            }
+        }
+
+        [Fact]
         public void ADeclaredProviderIntoAPackageAndBackOutRestoresADeletedFile()
         {
             XPathNavigator section = new XPathDocument(new StringReader("<providerFactories><provider name=\"siteFiles\"><dirPath path=\"" + P("A") + "\"/></provider></providerFactories>")).CreateNavigator();

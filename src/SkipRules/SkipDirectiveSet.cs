@@ -60,9 +60,9 @@ namespace SkipRules
             _directiveElements = new Dictionary<string, ObjectAttribute>(System.StringComparer.OrdinalIgnoreCase);
             while (hasChildren)
             {
-                // Any non-skip child fails here, so the else branch below, which handles
+                // Any non-skip element fails here, so the else branch below, which handles
                 // non-content nodes, is not reached for such elements.
-                if (xpathDav.Name != "skip")
+                if (xpathDav.NodeType == XPathNodeType.Element && xpathDav.Name != "skip")
                 {
                     throw new ConfigFormatException(xpathDav, filePath, StringResources.ExpectingElement, "skip");
                 }
@@ -86,7 +86,7 @@ namespace SkipRules
                         {
                             // attributeName must be followed directly by attributeValue. The pair
                             // is stored under the key "attributes." followed by the name.
-                            string attributeName = "attributes." + xpathDav.Name;
+                            string attributeName = "attributes." + xpathDav.Value;
                             if (!xpathDav.MoveToNextAttribute() || xpathDav.Name != "attributeValue")
                             {
                                 throw new ConfigFormatException(xpathDav, filePath, StringResources.ExpectingAttribute, "attributeValue");
