@@ -17,6 +17,9 @@ namespace Tests
             string output = EngineTests.Run(0, "-verb:sync", "-source:runCommand=echo hello", "-dest:auto");
             Assert.Contains("hello", output);
             Assert.Contains("ProcessExitedWithCode", output);
+
+            // A character that the output's reads (4096 bytes each) split in two comes back whole.
+            Assert.Contains("\u00e9", EngineTests.Run(0, "-verb:sync", "-source:runCommand=printf %4095s\u00e9 x", "-dest:auto"));
         }
 
         [Fact]

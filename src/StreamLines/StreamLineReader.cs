@@ -11,6 +11,7 @@ namespace StreamLines
     internal class StreamLineReader
     {
         private Encoding streamEncoding;
+        private Decoder streamDecoder;
         /// <summary>
         /// Null once the stream has ended; every other member treats null as closed.
         /// </summary>
@@ -21,6 +22,7 @@ namespace StreamLines
         {
             stream = reader.BaseStream;
             streamEncoding = reader.CurrentEncoding;
+            streamDecoder = streamEncoding.GetDecoder();
             textHandler = callback;
         }
         /// <summary>
@@ -81,9 +83,11 @@ namespace StreamLines
                     else
                     {
                         byte[] output = (byte[])ar.AsyncState;
-                        // Each chunk is decoded on its own, so a multi-byte character split across
-                        // two reads decodes wrongly.
-                        text = this.StreamEncoding.GetString(output, 0, readBytes);
+                        // A single decoder keeps its state between chunks, so a multi-byte character
+                        // split across two reads decodes correctly.
+                        char[] chars = new char[streamDecoder.GetCharCount(output, 0, readBytes)];
+                        int charCount = streamDecoder.GetChars(output, 0, readBytes, chars, 0);
+                        text = new string(chars, 0, charCount);
                     }
                 }
             }
