@@ -227,10 +227,13 @@ namespace Sync2
             try
             {
                 // dispatch all children
-                foreach (SyncItem child in node.Item.GetChildren())
+                if ((node.Flags & ResourceFlags.ChildrenSkipped) == 0)
                 {
-                    SyncNode childNode = Dispatch(child, newParentObjectNumber);
-                    initiatedNodes.AddLast(childNode);
+                    foreach (SyncItem child in node.Item.GetChildren())
+                    {
+                        SyncNode childNode = Dispatch(child, newParentObjectNumber);
+                        initiatedNodes.AddLast(childNode);
+                    }
                 }
 
                 // dispatch EndObject and the trailing byte stream
