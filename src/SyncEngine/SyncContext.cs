@@ -348,9 +348,9 @@ namespace SyncEngine
         }
 
         /// <summary>
-        /// Each source item takes the first unmatched-or-matched destination item it equals. A
-        /// destination item already claimed can be matched again, since the flags are not checked
-        /// inside the loop. Unflagged destination items are deleted at the end.
+        /// Each source item takes the first unmatched destination item it equals. A destination
+        /// item already claimed is not matched again, since the flags are checked inside the loop.
+        /// Unflagged destination items are deleted at the end.
         /// </summary>
         private void SyncUnorderedChildren(fy.SyncItem destination, fy.SyncItem source) {
             using (ik.SyncItemList destinationItems = ik.SyncItemList.Create(destination, this)) {
@@ -359,6 +359,9 @@ namespace SyncEngine
                     foreach (fy.SyncItem sourceItem in sourceItems) {
                         bool matched = false;
                         for (int i = 0; i < destinationItems.Count; i++) {
+                            if (array[i]) {
+                                continue;
+                            }
                             fy.SyncItem destinationItem = destinationItems[i];
                             Assemblies.AssemblyKind order = CompareObjects(destinationItem, sourceItem);
                             if (order == Assemblies.AssemblyKind.Same) {
@@ -646,7 +649,7 @@ namespace SyncEngine
             fy.SyncItem transformed = App.WebConfigEncryption.WebConfigEncryptionSync.GetTransformedAttribute(source);
             // Content is compared by hash only when checksums are forced or the item uses them. A
             // fallback provider never matches.
-            if (UsesChecksum(transformed)) {
+            if (UsesChecksum(transformed ?? source)) {
                 if (transformed == null) {
                     transformed = source;
                 }
