@@ -123,7 +123,7 @@ namespace WebDeploy.Telemetry
 
             try
             {
-                if (!TelemetryBridge.IsSessionActive)
+                if (TelemetryBridge.IsSessionActive)
                 {
                     TelemetryBridge.DisposeSession();
                 }
