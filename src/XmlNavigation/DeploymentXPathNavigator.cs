@@ -334,6 +334,10 @@ namespace XmlNavigation
         {
           return true;
         }
+        else if (deployNavigator.navigatorCursor == null || this.navigatorCursor == null)
+        {
+          return false;
+        }
         else
         {
           return deployNavigator.navigatorCursor.IsSamePosition(this.navigatorCursor);
