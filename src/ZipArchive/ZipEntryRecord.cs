@@ -104,7 +104,9 @@ namespace ZipArchive
 				byte[] securityBytes = EncodeSecurityDescriptor(item.Attributes["securityDescriptor"].GetValue<string>());
 				ushort fatDate, fatTime;
 				long fileTime = DateTime.Now.ToFileTimeUtc();
-				Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToDosDateTime(ref fileTime, out fatDate, out fatTime);
+				long localFileTime = 0L;
+				Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToLocalFileTime(ref fileTime, out localFileTime);
+				Microsoft.Web.Deployment.ZipEntry.NativeMethods.FileTimeToDosDateTime(ref localFileTime, out fatDate, out fatTime);
 				entryName = name + "/";
 				compressionMethod = 0;
 				compressedSize = 0u;
