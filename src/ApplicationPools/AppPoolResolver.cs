@@ -50,7 +50,7 @@ namespace ApplicationPools
 				return string.Empty;
 			}
 
-			string[] pathComponents = iw.azp.ggp(modifiedRelativePath);
+			string[] pathComponents = iw.AppPathHelper.SplitPath(modifiedRelativePath);
 			// Walks up the path until three components remain, so levels below index 3 are never
 			// tried. Example: with 5 parts, joins of 4 then 3 are tried.
 			for (int level = pathComponents.Length - 1; level >= 3; --level)
@@ -147,7 +147,7 @@ namespace ApplicationPools
 			{
 				if (string.IsNullOrEmpty(this._appPath))
 				{
-					this._appPath = iw.azp.ggs(this.ApplicationPath, this.Context);
+					this._appPath = iw.AppPathHelper.GetApplicationFolder(this.ApplicationPath, this.Context);
 				}
 				return this._appPath;
 			}
@@ -168,7 +168,7 @@ namespace ApplicationPools
 					else
 					{
 						string resolvedPath;
-						if (uj.MetaKeyProvider.TryResolveSitePath(string.Join("/", iw.azp.ggp(this.ApplicationPath)), this.Context, this.Info, out resolvedPath))
+						if (uj.MetaKeyProvider.TryResolveSitePath(string.Join("/", iw.AppPathHelper.SplitPath(this.ApplicationPath)), this.Context, this.Info, out resolvedPath))
 						{
 							this._iisApp = new uj.MetaKeyProvider(this.Context, this.Info, resolvedPath, false);
 						}

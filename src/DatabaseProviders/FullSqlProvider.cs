@@ -55,7 +55,7 @@ namespace DatabaseProviders
             settings.ForEach(s => added.Add(s.Name));
             try
             {
-                Deployment.DorvoDex.DorvoDexExecutor.CollectProperties(yx.EnvironmentInfo.juf, tv.ScriptingOptionSets.jle, settings, added, Name, false);
+                Deployment.DorvoDex.DorvoDexExecutor.CollectProperties(yx.EnvironmentInfo.ScriptingOptionsType, tv.ScriptingOptionSets.SmoScriptingOptions, settings, added, Name, false);
             }
             catch (Deployment2.DeploymentErrorException)
             {

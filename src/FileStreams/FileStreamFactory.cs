@@ -104,7 +104,7 @@ namespace FileStreams
 
                 if (hFile.IsInvalid)
                 {
-                    lk.NativeFileApi.gak(errorCode, filename);
+                    lk.NativeFileApi.ThrowForError(errorCode, filename);
                 }
                 else
                 {

@@ -25,16 +25,16 @@ namespace FileSystem4
             {
                 if (!IsFile())
                 {
-                    lk.NativeFileApi.gak(nativemethods.Win32ErrorCode.ERROR_FILE_NOT_FOUND, FilePath);
+                    lk.NativeFileApi.ThrowForError(nativemethods.Win32ErrorCode.ERROR_FILE_NOT_FOUND, FilePath);
                 }
 
                 return base.Size;
             }
         }
 
-        public bt.ara GetSecurityDescriptor(AccessControlSections includeSections)
+        public bt.FileSecurityDescriptor GetSecurityDescriptor(AccessControlSections includeSections)
         {
-            return new bt.ara(NormalizedPath, includeSections);
+            return new bt.FileSecurityDescriptor(NormalizedPath, includeSections);
         }
     }
 }

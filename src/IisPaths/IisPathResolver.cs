@@ -44,7 +44,7 @@ namespace IisPaths
             }
         }
         
-        internal static string ResolvePhysicalPath(aac.aok appHost, string siteName, string requestedFileAbsolutePath)
+        internal static string ResolvePhysicalPath(aac.IAdminManager appHost, string siteName, string requestedFileAbsolutePath)
         {
             ConfigurationElement2 site = GetSiteElement(appHost, siteName);
             try
@@ -103,7 +103,7 @@ namespace IisPaths
             }
         }
 
-        internal static string ResolveSiteAndPath(aac.aok appHost, string siteName, string requestedFileAbsolutePath, out string matchedSitePath, out string matchedAppPath)
+        internal static string ResolveSiteAndPath(aac.IAdminManager appHost, string siteName, string requestedFileAbsolutePath, out string matchedSitePath, out string matchedAppPath)
         {
             ConfigurationElement2 site = GetSiteElement(appHost, siteName);
             try
@@ -166,7 +166,7 @@ namespace IisPaths
             vDirPath = childVirtualPath;
         }
 
-        internal static List<string> GetApplicationPaths(aac.aok appHost, string siteName)
+        internal static List<string> GetApplicationPaths(aac.IAdminManager appHost, string siteName)
         {
             ConfigurationElement2 site = null;
             IElementCollection nChildElems = null;
@@ -209,7 +209,7 @@ namespace IisPaths
             return appPaths;
         }
 
-        internal static string GetApplicationPoolName(aac.aok appHost)
+        internal static string GetApplicationPoolName(aac.IAdminManager appHost)
         {
             ConfigurationElement2 sitesCollection = appHost.GetAdminSection("system.applicationHost/sites", "MACHINE/WEBROOT/APPHOST");
             try
@@ -230,7 +230,7 @@ namespace IisPaths
             }
         }
 
-        internal static ConfigurationElement2 GetSiteElement(aac.aok appHost, string siteName)
+        internal static ConfigurationElement2 GetSiteElement(aac.IAdminManager appHost, string siteName)
         {
             ConfigurationElement2 result;
             if (GetElementNoThrow(appHost, "system.applicationHost/sites", siteName, out result))
@@ -243,7 +243,7 @@ namespace IisPaths
             }
         }
 
-        internal static ConfigurationElement2 GetAppPoolElement(aac.aok appHost, string poolName)
+        internal static ConfigurationElement2 GetAppPoolElement(aac.IAdminManager appHost, string poolName)
         {
             ConfigurationElement2 result;
             if (GetElementNoThrow(appHost, "system.applicationHost/applicationPools", poolName, out result))
@@ -294,7 +294,7 @@ namespace IisPaths
             return GetPropertyValue(adminElement, "path");
         }
 
-        private static bool GetElementNoThrow(aac.aok appHost, string sectionPath, string elementName, out ConfigurationElement2 element)
+        private static bool GetElementNoThrow(aac.IAdminManager appHost, string sectionPath, string elementName, out ConfigurationElement2 element)
         {
             ConfigurationElement2 section = appHost.GetAdminSection(sectionPath, "MACHINE/WEBROOT/APPHOST");
             try

@@ -9,11 +9,11 @@ namespace Microsoft.Web.Deployment
         /// Orders the keys of App.Meta.MetaKeyEntryList by path, without regard to case, then by
         /// mode.
         /// </summary>
-        internal class MetaKeyEntryComparer : IComparer<aas.bgq>
+        internal class MetaKeyEntryComparer : IComparer<aas.MetaKeyEntry>
         {
             internal static readonly MetaKeyEntryComparer Instance = new MetaKeyEntryComparer();
 
-            public int Compare(aas.bgq x, aas.bgq y)
+            public int Compare(aas.MetaKeyEntry x, aas.MetaKeyEntry y)
             {
                 int order = StringComparer.OrdinalIgnoreCase.Compare(x.Path, y.Path);
                 return order != 0 ? order : x.Mode.CompareTo(y.Mode);

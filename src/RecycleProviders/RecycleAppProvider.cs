@@ -117,7 +117,7 @@ namespace RecycleProviders
             {
                 if (this.recyclePool == null)
                 {
-                    this.recyclePool = zl.AppPoolManager.gnk(this.Info.Name, this.Context);
+                    this.recyclePool = zl.AppPoolManager.OpenForApplication(this.Info.Name, this.Context);
                 }
                 return this.recyclePool;
             }

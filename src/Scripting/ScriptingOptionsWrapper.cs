@@ -17,7 +17,7 @@ namespace Scripting
 		{
             try
             {
-                this.scriptingOptions = Activator.CreateInstance(yx.EnvironmentInfo.juf);
+                this.scriptingOptions = Activator.CreateInstance(yx.EnvironmentInfo.ScriptingOptionsType);
                 
 			}
             catch (Exception e)
@@ -29,7 +29,7 @@ namespace Scripting
 		{
             try
             {
-                this.scriptingOptions = Activator.CreateInstance(yx.EnvironmentInfo.juf, new object[] { obj.scriptingOptions });
+                this.scriptingOptions = Activator.CreateInstance(yx.EnvironmentInfo.ScriptingOptionsType, new object[] { obj.scriptingOptions });
 			}
             catch (Exception e)
             {
@@ -43,14 +43,14 @@ namespace Scripting
 			{
 				if (settings[kvp.Key].Value != null)
 				{
-                    yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.juf, kvp.Key, ref this.scriptingOptions, settings[kvp.Key].Value);
+                    yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.ScriptingOptionsType, kvp.Key, ref this.scriptingOptions, settings[kvp.Key].Value);
 				}
 			}
 		}
 
 		internal void SetOption(string property, bool value)
 		{
-            yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.juf, property, ref this.scriptingOptions, value);
+            yx.EnvironmentInfo.SetProperty(yx.EnvironmentInfo.ScriptingOptionsType, property, ref this.scriptingOptions, value);
         }
 
 		internal object ScriptingOptionsObject

@@ -31,7 +31,7 @@ namespace ServerProviders
         /// </summary>
         protected override acp.ProviderBase Create(ProviderInfo contentSourceBase, DeploymentContext settings)
         {
-            return new abh.arb(contentSourceBase, settings);
+            return new abh.ServerRegSettings(contentSourceBase, settings);
         }
 
         public override string DisplayName

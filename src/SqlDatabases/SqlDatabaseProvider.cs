@@ -123,7 +123,7 @@ namespace SqlDatabases
 
             try
             {
-                connectionString = rk.ParseHelpers.fjg(connectionString, IsEmbedded);
+                connectionString = rk.ParseHelpers.ToSqlClientConnectionString(connectionString, IsEmbedded);
                 SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(connectionString);
                 if (!IsEmbedded)
                 {
@@ -155,7 +155,7 @@ namespace SqlDatabases
         {
             try
             {
-                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(rk.ParseHelpers.fjk(connectionString));
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(rk.ParseHelpers.RemoveUnknownKeys(connectionString));
                 // A connection string counts as a SQL CE file only when it has no attach file,
                 // catalog, user or integrated security, and its data source is a fully qualified
                 // path or ends in ".sdf". Any parse failure gives false.
@@ -179,7 +179,7 @@ namespace SqlDatabases
             // caller.
             try
             {
-                if (!string.IsNullOrEmpty(new SqlConnectionStringBuilder(rk.ParseHelpers.fjk(connectionString)).DataSource))
+                if (!string.IsNullOrEmpty(new SqlConnectionStringBuilder(rk.ParseHelpers.RemoveUnknownKeys(connectionString)).DataSource))
                 {
                     return true;
                 }

@@ -49,7 +49,7 @@ namespace SqlScripting
 						scriptingOptions.SetOption("WithDependencies", true);
 					}
 
-					scriptingOptions.ApplyOptions(doo.Target, tv.ScriptingOptionSets.jle);
+					scriptingOptions.ApplyOptions(doo.Target, tv.ScriptingOptionSets.SmoScriptingOptions);
 					bool scriptDropsFirst = doo.Target.GetSettingValue<bool>("scriptDropsFirst", false);
 					bool scriptDrops = doo.Target.GetSettingValue<bool>("scriptDrops", false);
 
@@ -93,7 +93,7 @@ namespace SqlScripting
 			{
 				if (dependsOnSmoSession != null)
 				{
-					dependsOnSmoSession.eso();
+					dependsOnSmoSession.Close();
 				}
 				return new wd.ScriptResult(destObj, database, ex);
 			}
@@ -123,7 +123,7 @@ namespace SqlScripting
 					scriptFilter.SetOption("WithDependencies", true);
 				}
 
-				scriptFilter.SetOptions(doo.Target, tv.ScriptingOptionSets.jlh);
+				scriptFilter.SetOptions(doo.Target, tv.ScriptingOptionSets.SqlCeScriptOptions);
 				bool scriptDropsFirst = doo.Target.GetSettingValue<bool>("scriptDropsFirst", false);
 				bool scriptDrops = doo.Target.GetSettingValue<bool>("scriptDrops", false);
 
@@ -164,27 +164,27 @@ namespace SqlScripting
 		}
 		private static vj.ScriptBuilder CreateDependencyCollectionFromObjectList(string objectList, Deployment.Smo.SmoObjectWrapper db, ScriptingOptionsWrapper scriptingOptions, ScriptingOptionsWrapper scriptingOptionsDrop)
 		{
-			IEnumerable<string> objs = aam.ObjectNameParser.fgs(objectList);
+			IEnumerable<string> objs = aam.ObjectNameParser.Parse(objectList);
 			return db.BuildScript(objs, scriptingOptions, scriptingOptionsDrop);
 		}
 		private static vj.ScriptBuilder CreateDependencyCollection(SettingsCollections.SettingsCollection doOptions, Deployment.Smo.SmoObjectWrapper db, ScriptingOptionsWrapper scriptingOptions, ScriptingOptionsWrapper scriptingOptionsDrop)
 		{
 			vj.ScriptBuilder cr = new vj.ScriptBuilder();
 			v.ScriptPlanner builder = new v.ScriptPlanner();
-			builder.giz(db);
+			builder.SetDatabase(db);
 			bool isSqlAzure = IsSqlAzureWithSmo(doOptions);
-			builder.giy(false);
+			builder.SetScriptDatabase(false);
 			bool copyAll = doOptions.GetSettingValue<bool>("copyAllObjects", true);
-			builder.giv(copyAll, isSqlAzure);
-			builder.gix(doOptions, tv.ScriptingOptionSets.jlf);
+			builder.SelectObjects(copyAll, isSqlAzure);
+			builder.SetOptions(doOptions, tv.ScriptingOptionSets.SmoScriptingOptions);
 
 			// Generate Drops if needed
 			if (scriptingOptionsDrop != null)
 			{
-				((ef.ScriptCollection<string>)cr).Add(builder.giw(scriptingOptionsDrop));
+				((ef.ScriptCollection<string>)cr).Add(builder.Script(scriptingOptionsDrop));
 			}
 
-			((ef.ScriptCollection<string>)cr).Add(builder.giw(scriptingOptions));
+			((ef.ScriptCollection<string>)cr).Add(builder.Script(scriptingOptions));
 
 			return cr;
 		}
@@ -193,7 +193,7 @@ namespace SqlScripting
 
 		private static bool IsSqlAzureWithSmo(SettingsCollections.SettingsCollection provider)
 		{
-			if (dc.AzureDetector.hyw())
+			if (dc.AzureDetector.IsAzureWebSite())
 			{
 				object platformType = provider["targetDatabaseEngineType"].Value;
 				if (platformType != null && platformType.ToString().Equals("SQLAzureDatabase", StringComparison.OrdinalIgnoreCase))

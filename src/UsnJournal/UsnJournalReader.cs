@@ -54,7 +54,7 @@ namespace UsnJournal
                 NativeMethods.Win32ErrorCode errCode = 
                     (NativeMethods.Win32ErrorCode)Marshal.GetLastWin32Error();
                 
-                lk.NativeFileApi.gak(errCode, fileOrDirPath);
+                lk.NativeFileApi.ThrowForError(errCode, fileOrDirPath);
             }
 
             // Set only after a successful open, so journal errors report the volume path.
@@ -85,7 +85,7 @@ namespace UsnJournal
             catch(Win32Exception ex)
             {
                 // Journal read errors are reported through the same handler as the open failure.
-                lk.NativeFileApi.gak((NativeMethods.Win32ErrorCode)ex.NativeErrorCode, this.volumePath);
+                lk.NativeFileApi.ThrowForError((NativeMethods.Win32ErrorCode)ex.NativeErrorCode, this.volumePath);
             }
         }
 

@@ -9,7 +9,7 @@ namespace aam
     /// </summary>
     internal static class ObjectNameParser
     {
-        internal static IEnumerable<string> fgs(string objectList)
+        internal static IEnumerable<string> Parse(string objectList)
         {
             List<string> names = new List<string>();
             foreach (string item in objectList.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))

@@ -22,7 +22,7 @@ namespace cr
         /// <summary>
         /// Ends the session: its connection is closed.
         /// </summary>
-        internal void eso()
+        internal void Close()
         {
             _connection.Close();
         }

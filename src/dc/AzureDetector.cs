@@ -11,14 +11,14 @@ namespace dc
         /// <summary>
         /// True in an Azure web site: the host sets WEBSITE_INSTANCE_ID there.
         /// </summary>
-        internal static bool hyw()
+        internal static bool IsAzureWebSite()
         {
             return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WEBSITE_INSTANCE_ID"));
         }
 
         internal static void EnsureNotAzure()
         {
-            if (hyw())
+            if (IsAzureWebSite())
             {
                 throw new Microsoft.Web.Deployment.DeploymentException(StringResources.SqlCeNotSupportedAsDestination);
             }

@@ -70,7 +70,7 @@ namespace fz
             return host;
         }
 
-        public aac.aok AdminManager
+        public aac.IAdminManager AdminManager
         {
             get { return Manager; }
         }

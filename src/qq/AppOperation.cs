@@ -78,7 +78,7 @@ namespace qq
             {
                 if (!IisVersionChecks.IsIis7OrNewer)
                 {
-                    return iw.azp.ggs(_path, Context);
+                    return iw.AppPathHelper.GetApplicationFolder(_path, Context);
                 }
                 string site, virtualPath;
                 IisPathResolver.SplitSiteAndPath(_path, out site, out virtualPath);

@@ -52,16 +52,16 @@ namespace rk
         /// The connection string as SqlClient's builder takes it: an embedded (SQL CE) database's
         /// string keeps only the keys that builder knows; a server's is taken as written.
         /// </summary>
-        internal static string fjg(string connectionString, bool isEmbedded)
+        internal static string ToSqlClientConnectionString(string connectionString, bool isEmbedded)
         {
-            return isEmbedded ? fjk(connectionString) : connectionString;
+            return isEmbedded ? RemoveUnknownKeys(connectionString) : connectionString;
         }
 
         /// <summary>
         /// The connection string less the keys SqlClient's builder does not know (those of a
         /// SQL CE file, such as Max Database Size or Version).
         /// </summary>
-        internal static string fjk(string connectionString)
+        internal static string RemoveUnknownKeys(string connectionString)
         {
             DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
             builder.ConnectionString = connectionString;

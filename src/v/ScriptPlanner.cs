@@ -18,13 +18,13 @@ namespace v
         private Dictionary<string, string> _options;
 
         /// <summary>The database to script.</summary>
-        internal void giz(SmoObjectWrapper database)
+        internal void SetDatabase(SmoObjectWrapper database)
         {
             _database = database;
         }
 
         /// <summary>Whether the database itself is scripted first.</summary>
-        internal void giy(bool scriptDatabase)
+        internal void SetScriptDatabase(bool scriptDatabase)
         {
             _scriptDatabase = scriptDatabase;
         }
@@ -33,7 +33,7 @@ namespace v
         /// Takes the database's tables and, when all objects are copied, its views. (A SQL Azure
         /// target takes the same objects here: the database has no users or roles to leave out.)
         /// </summary>
-        internal void giv(bool copyAllObjects, bool isSqlAzure)
+        internal void SelectObjects(bool copyAllObjects, bool isSqlAzure)
         {
             _objects.Clear();
             _objects.AddRange(_database.Tables.Values);
@@ -44,7 +44,7 @@ namespace v
         }
 
         /// <summary>The provider's settings that set scripting options of the same name.</summary>
-        internal void gix(SettingsCollection settings, Dictionary<string, string> options)
+        internal void SetOptions(SettingsCollection settings, Dictionary<string, string> options)
         {
             _settings = settings;
             _options = options;
@@ -53,7 +53,7 @@ namespace v
         /// <summary>
         /// The planned objects' script under the options given (with the provider's settings).
         /// </summary>
-        internal IEnumerable<string> giw(ScriptingOptionsWrapper options)
+        internal IEnumerable<string> Script(ScriptingOptionsWrapper options)
         {
             if (_settings != null)
             {

@@ -61,7 +61,7 @@ namespace yx
         internal static Type DatabaseType { get { return GetType(SmoAssembly, "Microsoft.SqlServer.Management.Smo.Database"); } }
 
         /// <summary>SMO's ScriptingOptions.</summary>
-        internal static Type juf { get { return GetType(SmoAssembly, "Microsoft.SqlServer.Management.Smo.ScriptingOptions"); } }
+        internal static Type ScriptingOptionsType { get { return GetType(SmoAssembly, "Microsoft.SqlServer.Management.Smo.ScriptingOptions"); } }
 
         internal static Type DacServicesType { get { return GetType(DacFxAssembly, "Microsoft.SqlServer.Dac.DacServices"); } }
 

@@ -93,15 +93,7 @@ namespace zl
             return Open(appPath, context);
         }
 
-        /// <summary>
-        /// The manager of the pool that runs the application at the path (recycleApp).
-        /// </summary>
-        internal static AppPoolManager gnk(string appPath, DeploymentContext context)
-        {
-            return Open(appPath, context);
-        }
-
-        private aac.aok AdminManager
+        private aac.IAdminManager AdminManager
         {
             get { return _host.AdminManager; }
         }

@@ -12,7 +12,7 @@ using Interop.MetadataAccess;
 
 namespace AppHostAdmin
 {
-    internal class AdminManager : aac.aok
+    internal class AdminManager : aac.IAdminManager
     {
         internal const string AppHostPath = "MACHINE/WEBROOT/APPHOST";
 

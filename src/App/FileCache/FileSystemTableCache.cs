@@ -127,7 +127,7 @@ namespace App.FileCache
         /// </summary>
         private void AddChildren(string directoryPath, ulong parentFileReferenceNumber)
         {
-            IEnumerator<string> enumerator = lk.NativeFileApi.gar(directoryPath).GetEnumerator();
+            IEnumerator<string> enumerator = lk.NativeFileApi.EnumerateEntries(directoryPath).GetEnumerator();
             using (enumerator)
             {
                 while (enumerator.MoveNext())
@@ -173,7 +173,7 @@ namespace App.FileCache
 
         private ulong GetFileReferenceNumber(string directoryPath)
         {
-            return lk.NativeFileApi.gav(directoryPath);
+            return lk.NativeFileApi.GetFileReferenceNumber(directoryPath);
         }
         /// <summary>
         /// Follows parent numbers until a lookup returns null and builds the path leaf-first. An
@@ -198,7 +198,7 @@ namespace App.FileCache
         {
             // The file name combines the machine name with a per-volume value, so each machine and
             // volume has its own cache file.
-            this.cacheFilePath = Paths2.PathHelper.CombineWindowsPath(CacheFolder, string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}.{1}.serializedData.bin", System.Environment.MachineName, lk.NativeFileApi.gaq(System.IO.Path.GetPathRoot(path))));
+            this.cacheFilePath = Paths2.PathHelper.CombineWindowsPath(CacheFolder, string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}.{1}.serializedData.bin", System.Environment.MachineName, lk.NativeFileApi.GetVolumeKey(System.IO.Path.GetPathRoot(path))));
         }
 
         /// <summary>

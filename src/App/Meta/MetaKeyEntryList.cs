@@ -6,10 +6,10 @@ namespace App.Meta
     /// <summary>
     /// A sorted list with a fixed comparer. The binary search in FindOrInsert relies on that order.
     /// </summary>
-    class MetaKeyEntryList : fi.ahh<aas.bgq>
+    class MetaKeyEntryList : fi.SortedItemList<aas.MetaKeyEntry>
     {
         public MetaKeyEntryList()
-            : base((IComparer<aas.bgq>)Microsoft.Web.Deployment.MetaKeyList.MetaKeyEntryComparer.Instance)
+            : base((IComparer<aas.MetaKeyEntry>)Microsoft.Web.Deployment.MetaKeyList.MetaKeyEntryComparer.Instance)
         {
         }
 
@@ -20,7 +20,7 @@ namespace App.Meta
         public DebugDisplay.PropertyDisplay FindOrCreateEntry(string keyPath, uint id, Modes2.ModeKind perms)
         {
             // insert is true, so the key always exists afterwards.
-            aas.bgq index = FindOrInsert(keyPath, perms, true);
+            aas.MetaKeyEntry index = FindOrInsert(keyPath, perms, true);
 
             // Linear scan by id. Duplicates are prevented because a new entry is added only when
             // none matches.
@@ -37,10 +37,10 @@ namespace App.Meta
             return entry;
         }
 
-        public aas.bgq FindOrInsert(string keyPath, Modes2.ModeKind perms, bool insert)
+        public aas.MetaKeyEntry FindOrInsert(string keyPath, Modes2.ModeKind perms, bool insert)
         {
             // perms is set before the search, so the comparer can take it into account.
-            aas.bgq searchEntry = new aas.bgq(keyPath);
+            aas.MetaKeyEntry searchEntry = new aas.MetaKeyEntry(keyPath);
             searchEntry.Mode = perms;
             // A non-negative index is an exact match. A negative index means the key is absent.
             int matchIndex = base.BinarySearch(searchEntry);

@@ -10,7 +10,7 @@ namespace abh
     /// parameter keys of its services under HKEY_LOCAL_MACHINE. It has no path and no key; its
     /// children are those keys (regKey) that this machine has, each with its values and subkeys.
     /// </summary>
-    internal class arb : jw.RegistryHelper
+    internal class ServerRegSettings : jw.RegistryHelper
     {
         private static readonly string[] SettingKeys = new string[]
         {
@@ -19,7 +19,7 @@ namespace abh
             "SYSTEM\\CurrentControlSet\\Services\\WAS\\Parameters",
         };
 
-        public arb(ProviderInfo info, DeploymentContext context)
+        public ServerRegSettings(ProviderInfo info, DeploymentContext context)
             : base(info, context, null, "HKEY_LOCAL_MACHINE")
         {
         }

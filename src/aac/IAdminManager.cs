@@ -4,7 +4,7 @@ namespace aac
     /// The web server's configuration admin manager: a section of the configuration at a
     /// configuration path (MACHINE/WEBROOT/APPHOST[/site[/app]]).
     /// </summary>
-    internal interface aok
+    internal interface IAdminManager
     {
         Interop.MetadataAccess.ConfigurationElement2 GetAdminSection(string sectionName, string configPath);
     }

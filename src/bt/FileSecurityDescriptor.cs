@@ -6,12 +6,12 @@ namespace bt
     /// The security descriptor of one file, for the sections asked for. The path is the file's
     /// normalized long path.
     /// </summary>
-    internal sealed class ara
+    internal sealed class FileSecurityDescriptor
     {
         private readonly string _path;
         private readonly AccessControlSections _sections;
 
-        public ara(string path, AccessControlSections includeSections)
+        public FileSecurityDescriptor(string path, AccessControlSections includeSections)
         {
             _path = path;
             _sections = includeSections;

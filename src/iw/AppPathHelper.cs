@@ -6,12 +6,12 @@ namespace iw
     /// <summary>
     /// Path helpers of the metabase's applications.
     /// </summary>
-    internal static class azp
+    internal static class AppPathHelper
     {
         /// <summary>
         /// The parts of a path between its slashes: "/LM/W3SVC/1/ROOT" gives LM, W3SVC, 1, ROOT.
         /// </summary>
-        internal static string[] ggp(string path)
+        internal static string[] SplitPath(string path)
         {
             return path.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
         }
@@ -20,9 +20,9 @@ namespace iw
         /// The folder of an application path ("Default Web Site/app"): the site root's Path with
         /// the path below the site joined to it.
         /// </summary>
-        internal static string ggs(string applicationPath, DeploymentContext context)
+        internal static string GetApplicationFolder(string applicationPath, DeploymentContext context)
         {
-            string[] parts = ggp(applicationPath);
+            string[] parts = SplitPath(applicationPath);
             string rootPath;
             if (parts.Length == 0 || !uj.MetaKeyProvider.TryResolveSitePath(parts[0], context, null, out rootPath))
             {

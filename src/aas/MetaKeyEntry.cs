@@ -5,12 +5,12 @@ namespace aas
     /// <summary>
     /// A metabase key of App.Meta.MetaKeyEntryList: its path, its mode and its properties.
     /// </summary>
-    internal class bgq
+    internal class MetaKeyEntry
     {
         private readonly string _path;
         private readonly List<DebugDisplay.PropertyDisplay> _properties = new List<DebugDisplay.PropertyDisplay>();
 
-        public bgq(string path)
+        public MetaKeyEntry(string path)
         {
             _path = path;
         }

@@ -6,12 +6,12 @@ namespace fi
     /// A list kept in the order of its comparer: Add inserts each item at its place, so
     /// BinarySearch finds it.
     /// </summary>
-    internal class ahh<T>
+    internal class SortedItemList<T>
     {
         private readonly List<T> _items = new List<T>();
         private readonly IComparer<T> _comparer;
 
-        public ahh(IComparer<T> comparer)
+        public SortedItemList(IComparer<T> comparer)
         {
             _comparer = comparer;
         }
