@@ -21,12 +21,8 @@ namespace FileStreams
         // Provide control over the FileMode and FileAccess passed to CreateFile
         internal static FileStream OpenFileStream(string filename, FileMode fileMode, FileAccess fileAccess)
         {
-            string filepath = filename;
-            FileMode actualFileMode = fileMode;
-            FileAccess actualFileAccess = fileAccess;
             // Other processes may read the file but not write it while this stream is open.
-            FileShare actualShareMode = FileShare.Read;
-            return OpenFileAdvanced(filepath, actualFileMode, actualFileAccess, actualShareMode, null, null);
+            return OpenFileAdvanced(filename, fileMode, fileAccess, FileShare.Read, null, null);
         }
 
         internal static FileStream OpenFileWithTimes(string filename, FileMode fileMode, long size, DateTime lastUpdateTime)

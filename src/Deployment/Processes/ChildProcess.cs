@@ -216,8 +216,7 @@ namespace Deployment.Processes
 
         private static int? TerminateProcess(SafeFileHandle job, NativeProcess target)
         {
-            int? code;
-            code = default(int?);
+            int? code = null;
             if (target != null)
             {
                 try
@@ -233,12 +232,12 @@ namespace Deployment.Processes
                         else
                         {
                             target.WaitForExit(Timeout.Infinite);
-                            code = new int?( target.ExitCode );
+                            code = target.ExitCode;
                         }
                     }
                     else
                     {
-                        code = new int?( target.ExitCode );
+                        code = target.ExitCode;
                     }
                 }
                 catch (InvalidOperationException)
@@ -353,8 +352,8 @@ namespace Deployment.Processes
                     // The limit is given in megabytes and stored in bytes, for example 512 becomes
                     // 536870912. The multiplication is done in 64 bits, so values of 4096 or more
                     // do not wrap around.
-                    limits.JobMemoryLimit = new IntPtr((long) memoryLimitMb*1048576L);
-                    limits.ProcessMemoryLimit = new IntPtr((long) memoryLimitMb*1048576L);
+                    limits.JobMemoryLimit = new IntPtr(memoryLimitMb * 1048576L);
+                    limits.ProcessMemoryLimit = new IntPtr(memoryLimitMb * 1048576L);
                 }
 
                 if (cpuRatePercent > 0 && rf.FeatureToggles.IsCpuRateControlEnabled)
