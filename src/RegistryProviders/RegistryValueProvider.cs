@@ -154,7 +154,7 @@ namespace RegistryProviders
                         // If we don't use a char referred to as terminator, we can't properly deserialize MultiStrings with empty values.
                         // Because of this, we need a few extra steps in order to obtain the value.
                         int byteCount = 0;
-                        int byteCounter = 0;
+                        int charCounter = 0;
                         string[] values = (string[])outValue;
 
                         // We need to handle a MultiString with a single empty value.
@@ -185,13 +185,13 @@ namespace RegistryProviders
                             // Need to insert the separator?
                             if (entryCounter++ > 0)
                             {
-                                data[byteCounter++] = '\0';
+                                data[charCounter++] = '\0';
                             }
 
                             // Copy the char.
                             for (int charLooper = 0; charLooper < value.Length; charLooper++)
                             {
-                                data[byteCounter++] = value[charLooper];
+                                data[charCounter++] = value[charLooper];
                             }
                         }
 
