@@ -372,20 +372,20 @@ namespace CrossPlatformRules
                 return;
             }
 
-            ConfigurationHost provider8 = ConfigurationHost.GetInstance(traceContext.DestinationObject.Context);
+            ConfigurationHost configurationHost = ConfigurationHost.GetInstance(traceContext.DestinationObject.Context);
 
-            if (provider8 == null || !provider8.IsAvailable)
+            if (configurationHost == null || !configurationHost.IsAvailable)
             {
                 return;
             }
 
-            UpdateIsapiFilters(provider8);
-            UpdateIsapiMappings(provider8);
-            UpdateNativeModuleLocations(provider8);
-            UpdateAppPools(crossPlatformContext, provider8);
+            UpdateIsapiFilters(configurationHost);
+            UpdateIsapiMappings(configurationHost);
+            UpdateNativeModuleLocations(configurationHost);
+            UpdateAppPools(crossPlatformContext, configurationHost);
         }
 
-        private void UpdateIsapiMappings(ConfigurationHost provider8)
+        private void UpdateIsapiMappings(ConfigurationHost configurationHost)
         {
             Dictionary<string, object> locationList = null;
             
@@ -394,7 +394,7 @@ namespace CrossPlatformRules
                 locationList = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (KeyValuePair<string, object> str in (Dictionary<string, object>)crossPlatformContext.BitData.ScripMapLocations)
                 {
-                    string temp = ConvertLocation(str.Key, provider8);
+                    string temp = ConvertLocation(str.Key, configurationHost);
                     if (!String.IsNullOrEmpty(temp))
                     {
                         locationList[temp] = null;
@@ -406,7 +406,7 @@ namespace CrossPlatformRules
             // maps were recorded, and locationList may then be null.
             if (UpdateAllApplicationPools || crossPlatformContext.BitData.ScripMapLocations != null)
             {
-                UpdateHandlers(provider8, locationList);
+                UpdateHandlers(configurationHost, locationList);
             }
         }
 
@@ -427,7 +427,7 @@ namespace CrossPlatformRules
             return false;
         }
 
-        private void UpdateIsapiFilters(ConfigurationHost provider8)
+        private void UpdateIsapiFilters(ConfigurationHost configurationHost)
         {
             Dictionary<string, object> locationList = null;
 
@@ -436,20 +436,20 @@ namespace CrossPlatformRules
                 locationList = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (KeyValuePair<string, object> str in (Dictionary<string, object>)crossPlatformContext.BitData.FilterPathLocations)
                 {
-                    string temp = ConvertLocation(str.Key, provider8);
+                    string temp = ConvertLocation(str.Key, configurationHost);
                     if (!String.IsNullOrEmpty(temp))
                     {
                         locationList[temp] = null;
                     }
                 }
                 // Filters are updated only in locations derived from recorded filter paths.
-                UpdateIsapiFilters(provider8, locationList);
+                UpdateIsapiFilters(configurationHost, locationList);
             }
         }
 
-        private void UpdateIsapiFilters(ConfigurationHost provider8, Dictionary<string, object> locationList)
+        private void UpdateIsapiFilters(ConfigurationHost configurationHost, Dictionary<string, object> locationList)
         {
-            ConfigurationDocument document = provider8.OpenDocument("MACHINE/WEBROOT/APPHOST");
+            ConfigurationDocument document = configurationHost.OpenDocument("MACHINE/WEBROOT/APPHOST");
             try
             {
                 for (int i = 0; i < document.Locations.Count; i++)
@@ -533,19 +533,19 @@ namespace CrossPlatformRules
             }
         }
 
-        private void UpdateNativeModuleLocations(ConfigurationHost provider8)
+        private void UpdateNativeModuleLocations(ConfigurationHost configurationHost)
         {
             // getGlobalModules runs after the early return so the destination's global modules are
             // only read when native modules were recorded; if SyncSource already filled the table
             // from the source, that table is used instead.
             if (crossPlatformContext.BitData.NativeModules.Count == 0) return;
 
-            getGlobalModules(provider8);
+            getGlobalModules(configurationHost);
 
             UpdateNativeModules();
 
             if (crossPlatformContext.BitData.NativeModules.Count == 0) return;
-            ConfigurationDocument document = provider8.OpenDocument("MACHINE/WEBROOT/APPHOST");
+            ConfigurationDocument document = configurationHost.OpenDocument("MACHINE/WEBROOT/APPHOST");
             try
             {
                 for (int i = 0; i < document.Locations.Count; i++)
@@ -621,9 +621,9 @@ namespace CrossPlatformRules
             }
         }
 
-        private void UpdateHandlers(ConfigurationHost provider8, Dictionary<string, object> locationList)
+        private void UpdateHandlers(ConfigurationHost configurationHost, Dictionary<string, object> locationList)
         {
-            ConfigurationDocument document = provider8.OpenDocument("MACHINE/WEBROOT/APPHOST");
+            ConfigurationDocument document = configurationHost.OpenDocument("MACHINE/WEBROOT/APPHOST");
             try
             {
                 object value;
@@ -641,7 +641,7 @@ namespace CrossPlatformRules
                             ConfigurationElement2 section = location[j];
                             if (section.NodeName.Equals("system.webServer/handlers"))
                             {
-                                UpdateHandlers(provider8, section, location.Name, isMarked);
+                                UpdateHandlers(configurationHost, section, location.Name, isMarked);
                                 break;
                             }
                         }
@@ -654,7 +654,7 @@ namespace CrossPlatformRules
             }
         }
         
-        private void UpdateHandlers(ConfigurationHost provider8, ConfigurationElement2 root, string updatedVirtualPath, bool forceUpdateNode)
+        private void UpdateHandlers(ConfigurationHost configurationHost, ConfigurationElement2 root, string updatedVirtualPath, bool forceUpdateNode)
         {
             // Reset per handlers section so each location can mark its own application pool once.
             crossPlatformContext.CurrentPoolHasBeenMarked = false;
@@ -668,7 +668,7 @@ namespace CrossPlatformRules
                     if (!String.IsNullOrEmpty(scriptProcessor.Kind) && modules.Kind.Equals("IsapiModule", StringComparison.OrdinalIgnoreCase))
                     {
                         IComMetadata precondition = node.GetPropertyByName("preCondition");
-                        ApplyAspNetVersionHandlerPrecondition(provider8, scriptProcessor.Kind, precondition, updatedVirtualPath, forceUpdateNode);
+                        ApplyAspNetVersionHandlerPrecondition(configurationHost, scriptProcessor.Kind, precondition, updatedVirtualPath, forceUpdateNode);
                     }
                 }
             }
@@ -745,7 +745,7 @@ namespace CrossPlatformRules
         /// <summary>
         /// Update handler entries to match required aspnet version and bitness
         /// </summary>
-        private void ApplyAspNetVersionHandlerPrecondition(ConfigurationHost provider8, string path, IComMetadata precondition, string updatedVirtualPath, bool forceUpdateNode)
+        private void ApplyAspNetVersionHandlerPrecondition(ConfigurationHost configurationHost, string path, IComMetadata precondition, string updatedVirtualPath, bool forceUpdateNode)
         {
             string[] components = precondition.Kind.Split(',');
             string currentValue = precondition.Kind;
@@ -817,7 +817,7 @@ namespace CrossPlatformRules
                 {
                     return;
                 }
-                UpdateVDirsVersion(provider8, updatedVirtualPath, locationAspNetVersion);
+                UpdateVDirsVersion(configurationHost, updatedVirtualPath, locationAspNetVersion);
                 return;
             }
             // Non-ASP.NET ISAPI handlers get bitness32 only in a 32-to-64 sync, only when the
@@ -835,12 +835,12 @@ namespace CrossPlatformRules
             }
         }
 
-        private void LoadSiteApplications(ConfigurationHost provider8)
+        private void LoadSiteApplications(ConfigurationHost configurationHost)
         {
             if (this.crossPlatformContext.SiteToAppDictionary == null)
             {
                 crossPlatformContext.SiteToAppDictionary = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-                ConfigurationElement2 sites = provider8.AdminManager.GetAdminSection("system.applicationHost/sites", "MACHINE/WEBROOT/APPHOST");
+                ConfigurationElement2 sites = configurationHost.AdminManager.GetAdminSection("system.applicationHost/sites", "MACHINE/WEBROOT/APPHOST");
                 if (sites == null)
                 {
                     return;
@@ -868,7 +868,7 @@ namespace CrossPlatformRules
             }
         }
         
-        private void getGlobalModules(ConfigurationHost provider8) {
+        private void getGlobalModules(ConfigurationHost configurationHost) {
             
             if (crossPlatformContext.BitData.GlobalModules == null)
             {
@@ -876,7 +876,7 @@ namespace CrossPlatformRules
                 // lookup behaves differently depending on which path created it.
                 crossPlatformContext.BitData.GlobalModules = new Dictionary<string, CrossPlatformPathInfo>(StringComparer.OrdinalIgnoreCase);
 
-                ConfigurationElement2 modulesSection = provider8.AdminManager.GetAdminSection("system.webServer/globalModules", "MACHINE/WEBROOT/APPHOST");
+                ConfigurationElement2 modulesSection = configurationHost.AdminManager.GetAdminSection("system.webServer/globalModules", "MACHINE/WEBROOT/APPHOST");
                 for (int j = 0; j < modulesSection.OwnerNode.Count; j++)
                 {
                     if (modulesSection.OwnerNode[j].NodeName == "add")
@@ -897,7 +897,7 @@ namespace CrossPlatformRules
             }
         }
 
-        private void UpdateVDirsVersion(ConfigurationHost provider8, string virtualPath, string aspNetVersion)
+        private void UpdateVDirsVersion(ConfigurationHost configurationHost, string virtualPath, string aspNetVersion)
         {
             string appPool = null;
             // Once one handler in the current handlers section has marked its pool, later handlers
@@ -907,7 +907,7 @@ namespace CrossPlatformRules
             {
                 return;
             }
-            LoadSiteApplications(provider8);
+            LoadSiteApplications(configurationHost);
             if (String.IsNullOrEmpty(virtualPath))
             {
                 appPool = crossPlatformContext.GlobalDefaultAppPool;

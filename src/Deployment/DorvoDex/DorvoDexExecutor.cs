@@ -246,12 +246,12 @@ namespace Deployment.DorvoDex
         /// Reads the serialized settings from the dorvodex.exe output.
         /// </summary>
         private static void GenerateFromAllArgsOutOfProcess(
-            string foo,
+            string output,
             SetCollection<string> addedProviders,
             List<DeploymentSetting> providers,
             bool readOnly)
         {
-            using (var stringReader = new StringReader(foo))
+            using (var stringReader = new StringReader(output))
             using (var reader = System.Xml.XmlReader.Create(stringReader, XmlHelper.CreateSafeReaderSettings()))
             {
                 var doc = new System.Xml.XmlDocument {XmlResolver = null};
