@@ -85,9 +85,8 @@ namespace StreamLines
                         byte[] output = (byte[])ar.AsyncState;
                         // A single decoder keeps its state between chunks, so a multi-byte character
                         // split across two reads decodes correctly.
-                        char[] chars = new char[streamDecoder.GetCharCount(output, 0, readBytes)];
-                        int charCount = streamDecoder.GetChars(output, 0, readBytes, chars, 0);
-                        text = new string(chars, 0, charCount);
+                        char[] chars = new char[streamEncoding.GetMaxCharCount(readBytes)];
+                        text = new string(chars, 0, streamDecoder.GetChars(output, 0, readBytes, chars, 0));
                     }
                 }
             }
@@ -108,11 +107,6 @@ namespace StreamLines
 
         private void ThrowIfDisposed()
         {
-        }
-
-        private Encoding StreamEncoding
-        {
-            get { return streamEncoding; }
         }
     }
 }
