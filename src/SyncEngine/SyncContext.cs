@@ -646,13 +646,10 @@ namespace SyncEngine
             if (source.Attributes.Count != destination.Attributes.Count) {
                 return false;
             }
-            fy.SyncItem transformed = App.WebConfigEncryption.WebConfigEncryptionSync.GetTransformedAttribute(source);
+            fy.SyncItem transformed = App.WebConfigEncryption.WebConfigEncryptionSync.GetTransformedAttribute(source) ?? source;
             // Content is compared by hash only when checksums are forced or the item uses them. A
             // fallback provider never matches.
-            if (UsesChecksum(transformed ?? source)) {
-                if (transformed == null) {
-                    transformed = source;
-                }
+            if (UsesChecksum(transformed)) {
                 if (transformed.Provider is tg.FallbackProvider) {
                     return false;
                 }
