@@ -84,6 +84,11 @@ namespace Tests
             Assert.Contains("InvalidSource", EngineTests.Run(1, "-verb:sync", "-source:gacAssembly=" + Library(false), "-dest:gacAssembly=" + _name));
             Assert.False(Directory.Exists(Path.Combine(_root, "gac", "lib", "mono", "gac", _name)));
             EngineTests.Run(1, "-verb:dump", "-source:gacAssembly=" + _name);
+
+            // A cache that gacutil cannot write into fails the sync.
+            File.WriteAllText(Path.Combine(_root, "file"), "");
+            Environment.SetEnvironmentVariable("MONO_GAC_PREFIX", Path.Combine(_root, "file", "gac"));
+            EngineTests.Run(1, "-verb:sync", "-source:gacAssembly=" + Library(true), "-dest:gacAssembly=" + _name);
         }
     }
 }

@@ -55,13 +55,14 @@ namespace AssemblyCache2
             if (hr < 0)
             {
                 Exception e = System.Runtime.InteropServices.Marshal.GetExceptionForHR(hr);
-                // Only a bad-format failure in a 64-bit process raises an exception. Every other
-                // failure code returns silently.
+                // A bad-format failure in a 64-bit process names the assembly; every other
+                // failure is thrown as it is.
                 if (ComErrorHelper.HResultEquals(e, NativeErrorCode.BadFormat)
                     && RuntimeEnvironment.Is64Bit)
                 {
                     throw new Microsoft.Web.Deployment.DeploymentException(e, StringResources.GacAssemblyProviderFailedToGacAssembly, new object[] { assemblyPath });
                 }
+                throw e;
             }
         }
 
