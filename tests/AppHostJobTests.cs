@@ -112,6 +112,11 @@ namespace Tests
         {
             string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
             EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=", "-dest:package=" + P("w.zip"));
+            // A what-if run sets no section's overrideMode and deletes no section.
+            string whatIf = File.ReadAllText(file).Replace("<location path=\"Site A\">", "<location path=\"Site A\" overrideMode=\"Deny\"><system.applicationHost><applicationPools /></system.applicationHost>");
+            File.WriteAllText(file, whatIf);
+            EngineTests.Run(0, "-verb:sync", "-source:package=" + P("w.zip"), "-dest:appHostConfig=", "-whatif");
+            Assert.Equal(whatIf, File.ReadAllText(file));
             string original = File.ReadAllText(file);
             string changed = original.Replace("<section name=\"defaultDocument\" />", "").Replace("DefaultAppPool\" />", "Other\" />");
             File.WriteAllText(file, changed.Substring(0, changed.IndexOf("<location")) + "</configuration>");

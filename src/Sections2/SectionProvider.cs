@@ -65,9 +65,12 @@ namespace Sections2
 
         public override void Add(SyncItem sourceObject, bool whatIf)
         {
-            // The whatIf flag is not checked, so a what-if run still writes and commits.
-            _section.SetMetadata("overrideMode", sourceObject.Attributes["overrideMode"].GetValue<string>());
-            _host.CommitChanges(Context.ConnectionState);
+            // A what-if run writes and commits nothing.
+            if (!whatIf)
+            {
+                _section.SetMetadata("overrideMode", sourceObject.Attributes["overrideMode"].GetValue<string>());
+                _host.CommitChanges(Context.ConnectionState);
+            }
         }
 
         public override void Update(SyncItem sourceObject, bool whatIf)
@@ -79,9 +82,12 @@ namespace Sections2
         public override void Delete(bool whatIf)
         {
             // Deletes by name through the config manager, then commits on the host so the deletion
-            // is persisted.
-            _configManager.DeleteConfigSection(_section.NodeName);
-            _host.CommitChanges(Context.ConnectionState);
+            // is persisted; a what-if run does neither.
+            if (!whatIf)
+            {
+                _configManager.DeleteConfigSection(_section.NodeName);
+                _host.CommitChanges(Context.ConnectionState);
+            }
         }
     }
 }
