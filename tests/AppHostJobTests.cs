@@ -91,7 +91,10 @@ namespace Tests
         [Fact]
         public void AppHostConfigSyncAddsTheSiteWithANewIdAndTheSameApplication()
         {
-            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B");
+            // The site-only name adds no application of its own (which the sync would delete again).
+            string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
+            File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "<location.*</location>", ""));
+            Assert.Contains("objectsDeleted=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B"));
             XmlElement site = Site("Site B");
             Assert.NotEqual("1", site.GetAttribute("id"));
             Assert.Equal(P("www"), site.SelectSingleNode("application[@path='/']/virtualDirectory[@path='/']/@physicalPath").Value);

@@ -416,17 +416,20 @@ namespace Deployment.AppHost
                     }
                 }
 
-                // The application is added even when the site was just created. _vdirPath is null
-                // for a site-only name.
-                ConfigurationElement2 app = _appHostSiteElement.Element.OwnerNode.CreateNewElement("application");
+                // The application is added even when the site was just created; a site-only name
+                // (_vdirPath null) adds none.
+                if (_vdirPath != null)
+                {
+                    ConfigurationElement2 app = _appHostSiteElement.Element.OwnerNode.CreateNewElement("application");
 
-                _appHostAppElement = new ElementProvider(Context, false, _appHostAdminManager, _appHostSiteElement.Element, app);
+                    _appHostAppElement = new ElementProvider(Context, false, _appHostAdminManager, _appHostSiteElement.Element, app);
 
-                app.Properties["path"].Value = _vdirPath;
+                    app.Properties["path"].Value = _vdirPath;
 
-                _appHostSiteElement.Element.OwnerNode.AddElement(app, -1);
+                    _appHostSiteElement.Element.OwnerNode.AddElement(app, -1);
 
-                _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                    _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                }
             }
             else
             {
