@@ -638,10 +638,10 @@ namespace Deployment.Database
         {
             get
             {
-                // Integer division runs first: 120 / 30 * 1000 = 4000. If TimeoutSeconds is larger
-                // than CommandTimeout the result is 0, and if it is zero the division throws
-                // DivideByZeroException.
-                return CommandTimeout / Context.TimeoutSeconds * 1000;
+                // One wait of the runner's TimeoutSeconds waits (the context's retry attempts, 5 by
+                // default): 120 s gives 24000 ms each. Taken in milliseconds first, so a command
+                // timeout below the attempt count does not come to 0.
+                return CommandTimeout * 1000 / Context.TimeoutSeconds;
             }
         }
 
