@@ -211,24 +211,26 @@ namespace Deployment.Providers.Acl
                 {
                     if (Context.Credentials.IsIisAvailable)
                     {
-                        zl.AppPoolManager appPools = zl.AppPoolManager.Create(ExpandedPath, Context, true);
-                        if (string.Equals("anonymousAuthenticationUser", user, System.StringComparison.OrdinalIgnoreCase))
+                        using (zl.AppPoolManager appPools = zl.AppPoolManager.Create(ExpandedPath, Context, true))
                         {
-                            string anonymousUser = appPools.AnonymousUserName;
-                            if (string.IsNullOrEmpty(anonymousUser))
+                            if (string.Equals("anonymousAuthenticationUser", user, System.StringComparison.OrdinalIgnoreCase))
                             {
-                                // An empty anonymous user name means anonymous requests run as the
-                                // application identity, so that identity gets the rule instead.
-                                identity = appPools.GetClosestApplicationIdentity();
+                                string anonymousUser = appPools.AnonymousUserName;
+                                if (string.IsNullOrEmpty(anonymousUser))
+                                {
+                                    // An empty anonymous user name means anonymous requests run as the
+                                    // application identity, so that identity gets the rule instead.
+                                    identity = appPools.GetClosestApplicationIdentity();
+                                }
+                                else
+                                {
+                                    identity = GetAccount( anonymousUser,  "system.webServer/security/authentication/anonymousAuthentication" );
+                                }
                             }
                             else
                             {
-                                identity = GetAccount( anonymousUser,  "system.webServer/security/authentication/anonymousAuthentication" );
+                                identity = appPools.GetClosestApplicationIdentity();
                             }
-                        }
-                        else
-                        {
-                            identity = appPools.GetClosestApplicationIdentity();
                         }
                     }
                     else
