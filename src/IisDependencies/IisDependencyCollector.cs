@@ -30,9 +30,8 @@ namespace IisDependencies {
         }
 
         /// <summary>
-        /// Returns a clone of the cached navigator when one exists, so callers never move the
-        /// cached instance. A fresh result is cached and returned uncloned, so only later calls get
-        /// clones.
+        /// Returns a clone of the cached navigator, fresh or not, so callers never move the cached
+        /// instance.
         /// </summary>
         public override object Invoke(SyncItem sourceObject, params object[] arguments) {
             if (sourceObject == null) {
@@ -74,7 +73,7 @@ namespace IisDependencies {
 
             XPathNavigator dependencyDocumentCreator = dependenciesRoot.CreateNavigator();
             sourceObject.SetCachedValue("DependencyInfo", dependencyDocumentCreator);
-            return dependencyDocumentCreator;
+            return dependencyDocumentCreator.Clone();
         }
 
         public override string Description {
