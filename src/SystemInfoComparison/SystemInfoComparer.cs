@@ -71,7 +71,7 @@ namespace SystemInfoComparison
 
         public static string NormalizeEnvironmentVariable(SyncContext context, string value, bool toServer)
         {
-            PathReplacer xmlSystemInfo = (PathReplacer)context.GetState("");
+            PathReplacer xmlSystemInfo = (PathReplacer)context.GetState(typeof(SystemInfoComparer).ToString());
             if (xmlSystemInfo == null)
             {
                 return value;
