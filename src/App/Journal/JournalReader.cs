@@ -45,8 +45,9 @@ namespace App.Journal
         {
             Deployment.Journaling.JournalEntry parsedJournalEntry = null;
 
-            // Pointer arithmetic goes through ToInt32 plus the offset.
-            IntPtr entryIntPtr = new IntPtr(journalEntries.ToInt32() + offset);
+            // Pointer arithmetic goes through ToInt64 plus the offset, so a 64-bit address stays
+            // whole.
+            IntPtr entryIntPtr = new IntPtr(journalEntries.ToInt64() + offset);
             int providerPathLength = providerPath.Length;
 
             Microsoft.Web.Deployment.NativeMethods.JOURNAL_ENTRY entry  =
@@ -59,7 +60,7 @@ namespace App.Journal
             string path = list.GetFullPath(entry.ParentFileReferenceNumber);
             // FileNameLength is in bytes and names are two bytes per char, so 24 bytes give 12
             // characters.
-            string file = System.Runtime.InteropServices.Marshal.PtrToStringAuto(new IntPtr(journalEntries.ToInt32() + offset + entry.FileNameOffset),
+            string file = System.Runtime.InteropServices.Marshal.PtrToStringAuto(new IntPtr(journalEntries.ToInt64() + offset + entry.FileNameOffset),
                 (int)entry.FileNameLength / 2);
 
             // File system may not always pass us the right parent file reference
@@ -111,6 +112,11 @@ namespace App.Journal
                     (uint)System.Runtime.InteropServices.Marshal.SizeOf(journalData),
                     out dwBytesReturned,
                     IntPtr.Zero);
+                // The result is read back while the copy is still pinned.
+                if (success)
+                {
+                    journalData = (Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA)System.Runtime.InteropServices.Marshal.PtrToStructure(journalVoid, typeof(Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA));
+                }
             }
             finally
             {
@@ -122,7 +128,6 @@ namespace App.Journal
             {
                 lk.NativeFileApi.ThrowLastError();
             }
-            journalData = (Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA)System.Runtime.InteropServices.Marshal.PtrToStructure(journalVoid, typeof(Microsoft.Web.Deployment.NativeMethods.JOURNAL_DATA));
         }
     }
 }
