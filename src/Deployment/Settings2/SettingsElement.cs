@@ -211,14 +211,20 @@ namespace Deployment.Settings2
             // All existing attributes are cleared first, so a rewrite never keeps stale metadata.
             _serializer.RemoveAllAttributes();
 
+            if (item.KeyAttribute != null)
+            {
+                // add an attribute that indicates which attribute is the KeyAttribute
+                _serializer.SetAttribute(KeyAttributeNameAttribute, item.KeyAttribute.Name);
+            }
+
             foreach (ConfigAttribute attribute in item.Attributes)
             {
                 string value = attribute.Value.ValueText;
                 if ((attribute.Kind & AttributeKind.Encrypted) == AttributeKind.Encrypted)
                 {
                     // Encrypts with the same InfoPath and name that BuildAttributes uses for
-                    // decryption. InfoPath reads the key from the existing XML, so the key
-                    // attribute has to be right before this runs.
+                    // decryption. InfoPath reads the key from the XML, so the key's name is
+                    // written above, before any attribute.
                     value = _encryptionProvider.Encrypt(this.InfoPath, attribute.Name, value);
 
                     ArchiveEncryptionContext.MultipleEncryptionContext encryptionContext = _encryptionProvider as ArchiveEncryptionContext.MultipleEncryptionContext;
@@ -241,12 +247,6 @@ namespace Deployment.Settings2
             if (item.LinkName != null)
             {
                 _serializer.SetAttribute(LinkNameAttribute, item.LinkName);
-            }
-
-            if (item.KeyAttribute != null)
-            {
-                // add an attribute that indicates which attribute is the KeyAttribute
-                _serializer.SetAttribute(KeyAttributeNameAttribute, item.KeyAttribute.Name);
             }
 
             if (item.ProviderInfo != null)
