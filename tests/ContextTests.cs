@@ -69,6 +69,25 @@ namespace Tests
             Assert.False(success);
             Assert.Null(read);
         }
+
+        [Fact]
+        public void ACompressedObjectIsReadBackOnlyWhenEachTypeItNamesIsAllowed()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                Streams.StreamHelper.SaveCompressedObject(file, new KeyValuePair<string, int>("a", 1));
+                Assert.Equal(new KeyValuePair<string, int>("a", 1), Streams.StreamHelper.LoadCompressedObject(file));
+
+                // An allowed generic type with an argument the list does not allow is refused.
+                Streams.StreamHelper.SaveCompressedObject(file, new KeyValuePair<Uri, int>(null, 1));
+                Assert.Throws<ArgumentException>(() => Streams.StreamHelper.LoadCompressedObject(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 
     [Collection("Registry")]
