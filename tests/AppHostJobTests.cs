@@ -91,9 +91,14 @@ namespace Tests
         [Fact]
         public void AppHostConfigSyncAddsTheSiteWithANewIdAndTheSameApplication()
         {
-            // The site-only name adds no application of its own (which the sync would delete again).
+            // A what-if run adds neither the site nor its location.
             string file = P("win", "system32", "inetsrv", "config", "applicationHost.config");
-            File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "<location.*</location>", ""));
+            string original = File.ReadAllText(file);
+            EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B", "-whatif");
+            Assert.Equal(original, File.ReadAllText(file));
+
+            // The site-only name adds no application of its own (which the sync would delete again).
+            File.WriteAllText(file, Regex.Replace(original, "<location.*</location>", ""));
             Assert.Contains("objectsDeleted=\"0\"", EngineTests.Run(0, "-verb:sync", "-source:appHostConfig=Site A", "-dest:appHostConfig=Site B"));
             XmlElement site = Site("Site B");
             Assert.NotEqual("1", site.GetAttribute("id"));

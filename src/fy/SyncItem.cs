@@ -497,7 +497,10 @@ namespace fy
         {
             SyncContext context = new SyncContext(ruleSet, payloadTable, contentRootTable);
             SyncReporting.SyncResults results = context.SyncObject(destination, this);
-            destination.Context.ConnectionState.Commit();
+            if (!context.IsPreview)
+            {
+                destination.Context.ConnectionState.Commit();
+            }
             return results;
         }
 

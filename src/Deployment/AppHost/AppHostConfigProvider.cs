@@ -301,7 +301,10 @@ namespace Deployment.AppHost
                 // configuration. Its path attribute is used as given.
                 IConfigManager location = _serverManager.Locations.AddLocation(child.Attributes["path"].GetValue<string>());
 
-                _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                if (!whatIfAddingObject)
+                {
+                    _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                }
                 return new LocationProvider(Context, _appHostAdminManager, _serverManager, location);
             }
 
@@ -318,7 +321,10 @@ namespace Deployment.AppHost
 
                 // Changes are saved right after each location is added, before the child provider
                 // is returned.
-                _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                if (!whatIfAddingObject)
+                {
+                    _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                }
 
                 return new RelativeLocationProvider(Context, _appHostAdminManager, _serverManager, location, path);
             }
@@ -393,7 +399,10 @@ namespace Deployment.AppHost
                             // Since we are manually generating siteId, we should not add element by position.
                             _appHostSitesElement.OwnerNode.AddElement(site, -1);
 
-                            _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                            if (!whatIfFlag)
+                            {
+                                _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                            }
                             break;
                         }
                         catch (COMException ex)
@@ -428,7 +437,10 @@ namespace Deployment.AppHost
 
                     _appHostSiteElement.Element.OwnerNode.AddElement(app, -1);
 
-                    _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                    if (!whatIfFlag)
+                    {
+                        _appHostAdminManager.CommitChanges(Context.ConnectionState);
+                    }
                 }
             }
             else
