@@ -638,9 +638,9 @@ namespace Deployment.Database
         {
             get
             {
-                // One wait of the runner's TimeoutSeconds waits (the context's retry attempts, 5 by
-                // default): 120 s gives 24000 ms each. Taken in milliseconds first, so a command
-                // timeout below the attempt count does not come to 0.
+                // The command timeout shared out over the runner's waits, one per retry attempt
+                // (the context's TimeoutSeconds, 5 by default): 120 s gives 24000 ms each. It is
+                // taken in milliseconds first, so a timeout below the attempt count is not 0.
                 return CommandTimeout * 1000 / Context.TimeoutSeconds;
             }
         }

@@ -218,8 +218,9 @@ namespace Deployment.Providers.Acl
                                 string anonymousUser = appPools.AnonymousUserName;
                                 if (string.IsNullOrEmpty(anonymousUser))
                                 {
-                                    // An empty anonymous user name means anonymous requests run as the
-                                    // application identity, so that identity gets the rule instead.
+                                    // An empty anonymous user name means anonymous requests run as
+                                    // the application identity, so that identity gets the rule
+                                    // instead.
                                     identity = appPools.GetClosestApplicationIdentity();
                                 }
                                 else
